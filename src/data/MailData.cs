@@ -1,0 +1,50 @@
+namespace data {
+
+  public class MailData : BaseData {
+
+    public const int TypeReport = 0;
+    public const int TypeResearch = 1;
+    public const int TypeNews = 2;
+		public const int TypeEnd = 3;
+
+		public const int CategoryAddFloor = 0;
+		public const int CategoryResearchReport = 1;
+		public const int CategoryResearchComplete = 2;
+		public const int CategoryGeneral = 3;
+
+    public const int FLAG_READ_DELETE = 1;
+
+    public const int STATE_UNFINDED = 0;
+    public const int STATE_FINDED = 1;
+
+    static public readonly string[] MailStrs = new string[] { "报告", "研究", "新闻" };
+
+    public string name_;
+    public int type_;
+    public int category_;
+    public int chara_;
+    public int[][] script_;
+    public string text_;
+    public string popup_;
+
+    public int state_;
+
+    override public void Load( ext.util.StringArrayStream sa ) {
+      id_ = sa.GetInt();
+      name_ = sa.GetString();
+      type_ = sa.GetInt();
+      category_ = sa.GetInt();
+      chara_ = sa.GetInt();
+      script_ = sa.GetIntDoubleArray();
+      text_ = sa.GetString();
+      popup_ = sa.GetString();
+      flag_ = sa.GetInt();
+      share_ = sa.GetBool();
+      }
+
+    override public void NewGame() {
+      state_ = STATE_UNFINDED;
+      }
+    }
+
+  }

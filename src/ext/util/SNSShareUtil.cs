@@ -1,0 +1,71 @@
+/*
+ * Captures the game view at canvas size, builds the image's path from the first returned file
+ * name, and starts a coroutine on a throwaway object that waits each frame until the file exists,
+ * shares it through SocialConnector, then destroys the object.
+ */
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
+
+
+namespace ext.util {
+
+	public static class SNSShareUtil {
+		public static void ShareScreenshot(string text, string url){
+			// A null text or link becomes an empty string before sharing.
+			text     = string.IsNullOrEmpty(text)     ? string.Empty : text;
+			url      = string.IsNullOrEmpty(url)      ? string.Empty : url;
+			form.FormManager.GetInstance().Capture(
+				surface.GameView.GetInstance(),
+				GetCaptureTables(),
+				delegate(string[] files) {
+					if(files == null || files.Length == 0){
+						return;
+					}
+					
+					string textureFile = files[0];
+					
+					string capturePath = Application.persistentDataPath;
+					// Keeps the persistent data path up to where "/Android" begins, so the path
+					// must contain that segment.
+					capturePath = capturePath.Substring(0, capturePath.IndexOf("/Android"));
+					capturePath = capturePath + "/" + "welmelia";
+					string textureUrl = capturePath + "/" + textureFile;
+					
+					Log.Println("textureUrl = " + textureUrl);
+					
+					GameObject obj = new GameObject("SNSShare");
+					MonoBehaviour script = obj.AddComponent<MonoBehaviour>();
+					script.StartCoroutine(Share(obj, text, url, textureUrl));
+				}
+			);
+		}
+		
+		private static IEnumerator Share(GameObject obj, string text, string url, string textureUrl) {
+			do {
+				yield return new WaitForEndOfFrame();
+			} while(!File.Exists(textureUrl));
+			// Waits one more frame after the file appears before sharing.
+			yield return new WaitForEndOfFrame();
+			
+			SocialConnector.Share(text, url, textureUrl);
+			Object.Destroy(obj);
+		}
+		
+		private static string[] GetCaptureTables(){
+			kairo.unity.ui.Canvas canvas = kairo.unity.ui.Canvas.GetInstance();
+			int width     = canvas.GetWidth();
+			int height    = canvas.GetHeight();
+			// One capture entry, for example "1280:720,_share_screenshot" for a 1280 by 720
+			// canvas.
+			return new string[] {
+				width + ":" + height + ",_share_screenshot"
+			};
+		}
+	}
+}
