@@ -1,8 +1,8 @@
 using java.io;
 using java.util;
-using bririlin.unity.graph;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.graph;
+using kairo.unity.ui;
+using kairo.unity.util;
 using ext.util;
 using form;
 using game;

@@ -3,11 +3,11 @@ using game;
 using data;
 using cfg;
 using ext.util;
-using bririlin.common.cfg;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.m3d4.util3d;
+using kairo.common.cfg;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.m3d4.util3d;
 
 namespace form{
     public partial class GameForm : MyFormBase{
@@ -41,7 +41,7 @@ namespace form{
                 int drawY = screenOffsetY + chip.drawY_;
 				int[] rect;
 				data.ChipModel model;
-				bririlin.unity.ui.Seb seb;
+				kairo.unity.ui.Seb seb;
 				int rectX, rectY, w, h;
 				if(chip.building_ == null){
 					model = chip.GetModel();
@@ -204,7 +204,7 @@ namespace form{
                     }
                     if(Config.DEBUG && MyConfig.DEBUG_GAME_FORM){
                         apdat_.InsertZSortObject(chip.landId_, 3, chip.depth_ + 1, 77, chip.landId_, x + 30, y - 15, 0, static_flags, add_flag);
-                        if(bririlin.unity.util.BitUtil.Check(chip.flag_, MapChip.FLAG_SPECIAL)){
+                        if(kairo.unity.util.BitUtil.Check(chip.flag_, MapChip.FLAG_SPECIAL)){
                             add_flag = MyFormBase.Color(255, 0, 0, 255);
                         }
                     }
@@ -661,7 +661,7 @@ namespace form{
             int screenY2 = screenY1 + GetGameHeight();
 			int[] rect;
 			data.ChipModel model;
-			bririlin.unity.ui.Seb seb;
+			kairo.unity.ui.Seb seb;
 			int fl = chip.floor_;
 			var map = apdat_.map_;
 			int width = map.GetWidthNum(fl);

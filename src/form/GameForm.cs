@@ -1,6 +1,6 @@
 using System.Threading;
 
-using bririlin;
+using kairo;
 
 using message;
 using studio;
@@ -12,18 +12,18 @@ using graph;
 using java.util;
 using UnityEngine;
 using UnityEngine.UI;
-using bririlin.unity;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.media;
-using bririlin.unity.ui;
+using kairo.unity;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.media;
+using kairo.unity.ui;
 using System;
-using bririlin.common;
-using bririlin.common.cfg;
+using kairo.common;
+using kairo.common.cfg;
 using UnityEngine.SceneManagement;
-using bririlin.unity.m3d4.util3d;
-using bririlin.unity.util;
-using bririlin.unity.graphics;
+using kairo.unity.m3d4.util3d;
+using kairo.unity.util;
+using kairo.unity.graphics;
 
 namespace form
 {

@@ -11,20 +11,20 @@
 using game;
 using surface;
 using ext.util;
-using bririlin.unity;
-using bririlin.unity.camera;
-using bririlin.unity.effect;
-using bririlin.unity.ext;
-using bririlin.unity.graph;
-using bririlin.unity.graphics;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity;
+using kairo.unity.camera;
+using kairo.unity.effect;
+using kairo.unity.ext;
+using kairo.unity.graph;
+using kairo.unity.graphics;
+using kairo.unity.ui;
+using kairo.unity.util;
 using data;
 using main;
 using java.lang;
 using java.util;
-using Property = bririlin.unity.util.Property;
-using bririlin.unity.surface;
+using Property = kairo.unity.util.Property;
+using kairo.unity.surface;
 
 namespace form
 {

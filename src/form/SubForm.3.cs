@@ -1,14 +1,14 @@
 using System;
 using ext.util;
 using java.lang;
-using bririlin.common.cfg;
-using bririlin.unity;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.io;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.io;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using surface;
 using Lib = ext.util.Lib;
@@ -141,8 +141,8 @@ namespace form
       EventRenderMethod[] renderers = renderMethods[eventType_];
       foreach (EventRenderMethod renderer in renderers)
         EventRender += renderer;
-      string imageFile = "img_" + bririlin.unity.util.StringUtil.FormatString(string.Empty + eventType_, 2, '0') + ".inf";
-      string sebFile = "seb_" + bririlin.unity.util.StringUtil.FormatString(string.Empty + eventType_, 2, '0') + ".inf";
+      string imageFile = "img_" + kairo.unity.util.StringUtil.FormatString(string.Empty + eventType_, 2, '0') + ".inf";
+      string sebFile = "seb_" + kairo.unity.util.StringUtil.FormatString(string.Empty + eventType_, 2, '0') + ".inf";
       resEvent_ = new ResourceManager(imageFile, sebFile, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
       resEvent_.Load(RecordStore.ReadRecord(1, 1), 3);
       array2_ = new int[16]

@@ -1,6 +1,6 @@
 using System.Linq;
-using bririlin.unity.ui;
-using bririlin.unity.form;
+using kairo.unity.ui;
+using kairo.unity.form;
 using java.lang;
 using java.util;
 using system;
@@ -11,7 +11,7 @@ using ext.util;
 using main;
 using data;
 using game;
-using bririlin.unity.surface;
+using kairo.unity.surface;
 using kfw.panel;
 using system.panel;
 
@@ -321,7 +321,7 @@ namespace form {
                     }
                 }
             } else if (apdat_.IsPushSoftLabel(11)) {
-                Canvas.OpenBrowser(bririlin.common.cfg.Config.URL_SITE);
+                Canvas.OpenBrowser(kairo.common.cfg.Config.URL_SITE);
             } else {
                 if (apdat_.IsPushSoftLabel(23)) {
                     SetSoftLabel(0, 0, -1, -1);

@@ -1,6 +1,6 @@
-using bririlin;
-using bririlin.unity;
-using bririlin.unity.form;
+using kairo;
+using kairo.unity;
+using kairo.unity.form;
 using System;
 using System.Linq;
 using UnityEngine;
@@ -11,15 +11,15 @@ using surface;
 using script;
 using wrapper;
 using ext.util;
-using KeyCode = bririlin.base_.KeyCode;
-using XY = bririlin.unity.util.XY;
-using BitUtil = bririlin.unity.util.BitUtil;
-using Action = bririlin.unity.util.Action;
-using Graphics = bririlin.unity.ui.Graphics;
+using KeyCode = kairo.base_.KeyCode;
+using XY = kairo.unity.util.XY;
+using BitUtil = kairo.unity.util.BitUtil;
+using Action = kairo.unity.util.Action;
+using Graphics = kairo.unity.ui.Graphics;
 using sound;
 using net;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.surface;
 
 namespace form {
     /// <summary>
@@ -708,7 +708,7 @@ namespace form {
 				}
 				else
 				{
-					bririlin.unity.util.Property sys = apdat_.GetSysGame(md.id_);
+					kairo.unity.util.Property sys = apdat_.GetSysGame(md.id_);
 					arg = sys.ints[2] + 1;
 				}
 				java.util.Vector<MapTextData> texts = apdat_.MakeMapTextVector(md.mapTexts_, arg);

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using bririlin.unity.io;
-using bririlin.unity.util;
-using bririlin.unity.math;
+using kairo.unity.io;
+using kairo.unity.util;
+using kairo.unity.math;
 using java.lang;
 using java.util;
 using java.io;

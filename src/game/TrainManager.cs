@@ -1,10 +1,10 @@
 using System.Linq;
-using bririlin.unity.ui;
-using bririlin.unity.math;
-using bririlin.unity.io;
-using bririlin.unity.account;
-using bririlin.unity.util;
-using bririlin.common;
+using kairo.unity.ui;
+using kairo.unity.math;
+using kairo.unity.io;
+using kairo.unity.account;
+using kairo.unity.util;
+using kairo.common;
 using java.awt;
 using java.lang;
 using java.util;
@@ -15,7 +15,7 @@ using main;
 using form;
 using data;
 using util;
-using R = bririlin.common.resources.Resources;
+using R = kairo.common.resources.Resources;
 using StringEx = java.lang.StringEx;
 
 namespace game {
@@ -263,11 +263,11 @@ public class TrainManager {
 		 * デバッグ表示
 		 * @param	g	Graphicsクラス
 		 */
-		public void DrawDebugInfo(bririlin.unity.ui.Graphics g) {
+		public void DrawDebugInfo(kairo.unity.ui.Graphics g) {
 			if (!Config.DEBUG) {
 				return;
 			}
-			g.PushFont(bririlin.unity.ui.Font.TYPE_SMALL);
+			g.PushFont(kairo.unity.ui.Font.TYPE_SMALL);
 			for (int i = 0; i < trains_.Size(); ++i) {
 				Train train = trains_.ElementAt(i);
 				if (train == null) {
@@ -286,7 +286,7 @@ public class TrainManager {
 		 * @param	offX	オフセット位置
 		 * @param	offY	オフセット位置
 		*/
-		public void DrawRunningTrainsPassengerNum(bririlin.unity.ui.Graphics g, int offX, int offY) {
+		public void DrawRunningTrainsPassengerNum(kairo.unity.ui.Graphics g, int offX, int offY) {
 			foreach (Train train in trains_) {
 				if (train == null) {
 					continue;
@@ -301,7 +301,7 @@ public class TrainManager {
 			}
 			}
 
-			private void DrawPassengerNum(bririlin.unity.ui.Graphics g, int offX, int offY, Train train) {
+			private void DrawPassengerNum(kairo.unity.ui.Graphics g, int offX, int offY, Train train) {
 			int n = train.cars_.Size();
 			int trainWidth = 90 * n;
 			int trainHeight = 45 * n;

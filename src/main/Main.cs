@@ -4,13 +4,13 @@ using java.util;
 using java.io;
 using java.net;
 
-using bririlin.common.cfg;
-using bririlin.unity.account;
-using bririlin.unity.form;
-using bririlin.unity.io;
-using bririlin.unity.math;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.account;
+using kairo.unity.form;
+using kairo.unity.io;
+using kairo.unity.math;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 using form;
 using system;
@@ -19,21 +19,21 @@ using game;
 using native;
 using analytics;
 
-using Font = bririlin.unity.ui.Font;
+using Font = kairo.unity.ui.Font;
 using BidirectionalMap = ext.util.BidirectionalMap;
-using Buffer = bririlin.unity.io.Buffer;
+using Buffer = kairo.unity.io.Buffer;
 using Date = java.util.Date;
 using DateEx = java.util.DateEx;
-using FormBase = bririlin.unity.form.FormBase;
-using FormManagerBase = bririlin.unity.form.FormManagerBase;
-using IApplication = bririlin.unity.ui.IApplication;
+using FormBase = kairo.unity.form.FormBase;
+using FormManagerBase = kairo.unity.form.FormManagerBase;
+using IApplication = kairo.unity.ui.IApplication;
 using Math = java.lang.Math;
 using Random = java.util.Random;
 using Rectangle = java.awt.Rectangle;
-using StringBuffer = bririlin.unity.util.StringBuffer;
+using StringBuffer = kairo.unity.util.StringBuffer;
 using StringEx = java.lang.StringEx;
-using Thread = bririlin.unity.util.Thread;
-using R = bririlin.common.resources.Resources;
+using Thread = kairo.unity.util.Thread;
+using R = kairo.common.resources.Resources;
 
 namespace main {
 public class Main : IApplication {
