@@ -29,6 +29,13 @@ namespace data
 		public const int TYPE_TICKET_MACHINE = 13;
 		public const int TYPE_BACK_BUILDING = 14;
 		public const int TYPE_HELP_STAIR = 15;
+		public const int TYPE_WALL = 16;
+		public const int TYPE_FENCE = 17;
+		public const int TYPE_FOREST = 18;
+		public const int TYPE_VILLAGE = 19;
+		public const int TYPE_ROAD = 20;
+		/// <summary> 駅の入口のチップ </summary>
+		public const int TRAIN_ENTRANCE_ID = 20;
 		public static readonly string[] CATEGORY_STR = new string[]{ "环境", "设施", "商店", "特别" };
 		public const int CATEGORY_ENVIRONMENT = 0;
 		public const int CATEGORY_FACILITY = 1;
@@ -91,6 +98,10 @@ namespace data
 		public const int FLAG_FARE_ALL_UP = 67108864;
 		public const int FLAG_CLEANING = 134217728;
 		public const int FLAG_PASSAGE_NO = 268435456;
+		public const long FLAG_WOODEN_DEVICE = 1L << 29;
+		public const long FLAG_NO_STOCK = 1L << 30;
+		public const long FLAG_MANSION = 1L << 31;
+		public const long FLAG_NOT_BUILD_ON_FLOATING_FLOOR = 1L << 32;
 		public const int STATE_UNFINDED = 0;
 		public const int STATE_FINDED = 1;
 		public static int PLATFORM_HEIGHT = TYPE_SIDEWALK;
@@ -191,7 +202,7 @@ namespace data
 			this.traderType_ = sa.GetInt();
 			this.goodLocation_ = sa.GetInt();
 			this.aroundParams_ = sa.GetIntArray();
-			this.flag_ = sa.GetInt();
+			this.flag_ = sa.GetLong();
 			this.share_ = sa.GetBool();
 			Seb seb = BaseData.apdat_.resChip_.seb[this.seb_];
 			int maxFrame = seb.GetMaxFrame();

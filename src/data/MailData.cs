@@ -11,6 +11,15 @@ namespace data {
 		public const int CategoryResearchReport = 1;
 		public const int CategoryResearchComplete = 2;
 		public const int CategoryGeneral = 3;
+		/// <summary> システムからのお知らせ: メールボックスの先頭に置く </summary>
+		public const int CATEGORY_SYSTEM = 4;
+
+    // script_ の各行 {種類, 値} の種類 (MailManager.ExecScript、AppData.ExecuteScript と同じ番号)
+    public const int TYPE_MONEY = 3;    // お金
+    public const int TYPE_CREDIT = 4;   // コイン
+    public const int TYPE_FP = 5;       // ポイント
+    public const int TYPE_ITEM_L = 15;  // アイテム itemData_[値] を1つ
+    public const int TYPE_NEWS = 17;    // ニュース news_[値] を開く
 
     public const int FLAG_READ_DELETE = 1;
 

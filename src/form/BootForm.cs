@@ -139,7 +139,6 @@ namespace form {
             loadElapsedTimeStrs_ = new Vector<string[]>();
             if (flag) {
                 Config.ADMOB_ENABLE = false;
-                cfg.MyConfig.ADMOB_ENABLE = false;
             }
 
             return true;
@@ -322,7 +321,7 @@ namespace form {
             }
 
             DrawLoadTime(g);
-            surface.GameView.AddTouch(2);
+            kairo.unity.surface.GameView.AddTouch(2);
         }
 
         private void Load() {

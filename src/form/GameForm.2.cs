@@ -14,7 +14,6 @@ using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.m3d4.util3d;
 using kairo.unity.util;
-using ext.kairo;
 using main;
 using data;
 using game;

@@ -1069,7 +1069,7 @@ namespace form
 									apdat_.resChip_.DrawSeb(
 										g,
 										pos[0] - 30 + offsetX,
-										pos[1] - 15 + offsetY - game.Map.floorHeight_ * (selChip.floor_ + 1) + (12 - height),
+										pos[1] - 15 + offsetY - game.Map.GetFloorHeight(selChip.floor_ + 1) + (12 - height),
 										model.seb_, dir + 1
 									);
 								}
@@ -1078,11 +1078,11 @@ namespace form
 									apdat_.resChip_.DrawSeb(
 										g,
 										pos[0] - 30 + offsetX,
-										pos[1] - 15 + offsetY - game.Map.floorHeight_ * (selChip.floor_ + 1) + (12 - height),
+										pos[1] - 15 + offsetY - game.Map.GetFloorHeight(selChip.floor_ + 1) + (12 - height),
 										model.seb_, dir, 0
 									);
 									apdat_.resChip_.DrawSeb(g,pos[0] - 30 + offsetX,
-										pos[1] - 15 + offsetY - game.Map.floorHeight_ * (selChip.floor_ + 1) + (12 - height),
+										pos[1] - 15 + offsetY - game.Map.GetFloorHeight(selChip.floor_ + 1) + (12 - height),
 										model.seb_, dir, 2
 									);
 								}

@@ -71,9 +71,9 @@ namespace form {
 
     void DrawSelectFrame(Graphics g, int floor, int xi, int yi, int selectFrame, int offX, int offY) {
       int[] pos = apdat_.GetCellCenter(xi, yi);
-      // The frame is raised by floorHeight_ per floor, so the same cell on a higher floor appears
+      // The frame is raised by GetFloorHeight, so the same cell on a higher floor appears
       // higher on screen.
-      apdat_.resGame_.DrawSeb(g, pos[0] - 30 + offX, pos[1] - 15 + offY - game.Map.floorHeight_ * floor, 0, selectFrame);
+      apdat_.resGame_.DrawSeb(g, pos[0] - 30 + offX, pos[1] - 15 + offY - game.Map.GetFloorHeight(floor), 0, selectFrame);
     }
 
     void DrawBackground(Graphics g, Offscreen offscreen) {
@@ -241,10 +241,10 @@ namespace form {
         apdat_.resGame_.DrawSebAnchor(g, x, y, 14, 34);
         g.SetColor(main.AppData.ColorBlack);
         g.DrawString("路线选择", x - 1, y - 3, 34);
-        // The tap value ORs areaId_ + floor_*1000 into 1769472. Area 5 on floor 2 gives 1769472 |
+        // The tap value ORs id_ + floor_*1000 into 1769472. Area 5 on floor 2 gives 1769472 |
         // 2005. The sum must stay below 65536 to keep clear of the high part, whose low 16 bits
         // are zero.
-        AddTouch(g, 3, x - 44, y - 12, 88, 23, 1769472 | (platform.areaId_ + (platform.floor_ * 1000)));
+        AddTouch(g, 3, x - 44, y - 12, 88, 23, 1769472 | (platform.id_ + (platform.floor_ * 1000)));
       }
     }
 
@@ -292,7 +292,7 @@ namespace form {
           if (expandableRect.width <= 0 || expandableRect.height <= 0) continue;
           // Construct type 0 marks platform expansions; DrawFloorExpandableAreas uses type 1, so
           // the same index i stays distinct per type.
-          if (map.SearchConstructArea(0, platform.floor_, platform.areaId_, i) != null) continue;
+          if (map.SearchConstructArea(0, platform.floor_, platform.id_, i) != null) continue;
           // Moves the origin to the far corner, matching the origin style GetBuildArea produces. A
           // 2x3 rect at (4, 6) becomes (5, 8) with the same size.
           Rect rect = new Rect(expandableRect.x + expandableRect.width - 1, expandableRect.y + expandableRect.height - 1, expandableRect.width, expandableRect.height);
@@ -323,7 +323,7 @@ namespace form {
         for (var i = 0; i < 4; ++i) {
           Rect expandableRect = expandableArea.expandableRects_[i];
           if (expandableRect.width <= 0 || expandableRect.height <= 0) continue;
-          if (map.SearchConstructArea(1, expandableArea.floor_, expandableArea.areaId_, i) != null) continue;
+          if (map.SearchConstructArea(1, expandableArea.floor_, expandableArea.id_, i) != null) continue;
 
           Rect rect = new Rect(expandableRect.x + expandableRect.width - 1, expandableRect.y + expandableRect.height - 1, expandableRect.width, expandableRect.height);
           int[] pos = map.GetAreaCenter(expandableArea.floor_, rect);
@@ -438,7 +438,7 @@ namespace form {
               string dbgString = apdat_.MakeFloorStr(map, human.targetFloor_, "B", "F") + ", (" + human.targetXi_ + ", " + human.targetYi_ + "), " + human.targetModel_.name_;
               g.DrawStringBold(dbgString, x, y + 6, main.AppData.ColorBlack);
               int[] tpos = apdat_.GetCellCenter(human.targetXi_, human.targetYi_);
-              tpos[1] -= human.targetFloor_ * game.Map.floorHeight_ + human.targetModel_.height_;
+              tpos[1] -= game.Map.GetFloorHeight(human.targetFloor_) + human.targetModel_.height_;
               tpos[0] -= camX_;
               tpos[1] -= camY_;
               tpos[0] = tpos[0] * scale_ / 100;

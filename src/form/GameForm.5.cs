@@ -34,7 +34,7 @@ namespace form{
                 if(chip.floor_ != map.GetGroundFloorIndex()
                   && (chip.GetModelType() == 1
                   || chip.GetModelId() == 58)
-                  && (state_ == FormMain.PT_MAPMAKE || state_ == FormMain.PT_COURIER_CORNER)){
+                  && (state_ == STATE_BUILD || state_ == STATE_REPLACE)){
                     continue;
                 }
                 int drawX = screenOffsetX + chip.drawX_;
@@ -75,10 +75,10 @@ namespace form{
             }
             foreach(var stair in map.stairs_){
                 var stairModel = stair.GetModel();
-                if(stair.GetModel().type_ != ChipModel.TYPE_CORNER){
+                if(stair.GetModel().type_ != ChipModel.TYPE_STAIR){
     				continue;
                 }
-                if(stairModel.Check(ChipModel.FLAG_STAIR_FOR_UP) && !dynamic){
+                if(stairModel.Check(ChipModel.FLAG_ESCALATOR) && !dynamic){
                     continue;
                 }
                 var mc = map.GetMapChipAt(stair.floor_, stair.xi_, stair.yi_);
@@ -86,7 +86,7 @@ namespace form{
                     continue;
                 }
                 MapChip target;
-                if(stairModel.Check(ChipModel.FLAG_STAIR_FOR_UP)){
+                if(stairModel.Check(ChipModel.FLAG_ESCALATOR)){
                     if(stair.dir_ == 0){
                         target = stair.downStairEndChip_;
                     } else if(stair.dir_ == 1){
@@ -125,9 +125,9 @@ namespace form{
                     }
                 }
             }
-			if(state_ == FormMain.PT_MAPMAKE || state_ == FormMain.PT_COURIER_CORNER){
+			if(state_ == STATE_BUILD || state_ == STATE_REPLACE){
 				var cm = apdat_.chipModels_[buildNo_];
-				if(cm.type_ == ChipModel.TYPE_CORNER || cm.type_ == ChipModel.TYPE_WARP){
+				if(cm.type_ == ChipModel.TYPE_STAIR || cm.type_ == ChipModel.TYPE_ELEVATOR){
 					var topChip = GetCursorChip(true);
 					DrawUpperFloorBackChips(
 						topChip,
@@ -143,25 +143,25 @@ namespace form{
                 var model = chip.GetModel(false);
                 var isUnderGround = map.IsUnderground(chip.floor_);
                 int add_flag = -1;
-                if(((state_ == FormMain.PT_MAPMAKE || state_ == FormMain.PT_COURIER_CORNER)
+                if(((state_ == STATE_BUILD || state_ == STATE_REPLACE)
                   && !IsBuildPossibleOn(chip, buildNo_, null, -1))
                   || (state_ == FormMain.PT_DECO && chip.CheckView(MapChip.DVIEW_CURSOR))){
                     static_flags = 128;
                 }
-                if(state_ == FormMain.PT_MAPMAKE || state_ == FormMain.PT_COURIER_CORNER){
+                if(state_ == STATE_BUILD || state_ == STATE_REPLACE){
                     if(!IsVisible(chip.floor_)){
                         add_flag = ext.util.Lib.GetColorOfRGB (160, 160, 160);
                     }
                 }
                 if(apdat_.GetPriority() == 0 && state_ == FormMain.PT_DECO
-                  && model.Check(ChipModel.FLAG_BILLBOARD) && !isUnderGround){
+                  && model.Check(ChipModel.FLAG_TIME_ZONE_COLOR) && !isUnderGround){
                     add_flag = timeZoneColors_[0];
                 }
                 if(chip.color_ != 0){
                     add_flag = chip.color_;
                 }
                 var enable = !model.IsEmptyChip();
-                if(!IsVisible(chip.floor_) && chip.GetModelType() == ChipModel.TYPE_CORNER){
+                if(!IsVisible(chip.floor_) && chip.GetModelType() == ChipModel.TYPE_STAIR){
                     enable = false;
                 }
                 if(enable){
@@ -170,7 +170,7 @@ namespace form{
                     var frame = chip.GetFrame(false);
                     var enableLight = true;
                     var hiddenByCursor = false;
-                    if(state_ == FormMain.PT_EXPAND && chip.CheckView(MapChip.DVIEW_CURSOR_2)){
+                    if(state_ == STATE_EXPAND && chip.CheckView(MapChip.DVIEW_CURSOR_2)){
                         if((expandMode_ == 1 && model.id_ == apdat_.expandableChip_)
                           || (expandMode_ == 0 && (model.id_ == apdat_.hideChip_ || model.id_ == 54 || model.id_ == 59))){
                             var spModel = apdat_.chipModels_[apdat_.hideChip_];
@@ -220,7 +220,7 @@ namespace form{
 							var neighbor = map.GetMapChipAt(floor, chip.xi_, chip.yi_ - 1);
 							if(apdat_.CheckWall(chip, neighbor, 0))
 								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 0, x, y, 0, 255, add_flag);
-							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_CORNER)
+							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
@@ -237,7 +237,7 @@ namespace form{
 								}
 								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, index, x, y, 0, 255, add_flag);
 							}
-							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_CORNER)
+							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
@@ -253,7 +253,7 @@ namespace form{
 									prior = chip.GetParent().depth_;
 								apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 2, x, y, 0, 255, add_flag);
 							}
-							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_CORNER)
+							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
@@ -273,7 +273,7 @@ namespace form{
 								}
 								apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, index, x, y, 0, 255, add_flag);
 							}
-							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_CORNER)
+							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
@@ -343,7 +343,7 @@ namespace form{
                 }
 				var tm = chip.GetModel();
 				if(isFrontCut_)
-				{	if(state_ == FormMain.PT_MAPMAKE || state_ == FormMain.PT_COURIER_CORNER || state_ == FormMain.PT_ADJUST)
+				{	if(state_ == STATE_BUILD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT)
 					{	var c2 = GetCursorChip(true);
 						if(c2 != null){
 							var topLeft2 = chip.building_.mapchips_[0][0];
@@ -382,7 +382,7 @@ namespace form{
 					int seb = tm.seb_;
 					int frame = chip.GetFrame ();
 					var enableLight = true;
-					if (state_ == FormMain.PT_EXPAND && expandMode_ == 0 && chip.CheckView(MapChip.DVIEW_CURSOR_2)) {
+					if (state_ == STATE_EXPAND && expandMode_ == 0 && chip.CheckView(MapChip.DVIEW_CURSOR_2)) {
 						var spModel = apdat_.chipModels_[apdat_.hideChip_];
 						seb = spModel.seb_;
 						frame = 0;
@@ -393,8 +393,8 @@ namespace form{
 						frame = (chip.xi_ + chip.yi_) % 3;
 						enableLight = false;
 					 }
-					if(!tm.type_.IsAny(ChipModel.TYPE_FACADE,
-					  9, ChipModel.TYPE_CORNER)
+					if(!tm.type_.IsAny(ChipModel.TYPE_WICKET,
+					  9, ChipModel.TYPE_STAIR)
 					  && tm.id_ != 120){
 						if(frame == 0 || frame == 3){
 							prior += 990;
@@ -408,14 +408,14 @@ namespace form{
 						frame = b.sebFrame_;
 					if(tm.Check(ChipModel.FLAG_NO_STOCK) && b.GetStockMax () > 0 && b.GetStock() <= 0)
 						add_flag = MyFormBase.Color(128, 128, 128, 255);
-					if(state_ == FormMain.PT_MAPMAKE || state_ == FormMain.PT_ADJUST
-					  || state_ == FormMain.PT_COURIER_CORNER){
-						if(tm.type_ == ChipModel.TYPE_CORNER){
+					if(state_ == STATE_BUILD || state_ == STATE_DESTRUCT
+					  || state_ == STATE_REPLACE){
+						if(tm.type_ == ChipModel.TYPE_STAIR){
 							static_flags = 1064;
 						}
 					}	
 					int layer = 0;
-					if(tm.Check(ChipModel.FLAG_STAIR_FOR_UP))
+					if(tm.Check(ChipModel.FLAG_ESCALATOR))
 					{	var dir = frame / 2;
 						if(dir == 2)
 							layer = 3 - frame_ / 2 % 4;
@@ -424,7 +424,7 @@ namespace form{
 						apdat_.InsertZSortObject(chip.landId_, 4, prior + 500, seb, frame, x, y, 4, static_flags, add_flag);
 						apdat_.InsertZSortObject(chip.landId_, 4, prior + 996, seb, frame, x, y, 5, static_flags, add_flag);
 					}
-					if(tm.type_ == ChipModel.TYPE_WARP)
+					if(tm.type_ == ChipModel.TYPE_ELEVATOR)
 					{	apdat_.InsertZSortObject(chip.landId_, 4, prior++, seb, frame, x, y, 0, static_flags, add_flag);
 						prior++;
 						int id = frame;
@@ -566,7 +566,7 @@ namespace form{
 		}
 
         private void DrawWicketBoard(MapChip chip, int x, int y){
-            if(chip.GetModel().type_ != ChipModel.TYPE_FACADE)
+            if(chip.GetModel().type_ != ChipModel.TYPE_WICKET)
                 return;
             if(apdat_.GetHour() == 6 && apdat_.GetMinute() < 20)
             {   var s = apdat_.resGame_.seb[52];
@@ -588,7 +588,7 @@ namespace form{
 			var map = apdat_.map_;
 			var es = chip.GetParent();
 			var floor = es.floor_ + 1;
-			if(floor >= map.GetFloorsNum())
+			if(floor >= map.GetFloorsMaxNum())
 				return;
 			if(IsVisible(floor))
 				return;
@@ -598,8 +598,8 @@ namespace form{
 			var oyi = es.yi_ + offset[1];
 			int ixi = 0;
 			int iyi = 0;
-			if(model.type_ == ChipModel.TYPE_CORNER)
-			{	if(model.Check (ChipModel.FLAG_STAIR_FOR_UP))
+			if(model.type_ == ChipModel.TYPE_STAIR)
+			{	if(model.Check (ChipModel.FLAG_ESCALATOR))
 				{	if(buildDir_ == 0)
 					{	ixi = (oxi + 2);
 						iyi = (oyi + 3);
@@ -636,7 +636,7 @@ namespace form{
 					}
 				}
 			}
-			else if(model.type_ == ChipModel.TYPE_WARP)
+			else if(model.type_ == ChipModel.TYPE_ELEVATOR)
 			{	ixi = (oxi + 2);
 				iyi = (oyi + 2);
 			}

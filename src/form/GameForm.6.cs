@@ -557,11 +557,11 @@ namespace form
 					if (type == 5)
 					{
 						// The payload packs two numbers in base 1000: a value of 2003 gives q = 2
-						// and p = 3 for SearchPlatform.
+						// and p = 3 for GetPlatform.
 						int m = value & 0xFFFF;
 						int p = m % 1000;
 						int q = m / 1000;
-						game.Platform platform = apdat_.maps_[0].SearchPlatform(q, p);
+						game.Platform platform = apdat_.maps_[0].GetPlatform(p, q);
 						if (platform != null)
 						{
 							delayForms_.Add(SubForm.CreateRouteSelect(platform));
@@ -838,7 +838,7 @@ namespace form
 						focus_ = cursorHuman;
 						focusWait_ = 6;
 						trackingFocus_ = false;
-						surface.TouchEffect effect = view_.AddEffect(surface.TouchEffect.ID_HUMAN, 0, 0, -1, null);
+						kairo.unity.surface.TouchEffect effect = view_.AddEffect(kairo.unity.surface.TouchEffect.ID_HUMAN, 0, 0, -1, null);
 						effect.arg_ = focus_;
 					}
 				}
@@ -1003,7 +1003,7 @@ namespace form
 						{
 							if (chip != null)
 							{
-								surface.TouchEffect effect = view_.AddEffect(surface.TouchEffect.ID_MAPCHIP, 0, 0, -1, null);
+								kairo.unity.surface.TouchEffect effect = view_.AddEffect(kairo.unity.surface.TouchEffect.ID_MAPCHIP, 0, 0, -1, null);
 								effect.arg_ = new int[]{chip.xi_, chip.yi_, buildNo_, chip.floor_, buildDir_, chip.GetModel(false).height_};
 							}
 						}

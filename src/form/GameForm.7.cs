@@ -77,7 +77,7 @@ public partial class GameForm : MyFormBase
 		this.buildTouchFrame_ = 0;
 		this.isBuildTrack_ = false;
 		this.buildDir_ = chip.GetFrame();
-        if (model.type_ == ChipModel.TYPE_PLATFORM)
+        if (model.type_ == ChipModel.TYPE_STAIR)
         {
             this.buildDir_ = chip.GetFrame() / 2;
         }
@@ -99,7 +99,7 @@ public partial class GameForm : MyFormBase
 			MapChip mapchip;
 			mapchip = chip.map_.GetNeighborChip(chip, i);
 			if(mapchip != null){
-				if(mapchip.GetModelType() == ChipModel.TYPE_PLATFORM){
+				if(mapchip.GetModelType() == ChipModel.TYPE_STAIR){
 					mapchip = mapchip.building_.mapchip_;
 					int frame;
 					frame = mapchip.GetFrame();
@@ -132,7 +132,7 @@ public partial class GameForm : MyFormBase
 		int width;
 		int height;
 		map = this.apdat_.maps_[0];
-		if(floor + 1 >= map.GetFloorsNum()){
+		if(floor + 1 >= map.GetFloorsMaxNum()){
 			array[1] = false;
 		}
 		xi = area[0];
@@ -170,10 +170,10 @@ public partial class GameForm : MyFormBase
 			array[1] = false;
 		}
 		if(this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
-			return c.GetModelType() == ChipModel.TYPE_STAIR;
+			return c.GetModelType() == ChipModel.TYPE_ELEVATOR;
 		})){
 			if(this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
-				return c.GetModelType() == ChipModel.TYPE_STAIR;
+				return c.GetModelType() == ChipModel.TYPE_ELEVATOR;
 			})){
 				array[0] = false;
 				array[1] = false;
@@ -197,7 +197,7 @@ public partial class GameForm : MyFormBase
 			ChipModel upperModel;
 			lowerModel = building != null?building.model_:null;
 			upperModel = building2 != null?building2.model_:null;
-			if(lowerModel != null && lowerModel.type_ == ChipModel.TYPE_STAIR){
+			if(lowerModel != null && lowerModel.type_ == ChipModel.TYPE_ELEVATOR){
 				if(mapChip.GetFrame() == this.buildDir_){
 					MapChip parent;
 					parent = mapChip.GetParent();
@@ -213,7 +213,7 @@ public partial class GameForm : MyFormBase
 					array[0] = false;
 				}
 			}
-			if(upperModel != null && upperModel.type_ == ChipModel.TYPE_STAIR){
+			if(upperModel != null && upperModel.type_ == ChipModel.TYPE_ELEVATOR){
 				if(mapChip2.GetFrame() == this.buildDir_){
 					if(building2 != null && building2.mapchip_ == mapChip2){
 						if(this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
@@ -276,8 +276,8 @@ public partial class GameForm : MyFormBase
 		ChipModel model;
 		model = this.apdat_.chipModels_[buildModelId];
 		if(chip.building_ != null){
-			if(model.type_ == ChipModel.TYPE_STAIR){
-				if(chip.GetModelType() != ChipModel.TYPE_STAIR){
+			if(model.type_ == ChipModel.TYPE_ELEVATOR){
+				if(chip.GetModelType() != ChipModel.TYPE_ELEVATOR){
 					return false;
 		
 				}
@@ -296,7 +296,7 @@ public partial class GameForm : MyFormBase
 		}
 		game.Map map;
 		map = chip.map_;
-		if(model.type_ == ChipModel.TYPE_STAIR){
+		if(model.type_ == ChipModel.TYPE_ELEVATOR){
 			if(area != null){
 				int floor;
 				int xi;
@@ -309,7 +309,7 @@ public partial class GameForm : MyFormBase
 				width = area[2];
 				height = area[3];
 				if(!this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
-					return c.GetModelType() == ChipModel.TYPE_STAIR;
+					return c.GetModelType() == ChipModel.TYPE_ELEVATOR;
 				})){
 					if(!this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 						return c.Check(MapChip.CHIP_UNSETTLE_AREA);
@@ -339,7 +339,7 @@ public partial class GameForm : MyFormBase
 		if(this.IsOverlapStairFront(chip)){
 			return false;
 		}
-		if(model.type_ == ChipModel.TYPE_PLATFORM){
+		if(model.type_ == ChipModel.TYPE_STAIR){
 			if(buildDir != -1){
 				int i;
 				int[] direct;
@@ -347,7 +347,7 @@ public partial class GameForm : MyFormBase
 				i = (buildDir + 2) % 4;
 				direct = game.Map.DIRECT[i];
 				mapchip = map.GetNeighborChip(chip, direct[0] * 2, direct[1] * 2);
-				if(mapchip.GetModelType() == ChipModel.TYPE_PLATFORM){
+				if(mapchip.GetModelType() == ChipModel.TYPE_STAIR){
 					int frame;
 					frame = mapchip.GetFrame();
 					if(frame % 2 == 0){

@@ -15,6 +15,7 @@ using lobi;
 using labo;
 using main;
 using surface;
+using kairo.unity.surface;
 
 /**
  * サブフォーム

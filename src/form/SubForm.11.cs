@@ -5,6 +5,7 @@ using java.util;
 using kairo.unity;
 using kairo.unity.ui;
 using surface;
+using kairo.unity.surface;
 using kairo.unity.graph;
 using kairo.unity.m3d4.util3d;
 using data;

@@ -351,7 +351,7 @@ namespace form
 			GameView.AddTouch(g, 7, -120, top - 6, 120 + touchX, 22, 131072 | i);
 			g.SetColor(30, 30, 30);
 			g.DrawString(CONFIG_NAMES[i], x, top);
-			int value = GetTouchValue(CONFIG_VALUES[i]);
+			int value = GetTouchValue(CONFIG_VALUES[i], 0);
 			if (CONFIG_VALUE_REVERSE[i])
 			{
 				value = (value + 1) % 2;

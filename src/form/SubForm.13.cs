@@ -351,7 +351,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
                 if (touchH > 0)
                 {
-                    surface.GameView.AddTouch(g, 11, touchX, touchY, touchW, touchH, 131072 | index, kairo.unity.surface.TouchOption.Create(8).Keys(33554432).Margin(0, 0, 0, 0));
+                    kairo.unity.surface.GameView.AddTouch(g, 11, touchX, touchY, touchW, touchH, 131072 | index, kairo.unity.surface.TouchOption.Create(8).Keys(33554432).Margin(0, 0, 0, 0));
                 }
             }
         }

@@ -490,7 +490,7 @@ namespace form
 			int num2 = y + 1;
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(model.name_, x3 + 3, num2 + 5);
-			DrawCarParams(g, x3 + 3, num2 + 20, model);
+			DrawCarParams(g, x3 + 3, num2 + 20, model, 0);
 			// deleteNew_ is set after the new_ badge is drawn, so the badge shows in the first
 			// pass in which the model appears.
 			model.deleteNew_ = true;

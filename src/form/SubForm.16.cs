@@ -19,7 +19,7 @@ using java.util;
 
 namespace form
 {
-	public class SubForm : MyFormBase, JRunnable
+	public partial class SubForm : MyFormBase, JRunnable
 	{
 		private void DrawMiniResearcherList(Graphics g, int x, int y)
 		{

@@ -46,14 +46,14 @@ namespace form
 			this.apdat_.resCom_.DrawSeb( g, (float)( gameViewWidth / 2 + w / 2 ), (float)y, 40, this.loopCounter_, 1 );
 			if ( BitUtil.Check( touchAnchor, 16 ) )
 			{
-				surface.GameView.AddTouch( g, 6, 0, 0, 120, 27, 65536 | leftKey, TouchOption.Create( touchFlag ).Margin( 120, 120, 120, 20 ) );
-				surface.GameView.AddTouch( g, 6, 120, 0, 120, 27, 65536 | rightKey, TouchOption.Create( touchFlag ).Margin( 120, 120, 120, 20 ) );
+				kairo.unity.surface.GameView.AddTouch( g, 6, 0, 0, 120, 27, 65536 | leftKey, TouchOption.Create( touchFlag ).Margin( 120, 120, 120, 20 ) );
+				kairo.unity.surface.GameView.AddTouch( g, 6, 120, 0, 120, 27, 65536 | rightKey, TouchOption.Create( touchFlag ).Margin( 120, 120, 120, 20 ) );
 				return;
 			}
 			if ( BitUtil.Check( touchAnchor, 32 ) )
 			{
-				surface.GameView.AddTouch( g, 6, 0, y - h / 2, 24, h, 65536 | leftKey, TouchOption.Create( touchFlag ).Margin( 120, 20, 0, 0 ) );
-				surface.GameView.AddTouch( g, 6, this.winW_ - 24, y - h / 2, 24, h, 65536 | rightKey, TouchOption.Create( touchFlag ).Margin( 20, 120, 0, 0 ) );
+				kairo.unity.surface.GameView.AddTouch( g, 6, 0, y - h / 2, 24, h, 65536 | leftKey, TouchOption.Create( touchFlag ).Margin( 120, 20, 0, 0 ) );
+				kairo.unity.surface.GameView.AddTouch( g, 6, this.winW_ - 24, y - h / 2, 24, h, 65536 | rightKey, TouchOption.Create( touchFlag ).Margin( 20, 120, 0, 0 ) );
 			}
 		}
 

@@ -19,6 +19,7 @@ using java.lang;
 
 using ext.util;
 using surface;
+using kairo.unity.surface;
 using main;
 using game;
 using system;
@@ -31,9 +32,6 @@ namespace form
 
 public partial class SubForm : MyFormBase, JRunnable
 {
-	//ダイアログボックスの描画
-	private delegate void DialogRenderMethod(Graphics g,int x,int y);
-
 	public override bool Init()
 	{
 		base.Init();

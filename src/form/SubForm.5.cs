@@ -40,7 +40,7 @@ namespace form {
                             g.SetColor(47, 47, 47);
                             g.DrawStringBold("扩建", (float)(num3 + 104 + 1), (float)(num4 + 13 - 1), Lib.GetColorOfRGB(255, 255, 255), 34);
                             apdat_.resCom_.DrawSeb(g, (float)(num3 + 184), (float)(num4 + 2), 36);
-                            surface.GameView.AddTouch(g, 11, num3, num4, 208, 26, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+                            kairo.unity.surface.GameView.AddTouch(g, 11, num3, num4, 208, 26, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
                         } else {
                             Lib.FillAlpha(g, MyFormBase.Color(64, 64, 64, 255), num3 + 1, num4 + 1, 206, 24);
                             DrawString(g, "不扩建", num3, num4, 208, 26, 34, MyFormBase.Color(70, 71, 104, 255));
@@ -60,7 +60,7 @@ namespace form {
                     }
                     apdat_.resCom_.DrawSebAnchor(g, (float)(num3 + 104 + 1), (float)(num4 + 1), 35, floor, 2);
                     if (mode_ == 1) {
-                        surface.GameView.AddTouch(g, 11, num3, num4, 208, 26, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+                        kairo.unity.surface.GameView.AddTouch(g, 11, num3, num4, 208, 26, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
                     }
                 }
 
@@ -235,7 +235,7 @@ namespace form {
                                 instance.AddApplyTask(applyTask);
                             }
                         }
-                        BririlinService.GetInstance().SaveAll();
+                        system.KairoService.GetInstance().SaveAll();
                         instance.UpdateApplyTask(true);
                         return true;
                     }
@@ -327,7 +327,7 @@ namespace form {
                     SetSoftLabel(0, 0, -1, -1);
                     canvas_.UpdateSoftLabel();
                     try {
-                        new InputPanel(system.BririlinText.LT("支付专用\n输入店铺代码"), string.Empty, 12, 0, system.BririlinText.LT("店铺代码")).Show(canvas_, delegate(string password) {
+                        new InputPanel(LT("支付专用\n输入店铺代码"), string.Empty, 12, 0, LT("店铺代码")).Show(canvas_, delegate(string password) {
                             if (password != null && password.Length > 0) {
                                 password_ = password;
                                 ThreadStart(0);

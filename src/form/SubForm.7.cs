@@ -616,15 +616,15 @@ namespace form{
 				int yy=y+56+(i-value3_)*22;
 				
 				int carState=1;
-				CarModel carModel=ary1_.ElementAt(i) as CarModel;
-				bool isMushi=carModel.Check(4);
+				CarModel car=ary1_.ElementAt(i) as CarModel;
+				bool isMushi=car.Check(4);
 				
 				if(maxCarsFlag){// 「以上が選択されました」フラグ
 					carState=Car.GetPlaceInTrainSet(i,n,3 ,isMushi);
 				}else{
 					carState=Car.GetPlaceInTrainSet(i,n-1,3 ,isMushi);
 				}
-				apdat_.DrawCar(g,xx,yy,carModel.seb_,carState,carModel,50);
+				apdat_.DrawCar(g,xx,yy,car.seb_,carState,car,50);
 				apdat_.DrawNumImage(g,i+1,77,xx-42,yy-20,1,false,100);
 				if(i==select_){
 					apdat_.resGame_.DrawSeb(g,xx-10,yy-34+loopCounter_/10%2,5,0);
@@ -632,7 +632,7 @@ namespace form{
 				if(i==0){
 					apdat_.resCom_.DrawSeb(g,xx-37,yy-13,108);
 				}
-				apdat_.resCom_.DrawSeb(g,xx-19,yy-21+loopCounter_/10%2,128,array1_[carModel.id_]);
+				apdat_.resCom_.DrawSeb(g,xx-19,yy-21+loopCounter_/10%2,128,array1_[car.id_]);
 				GameView.AddTouch(g,24,xx-43,yy-49,40,52,131072|i,TouchOption.Create().Margin(0,0,0,0));
 			}
 			g.PopClip();

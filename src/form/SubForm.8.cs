@@ -217,7 +217,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		textLay_.Draw( g, textX, textY);
 		if(!textLay_.IsEnd())
 		{
-			surface.GameView.AddTouch( 2, TouchOption.Create().Keys( 33554432));
+			kairo.unity.surface.GameView.AddTouch( 2, TouchOption.Create().Keys( 33554432));
 		}
 		
 		// キャラクター
@@ -724,7 +724,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					DrawResearcherLevelUpItemIcon( g, x, y + boxY, array1_[i], isRest);
 					if( isRest )
 					{
-						surface.GameView.AddTouch( g, 11, x, y, 32, 32,
+						kairo.unity.surface.GameView.AddTouch( g, 11, x, y, 32, 32,
 							131072 | i,
 							kairo.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
 					}
@@ -795,7 +795,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			g.SetColor( AppData.ColorBlack);			
 			g.DrawString( textAry_[1], drawX, drawY, 2);
 			
-			surface.GameView.AddTouch( 5, 65561);
+			kairo.unity.surface.GameView.AddTouch( 5, 65561);
 		}
 		else if( processStep_ != 6 || frame_ >= 10 )
 		{

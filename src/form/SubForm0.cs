@@ -17,6 +17,7 @@ using java.lang;
 using java.util;
 using main;
 using surface;
+using kairo.unity.surface;
 using effect;
 
 namespace form
@@ -310,12 +311,12 @@ namespace form
 								apdat_.DrawNumImage (g, LT ("<0>万", Comma (modelAfter.GetPrice ())), TYPE_TRAIN_PLACE, x + 25, y + 7, 1, false, SHOP_SELECT_MENU_SIZE);
 								g.SetColor (TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
 								g.DrawStringBold ("购入", x + 122, y + 12, Lib.GetColorOfRGB (215, 215, 215), TYPE_MAIL);
-								surface.GameView.AddTouch (g, 3, x, y, 156, 24);
+								kairo.unity.surface.GameView.AddTouch (g, 3, x, y, 156, 24);
 						} else {
 								x = 71;
 								y = 210;
 								DrawButton (g, "決定", x, y, 94, 0, 0, null);
-								surface.GameView.AddTouch (g, 3, x, y, 94, 24);
+								kairo.unity.surface.GameView.AddTouch (g, 3, x, y, 94, 24);
 						}
 						apdat_.DrawChara (g, 24, 235, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
 						apdat_.DrawChara (g, 213, 235, TYPE_CAMERA_MOVE, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);

@@ -12,6 +12,7 @@ using kairo.unity.ui;
 using main;
 using page.ad;
 using surface;
+using kairo.unity.surface;
 
 namespace form
 {

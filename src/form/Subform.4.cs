@@ -119,7 +119,7 @@ namespace form
 					} else if (type == 8) {
 						return Push(new SubForm(23));
 					} else if (type == 9) {
-						return Push(CreateRouteSelect());
+						return Push(CreateRouteSelect(null));
 					} else if (type == 10) {
 						return Push(new SubForm(TYPE_TARGET_CUSTOMER_SELECT));
 					}

@@ -393,7 +393,7 @@ namespace form
                 apdat_.DrawSebScale(g, OFFSET_LEFT_SEB, oy2, resTitle_.seb[RESTITLE_SEB_LOG], 0, 240, 155);
             }
 
-            surface.GameView.AddTouch(2, TouchOption.Create(2));
+            kairo.unity.surface.GameView.AddTouch(2, TouchOption.Create(2));
         }
 
         /** 再開処理 */

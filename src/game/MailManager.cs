@@ -10,6 +10,7 @@ using ext.util;
 
 using main;
 using data;
+using form;
 
 namespace game {
 public class MailManager {

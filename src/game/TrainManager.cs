@@ -5,6 +5,7 @@ using kairo.unity.io;
 using kairo.unity.account;
 using kairo.unity.util;
 using kairo.common;
+using kairo.common.cfg;
 using java.awt;
 using java.lang;
 using java.util;
@@ -15,7 +16,6 @@ using main;
 using form;
 using data;
 using util;
-using R = kairo.common.resources.Resources;
 using StringEx = java.lang.StringEx;
 
 namespace game {
@@ -192,7 +192,7 @@ public class TrainManager {
 				CarModel model = car.GetModel();
 				Seb seb = apdat_.resTrain_.seb[model.seb_];
 				int[] brect = apdat_.GetBRectSeb(seb, x, y, 1);
-				if (!BririlinMath.CheckHitRect(brect[0], brect[1], brect[2], brect[3], 0, 0, GameForm.VIEW_W, GameForm.VIEW_H)) {
+				if (!KairoMath.CheckHitRect(brect[0], brect[1], brect[2], brect[3], 0, 0, GameForm.VIEW_W, GameForm.VIEW_H)) {
 					continue;
 				}
 				

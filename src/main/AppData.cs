@@ -126,7 +126,7 @@ public partial class AppData : SaveRecorder {
 					var mapTextData2 = mapTextData_[mapTextNo2];
 					if (mapTextData2.termYears_ <= termYear)
 					{
-						mapTextsList.Add(mapTextData);
+						mapTextsList.Add(mapTextData2);
 					}
 				}
 				break;

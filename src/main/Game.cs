@@ -54,6 +54,8 @@ namespace main
 
 		public const int PROFITS_SHARE_RATE = 40;
 
+		public const int SEB_OICON_RUNNING = 66;
+
 		public static readonly int[] SALE_SEASON_COST_TYPES = new int[] { 0, 1, 2, 3 };
 
 		/// <summary>

@@ -20,20 +20,10 @@ using native;
 using analytics;
 
 using Font = kairo.unity.ui.Font;
-using BidirectionalMap = ext.util.BidirectionalMap;
-using Buffer = kairo.unity.io.Buffer;
-using Date = java.util.Date;
-using DateEx = java.util.DateEx;
 using FormBase = kairo.unity.form.FormBase;
 using FormManagerBase = kairo.unity.form.FormManagerBase;
 using IApplication = kairo.unity.ui.IApplication;
-using Math = java.lang.Math;
-using Random = java.util.Random;
-using Rectangle = java.awt.Rectangle;
-using StringBuffer = kairo.unity.util.StringBuffer;
 using StringEx = java.lang.StringEx;
-using Thread = kairo.unity.util.Thread;
-using R = kairo.common.resources.Resources;
 
 namespace main {
 public class Main : IApplication {
@@ -224,7 +214,7 @@ public class Main : IApplication {
 	 */
 	protected override void OnResume() {
 		// ゲーム中の場合はアプリの画面復帰時に購入処理を実行する
-		if (GetFormManager().GetTopForm().GetId() == Form.FORMID_GAME) {
+		if (GetFormManager().GetTopForm().GetId() == MyFormBase.FORMID_GAME) {
 			MyBilling.GetInstance().UpdateApplyTask(true);
 		}
 		

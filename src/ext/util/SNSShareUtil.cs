@@ -21,7 +21,7 @@ namespace ext.util {
 			text     = string.IsNullOrEmpty(text)     ? string.Empty : text;
 			url      = string.IsNullOrEmpty(url)      ? string.Empty : url;
 			form.FormManager.GetInstance().Capture(
-				surface.GameView.GetInstance(),
+				kairo.unity.surface.GameView.GetInstance(),
 				GetCaptureTables(),
 				delegate(string[] files) {
 					if(files == null || files.Length == 0){

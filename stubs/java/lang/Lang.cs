@@ -1,0 +1,79 @@
+// Stand-in for the Java-style library layer (java.lang): system time, threads, Runnable, String/Integer/Math helpers.
+using System;
+using System.Globalization;
+using System.Text;
+
+namespace java.lang
+{
+	public interface JRunnable
+	{
+		void Run();
+	}
+
+	public static class JSystem
+	{
+		public static long CurrentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+
+		public static void Arraycopy(Array src, int srcPos, Array dest, int destPos, int length)
+		{
+			Array.Copy(src, srcPos, dest, destPos, length);
+		}
+	}
+
+	// A thread that runs a JRunnable. As in Java, an exception left uncaught ends only this thread (it is printed).
+	public class JThread
+	{
+		private readonly JRunnable target_;
+		private readonly System.Threading.Thread thread_;
+
+		public JThread(JRunnable target)
+		{
+			target_ = target;
+			thread_ = new System.Threading.Thread(Body) { IsBackground = true };
+		}
+
+		private void Body()
+		{
+			try {
+				target_.Run();
+			}
+			catch (System.Exception e) {
+				Console.Error.WriteLine("Exception in thread: " + e);
+			}
+		}
+
+		public void Start() { thread_.Start(); }
+
+		public static void Sleep(long millis) { System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(millis)); }
+	}
+
+	public static class JString
+	{
+		public static string ValueOf(int i) { return i.ToString(CultureInfo.InvariantCulture); }
+
+		// new String(bytes): the bytes decoded as UTF-8.
+		public static string New(byte[] bytes) { return Encoding.UTF8.GetString(bytes); }
+	}
+
+	public static class JInteger
+	{
+		public const int MAX_VALUE = int.MaxValue;
+
+		public static int ParseInt(string s) { return int.Parse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture); }
+	}
+
+	public static class JMath
+	{
+		public static int Abs(int a) { return System.Math.Abs(a); }
+
+		public static float Abs(float a) { return System.Math.Abs(a); }
+	}
+
+	// Java string operations over C# strings.
+	public static class StringEx
+	{
+		public static int Length(string s) { return s.Length; }
+
+		public static string SubstringJ(string s, int begin) { return s.Substring(begin); }
+	}
+}

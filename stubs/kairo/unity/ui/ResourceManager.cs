@@ -1,0 +1,64 @@
+// Stand-in for the in-house framework's kairo.unity.ui.ResourceManager: a loaded resource pack of
+// sprites (seb), images (img) and sounds (sound). The packs ship no art, so a loaded pack serves a
+// blank seb, image or sound for any index asked (the same object each time for one index).
+// Drawing draws nothing.
+using System;
+using System.Collections.Generic;
+
+namespace kairo.unity.ui {
+	public class ResourceManager {
+		/// <summary>The resources of one kind, by index; a blank one is made on first use of an index.</summary>
+		public class Resources<T> where T : class {
+			private readonly Dictionary<int, T> items_ = new Dictionary<int, T>();
+			private readonly Func<T> make_;
+
+			internal Resources(Func<T> make) {
+				make_ = make;
+			}
+
+			public T this[int index] {
+				get {
+					lock (items_) {
+						if (!items_.TryGetValue(index, out T item)) {
+							item = make_();
+							items_[index] = item;
+						}
+						return item;
+					}
+				}
+			}
+		}
+
+		public readonly Resources<Seb> seb;
+		public readonly Resources<Image> img;
+		public readonly Resources<SoundBase> sound;
+
+		/// <summary>A pack made of the named files (images, sebs, ...), loaded later with Load.</summary>
+		public ResourceManager(params string[] files) {
+			seb = new Resources<Seb>(() => new Seb(this));
+			img = new Resources<Image>(() => Image.CreateImage(0, 0, Image.Format.ARGB_8888));
+			sound = new Resources<SoundBase>(() => new SoundBase());
+		}
+
+		/// <summary>Loads a pack from its bytes; a pack without art leaves every resource blank.</summary>
+		public void Load(byte[] data, int kinds) {
+		}
+
+		/// <summary>Loads the named pack; a pack without art leaves every resource blank.</summary>
+		public void Load(string name, int kinds) {
+		}
+
+		public void Dispose() {
+		}
+
+		/// <summary>Draws a frame of a seb (one layer of it when layer >= 0) at scale percent.</summary>
+		public void DrawSeb(Graphics g, float x, float y, int seb, int frame = 0, int layer = -1, int scale = 100) {
+		}
+
+		public void DrawSebAnchor(Graphics g, float x, float y, int seb, int anchor) {
+		}
+
+		public void DrawSebAnchor(Graphics g, float x, float y, int seb, int frame, int anchor) {
+		}
+	}
+}

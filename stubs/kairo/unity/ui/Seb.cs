@@ -1,0 +1,51 @@
+// Stand-in for the in-house framework's kairo.unity.ui.Seb (a sprite animation). A resource pack
+// without art gives blank sebs: 8 frames (4 directions x 2) that list no sprites; asking for the
+// sprite of any frame and layer gives a blank one (all values 0). The current frame still advances.
+namespace kairo.unity.ui {
+	public class Seb {
+		/// <summary>Values of a sprite: [1] part, [2] direction, [4] width, [5] height, [6] x, [7] y.</summary>
+		private const int SPRITE_VALUES = 8;
+
+		private readonly ResourceManager manager_;
+		private readonly int maxFrame_ = 8;
+		private int curFrame_;
+
+		internal Seb(ResourceManager manager) {
+			manager_ = manager;
+		}
+
+		public ResourceManager GetManager() {
+			return manager_;
+		}
+
+		public int GetMaxFrame() {
+			return maxFrame_;
+		}
+
+		public int GetLayersNum() {
+			return 1;
+		}
+
+		public int[] GetSprite(int frame = 0, int layer = 0) {
+			return new int[SPRITE_VALUES];
+		}
+
+		/// <summary>The sprites of a frame: a blank seb lists none.</summary>
+		public int[][] GetSprites(int frame) {
+			return new int[0][];
+		}
+
+		/// <summary>Advances the current frame by one, back to 0 after the last.</summary>
+		public void Frame() {
+			curFrame_ = (curFrame_ + 1) % maxFrame_;
+		}
+
+		public int GetCurFrame() {
+			return curFrame_;
+		}
+
+		public void SetCurFrame(int frame) {
+			curFrame_ = frame % maxFrame_;
+		}
+	}
+}
