@@ -2,25 +2,19 @@ using System.Threading;
 
 using kairo;
 
-using message;
-using studio;
 using ext.util;
 using main;
 using data;
 using game;
-using graph;
 using java.util;
 using UnityEngine;
-using UnityEngine.UI;
 using kairo.unity;
 using kairo.unity.form;
 using kairo.unity.graph;
-using kairo.unity.media;
 using kairo.unity.ui;
 using System;
 using kairo.common;
 using kairo.common.cfg;
-using UnityEngine.SceneManagement;
 using kairo.unity.m3d4.util3d;
 using kairo.unity.util;
 using kairo.unity.graphics;

@@ -44,7 +44,7 @@ namespace form
 		public const int WNDRET_BOX_TOP = 9;
 
 		// タッチ値の種類 (上位16bit) の取り出し
-		private const int TOUCH_TYPE_MASK = unchecked((int)0xFFFF0000);
+		protected const int TOUCH_TYPE_MASK = unchecked((int)0xFFFF0000);
 
 		public SubForm dialog_;
 		public int result_ = -1;
@@ -172,10 +172,6 @@ namespace form
 		/** 選択状態を取得する */
 		public override int GetTouchValue(int type, int index)
 		{
-			if ((type & TOUCH_TYPE_MASK) == TouchOption.TYPE_MENU && this is SubForm)
-			{
-				return ((SubForm)this).select_;
-			}
 			int slot;
 			int[] ints = SettingSlot(type, out slot);
 			if (ints != null)
@@ -189,15 +185,6 @@ namespace form
 		public override void SetTouchValue(int type, int value)
 		{
 			type &= TOUCH_TYPE_MASK;
-			if (type == TouchOption.TYPE_MENU)
-			{
-				// リストの項目 (決定キーはフレームワークが押す)
-				if (this is SubForm)
-				{
-					((SubForm)this).select_ = value;
-				}
-				return;
-			}
 			int slot;
 			int[] ints = SettingSlot(type, out slot);
 			if (ints == null)

@@ -6,13 +6,11 @@ using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.util;
 using ext.util;
-using ext.unity;
 using java.util;
 
 using data;
 using game;
 using lobi;
-using labo;
 using main;
 using surface;
 using kairo.unity.surface;

@@ -39,6 +39,34 @@ namespace form
 			return base.OnTouchEvent(e);
 		}
 
+		/** リストの選択: TYPE_MENU|n は select_、0xC0000|n は select2_ (決定キーも押す) */
+		public override int GetTouchValue(int type, int index)
+		{
+			switch (type & TOUCH_TYPE_MASK)
+			{
+				case TouchOption.TYPE_MENU:
+					return select_;
+				case 0xC0000:
+					return select2_;
+			}
+			return base.GetTouchValue(type, index);
+		}
+
+		public override void SetTouchValue(int type, int value)
+		{
+			switch (type & TOUCH_TYPE_MASK)
+			{
+				case TouchOption.TYPE_MENU:
+					select_ = value;
+					return;
+				case 0xC0000:
+					select2_ = value;
+					canvas_.KeyClick(Canvas.KEY_SELECT);
+					return;
+			}
+			base.SetTouchValue(type, value);
+		}
+
 		/** メインメニューか */
 		private bool IsMenu()
 		{

@@ -14,7 +14,6 @@ using main;
 using system.billing;
 using system.billing.ui;
 using game;
-using unityEx;
 using form;
 namespace form
 {

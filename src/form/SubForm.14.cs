@@ -1,7 +1,6 @@
 using System;
 using kairo.unity.ui;
 using kairo.unity.form;
-using kairo.unity.sound;
 using kairo.unity.surface;
 using java.lang;
 using ext.util;

@@ -1,19 +1,14 @@
 using System;
 using System.Text.RegularExpressions;
 using kairo.unity;
-using kairo.unity.fs;
-using kairo.unity.input;
 using kairo.unity.surface;
 using kairo.unity.ui;
 using kairo.unity.graph;
-using kairo.unity.audio;
 using java.lang;
 using ext.util;
-using apdat;
 using main;
 using surface;
 using data;
-using item;
 using game;
 using java.util;
 

@@ -5,7 +5,6 @@ using java.lang;
 using java.util;
 using system;
 using surface;
-using system.cdata;
 using system.form;
 using ext.util;
 using main;
@@ -13,7 +12,6 @@ using data;
 using game;
 using kairo.unity.surface;
 using kfw.panel;
-using system.panel;
 
 namespace form {
     public partial class SubForm : MyFormBase, JRunnable {

@@ -8,13 +8,9 @@ using game;
 using data;
 using main;
 using surface;
-using script;
-using wrapper;
 using ext.util;
 using BitUtil = kairo.unity.util.BitUtil;
 using Graphics = kairo.unity.ui.Graphics;
-using sound;
-using net;
 using kairo.unity.ui;
 using kairo.unity.surface;
 

@@ -1,5 +1,4 @@
 namespace form{
-	using app;
 	using data;
 	using ext.util;
 	using game;
@@ -14,8 +13,6 @@ namespace form{
 	using system.form;
 	using system;
 	using main;
-	using util;
-	using java.text;
     /****************************************
     地图选择関係
     ****************************************/

@@ -8,7 +8,6 @@ using ext.util;
 using main;
 using game;
 using data;
-using util;
 
 namespace form {
     public partial class SubForm : MyFormBase, JRunnable {

@@ -18,7 +18,6 @@ using java.util;
 using main;
 using surface;
 using kairo.unity.surface;
-using effect;
 
 namespace form
 {

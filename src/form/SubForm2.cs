@@ -1,16 +1,12 @@
-using ext.global;
 using ext.util;
 using game;
 using java.lang;
 using java.util;
-using kairo.unity.anim;
-using kairo.unity.data;
 using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.io;
 using kairo.unity.ui;
 using main;
-using page.ad;
 using surface;
 using kairo.unity.surface;
 

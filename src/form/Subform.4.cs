@@ -5,13 +5,10 @@ namespace form
 	using java.util;
 	using ext.util;
 	using kairo.common.cfg;
-	using kairo.common.util;
 	using kairo.unity;
 	using kairo.unity.form;
 	using kairo.unity.native;
-	using kairo.unity.resource;
 	using kairo.unity.surface;
-	using kairo.unity.system;
 	using kairo.unity.ui;
 	using kairo.unity.util;
 	using lobi;

@@ -11,7 +11,6 @@ using kairo.unity.m3d4.util3d;
 using java.lang;
 using JSystem = java.lang.JSystem;
 using ext.util;
-using kairo.unity.nt;
 
 #pragma warning disable 1591
 

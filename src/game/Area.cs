@@ -25,10 +25,5 @@ namespace game
 		{
 			return new Rect(rect_.x - rect_.width + 1, rect_.y - rect_.height + 1, rect_.width, rect_.height);
 		}
-
-		public bool Contains(int xi, int yi)
-		{
-			return rect_.x - rect_.width < xi && xi <= rect_.x && rect_.y - rect_.height < yi && yi <= rect_.y;
-		}
 	}
 }

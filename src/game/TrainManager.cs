@@ -2,20 +2,16 @@ using System.Linq;
 using kairo.unity.ui;
 using kairo.unity.math;
 using kairo.unity.io;
-using kairo.unity.account;
 using kairo.unity.util;
 using kairo.common;
 using kairo.common.cfg;
-using java.awt;
 using java.lang;
 using java.util;
 using java.io;
-using ext.awt;
 using ext.util;
 using main;
 using form;
 using data;
-using util;
 using StringEx = java.lang.StringEx;
 
 namespace game {

@@ -27,6 +27,12 @@ public partial class AppData {
 	
 	public void ExecEvent(int id, object obj = null, string arg = "", int chara = -1)
 	{
+		RunEvent(id, arg, chara, IsTopForm(frmGame_));
+	}
+	
+	/// <summary> イベントを実行する。queue なら画面はゲーム画面に順に出す </summary>
+	private void RunEvent(int id, string arg, int chara, bool queue)
+	{
 		if (eventData_ == null || id < 0 || id >= eventData_.Length || eventData_[id] == null)	{ return; }
 		var ev = eventData_[id];
 		if (!ev.Check(EventData.FLAG_REPEAT))
@@ -55,7 +61,7 @@ public partial class AppData {
 				delayEvents_.Add(new DelayEvent(1, ev.script_[i], id, i));
 			}
 		}
-		ShowEventForms(forms);
+		ShowEventForms(forms, queue);
 	}
 	
 	/// <summary> ゲーム画面に出す次のイベントの画面 (無ければ null) </summary>
@@ -67,9 +73,9 @@ public partial class AppData {
 		return f;
 	}
 	
-	private void ShowEventForms(Vector<FormBase> forms)
+	private void ShowEventForms(Vector<FormBase> forms, bool queue)
 	{
-		if (IsTopForm(frmGame_))
+		if (queue)
 		{
 			foreach (var f in forms)	{ eventForms_.Add(f); }
 			return;
@@ -85,7 +91,7 @@ public partial class AppData {
 	{
 		var forms = new Vector<FormBase>();
 		forms.Add(f);
-		ShowEventForms(forms);
+		ShowEventForms(forms, IsTopForm(frmGame_));
 	}
 	
 	/// <summary> スクリプト {Script.Type, 引数…} を 1 つ実行する。arg は文言の引数, chara は話す人 </summary>
@@ -263,11 +269,14 @@ public partial class AppData {
 		return (save_.ints[4] & (1 << type)) != 0;
 	}
 	
+	/// <summary> メニューを開く。新しく開いた「站点增设」はイベント 4 (階を増やせる知らせ) </summary>
 	public void OpenMenu(int type, bool isNew)
 	{
 		if (IsMenuOpen(type))	{ return; }
 		save_.ints[4] |= 1 << type;
-		if (isNew)	{ save_.ints[5] |= 1 << type; }
+		if (!isNew)	{ return; }
+		save_.ints[5] |= 1 << type;
+		if (type == SubForm.MENU_ADD_AREA)	{ ExecEvent(4); }
 	}
 	
 	private void OpenMenusOfLevel(int level, bool isNew)

@@ -1,9 +1,9 @@
 using System.Text;
+using kfw.panel;
 using java.util;
 using ext.util;
 using kairo.unity.ui;
 using kairo.unity.util;
-using kairo.unity.media;
 using kairo.unity.surface;
 using data;
 using game;

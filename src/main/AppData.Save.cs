@@ -338,6 +338,7 @@ public partial class AppData {
 			GetSysGame(mapId).ints[11] = save_.ints[18];
 			OnGameLoaded();
 			SaveGame();
+			RunEvent(0, string.Empty, -1, true);
 			return true;
 		}
 		catch (Exception e)

@@ -2,13 +2,9 @@ using java.util;
 using ext.util;
 using kairo.unity.ui;
 using kairo.unity.math;
-using kairo.unity.res;
 using kairo.unity.util;
 using data;
 using game;
-using player;
-using ui;
-using numeric;
 using form;
 
 namespace main

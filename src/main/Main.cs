@@ -2,10 +2,8 @@ using System;
 using java.lang;
 using java.util;
 using java.io;
-using java.net;
 
 using kairo.common.cfg;
-using kairo.unity.account;
 using kairo.unity.form;
 using kairo.unity.io;
 using kairo.unity.math;

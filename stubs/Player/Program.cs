@@ -3,7 +3,9 @@
 // the frame rate the FormManager asks for, driven by commands read from standard input, one a
 // line: tap X Y, drag X1 Y1 X2 Y2, key N, soft N, wait N, screen, quit (end of input = quit).
 // A native dialog (kairo.unity.ui.Dialog) is printed and answered by the next input line
-// (yes / no / ok / cancel, or the button's number; anything else or end of input = first button).
+// (yes / no / ok, or the button's number; anything else or end of input = first button);
+// a native text entry (kfw.panel.InputPanel) is printed and the next input line is the text
+// entered (end of input = cancelled).
 // The record store lives in $PROGRAM_SAVE_DIR (default ~/.program-save).
 using System;
 using System.Diagnostics;
@@ -28,6 +30,7 @@ namespace player {
 			Console.OutputEncoding = Encoding.UTF8;
 			input_ = Console.In;
 			Dialog.Answer = AnswerDialog;
+			kfw.panel.InputPanel.Answer = AnswerInput;
 			app_ = new main.Main();
 			app_.RunCreate();
 			app_.RunResume();
@@ -151,8 +154,8 @@ namespace player {
 			foreach (Graphics.DrawnText t in Graphics.GetFrameTexts()) {
 				sb.AppendLine("  (" + t.x + "," + t.y + ")" + (t.offscreen ? " [world]" : string.Empty) + " " + OneLine(t.text));
 			}
-			sb.AppendLine("touch regions (last on top):");
-			foreach (TouchComponent c in GameView.GetInstance().GetTouchComponents()) {
+			sb.AppendLine("touch regions of the top form (last on top):");
+			foreach (TouchComponent c in GameView.GetInstance().GetTouchComponents(fm)) {
 				sb.AppendLine("  id=" + c.id + " value=0x" + c.value.ToString("X") + (c.full ? " whole screen" : " at (" + c.x + "," + c.y + ") size " + c.w + "x" + c.h));
 			}
 			sb.Append("===");
@@ -170,19 +173,28 @@ namespace player {
 			Console.WriteLine("[dialog] " + OneLine(d.GetTitle()) + ": " + OneLine(d.GetText()) + " (" + string.Join("/", names) + ")");
 			string answer = input_.ReadLine();
 			answer = answer == null ? string.Empty : answer.Trim().ToLowerInvariant();
+			int chosen = 0;
 			for (int i = 0; i < buttons.Length; i++) {
 				if (answer == names[i] || answer == (i + 1).ToString()) {
-					return buttons[i];
+					chosen = i;
 				}
 			}
-			return buttons[0];
+			Console.WriteLine("[dialog answer] " + names[chosen]);
+			return buttons[chosen];
+		}
+
+		/// <summary>Prints a native text entry and reads the text from the input.</summary>
+		private static string AnswerInput(kfw.panel.InputPanel panel) {
+			Console.WriteLine("[input] " + OneLine(panel.GetTitle()) + " (" + OneLine(panel.GetHint()) + ", up to " + panel.GetMaxLength() + " characters; now: " + OneLine(panel.GetText()) + ")");
+			string text = input_.ReadLine();
+			Console.WriteLine("[input answer] " + (text == null ? "(cancelled)" : text));
+			return text;
 		}
 
 		private static string ButtonName(int button) {
 			switch (button) {
 				case Dialog.BUTTON_YES: return "yes";
 				case Dialog.BUTTON_NO: return "no";
-				case Dialog.BUTTON_CANCEL: return "cancel";
 			}
 			return "ok";
 		}

@@ -22,10 +22,8 @@ namespace UnityEngine {
 	}
 
 	public class Shader : Object {
-		public string name;
-
 		public static Shader Find(string name) {
-			return new Shader { name = name };
+			return new Shader();
 		}
 	}
 

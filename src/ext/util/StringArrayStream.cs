@@ -16,9 +16,6 @@ namespace ext.util {
     int index_;
 
     public StringArrayStream( string line ) {
-      if( line.EndsWith( "\r" ) )
-        line = line.Substring( 0, line.Length - 1 );
-
       columns_ = line.Split( SEP_COLUMN );
       index_ = 0;
       }

@@ -5,12 +5,13 @@
 // the point where the finger went down (the last registered on top; a window begun with
 // BeginWindow hides the regions registered before it; only the top form's regions count) gets the
 // events DOWN, MOVE..., UP, CLICK (released on it) and TAP (no move) through its form's
-// OnTouchEvent. When that returns true on a tap, the framework presses the option's keys and hands
-// the region's value and each of the option's extend values v to the form's SetTouchValue(v, n),
-// n = the low 16 bits of v as a signed number (the form's side: 0x10000|n presses key bit n,
-// TYPE_MENU|n picks item n, ...). A whole-screen region without value or keys has the value
-// 0x10014 (the select key). A slider region (TouchOption.Drag with a track) hands over the step
-// under the finger instead of its own low half, also while dragging.
+// OnTouchEvent. When that returns true on a tap, the framework acts on it: it presses the option's
+// keys, then for the region's value and each of the option's extend values v (n = the low 16 bits
+// of v as a signed number): v = 0x10000|n presses key bit n; v = T|n with a type T >= 0x20000 is
+// handed to the form's SetTouchValue(v, n), and for T = TYPE_MENU select is pressed too, unless
+// the option has FLAG_NO_SELECT. A whole-screen region without value or keys has the value 0x10014
+// (it presses select). A slider region (TouchOption.Drag with a track) hands its type with the step
+// under the finger as n, also while dragging.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,9 +75,16 @@ namespace kairo.unity.surface {
 			windowStart_ = 0;
 		}
 
-		/// <summary>The touch regions of the last frame drawn, in the order registered.</summary>
-		public TouchComponent[] GetTouchComponents() {
-			return components_.ToArray();
+		/// <summary>The touch regions of the last frame drawn that a touch can reach now (the top form's), in the order registered.</summary>
+		public TouchComponent[] GetTouchComponents(FormManagerBase manager) {
+			FormBase top = manager != null ? manager.GetTopForm() : null;
+			List<TouchComponent> list = new List<TouchComponent>();
+			for (int i = windowStart_; i < components_.Count; i++) {
+				if (components_[i].form == null || components_[i].form == top) {
+					list.Add(components_[i]);
+				}
+			}
+			return list.ToArray();
 		}
 
 		private void Add(TouchComponent c) {
@@ -283,17 +291,32 @@ namespace kairo.unity.surface {
 				return;
 			}
 			FormBase form = OwnerOf(manager, c);
+			Canvas canvas = Canvas.GetInstance();
 			TouchOption o = c.option;
 			if (o != null && o.keys != 0) {
-				Canvas.GetInstance().KeyClick(o.keys);
+				canvas.KeyClick(o.keys);
 			}
 			int step = SliderStep(c, x);
 			if (c.value != 0) {
-				form.SetTouchValue(c.value, step >= 0 ? step : (short)(c.value & 0xFFFF));
+				Hand(form, c.value, step >= 0 ? step : (short)(c.value & 0xFFFF), o);
 			}
 			if (o != null) {
 				foreach (int v in o.extendValues) {
-					form.SetTouchValue(v, (short)(v & 0xFFFF));
+					Hand(form, v, (short)(v & 0xFFFF), o);
+				}
+			}
+		}
+
+		/// <summary>Acts on a value v of a tapped region: a key press, or a value handed to the form.</summary>
+		private static void Hand(FormBase form, int v, int n, TouchOption o) {
+			int type = (int)((uint)v >> 16);
+			if (type == 1) {
+				Canvas.GetInstance().KeyClick(1 << (n & 31));
+			}
+			else if (type >= 2) {
+				form.SetTouchValue(v, n);
+				if ((v & unchecked((int)0xFFFF0000)) == TouchOption.TYPE_MENU && (o == null || (o.flag & TouchOption.FLAG_NO_SELECT) == 0)) {
+					Canvas.GetInstance().KeyClick(Canvas.KEY_SELECT);
 				}
 			}
 		}

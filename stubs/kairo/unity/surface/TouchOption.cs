@@ -3,8 +3,11 @@
 // over, data (args) for the form, and drag settings (a slider when given a track and steps).
 namespace kairo.unity.surface {
 	public class TouchOption {
-		/// <summary>The touch value type of menu items (value TYPE_MENU|n = item n).</summary>
+		/// <summary>The touch value type of menu items: a tap on value TYPE_MENU|n selects item n and presses select.</summary>
 		public const int TYPE_MENU = 0x20000;
+
+		/// <summary>Flag: a tap on a TYPE_MENU value selects the item without pressing select.</summary>
+		public const int FLAG_NO_SELECT = 8;
 
 		public int flag;
 		public int[] args;

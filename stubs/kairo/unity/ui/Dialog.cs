@@ -7,10 +7,8 @@ namespace kairo.unity.ui {
 	public class Dialog {
 		public const int DIALOG_OK = 0;
 		public const int DIALOG_YESNO = 3;
-		public const int DIALOG_YESNOCANCEL = 4;
 
 		public const int BUTTON_OK = 1;
-		public const int BUTTON_CANCEL = 2;
 		public const int BUTTON_YES = 4;
 		public const int BUTTON_NO = 8;
 
@@ -46,9 +44,6 @@ namespace kairo.unity.ui {
 		public int[] GetButtons() {
 			if (type_ == DIALOG_YESNO) {
 				return new int[] { BUTTON_YES, BUTTON_NO };
-			}
-			if (type_ == DIALOG_YESNOCANCEL) {
-				return new int[] { BUTTON_YES, BUTTON_NO, BUTTON_CANCEL };
 			}
 			return new int[] { BUTTON_OK };
 		}
