@@ -4,7 +4,6 @@ using java.util;
 using kairo.unity.util;
 using ext.util;
 using main;
-using data;
 
 namespace game {
 /**

@@ -2,7 +2,6 @@ using java.io;
 using java.util;
 using kairo.unity.util;
 using main;
-using data;
 
 namespace game {
 /**

@@ -1,6 +1,7 @@
 // Stand-in for the in-house framework's kairo.unity.ui.ResourceManager: a loaded resource pack of
 // sprites (seb), images (img) and sounds (sound). The packs ship no art, so a loaded pack serves a
 // blank seb, image or sound for any index asked (the same object each time for one index).
+// A blank pack may say how many frames a blank seb has, one line "seb <index> <frames>" each.
 // Drawing draws nothing.
 using System;
 using System.Collections.Generic;
@@ -10,9 +11,9 @@ namespace kairo.unity.ui {
 		/// <summary>The resources of one kind, by index; a blank one is made on first use of an index.</summary>
 		public class Resources<T> where T : class {
 			private readonly Dictionary<int, T> items_ = new Dictionary<int, T>();
-			private readonly Func<T> make_;
+			private readonly Func<int, T> make_;
 
-			internal Resources(Func<T> make) {
+			internal Resources(Func<int, T> make) {
 				make_ = make;
 			}
 
@@ -20,7 +21,7 @@ namespace kairo.unity.ui {
 				get {
 					lock (items_) {
 						if (!items_.TryGetValue(index, out T item)) {
-							item = make_();
+							item = make_(index);
 							items_[index] = item;
 						}
 						return item;
@@ -32,16 +33,23 @@ namespace kairo.unity.ui {
 		public readonly Resources<Seb> seb;
 		public readonly Resources<Image> img;
 		public readonly Resources<SoundBase> sound;
+		private readonly Dictionary<int, int> sebFrames_ = new Dictionary<int, int>();
 
 		/// <summary>A pack made of the named files (images, sebs, ...), loaded later with Load.</summary>
 		public ResourceManager(params string[] files) {
-			seb = new Resources<Seb>(() => new Seb(this));
-			img = new Resources<Image>(() => Image.CreateImage(0, 0, Image.Format.ARGB_8888));
-			sound = new Resources<SoundBase>(() => new SoundBase());
+			seb = new Resources<Seb>(index => new Seb(this, sebFrames_.TryGetValue(index, out int frames) ? frames : Seb.BLANK_FRAMES));
+			img = new Resources<Image>(index => Image.CreateImage(0, 0, Image.Format.ARGB_8888));
+			sound = new Resources<SoundBase>(index => new SoundBase());
 		}
 
 		/// <summary>Loads a pack from its bytes; a pack without art leaves every resource blank.</summary>
 		public void Load(byte[] data, int kinds) {
+			foreach (string line in System.Text.Encoding.UTF8.GetString(data).Split('\n')) {
+				string[] a = line.Trim().Split(' ');
+				if (a.Length == 3 && a[0] == "seb") {
+					sebFrames_[int.Parse(a[1])] = int.Parse(a[2]);
+				}
+			}
 		}
 
 		/// <summary>Loads the named pack; a pack without art leaves every resource blank.</summary>

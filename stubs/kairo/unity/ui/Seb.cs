@@ -1,5 +1,5 @@
 // Stand-in for the in-house framework's kairo.unity.ui.Seb (a sprite animation). A resource pack
-// without art gives blank sebs: 8 frames (4 directions x 2) that list no sprites; asking for the
+// without art gives blank sebs: 8 frames (4 directions x 2) unless the pack says otherwise, that list no sprites; asking for the
 // sprite of any frame and layer gives a blank one (all values 0). The current frame still advances.
 namespace kairo.unity.ui {
 	public class Seb {
@@ -7,11 +7,15 @@ namespace kairo.unity.ui {
 		private const int SPRITE_VALUES = 8;
 
 		private readonly ResourceManager manager_;
-		private readonly int maxFrame_ = 8;
+		/// <summary>Frames of a blank seb whose pack says nothing of it.</summary>
+		public const int BLANK_FRAMES = 8;
+
+		private readonly int maxFrame_;
 		private int curFrame_;
 
-		internal Seb(ResourceManager manager) {
+		internal Seb(ResourceManager manager, int maxFrame) {
 			manager_ = manager;
+			maxFrame_ = maxFrame;
 		}
 
 		public ResourceManager GetManager() {

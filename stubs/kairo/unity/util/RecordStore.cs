@@ -2,9 +2,11 @@
 // Store 0 is the save store: each record is a file "0_<record>.rec" in the folder named by the
 // environment variable PROGRAM_SAVE_DIR (default: ~/.program-save). Store 1 is the shipped data,
 // read-only: record 0 is the data archive data.jar built beside the program from src/res; every
-// other store-1 record is a resource pack that holds no art, read as empty (a blank pack).
+// other store-1 record is a resource pack that holds no art (a blank pack): the archive's
+// "pack<record>.txt" where the game relies on the shape of a blank sprite, else empty.
 using System;
 using System.IO;
+using System.IO.Compression;
 
 namespace kairo.unity.util {
 	public class RecordStore {
@@ -52,10 +54,21 @@ namespace kairo.unity.util {
 
 		public static byte[] ReadRecord(int store, int rec) {
 			if (store == 1) {
+				string jar = Path.Combine(AppContext.BaseDirectory, "data.jar");
 				if (rec == 0) {
-					return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data.jar"));
+					return File.ReadAllBytes(jar);
 				}
-				return new byte[0];
+				using (ZipArchive zip = ZipFile.OpenRead(jar)) {
+					ZipArchiveEntry entry = zip.GetEntry("pack" + rec + ".txt");
+					if (entry == null) {
+						return new byte[0];
+					}
+					using (Stream s = entry.Open()) {
+						MemoryStream m = new MemoryStream();
+						s.CopyTo(m);
+						return m.ToArray();
+					}
+				}
 			}
 			lock (lock_) {
 				string path = RecordPath(store, rec);
