@@ -37,10 +37,9 @@ public partial class AppData {
 			sysSave_ = ReadProperty(new ByteArrayInputStream(body));
 			return true;
 		}
-		catch (Exception e)
+		catch (Exception)
 		{
-			Log.Info(e);
-			return false;
+			return false;	// 無い、または読めないシステムセーブ: 新しく作る
 		}
 	}
 	
