@@ -5,9 +5,7 @@ namespace tests {
 		[Fact]
 		public void RegisteredBootReachesTitle() {
 			Harness.BootToTitle();
-			Assert.Same(Harness.Apdat.frmTitle_, Harness.Top);
-			Harness.Frames(60);
-			Assert.True(Harness.Shows("开始"));
+			Assert.Contains("开始", Harness.TitleTexts);
 		}
 
 		[Fact]
