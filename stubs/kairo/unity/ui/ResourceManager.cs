@@ -1,7 +1,8 @@
 // Stand-in for the in-house framework's kairo.unity.ui.ResourceManager: a loaded resource pack of
 // sprites (seb), images (img) and sounds (sound). The packs ship no art, so a loaded pack serves a
 // blank seb, image or sound for any index asked (the same object each time for one index).
-// A blank pack may say how many frames a blank seb has, one line "seb <index> <frames>" each.
+// A blank pack may give a blank seb its frame count and the size of its blank sprites, one line
+// "seb <index> <frames> [<width> <height>]" each.
 // Drawing draws nothing.
 using System;
 using System.Collections.Generic;
@@ -33,11 +34,11 @@ namespace kairo.unity.ui {
 		public readonly Resources<Seb> seb;
 		public readonly Resources<Image> img;
 		public readonly Resources<SoundBase> sound;
-		private readonly Dictionary<int, int> sebFrames_ = new Dictionary<int, int>();
+		private readonly Dictionary<int, int[]> sebShapes_ = new Dictionary<int, int[]>();
 
 		/// <summary>A pack made of the named files (images, sebs, ...), loaded later with Load.</summary>
 		public ResourceManager(params string[] files) {
-			seb = new Resources<Seb>(index => new Seb(this, sebFrames_.TryGetValue(index, out int frames) ? frames : Seb.BLANK_FRAMES));
+			seb = new Resources<Seb>(index => sebShapes_.TryGetValue(index, out int[] shape) ? new Seb(this, shape[0], shape[1], shape[2]) : new Seb(this, Seb.BLANK_FRAMES, 0, 0));
 			img = new Resources<Image>(index => Image.CreateImage(0, 0, Image.Format.ARGB_8888));
 			sound = new Resources<SoundBase>(index => new SoundBase());
 		}
@@ -46,8 +47,8 @@ namespace kairo.unity.ui {
 		public void Load(byte[] data, int kinds) {
 			foreach (string line in System.Text.Encoding.UTF8.GetString(data).Split('\n')) {
 				string[] a = line.Trim().Split(' ');
-				if (a.Length == 3 && a[0] == "seb") {
-					sebFrames_[int.Parse(a[1])] = int.Parse(a[2]);
+				if ((a.Length == 3 || a.Length == 5) && a[0] == "seb") {
+					sebShapes_[int.Parse(a[1])] = new int[] { int.Parse(a[2]), a.Length == 5 ? int.Parse(a[3]) : 0, a.Length == 5 ? int.Parse(a[4]) : 0 };
 				}
 			}
 		}
