@@ -338,7 +338,7 @@ public partial class GameForm : MyFormBase
 				i = (buildDir + 2) % 4;
 				direct = game.Map.DIRECT[i];
 				mapchip = map.GetNeighborChip(chip, direct[0] * 2, direct[1] * 2);
-				if(mapchip.GetModelType() == ChipModel.TYPE_STAIR){
+				if(mapchip != null && mapchip.GetModelType() == ChipModel.TYPE_STAIR){
 					int frame;
 					frame = mapchip.GetFrame();
 					if(frame % 2 == 0){
@@ -576,6 +576,11 @@ public partial class GameForm : MyFormBase
 			return;
 		}
 		this.apdat_.DrawMailIcon(g, false);
+		// メールに触るとメールボックス (ミニメニューの 4 番)
+		if(MailManager.GetAllMailsNum() > 0){
+			int[] sprite = this.apdat_.resCom_.seb[48].GetSprite();
+			GameView.AddTouch(g, 5, 4, 4, sprite[4], sprite[5], 1638400 | 4, TouchOption.Create(8));
+		}
     }
 
 	public void StartMonthlyReport(int month){

@@ -29,12 +29,58 @@ namespace form
 		public const int GET_FP = 2;
 		public const int GET_ITEM = 5;
 
-		/** スクロールリストの領域のタッチはリストに渡す */
+		/** スクロールリストの領域と要素のタッチはリストに渡す。メインメニューと建築のタブ、ボタンはここで扱う */
 		public override bool OnTouchEvent(TouchEvent e)
 		{
-			if (scrollList_ != null && e.component.id == ScrollList.TOUCH_ID_AREA)
+			TouchComponent c = e.component;
+			if (scrollList_ != null && c.id == ScrollList.TOUCH_ID_AREA)
 			{
 				return scrollList_.OnTouchEvent(e);
+			}
+			if (scrollList_ != null && c.id == ScrollList.TOUCH_ID_ELEMENT)
+			{
+				// 要素の上から引いてもリストが動く (触れただけなら要素を選ぶ)
+				scrollList_.OnTouchEvent(e);
+			}
+			if ((type_ == TYPE_MAIN_MENU || type_ == TYPE_BUILD) && c.id == 3 && (c.value & TOUCH_TYPE_MASK) == TouchOption.TYPE_MENU)
+			{
+				// タブ: そのタブの一覧に切り替える (決定は押さない)
+				if (e.type == TouchEvent.TAP)
+				{
+					select_ = c.value & 0xFFFF;
+					select2_ = 0;
+					int n;
+					if (type_ == TYPE_MAIN_MENU)
+					{
+						AddSubMenu(SUB_MENU[select_], true);
+						UpdateSoftLabel();
+						n = subMenus_.Length;
+					}
+					else
+					{
+						n = aryList_[select_].Size();
+					}
+					scrollList_.SetElementsNum(n);
+					scrollList_.SetElementsMaxNum(n);
+					scrollList_.ResetScroll();
+				}
+				return false;
+			}
+			if (c.id == GameView.ID_BUTTON)
+			{
+				// ボタン: メインメニューの任務 (キー25)、動向調査のおまかせ (キー26)
+				if (e.type == TouchEvent.TAP)
+				{
+					if (type_ == TYPE_MAIN_MENU)
+					{
+						canvas_.KeyClick(33554432);
+					}
+					else if (type_ == TYPE_TARGET_CUSTOMER_SELECT)
+					{
+						canvas_.KeyClick(67108864);
+					}
+				}
+				return false;
 			}
 			return base.OnTouchEvent(e);
 		}

@@ -270,7 +270,7 @@ namespace form
 				// 累積利用数
 				g.DrawString("今月利用", x + 50, y + 34);
 				g.DrawString(":", x + 142, y + 34);
-				g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[19])), x + 149, y + 34);
+				g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[26])), x + 149, y + 34);
 				
 				// 売上数
 				g.DrawString("今月销售", x + 50, y + 51);

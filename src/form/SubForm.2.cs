@@ -265,7 +265,7 @@ public partial class SubForm : MyFormBase, JRunnable
 				apdat_.frmGame_.blur_.enabled=true;
 			}
 		}
-		else
+		else if(apdat_.frmGame_.blur_!=null)
 		{
 			apdat_.frmGame_.blur_.enabled=false;
 		}

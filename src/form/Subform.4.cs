@@ -184,6 +184,15 @@ namespace form
 						mm.StartMission();
 					}
 				}
+			} else if (canvas_.CheckKeyPulse(1 << GameForm.KEYID_GAME_SPEED_BUTTON)) {
+				// 3倍速ボタン: 高速モードがあれば切り替え、なければ案内
+				if (apdat_.IsHighspeedModeOpen()) {
+					apdat_.sysSave_.ints[23] = apdat_.sysSave_.ints[23] == 1 ? 0 : 1;
+				} else {
+					dialog_ = MakeDialog(DIALOG_HIGH_SPEED_MODE, string.Empty, MyFormBase.LT("[c<0>]租借", 20) + "\t购买", 0, "高速模式");
+					dialog_.dialogId_ = DLGID_PURCHASE_HIGHSPEED_MODE;
+					return Push(dialog_);
+				}
 			} else if (canvas_.CheckKeyRepeat(524288)) {
 				select_ = (select_ + 1) % menus_.Length;
 				AddSubMenu(SUB_MENU[select_], true);
@@ -744,7 +753,7 @@ namespace form
 				for (int i = 0; i < map.floor_.Length; i++) {
 					if (map.GetFloorState(i) == 1) {
 						if (apdat_.map_.GetFloorState(i + 1) == 2 || apdat_.map_.GetFloorState(i - 1) == 2) {
-							select_ = i;
+							select_ = map.GetFloorsMaxNum() - 1 - i;
 							break;
 						}
 					}

@@ -399,6 +399,13 @@ namespace game
 			{
 				return;
 			}
+			// 補貨券 (type 4): 一時間ごとに在庫が value_ % 戻る
+			ItemData item = GetAttachedItem();
+			int hours = attachedItemTime_ / 3600 - System.Math.Max(attachedItemTime_ - time, 0) / 3600;
+			if (item.type_ == 4 && hours > 0)
+			{
+				AddStock(hours * AppData.ClampMin(GetStockMax() * item.value_ / 100, 1));
+			}
 			attachedItemTime_ -= time;
 			if (attachedItemTime_ <= 0)
 			{

@@ -381,6 +381,10 @@ public class Human {
 			if (building == targetBuilding_ || building.mapchip_ == null) {
 				continue;
 			}
+			// 券売機・改札は施設として寄らない。業者の決まらない店・工事中も寄らない
+			if (building.model_.type_ != ChipModel.TYPE_FACILITY || building.IsWanted() || building.IsConstructing()) {
+				continue;
+			}
 			if (!building.model_.Check(ChipModel.FLAG_VISIT) || building.GetCharge() > money_) {
 				continue;
 			}
@@ -430,8 +434,9 @@ public class Human {
 		satisfactionAddBuffer_.RemoveAllElements();
 		satisfaction_ = AppData.ClampMin(satisfaction_, 0);
 		satisfied_ = satisfaction_ >= chara.GetSatisfactionToExp();
+		apdat_.save_.ints[28] += GetSatisfactionRate();	// 今年の合計満足
 		int fare = Graph.Easing(route.GetFareMin(), route.GetFareMax(), 100, GetSatisfactionRate(), 0);
-		apdat_.AddSales(fare);
+		apdat_.AddSales(fare, BalanceRecordType.Car);
 		if (satisfied_ && chara.type_ == Character.TYPE_CUSTOMER) {
 			chara.exp_++;
 			if (chara.exp_ >= chara.GetLevelExp()) {
@@ -807,6 +812,7 @@ public class Human {
 			// 改札を通って駅に入った客（今年の入場数、ミッション）
 			Character chara = GetCharacter();
 			chara.enterNumYearly_++;
+			apdat_.save_.ints[26]++;	// 今月の駅利用
 			MissionManager.GetInstance().AddValue(MissionData.TYPE_CUSTOMER_VISIT, chara.generation_ * 2 + chara.gender_, 1);
 		}
 		if (!isFacility) {

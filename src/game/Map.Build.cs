@@ -188,7 +188,7 @@ namespace game
 
 		/// <summary>
 		/// joins the floor of a stair's lower part or of an elevator's floor to the floor above
-		/// (nothing when it is joined already)
+		/// (nothing when it is joined already); an elevator's join has no upper part
 		/// </summary>
 		public void RegisterStair(Building lower)
 		{
@@ -197,13 +197,9 @@ namespace game
 				return;
 			}
 			MapChip c = lower.mapchip_;
-			Building upper;
-			if (lower.model_.type_ == ChipModel.TYPE_ELEVATOR)
-			{
-				MapChip u = GetMapChipAt(c.floor_ + 1, c.xi_, c.yi_);
-				upper = (u == null) ? null : u.building_;
-			}
-			else
+			Building upper = null;
+			// エレベーターは登録のときまだ上の階がない (上の階は Elevator がつなぐ)
+			if (lower.model_.type_ != ChipModel.TYPE_ELEVATOR)
 			{
 				int[] off = GetUpFloorStairOffset(lower.model_, lower.frame_ / 2);
 				MapChip u = GetMapChipAt(c.floor_ + 1, c.xi_ + off[0], c.yi_ + off[1]);

@@ -1,6 +1,7 @@
 /*
  * 階段: a join between a floor and the floor above, by a stair (its lower and upper parts) or by
- * one floor of an elevator shaft (the shaft's facilities on this floor and the one above).
+ * one floor of an elevator shaft (its facility on the lower floor; upper_ null, the Elevator
+ * serves the floors).
  * floor_, xi_, yi_ and dir_ are the lower part's; downStairEndChip_ is the upper part's anchor
  * (where one starts down).
  */

@@ -210,12 +210,9 @@ namespace game
 			}
 			AppData apdat = AppData.GetInstance();
 			ChipModel ground = GetModel(false);
-			if (groundModel_ == apdat.hideChip_ || groundModel_ == apdat.expandableChip_ || ground.type_ == ChipModel.TYPE_RAIL
+			// 54: 予約地 (ホームの延長で開ける)
+			if (groundModel_ == apdat.hideChip_ || groundModel_ == apdat.expandableChip_ || groundModel_ == 54 || ground.type_ == ChipModel.TYPE_RAIL
 				|| ground.Check(ChipModel.FLAG_ATRIUM) || ground.Check(ChipModel.FLAG_PASSAGE_NO))
-			{
-				return false;
-			}
-			if (groundModel_ == 54 && !map_.IsExpandedArea(expandableAreaId_, floor_))
 			{
 				return false;
 			}

@@ -21,9 +21,10 @@ namespace game
 		/// <summary> The event termValue_ has run (each screen runs its guide event when it opens). </summary>
 		public const int TERM_EVENT = 1;
 
-		/// <summary> A facility whose model type is termValue_ stands on the map. </summary>
+		/// <summary> The player has built a facility whose model type is termValue_ (the map's own ones don't count). </summary>
 		public const int TERM_BUILD = 2;
 
+		/// <summary> A train set is placed on a platform (it runs once the platform has a route: TERM_ROUTE). </summary>
 		public const int TERM_TRAIN_SET = 3;
 
 		public const int TERM_ROUTE = 4;
@@ -109,14 +110,19 @@ namespace game
 			case TERM_EVENT:
 				return Lib.CheckLength(apdat_.eventData_, v) && apdat_.eventData_[v] != null && apdat_.eventData_[v].state_ == EventData.STATE_DONE;
 			case TERM_BUILD:
-				foreach (Building b in apdat_.map_.facilities_) {
-					if (b.model_.type_ == v) {
+				foreach (ChipModel model in apdat_.chipModels_) {
+					if (model != null && model.type_ == v && model.GetBuildNum() > 0) {
 						return true;
 					}
 				}
 				return false;
 			case TERM_TRAIN_SET:
-				return TrainManager.GetInstance().CountRunningTrainSets() > 0;
+				foreach (TrainSet trainSet in TrainSetManager.GetInstance().trainSetSlots_) {
+					if (trainSet != null && trainSet.IsPlaced()) {
+						return true;
+					}
+				}
+				return false;
 			case TERM_ROUTE:
 				foreach (RouteData route in apdat_.routeData_) {
 					if (apdat_.map_.GetPlatformByRoute(route.id_) != null) {

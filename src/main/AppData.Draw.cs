@@ -290,21 +290,21 @@ public partial class AppData {
 		g.DrawString(text, tx, ty, anchor);
 	}
 	
-	/// <summary> 未読のメールの印 (左上)。blink で点滅 </summary>
+	/// <summary> メールの印 (左上、メールがある間)。未読の数を添える。blink で点滅 </summary>
 	public void DrawMailIcon(Graphics g, bool blink = true)
 	{
-		var n = MailManager.GetUnreadMailsNum();
-		if (n <= 0)	{ return; }
+		if (MailManager.GetAllMailsNum() <= 0)	{ return; }
 		resCom_.DrawSeb(g, 4, 4, 48, blink ? windowFrame_ / 10 % 2 : 0);
-		DrawNumberCircle(g, 18, 0, n);
+		var n = MailManager.GetUnreadMailsNum();
+		if (n > 0)	{ DrawNumberCircle(g, 18, 0, n); }
 	}
 	
 	/// <summary> 3 倍速ボタン (右下)。押すとキー 27 </summary>
 	public void DrawGameSpeedButton(Graphics g)
 	{
 		var view = GameView.GetInstance();
-		var x = view.GetGameWidth() - 50;
-		var y = view.GetGameHeight() - 26;
+		var x = view.GetGameWidth() - 50 - g.GetOriginX();	// 原点を動かした画面でも右下に
+		var y = view.GetGameHeight() - 26 - g.GetOriginY();
 		var on = IsHighspeedModeOpen() && sysSave_.ints[23] == 1;
 		resCom_.DrawSeb(g, x, y, 17, on ? 1 : 0);
 		g.SetColor(on ? ColorYellow : ColorWhite);

@@ -83,15 +83,15 @@ public partial class AppData {
 		AddCoin(-coin);
 	}
 	
-	/// <summary> 客からの売上 (円)。万に満たない分は save_.ints[12] に貯める </summary>
-	public void AddSales(int yen)
+	/// <summary> 客からの売上 (円) を収支の type (運賃は Car) に。万に満たない分は save_.ints[12] に貯める </summary>
+	public void AddSales(int yen, BalanceRecordType type = BalanceRecordType.Building)
 	{
 		save_.ints[12] += yen;
 		var man = save_.ints[12] / 10000;
 		if (man == 0)	{ return; }
 		save_.ints[12] -= man * 10000;
 		AddMoney(man, false);
-		BalanceRecordManager.GetInstance().AddIncome(BalanceRecordType.Building, man);
+		BalanceRecordManager.GetInstance().AddIncome(type, man);
 		MissionManager.GetInstance().AddValue(MissionData.TYPE_PROFITS, -1, man);
 	}
 	

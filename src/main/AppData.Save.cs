@@ -11,7 +11,7 @@ namespace main
 /// <summary>
 /// セーブ。
 /// システムセーブ sysSave_ (レコード 0): ints/lngs/strs/bins と、マップ (スロット) ごとの pros[id]。
-/// bins[0] は KairoService、bins[1] は全スロットで共有するゲームの部分 (SerializeShare)。
+/// bins[0] は KairoService、bins[1] は全スロットで共有するゲームの部分 (全部の行の SerializeShare)。
 /// ゲームセーブ (レコード 1 + スロット): マップ id, save_, マップ, データ表, Game, 列車, メール, 管理者たち。
 /// </summary>
 public partial class AppData {
@@ -420,14 +420,14 @@ public partial class AppData {
 		currentSaveSlot_ = slot;
 	}
 	
-	/// <summary> 共有の部分: 共有するデータ表の行, ミッション, 共有メール </summary>
+	/// <summary> 共有の部分: データ表の全部の行の共有の状態 (見つけたもの、レベル), ミッション, 共有メール </summary>
 	private void WriteShare(OutputStream stream)
 	{
 		foreach (var table in AllTables())
 		{
 			foreach (var row in table)
 			{
-				if (row != null && row.share_)	{ row.SerializeShare(stream); }
+				if (row != null)	{ row.SerializeShare(stream); }
 			}
 		}
 		game_.SerializeShare(stream);
@@ -440,7 +440,7 @@ public partial class AppData {
 		{
 			foreach (var row in table)
 			{
-				if (row != null && row.share_)	{ row.DeserializeShare(stream); }
+				if (row != null)	{ row.DeserializeShare(stream); }
 			}
 		}
 		game_.DeserializeShare(stream);

@@ -1,0 +1,340 @@
+// Tests of the screens as FormManager runs them: the title's choices, the error report, and the
+// sub forms opened from where the game opens them (the main menu, the map, mails, events).
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using form;
+using game;
+using main;
+
+namespace tests {
+	public class FormTests {
+		private static AppData A => Harness.Apdat;
+		private static int Kind => Harness.Top is SubForm s ? s.type_ : -1;
+
+		/// <summary>Closes the talks (or the sub forms of that kind) on top with OK.</summary>
+		private static void Talks(int kind = SubForm.TYPE_TALK) {
+			Harness.Frames(2);
+			for (int i = 0; i < 60 && Kind == kind; i++) {
+				Harness.Ok();
+				Harness.Frame();
+			}
+		}
+
+		/// <summary>OK, then a frame without it (a key held on two frames is pressed once).</summary>
+		private static void Ok() {
+			Harness.Ok();
+			Harness.Frames(2);
+		}
+
+		private static void Key(int bit) {
+			Harness.Key(bit);
+			Harness.Frame();
+		}
+
+		private static void Soft(int n) {
+			Harness.Soft(n);
+			Harness.Frames(2);
+		}
+
+		/// <summary>The 返回 soft key.</summary>
+		private static void Back() {
+			Soft(2);
+			Harness.Frames(2);
+		}
+
+		/// <summary>
+		/// Taps the top form's region of this value: in its middle when it has a size; a region the blank
+		/// art leaves 0x0 gets what a tap on it gets (the form's OnTouchEvent, then its keys and value).
+		/// </summary>
+		private static void Press(int value) {
+			Harness.Frame();
+			TouchComponent c = GameView.GetInstance().GetTouchComponents(Harness.Forms).Last(t => t.value == value);
+			if (c.w > 0 && c.h > 0) {
+				Harness.Tap(c.x + c.w / 2, c.y + c.h / 2);
+				Harness.Frame();
+				return;
+			}
+			MyFormBase form = (MyFormBase)Harness.Top;
+			if (form.OnTouchEvent(new TouchEvent { type = TouchEvent.TAP, component = c })) {
+				if (c.option != null && c.option.keys != 0) {
+					Canvas.GetInstance().KeyClick(c.option.keys);
+				}
+				if (value >> 16 == 1) {
+					Canvas.GetInstance().KeyClick(1 << (value & 31));
+				} else {
+					form.SetTouchValue(value, (short)value);
+					if ((value & 0x7FFF0000) == TouchOption.TYPE_MENU && (c.option == null || (c.option.flag & TouchOption.FLAG_NO_SELECT) == 0)) {
+						Canvas.GetInstance().KeyClick(Canvas.KEY_SELECT);
+					}
+				}
+			}
+			Harness.Frames(2);
+		}
+
+		/// <summary>Opens the main menu with its soft key (unless open), taps the tab and the entry.</summary>
+		private static void Menu(int tab, int entry) {
+			if (Kind != SubForm.TYPE_MAIN_MENU) {
+				Soft(2);
+			}
+			Press(TouchOption.TYPE_MENU | tab);
+			Press(0xC0000 | entry);
+			Talks();
+		}
+
+		/// <summary>The title with no slot saved, past its fade-in.</summary>
+		private static void Title() {
+			Harness.NewGame(0);
+			Harness.Forms.ChangeCurrentForm(A.frmTitle_);
+			A.AllInit();
+			for (int i = 0; i < AppData.SLOT_NUM; i++) {
+				A.GetSysGame(i).ints[1] = -1;
+			}
+			Harness.Frames(45);
+		}
+
+		[Fact]
+		public void TitleOkStartsANewGameThroughTheMapSelect() {
+			Title();
+			Ok();
+			Assert.Equal(SubForm.TYPE_MAP_SELECT, Kind);
+			Assert.True(Harness.Shows("港湾站"));
+			Ok();
+			Assert.Equal(SubForm.TYPE_MAP_SELECT_MENU, Kind);
+			Assert.True(Harness.Shows("从最初开始"));
+			Ok();
+			Harness.RunUntil(() => Harness.Shows("欢迎来到车站"), 100);
+			Harness.CloseOverlays();
+			Assert.Equal(1000, A.GetMoney());
+			Assert.True(A.SaveDataExists(0));
+		}
+
+		[Fact]
+		public void TitleExitAndSiteAskFirst() {
+			Title();
+			Soft(2);
+			Assert.True(Harness.Shows("结束游戏"));
+			Ok();	// 否
+			Assert.Same(A.frmTitle_, Harness.Top);
+			Soft(1);
+			Assert.True(Harness.Shows("连接到星海乐园"));
+			TextWriter stdout = Console.Out;
+			StringWriter printed = new StringWriter();
+			Console.SetOut(printed);
+			try {
+				Ok();	// 是
+			} finally {
+				Console.SetOut(stdout);
+			}
+			Assert.Contains("[browser] " + kairo.common.cfg.Config.URL_SITE, printed.ToString());
+			Soft(2);
+			Key(16);
+			Ok();	// 是
+			Assert.Equal(0, Harness.Forms.GetFormsNum());
+		}
+
+		[Fact]
+		public void TitleHeldStarKeyOffersToStartOver() {
+			Title();
+			Canvas.GetInstance().FeedKeys(Device.BUTTON_NEW_GAME);
+			Harness.Frame();
+			Canvas.GetInstance().FeedKeys(Device.BUTTON_NEW_GAME);
+			Harness.Frames(2);
+			Assert.True(Harness.Shows("确认要重新开始吗？"));
+			Key(16);
+			Ok();
+			Harness.Frame();
+			Assert.Equal(SubForm.TYPE_MAP_SELECT, Kind);
+		}
+
+		private class Failing : FormBase {
+			public Failing() : base(9) {
+			}
+
+			public override bool Update() {
+				throw new InvalidOperationException("form failed");
+			}
+		}
+
+		[Fact]
+		public void ErrorReportSendsTheCrashWhenAgreed() {
+			Title();
+			Func<Dialog, int> answer = Dialog.Answer;
+			Dialog.Answer = d => Dialog.BUTTON_YES;
+			try {
+				Harness.Forms.Push(new Failing());
+				Harness.Frame();
+			} finally {
+				Dialog.Answer = answer;
+			}
+			Assert.IsType<SpForm>(Harness.Top);
+			Assert.Equal(1, Harness.Forms.GetFormsNum());
+			Assert.True(Harness.Shows("form failed"));
+			int reports = system.LocalServer.Reports.Count;
+			Ok();
+			Assert.Equal(reports + 1, system.LocalServer.Reports.Count);
+			Assert.Contains("form failed", system.LocalServer.Reports.Last());
+			Assert.True(Harness.Shows("发送完成。"));
+			Ok();
+			Assert.Equal(0, Harness.Forms.GetFormsNum());
+		}
+
+		[Fact]
+		public void MainMenuTabsOpenTheSettingsWhoseKeysChangeTheSlots() {
+			Harness.NewGame(0);
+			Soft(2);
+			Assert.Equal(SubForm.TYPE_MAIN_MENU, Kind);
+			Assert.True(Harness.Shows("建筑"));
+			Press(TouchOption.TYPE_MENU | 3);
+			Assert.Equal(SubForm.TYPE_MAIN_MENU, Kind);
+			Assert.True(Harness.Shows("设定变更"));
+			Press(0xC0003);
+			Assert.Equal(SubForm.TYPE_CONFIG, Kind);
+			Assert.True(Harness.Shows("画面优先"));
+			int[] sys = A.sysSave_.ints;
+			int quality = sys[MyFormBase.SAVE_INTS_QUALITY], bgm = sys[MyFormBase.SAVE_INTS_BGM];
+			try {
+				Key(18);
+				Assert.Equal(1 - quality, sys[MyFormBase.SAVE_INTS_QUALITY]);
+				for (int i = 0; i < 9; i++) {
+					Key(19);
+				}
+				Key(16);
+				Assert.Equal(bgm - 1, sys[MyFormBase.SAVE_INTS_BGM]);
+				Back();
+				Assert.Equal(SubForm.TYPE_MAIN_MENU, Kind);
+				A.sysSave_ = null;
+				A.LoadSystem();	// what the next start reads
+				Assert.Equal(bgm - 1, A.sysSave_.ints[MyFormBase.SAVE_INTS_BGM]);
+			} finally {
+				A.sysSave_.ints[MyFormBase.SAVE_INTS_QUALITY] = quality;
+				A.sysSave_.ints[MyFormBase.SAVE_INTS_BGM] = bgm;
+				A.SaveSystem();
+			}
+		}
+
+		[Fact]
+		public void ManualTurnsItsPagesToTheAboutPage() {
+			Harness.NewGame(0);
+			Menu(3, 4);
+			Assert.True(Harness.Shows("方法 1 / 6"));
+			Key(16);
+			Assert.True(Harness.Shows("方法 6 / 6"));
+			Assert.True(Harness.Shows("关于这个游戏"));
+			Key(18);
+			Assert.True(Harness.Shows("方法 1 / 6"));
+			Ok();
+			Assert.Equal(SubForm.TYPE_MAIN_MENU, Kind);
+		}
+
+		[Fact]
+		public void ActionTabOpensInstallBonusChatAndRanking() {
+			Harness.NewGame(0);
+			int installs = system.install.MyInstall.Calls.Count;
+			Menu(2, 2);
+			Assert.Equal("InstallForm 0", system.install.MyInstall.Calls.Last());
+			Assert.Equal(installs + 1, system.install.MyInstall.Calls.Count);
+			Talks();
+			Menu(2, 3);
+			Assert.Equal("OpenChat " + lobi.MyLobi.CHAT_NUMBER_GENERAL, lobi.MyLobi.Calls.Last());
+			Harness.RunUntil(() => Kind != SubForm.TYPE_LOBI, 20);	// it closes once the chat is open
+			Talks();
+			Menu(2, 4);
+			Assert.Equal(SubForm.TYPE_HIGHSCORE, Kind);
+			Assert.True(Harness.Shows("年间分数"));
+			Press(TouchOption.TYPE_MENU | 0);	// 排名查看
+			Assert.Equal("OpenRanking " + lobi.MyLobi.RANKING_NUMBER_PLAY_POINT, lobi.MyLobi.Calls.Last());
+			Assert.StartsWith("SendScore", lobi.MyLobi.Calls[lobi.MyLobi.Calls.Count - 2]);
+			Harness.RunUntil(() => Harness.Shows("游戏保存完成"), 30);
+		}
+
+		[Fact]
+		public void MainMenuExitEndsTheGameWhenConfirmed() {
+			Harness.NewGame(0);
+			Menu(3, 0);
+			Back();
+			GameView view = GameView.GetInstance();
+			view.TouchDown(140, 200);	// the list's last entry is below its fold
+			view.TouchMove(140, 120);
+			view.TouchUp(140, 120);
+			Harness.Frames(2);
+			Press(0xC0005);
+			Assert.True(Harness.Shows("结束游戏"));
+			Ok();	// 否
+			Assert.Equal(SubForm.TYPE_MAIN_MENU, Kind);
+			Press(0xC0005);
+			Key(18);
+			Ok();	// 是
+			Assert.Equal(0, Harness.Forms.GetFormsNum());
+		}
+
+		[Fact]
+		public void SpeedButtonRentsTheHighSpeedModeForCoinsThenToggles() {
+			Harness.NewGame(0);
+			int[] sys = A.sysSave_.ints;
+			int coins = sys[16];
+			try {
+				sys[16] = 30;
+				Soft(2);
+				Press(0x10000 | GameForm.KEYID_GAME_SPEED_BUTTON);
+				Harness.Frames(2);	// the store's billing form closes itself
+				Assert.True(Harness.Shows("※部分机种无法进入高速模式"));
+				Ok();	// rent
+				Assert.True(Harness.Shows("重启游戏的话"));
+				Ok();
+				Harness.RunUntil(() => A.IsHighspeedModeOpen(), 30);
+				Assert.Equal(10, sys[16]);
+				Assert.Equal(1, sys[23]);
+				Press(0x10000 | GameForm.KEYID_GAME_SPEED_BUTTON);
+				Assert.Equal(0, sys[23]);
+				Assert.True(Harness.Shows("x1"));
+			} finally {
+				sys[16] = coins;
+				A.ReturnHighspeedMode();
+			}
+		}
+
+		/// <summary>The mail box's row of the first mail of that MailData.</summary>
+		private static int MailRow(int mailDataId) {
+			int i = 0;
+			while (MailManager.GetMail(i).mailData_.id_ != mailDataId) {
+				i++;
+			}
+			return i;
+		}
+
+		[Fact]
+		public void MailBoxOpensFromTheIconAndItsMailsDoWhatTheySay() {
+			Harness.NewGame(0);
+			MailManager.AddMail(8, 0);	// a guest's present: 100万
+			int mails = MailManager.GetAllMailsNum();
+			Press(0x190004);
+			Talks();
+			Assert.Equal(SubForm.TYPE_MAIL_BOX, Kind);
+			Assert.True(Harness.Shows("邮件 " + mails + "通"));
+			Press(TouchOption.TYPE_MENU | MailRow(8));
+			Assert.Equal(SubForm.TYPE_MAIL, Kind);
+			Harness.RunUntil(() => Harness.Shows("这是一点心意"), 40);
+			long money = A.GetMoney();
+			Press(TouchOption.TYPE_MENU | 0);	// 确定
+			Harness.RunUntil(() => Harness.Shows("获得了100万元"), 40);
+			Talks(SubForm.TYPE_EVENT);
+			Assert.Equal(money + 100, A.GetMoney());
+			Assert.Equal(SubForm.TYPE_MAIL_BOX, Kind);
+			Assert.Equal(mails - 1, MailManager.GetAllMailsNum());
+			// the opening news: a mail read at once, deleted from its page
+			Press(TouchOption.TYPE_MENU | MailRow(5));
+			Assert.Equal(SubForm.TYPE_NEWS, Kind);
+			Assert.True(Harness.Shows(A.news_[0].title_));
+			Press(0x10019);	// 删除
+			Key(18);
+			Ok();	// 是
+			Assert.Equal(mails - 2, MailManager.GetAllMailsNum());
+		}
+
+	}
+}

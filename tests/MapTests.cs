@@ -1,0 +1,501 @@
+// The station map (issue 6) as the player reaches it: the play screen (GameForm) in its modes,
+// driven by keys and taps through the Harness; then the rules those jobs rest on.
+using System.Linq;
+using data;
+using form;
+using game;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using Xunit;
+
+namespace tests {
+	public class MapTests {
+		private static main.AppData A => Harness.Apdat;
+		private static GameForm G => Harness.Apdat.frmGame_;
+		private static Map M => Harness.Apdat.map_;
+
+		/// <summary>Puts the cursor on a cell (as GameForm.ReplaceMode places it on a facility).</summary>
+		private static MapChip Aim(int floor, int xi, int yi) {
+			MapChip c = M.GetMapChipAt(floor, xi, yi);
+			G.SetCursor(c.drawX_ + 30, c.drawY_ + 15);
+			return c;
+		}
+
+		/// <summary>A key press of its own (a key held on two frames in a row is no new press).</summary>
+		private static void Press(int bit = 20) {
+			Harness.Frame();
+			Harness.Key(bit);
+		}
+
+		private static int TopType => Harness.Top is SubForm s ? s.type_ : -1;
+
+		/// <summary>Presses OK (talks, dialogs) until a SubForm of that type is on top.</summary>
+		private static void OkUntil(int type) {
+			for (int i = 0; i < 60 && TopType != type; i++) {
+				Press();
+			}
+			Assert.Equal(type, TopType);
+		}
+
+		/// <summary>Taps the middle of the top form's touch region with that id and value.</summary>
+		private static void TapRegion(int id, int value) {
+			Harness.Frame();
+			TouchComponent c = GameView.GetInstance().GetTouchComponents(Harness.Forms).Last(t => t.id == id && t.value == value);
+			Harness.Tap(c.x + c.w / 2, c.y + c.h / 2);
+		}
+
+		private static float WorldTextX(string text) {
+			return Graphics.GetFrameTexts().First(t => t.text.Contains(text)).x;
+		}
+
+		[Fact]
+		public void NewGameOpensTheMapThePlayScreenDrawsAndScrolls() {
+			Harness.NewGame(0);
+			MapData md = A.mapList_[0];
+			Assert.Equal(0, M.dataId_);
+			Assert.Equal(md.topFloor_ - md.bottomFloor_ + 1, M.floor_.Length);
+			Assert.Equal(1, M.GetGroundFloorIndex());
+			Assert.Equal(2, M.GetFloorState(1));
+			Assert.Equal(1, M.platforms_.Size());
+			Assert.Equal(2, M.ticketMachines_.Size());
+			Harness.Frame();
+			Assert.True(Harness.Shows("路线选择"));	// the platform's caption, drawn from the map
+			float x0 = WorldTextX("路线选择");
+			int cx = A.save_.ints[1];
+			for (int i = 0; i < 30; i++) {
+				Harness.Key(18);
+			}
+			Assert.True(A.save_.ints[1] > cx);
+			Assert.True(WorldTextX("路线选择") < x0);
+		}
+
+		[Fact]
+		public void BuildMoveAndRemoveAFacility() {
+			Harness.NewGame(0);
+			ChipModel bench = A.chipModels_[22];
+			int stock = bench.GetBuildStock();
+			int price = bench.GetPrice();
+			G.BuildMode(22);
+			MapChip a = Aim(1, 4, 1);
+			Press();
+			Assert.Same(bench, a.building_.model_);
+			Assert.Contains(a.building_, M.facilities_.List);
+			Assert.Equal(stock - 1, bench.GetBuildStock());
+			Assert.Equal(1000 - price, A.GetMoney());
+			int no = a.building_.buildNo_;
+
+			// move: tap it in the main state, the move button, then OK on the new place (no charge)
+			G.ChangeState(GameForm.STATE_MAIN);
+			Harness.CloseOverlays();
+			Aim(1, 4, 1);
+			Press();
+			Harness.Key(25);
+			MapChip b = Aim(1, 8, 1);
+			Press();
+			Assert.Null(a.building_);
+			Assert.Same(bench, b.building_.model_);
+			Assert.Equal(no, b.building_.buildNo_);
+			Assert.Equal(1000 - price, A.GetMoney());
+			Assert.Equal(stock - 1, bench.GetBuildStock());
+
+			// remove: the stock comes back
+			Building moved = b.building_;
+			G.DestructMode();
+			Aim(1, 8, 1);
+			Press();
+			Assert.Null(b.building_);
+			Assert.DoesNotContain(moved, M.buildings_.List);
+			Assert.Equal(stock, bench.GetBuildStock());
+		}
+
+		[Fact]
+		public void WithTooLittleMoneyNothingIsBuiltAndCoinsMayPay() {
+			Harness.NewGame(0);
+			int coins = A.sysSave_.ints[16];
+			try {
+				ChipModel bench = A.chipModels_[22];
+				int stock = bench.GetBuildStock();
+				int coinPrice = main.AppData.GetBuildCoinPrice(bench.GetPrice());
+				A.save_.lngs[0] = 0;
+				A.sysSave_.ints[16] = 0;
+				G.BuildMode(22);
+				MapChip c = Aim(1, 4, 1);
+				Press();
+				Assert.Null(c.building_);
+				Assert.Equal(stock, bench.GetBuildStock());
+				Assert.Equal(93, ((SubForm)Harness.Top).dialogId_);	// "pay with coins?"
+				Press();			// yes, but no coins either
+				Harness.CloseOverlays();
+				Assert.Null(c.building_);
+				A.sysSave_.ints[16] = coinPrice;
+				G.BuildMode(22);
+				Aim(1, 4, 1);
+				Press();
+				Press();
+				Harness.Frames(2);
+				Assert.Same(bench, c.building_.model_);
+				Assert.Equal(0, A.sysSave_.ints[16]);
+				Assert.Equal(0, A.GetMoney());
+				Assert.Equal(stock - 1, bench.GetBuildStock());
+			} finally {
+				A.sysSave_.ints[16] = coins;
+			}
+		}
+
+		[Fact]
+		public void FacilitiesGoOnlyOnOpenFreeGroundOfTheMap() {
+			Harness.NewGame(0);
+			G.BuildMode(22);
+			// rail, a ticket machine, an unopened area slot, the floor above (not opened)
+			foreach (int[] p in new[] { new[] { 1, 3, 5 }, new[] { 1, 2, 2 }, new[] { 1, 4, 7 }, new[] { 2, 4, 1 } }) {
+				MapChip c = M.GetMapChipAt(p[0], p[1], p[2]);
+				Building before = c.building_;
+				Aim(p[0], p[1], p[2]);
+				Press();
+				Assert.Same(before, c.building_);
+			}
+			Assert.Equal(1000, A.GetMoney());
+			// a 2x2 shop reaching off the map's edge (anchored at its far corner)
+			A.chipModels_[30].AddBuildStock(1);
+			G.BuildMode(30);
+			Aim(1, 0, 1);
+			Press();
+			Assert.Null(M.GetMapChipAt(1, 0, 1).building_);
+			Assert.Equal(1000, A.GetMoney());
+			// a bench likes the platform: there it is well placed, on the concourse it is not
+			G.BuildMode(22);
+			MapChip pl = Aim(1, 5, 4);
+			Press();
+			G.BuildMode(22);
+			MapChip fl = Aim(1, 4, 1);
+			Press();
+			G.ChangeState(GameForm.STATE_MAIN);
+			Harness.Frame();
+			Assert.False(pl.building_.Check(Building.FLAG_BAD_LOCATION));
+			Assert.True(fl.building_.Check(Building.FLAG_BAD_LOCATION));
+			Assert.True(fl.building_.GetQuality() < pl.building_.GetQuality());
+		}
+
+		[Fact]
+		public void AddAFloorFinishTheWorkWithCoinsAndShowOrHideFloors() {
+			Harness.NewGame(0);
+			int coins = A.sysSave_.ints[16];
+			try {
+				int cost = M.GetAddAreaCost() + M.GetAddFloorCost();
+				Harness.Forms.Push(SubForm.CreateAddFloor(0));	// as the mail "可以增加楼层" opens it
+				Harness.Frames(2);
+				OkUntil(15);
+				TapRegion(11, 0x20000 | 0);		// the top row: 2F
+				Press();						// 決定
+				OkUntil(14);
+				Press(18);						// 拡張工事 (a floor area)
+				Press();
+				Press();						// 決定
+				Harness.RunUntil(() => M.GetFloorState(2) == Floor.STATE_OPEN, 60);
+				Harness.CloseOverlays();
+				Assert.Equal(1000 - cost, A.GetMoney());
+				Assert.Equal(1, A.save_.ints[24]);
+				ConstructArea work = M.constructAreas_.FirstElement();
+				Assert.Equal(2, work.floor_);
+				Assert.Null(M.SearchFloorArea(0, 2));
+
+				A.sysSave_.ints[16] = 10;
+				TapRegion(5, 65565);			// the work's gauge button
+				Press();						// [c10]结束
+				Harness.Frames(2);
+				Harness.CloseOverlays();
+				Assert.True(M.constructAreas_.IsEmpty());
+				Assert.Equal(0, A.sysSave_.ints[16]);
+				Assert.NotNull(M.SearchFloorArea(0, 2));
+				Assert.Equal(A.floorChip_, M.GetMapChipAt(2, 4, 1).groundModel_);
+				Assert.Equal(1, M.GetAddableAreaNum(2));	// the next slot of 2F may be opened now
+
+				// floor buttons: 1F and 2F shown; hide 2F, show it again; the last one stays
+				Assert.True(G.IsVisible(1) && G.IsVisible(2));
+				TapRegion(3, 0x170002);
+				Harness.CloseOverlays();
+				Assert.False(G.IsVisible(2));
+				TapRegion(3, 0x170001);
+				Harness.CloseOverlays();
+				Assert.True(G.IsVisible(1));
+				TapRegion(3, 0x170002);
+				Harness.CloseOverlays();
+				TapRegion(3, 0x170001);
+				Harness.CloseOverlays();
+				Assert.False(G.IsVisible(1));
+				Assert.True(G.IsVisible(2));
+			} finally {
+				A.sysSave_.ints[16] = coins;
+			}
+		}
+
+		/// <summary>Opens 2F on map 0 with its first floor area (what AddAFloor... does through the forms).</summary>
+		private static void Open2F() {
+			A.OpenFloor(2);
+			M.AddFloorArea(0, 2);
+			M.CompleteExpandConstruct(Map.AREA_FLOOR, 2, 0, -1);
+			G.visibleFloor_[2] = true;
+		}
+
+		[Fact]
+		public void StairsAndElevatorsJoinFloors() {
+			Harness.NewGame(0);
+			Open2F();
+			ChipModel stair = A.chipModels_[11], elevator = A.chipModels_[15];
+			int stairStock = stair.GetBuildStock(), elevatorStock = elevator.GetBuildStock();
+			G.BuildMode(11);
+			Press(30);							// turned to face 1: the upper part stands two cells back (-x), on 2F
+			MapChip low = Aim(1, 9, 2);
+			Press();
+			MapChip up = M.GetMapChipAt(2, 7, 2);
+			Assert.Same(stair, low.building_.model_);
+			Assert.Equal(12, up.building_.model_.id_);
+			Assert.Same(up.building_, M.GetMapChipAt(2, 6, 2).building_);
+			Assert.Contains(up, M.GetFloorLinks(low).List);
+			Assert.Contains(low, M.GetFloorLinks(up).List);
+			Assert.Equal(stairStock - 1, stair.GetBuildStock());
+
+			G.BuildMode(15);
+			MapChip e1 = Aim(1, 4, 1);
+			Press();
+			MapChip e2 = M.GetMapChipAt(2, 4, 1);
+			Assert.Same(elevator, e1.building_.model_);
+			Assert.Same(elevator, e2.building_.model_);
+			Assert.Contains(e2, M.GetFloorLinks(e1).List);
+			Elevator car = M.elevators_.FirstElement();
+			int h = car.GetHeight();
+			G.ChangeState(GameForm.STATE_MAIN);
+			Harness.RunUntil(() => car.GetHeight() != h, 200);		// the car runs between 1F and 2F
+
+			G.DestructMode();
+			Aim(1, 9, 2);
+			Press();
+			Assert.Null(low.building_);
+			Assert.Null(up.building_);
+			Assert.True(M.stairs_.List.All(s => s.GetModel() != stair));
+			Assert.Equal(stairStock, stair.GetBuildStock());
+			Aim(2, 4, 1);
+			Press();
+			Assert.Null(e1.building_);
+			Assert.Null(e2.building_);
+			Assert.True(M.elevators_.IsEmpty());
+			Assert.Equal(elevatorStock, elevator.GetBuildStock());
+		}
+
+		/// <summary>Lets the one work in progress run out its last frames on the play screen.</summary>
+		private static void EndWorkByTime() {
+			M.constructAreas_.FirstElement().frame_ = ConstructArea.FRAME_MAX - 10;
+			for (int i = 0; i < 30 && !M.constructAreas_.IsEmpty(); i++) {
+				Harness.CloseOverlays();
+				Harness.Frame();
+			}
+			Assert.True(M.constructAreas_.IsEmpty());
+		}
+
+		[Fact]
+		public void ExpandAPlatformAndAFloorArea() {
+			Harness.NewGame(0);
+			int coins = A.sysSave_.ints[16];
+			try {
+				Platform p = M.GetPlatform(0);
+				int length = p.GetLength(), cost = M.GetExpandCost();
+				Assert.Equal(3, M.GetExpandableAreaNum());	// the platform both ways, the concourse to the left
+				G.ExpandMode(0);							// as the menu 站点延长 does
+				Aim(1, 12, 3);								// reserved ground right of the platform
+				Press();
+				Assert.Equal(95, ((SubForm)Harness.Top).dialogId_);
+				Press();
+				Harness.RunUntil(() => !M.constructAreas_.IsEmpty(), 30);
+				Harness.CloseOverlays();
+				Assert.Equal(1000 - cost, A.GetMoney());
+				Assert.True(M.GetExpandCost() > cost);
+				Assert.Equal(2, M.GetExpandableAreaNum());
+				A.sysSave_.ints[16] = 10;
+				TapRegion(5, 65565);
+				Press();
+				Harness.Frames(2);
+				Harness.CloseOverlays();
+				Assert.Equal(length + 2, p.GetLength());
+				Assert.Equal(13, p.GetXi());
+				Assert.Equal(18, M.GetMapChipAt(1, 13, 4).groundModel_);
+				Assert.True(M.GetMapChipAt(1, 13, 4).IsPassable());
+
+				G.ExpandMode(0);
+				MapChip hidden = Aim(1, 1, 1);
+				Press();
+				Assert.Equal(94, ((SubForm)Harness.Top).dialogId_);
+				Press();
+				Harness.RunUntil(() => !M.constructAreas_.IsEmpty(), 30);
+				Harness.CloseOverlays();
+				Assert.False(hidden.IsPassable());
+				EndWorkByTime();
+				Assert.Equal(A.floorChip_, hidden.groundModel_);
+				Assert.Equal(14, M.SearchFloorArea(0, 1).rect_.width);
+				Assert.Equal(2, A.save_.ints[23]);
+			} finally {
+				A.sysSave_.ints[16] = coins;
+			}
+		}
+
+		[Fact]
+		public void AddAPlatformInAnAreaSlot() {
+			Harness.NewGame(0);
+			A.routeData_[1].ChangeState(RouteData.STATE_FINDED);	// a second route: a second platform may be added
+			int cost = M.GetAddAreaCost();
+			G.ExpandMode(1);						// as the menu 站点增设 does
+			Aim(1, 4, 7);
+			Press();
+			OkUntil(14);
+			Press();								// 新規設置
+			Harness.CloseOverlays();
+			Press(16);								// the rail on the band's top row instead
+			Press();
+			Assert.Equal(96, ((SubForm)Harness.Top).dialogId_);
+			Press();
+			Harness.RunUntil(() => !M.constructAreas_.IsEmpty(), 30);
+			Harness.CloseOverlays();
+			Assert.Equal(1000 - cost, A.GetMoney());
+			Assert.Equal(1, A.save_.ints[24]);
+			EndWorkByTime();
+			Platform p = M.GetPlatform(1);
+			Assert.Equal(Map.DIR_DOWN, p.dir_);
+			Assert.Equal(6, p.GetRailYi());
+			Assert.Equal(ChipModel.TYPE_RAIL, M.GetMapChipAt(1, 4, 6).GetModelType());
+			Assert.Equal(ChipModel.TYPE_PLATFORM, M.GetMapChipAt(1, 4, 8).GetModelType());
+			Assert.Equal(13, M.SearchTrainAppearChip(p).xi_);
+			Assert.Equal(0, M.GetAddablePlatformNum());
+			Assert.Equal(1, M.GetAddableAreaNum(1));	// the last slot may be opened now
+		}
+
+		[Fact]
+		public void ApplyAnItemToAFacility() {
+			Harness.NewGame(0);
+			ItemData ticket = A.itemData_[4];			// 补货券: stock comes back while it is attached
+			ticket.AddStock(2);
+			G.ChipSelectMode(ticket);					// as the item list does
+			MapChip c = Aim(1, 13, 2);					// the shop
+			Press();
+			Harness.CloseOverlays();
+			Building b = c.building_;
+			Assert.Same(ticket, b.GetAttachedItem());
+			Assert.Equal(1, ticket.GetStock());
+			G.ChipSelectMode(ticket);					// one at a time: the second is not spent
+			Aim(1, 13, 2);
+			Press();
+			Harness.CloseOverlays();
+			Assert.Equal(1, ticket.GetStock());
+
+			b.AddStock(-b.GetStockMax());
+			M.SubBuildingsItemTime(3600);				// an hour attached
+			Assert.True(b.GetStock() > 0);
+			M.SubBuildingsItemTime(23 * 3600);			// 24 hours: it is used up
+			Assert.Null(b.GetAttachedItem());
+		}
+
+		/// <summary>What a save must keep of a map (not stock or clocks, which run on).</summary>
+		private static string Layout(Map m) {
+			var t = new System.Text.StringBuilder();
+			foreach (Floor f in m.floor_) {
+				t.Append(f.state_).Append(f.openedAreasNum_).Append(':');
+				foreach (MapChip[] row in f.mapchips_) {
+					foreach (MapChip c in row) {
+						t.Append(c.groundModel_).Append('.').Append(c.groundFrame_).Append('.').Append(c.underStack_.Size()).Append(',');
+					}
+				}
+			}
+			foreach (Building b in m.buildings_) {
+				t.Append($"|b{b.model_.id_} {b.mapchip_.floor_},{b.mapchip_.xi_},{b.mapchip_.yi_} {b.frame_} {b.buildNo_}");
+			}
+			foreach (Map.Stair s in m.stairs_) {
+				t.Append($"|s{s.floor_},{s.xi_},{s.yi_} {s.upper_?.mapchip_.xi_}");
+			}
+			foreach (Elevator e in m.elevators_) {
+				t.Append($"|e{e.bottom_}-{e.top_} {e.GetXi()},{e.GetYi()}");
+			}
+			foreach (Platform p in m.platforms_) {
+				t.Append($"|p{p.id_} {p.floor_} {p.platformNo_} {p.xi_},{p.yi_} {p.width_}x{p.height_} {p.dir_} {p.Route}");
+			}
+			foreach (Area a in m.floorAreas_.List.Cast<Area>().Concat(m.expandableAreas_.List)) {
+				t.Append($"|a{a.id_} {a.floor_} {a.rect_.x},{a.rect_.y} {a.rect_.width}x{a.rect_.height}");
+			}
+			foreach (ConstructArea w in m.constructAreas_) {
+				t.Append($"|w{w.areaType_} {w.floor_} {w.areaId_} {w.dir_} {w.rect_.x},{w.rect_.y} {w.rect_.width}x{w.rect_.height}");
+			}
+			return t.ToString();
+		}
+
+		[Fact]
+		public void SaveAndLoadKeepTheMap() {
+			Harness.NewGame(0);
+			Open2F();
+			M.ExpandArea(M.GetPlatform(0), 1);		// a work left running
+			G.BuildMode(15);
+			Aim(1, 4, 1);
+			Press();
+			G.BuildMode(22);
+			Aim(1, 6, 1);
+			Press();
+			Harness.Frame();
+			Harness.Soft(1);						// 完成: the build ends and the game is saved
+			Harness.CloseOverlays();
+			Map before = M;
+			string layout = Layout(before);
+			Assert.Contains("|b15 2,4,1", layout);
+
+			Harness.Forms.RemoveAllForms();			// back to the title, and continue there
+			Harness.Forms.ChangeCurrentForm(A.frmTitle_);
+			Harness.RunUntil(() => { Harness.Frame(); Harness.Key(20); return Harness.Forms.GetFormIndex(A.frmGame_) >= 0; }, 100);
+			Harness.CloseOverlays();
+			Assert.NotSame(before, M);
+			Assert.Equal(layout, Layout(M));
+			Assert.NotNull(M.GetMapChipAt(1, 4, 1).building_.elevator_);
+		}
+
+		[Fact]
+		public void AreaRules() {
+			Harness.NewGame(0);
+			// area slots open in order: on 1F only the next one; closed floors have none
+			Assert.Equal(1, M.GetAddableAreaNum(1));
+			Assert.Equal(0, M.GetAddableAreaNum(0) + M.GetAddableAreaNum(2));
+			Area next = M.GetYoungestAddableArea();
+			Assert.Equal(2, next.id_);
+			Assert.False(M.IsLastPlatformArea(next));
+			M.AddFloorArea(2, 1);
+			Assert.Equal(3, M.GetYoungestAddableArea().id_);
+			Assert.True(M.IsLastPlatformArea(M.GetYoungestAddableArea()));	// nothing behind it: one way only
+			A.OpenFloor(2);
+			Assert.Equal(Floor.STATE_OPEN, M.GetFloorState(2));
+			Assert.Equal(2, M.GetYoungestAddableArea().floor_);				// the smallest id first: 2F's first slot
+			// a platform a found route: one route, one platform, none to add until a route is found
+			Assert.Equal(0, M.GetAddablePlatformNum());
+			A.routeData_[1].ChangeState(RouteData.STATE_FINDED);
+			Assert.Equal(1, M.GetAddablePlatformNum());
+			M.AddPlatform(3, 1, 13, 10, 14, 2, 2);
+			Assert.Equal(0, M.GetAddablePlatformNum());
+			// a strip being worked on is no longer offered
+			Platform p = M.GetPlatform(0);
+			Assert.Equal(3, M.GetExpandableAreaNum(1));
+			M.ExpandArea(p, 1);
+			Assert.Equal(2, M.GetExpandableAreaNum(1));
+			Assert.Null(M.LookUpPlatformInExpandableRect(M.GetMapChipAt(1, 12, 3)));
+			Assert.Same(p, M.LookUpPlatformInExpandableRect(M.GetMapChipAt(1, 0, 3)));
+		}
+
+		[Fact]
+		public void CostRules() {
+			Harness.NewGame(0);
+			MapData md = A.mapList_[0];
+			Assert.Equal(md.expandCost_[0], M.GetExpandCost());
+			Assert.Equal(md.addAreaCost_[0], M.GetAddAreaCost());
+			Assert.Equal(md.addFloorCost_[0], M.GetAddFloorCost());
+			A.save_.ints[23] = 2;					// expansions done
+			A.save_.ints[24] = 1;					// areas added
+			A.OpenFloor(2);							// a floor opened since the start
+			Assert.Equal(md.expandCost_[0] + 2 * md.expandCost_[1], M.GetExpandCost());
+			Assert.Equal(md.addAreaCost_[0] + md.addAreaCost_[1], M.GetAddAreaCost());
+			Assert.Equal(md.addFloorCost_[0] + md.addFloorCost_[1], M.GetAddFloorCost());
+			A.game_.costRates_[main.Game.COST_EXPAND] = 50;		// research or a season lowers a cost
+			Assert.Equal((md.expandCost_[0] + 2 * md.expandCost_[1]) / 2, M.GetExpandCost());
+		}
+	}
+}
