@@ -10,6 +10,7 @@ using kairo.unity.ui;
 using form;
 using game;
 using main;
+using System.Collections.Generic;
 
 namespace tests {
 	public class FormTests {
@@ -39,6 +40,18 @@ namespace tests {
 		private static void Soft(int n) {
 			Harness.Soft(n);
 			Harness.Frames(2);
+		}
+
+		/// <summary>Closes talks with OK and screens with their 返回 key until the play screen is on top.</summary>
+		private static void ToGame() {
+			for (int i = 0; i < 60 && Harness.Top != A.frmGame_; i++) {
+				if (Canvas.GetInstance().GetSoftLabel(1) == "返回") {
+					Harness.Soft(2);
+				} else {
+					Harness.Ok();
+				}
+				Harness.Frame();
+			}
 		}
 
 		/// <summary>The 返回 soft key.</summary>
@@ -308,33 +321,263 @@ namespace tests {
 		}
 
 		[Fact]
-		public void MailBoxOpensFromTheIconAndItsMailsDoWhatTheySay() {
+		public void MailIconOpensTheMailBoxWhereNewsIsDeleted() {
 			Harness.NewGame(0);
-			MailManager.AddMail(8, 0);	// a guest's present: 100万
 			int mails = MailManager.GetAllMailsNum();
-			Press(0x190004);
+			Press(0x190004);	// the mail icon
 			Talks();
 			Assert.Equal(SubForm.TYPE_MAIL_BOX, Kind);
 			Assert.True(Harness.Shows("邮件 " + mails + "通"));
-			Press(TouchOption.TYPE_MENU | MailRow(8));
-			Assert.Equal(SubForm.TYPE_MAIL, Kind);
-			Harness.RunUntil(() => Harness.Shows("这是一点心意"), 40);
-			long money = A.GetMoney();
-			Press(TouchOption.TYPE_MENU | 0);	// 确定
-			Harness.RunUntil(() => Harness.Shows("获得了100万元"), 40);
-			Talks(SubForm.TYPE_EVENT);
-			Assert.Equal(money + 100, A.GetMoney());
-			Assert.Equal(SubForm.TYPE_MAIL_BOX, Kind);
-			Assert.Equal(mails - 1, MailManager.GetAllMailsNum());
-			// the opening news: a mail read at once, deleted from its page
-			Press(TouchOption.TYPE_MENU | MailRow(5));
+			Press(TouchOption.TYPE_MENU | MailRow(5));	// the opening news: read at once
 			Assert.Equal(SubForm.TYPE_NEWS, Kind);
 			Assert.True(Harness.Shows(A.news_[0].title_));
 			Press(0x10019);	// 删除
+			Ok();	// 否
+			Assert.Equal(mails, MailManager.GetAllMailsNum());
+			Press(0x10019);
 			Key(18);
 			Ok();	// 是
-			Assert.Equal(mails - 2, MailManager.GetAllMailsNum());
+			Assert.Equal(mails - 1, MailManager.GetAllMailsNum());
+			Assert.Equal(SubForm.TYPE_MAIL_BOX, Kind);
 		}
 
+
+
+		/// <summary>Taps the region of this value, then closes the talks it brings.</summary>
+		private static void Step(int value) {
+			Press(value);
+			Talks();
+		}
+
+		[Fact]
+		public void BuildPaletteTabsAndChipsStartTheBuildModes() {
+			Harness.NewGame(0);
+			Menu(0, 0);
+			Assert.Equal(SubForm.TYPE_BUILD, Kind);
+			Assert.True(Harness.Shows("设施"));
+			Step(0xC0000);	// the first of the first tab: destroy
+			Assert.Equal(GameForm.STATE_DESTRUCT, A.frmGame_.state_);
+			Back();
+			Assert.Equal(GameForm.STATE_MAIN, A.frmGame_.state_);
+			Menu(0, 0);
+			Press(TouchOption.TYPE_MENU | 1);	// 设施
+			Assert.Equal(SubForm.TYPE_BUILD, Kind);
+			Step(0xC0000);
+			Assert.Equal(GameForm.STATE_BUILD, A.frmGame_.state_);
+			Back();	// back to the palette it came from
+			Assert.Equal(SubForm.TYPE_BUILD, Kind);
+			Back();
+			Assert.Same(A.frmGame_, Harness.Top);
+		}
+
+		/// <summary>The shop select of the main menu, then one of its two shops.</summary>
+		private static void Shop(int which) {
+			Menu(2, 1);
+			Step(TouchOption.TYPE_MENU | which);
+		}
+
+		[Fact]
+		public void ItemShopSellsForPointsAndRefusesWithoutThem() {
+			Harness.NewGame(0);
+			data.ItemData poster = A.itemData_[3];
+			A.AddPoint(poster.GetPrice(), false);
+			Shop(0);
+			Assert.Equal(SubForm.TYPE_ITEM_SHOP, Kind);
+			Assert.True(Harness.Shows("道具菜单"));
+			int stock = poster.GetStock();
+			Press(TouchOption.TYPE_MENU | 3);
+			Harness.RunUntil(() => Kind == SubForm.TYPE_ITEM_BUY, 40);
+			Harness.Frames(4);
+			Assert.True(Harness.Shows("促销海报 购入"));
+			Assert.Equal(stock + 1, poster.GetStock());
+			Assert.Equal(0, A.GetPoint());
+			Talks(SubForm.TYPE_ITEM_BUY);
+			Talks();
+			Press(TouchOption.TYPE_MENU | 3);	// no points left
+			Assert.Equal(SubForm.TYPE_TALK, Kind);
+			Talks();
+			Assert.Equal(stock + 1, poster.GetStock());
+			Assert.Equal(SubForm.TYPE_ITEM_SHOP, Kind);
+		}
+
+		[Fact]
+		public void CoinShopSellsCoinsForMoney() {
+			Harness.NewGame(0);
+			int coins = A.sysSave_.ints[16];
+			try {
+				A.AddMoney(1000, false);
+				Shop(1);
+				Assert.Equal(SubForm.TYPE_COIN_SHOP, Kind);
+				Harness.RunUntil(() => Harness.Shows("硬币商店"), 10);
+				long money = A.GetMoney();
+				Press(TouchOption.TYPE_MENU | 2);	// 硬币10枚
+				Assert.Equal(coins + 10, A.sysSave_.ints[16]);
+				Assert.Equal(money - A.GetCoinPrice(10), A.GetMoney());
+				Harness.RunUntil(() => Harness.Shows("硬币10枚 购入"), 40);
+			} finally {
+				A.sysSave_.ints[16] = coins;
+			}
+		}
+
+		[Fact]
+		public void PhotoModeTakesAndSharesAPictureThenSaves() {
+			Harness.NewGame(0);
+			Shop(1);
+			int shares = SocialConnector.Calls.Count;
+			Press(TouchOption.TYPE_MENU | 5);	// 纪念照片
+			Assert.Same(A.frmGame_, Harness.Top);
+			Assert.Equal(GameForm.STATE_CAPTURE, A.frmGame_.state_);
+			Assert.True(Harness.Shows("撮影"));
+			Ok();
+			Harness.RunUntil(() => SocialConnector.Calls.Count > shares, 20);
+			Assert.StartsWith("Share 我的车站 " + kairo.common.cfg.Config.URL_SITE, SocialConnector.Calls.Last());
+			Assert.True(File.Exists(SocialConnector.Calls.Last().Split(' ').Last()));
+			Harness.RunUntil(() => Harness.Shows("游戏保存完成"), 40);
+			Assert.Equal(GameForm.STATE_MAIN, A.frmGame_.state_);
+		}
+
+		[Fact]
+		public void FacilityInfoEquipsAnItemFromTheBoxAndTakesItOff() {
+			Harness.NewGame(0);
+			data.ItemData badge = A.itemData_[0];
+			int stock = badge.GetStock();
+			Building shop = A.map_.GetMapChipAt(1, 13, 2).building_;	// the station's shop
+			A.frmGame_.SetCursor(shop.mapchip_.drawX_ + 30, shop.mapchip_.drawY_ + 15);
+			Ok();	// the facility's balloon with its buttons
+			Key(26);	// its info
+			Talks();
+			Assert.Equal(SubForm.TYPE_BUILD_INFO, Kind);
+			Assert.True(Harness.Shows(shop.model_.name_));
+			int quality = shop.GetQuality();
+			Ok();	// an empty slot: the item box
+			Talks();
+			Assert.Equal(SubForm.TYPE_ITEM_BOX, Kind);
+			Press(TouchOption.TYPE_MENU | 0);
+			Key(25);	// 装备
+			Harness.RunUntil(() => Harness.Forms.GetTopForm().ToString() == "SubForm:48", 20);
+			Assert.Equal(stock - 1, badge.GetStock());
+			Assert.True(shop.GetQuality() > quality);
+			Talks(SubForm.TYPE_ITEM_EQUIP);
+			Talks();
+			Assert.Equal(SubForm.TYPE_BUILD_INFO, Kind);
+			Ok();	// the slot now shows the badge; 18 takes it off
+			Soft(1);
+			Assert.Equal(stock, badge.GetStock());
+			Assert.Equal(quality, shop.GetQuality());
+		}
+
+		[Fact]
+		public void CarBookPagesThroughTheFoundCars() {
+			Harness.NewGame(0);
+			Menu(3, 1);
+			Assert.Equal(SubForm.TYPE_CAR_PICTURE_BOOK, Kind);
+			Assert.True(Harness.Shows(A.carModels_[0].name_));
+			string page = Harness.Texts().First(t => t.StartsWith("车辆一览"));
+			Key(18);
+			Assert.NotEqual(page, Harness.Texts().First(t => t.StartsWith("车辆一览")));
+		}
+
+		[Fact]
+		public void ItemBoxUsesAGuestTicketOnACustomer() {
+			Harness.NewGame(0);
+			data.ItemData ticket = A.itemData_[7];	// 贵宾招待券: a customer's level up
+			ticket.AddStock(1);
+			Menu(2, 0);
+			Assert.Equal(SubForm.TYPE_ITEM_BOX, Kind);
+			Press(TouchOption.TYPE_MENU | A.MakeItemList(false).IndexOf(ticket));
+			Assert.True(Harness.Shows(ticket.name_));
+			Key(25);	// 使用
+			Talks();
+			Assert.Equal(SubForm.TYPE_CUSTOMER_LIST, Kind);
+			data.Character guest = A.characters_.First(c => c.type_ == data.Character.TYPE_CUSTOMER && c.state_ == data.Character.STATE_FINDED);
+			int level = guest.level_;
+			Press(TouchOption.TYPE_MENU | 0);
+			Assert.Equal(level + 1, guest.level_);
+			Assert.True(Harness.Shows(guest.name_ + "升级为Lv" + (level + 1)));
+			Talks(SubForm.TYPE_MESSAGE_BOX);
+			Assert.Equal(SubForm.TYPE_ITEM_BOX, Kind);
+			Assert.Equal(0, ticket.GetStock());
+		}
+
+		[Fact]
+		public void AWantedShopChoosesItsTraderFromTheApplicants() {
+			Harness.NewGame(0);
+			Building shop = A.map_.Build(30, 1, 9, 1, true, 0, false, true);
+			data.TraderData trader = A.traders_.First(t => t.type_ == shop.model_.traderType_);
+			shop.appliedTraders_.Add(trader.id_);
+			A.frmGame_.SetCursor(shop.mapchip_.drawX_ + 30, shop.mapchip_.drawY_ + 15);
+			Ok();
+			Talks();
+			Assert.Equal(SubForm.TYPE_TRADER_SELECT, Kind);
+			Assert.True(Harness.Shows(trader.name_));
+			Ok();
+			Assert.Same(trader, shop.trader_);
+			Assert.True(shop.appliedTraders_.IsEmpty());
+		}
+
+		/// <summary>A researcher in slot 0 and the research menu of that slot open.</summary>
+		private static ResearchManager ResearchMenu() {
+			Harness.NewGame(0);
+			A.OpenMenu(7, false);
+			ResearchManager rm = ResearchManager.GetInstance();
+			rm.AddResearcher(0, 9);
+			A.AddMoney(10000, false);
+			A.AddPoint(10000, false);
+			Menu(1, 0);
+			Assert.Equal(SubForm.TYPE_RESEARCH, Kind);
+			Step(TouchOption.TYPE_MENU | 0);	// the new researcher's mark goes first
+			Step(TouchOption.TYPE_MENU | 0);
+			Assert.Equal(SubForm.TYPE_RESEARCH_MENU, Kind);
+			return rm;
+		}
+
+		[Fact]
+		public void BuildInvestStartsTheResearchItPaysFor() {
+			ResearchManager rm = ResearchMenu();
+			data.ResearchData bakery = A.researchData_[5];
+			bakery.ChangeState(data.ResearchData.STATE_FINDED);
+			Step(TouchOption.TYPE_MENU | 1);
+			Assert.Equal(SubForm.TYPE_BUILD_INVEST, Kind);
+			Press(TouchOption.TYPE_MENU | rm.GetUnlockedResearchList(1).IndexOf(bakery));
+			Assert.True(Harness.Shows(bakery.name_));
+			Ok();	// 決定
+			Harness.RunUntil(() => rm.GetResearcher(0).IsRunning(), 40);
+			Assert.Same(bakery, rm.GetResearcher(0).GetResearch());
+			Harness.RunUntil(() => Harness.Shows("新的设施开发"), 40);
+			Talks(SubForm.TYPE_MESSAGE_BOX);
+			Talks();
+			Assert.Equal(SubForm.TYPE_RESEARCH, Kind);
+		}
+
+		[Fact]
+		public void TownDevelopmentFinishedWithCoinsCompletesFromItsMail() {
+			ResearchManager rm = ResearchMenu();
+			int coins = A.sysSave_.ints[16];
+			try {
+				A.sysSave_.ints[16] = 5;
+				data.ResearchData plaza = A.researchData_[10];
+				plaza.ChangeState(data.ResearchData.STATE_FINDED);
+				Step(TouchOption.TYPE_MENU | 2);
+				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, Kind);
+				Step(TouchOption.TYPE_MENU | rm.GetUnlockedResearchList(2).IndexOf(plaza));
+				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP_CONFIRM, Kind);
+				Ok();
+				Key(18);
+				Ok();	// [c5]完成
+				Harness.RunUntil(() => Harness.Shows("可以开始了"), 60);
+				Assert.Equal(0, A.sysSave_.ints[16]);
+				Assert.False(rm.GetResearcher(0).IsRunning());
+				ToGame();
+				int population = A.save_.ints[18];
+				Press(0x190004);
+				Talks();
+				Step(TouchOption.TYPE_MENU | Enumerable.Range(0, MailManager.GetAllMailsNum()).First(i => MailManager.GetMail(i).mailData_.category_ == 2));
+				Press(TouchOption.TYPE_MENU | 0);	// 确定
+				Harness.RunUntil(() => Harness.Shows("周边的开发完成!"), 40);
+				Assert.Equal(population + plaza.bonusValues_[6], A.save_.ints[18]);
+			} finally {
+				A.sysSave_.ints[16] = coins;
+			}
+		}
 	}
 }
