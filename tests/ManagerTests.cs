@@ -489,6 +489,9 @@ namespace tests {
 			int remaining = rm.GetResearcher(1).GetRemainingTime();
 			int gauge = Apdat.game_.GetFeverGaugeRate();
 			int slot = AppData.currentSaveSlot_;
+			// Mails of one month come back newest first by MailManager's own rule, so a research delay mail
+			// (one start in ten) would change their order; the mails' round trip is PeopleTests'.
+			MailManager.RemoveAllMails();
 			Apdat.SaveGame();
 			byte[] record = RecordStore.ReadRecord(0, 1 + slot);
 			byte[] share = Apdat.sysSave_.bins[1];

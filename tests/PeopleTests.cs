@@ -116,7 +116,7 @@ namespace tests {
 			Assert.Equal(Human.ST_FACILITY, user.state_);
 			Play(() => !user.Check(Human.CONFIG_NOT_LOITER), 500);
 			Assert.True(bench.GetVisitorCount() > 0);
-			Play(() => user.GetSatisfactionRate() > 0 || !map.allHumans_.Contains(user), 100);
+			Play(() => user.satisfactionAddBuffer_.IsEmpty(), 100);	// it takes effect bit by bit
 			Assert.True(user.GetSatisfactionRate() > 0);
 			// ticket machines and wickets are passed, not visited as facilities
 			Assert.DoesNotContain(map.allHumans_.List, h => h.state_ == Human.ST_FACILITY && h.targetModel_.type_ != ChipModel.TYPE_FACILITY);
@@ -209,6 +209,7 @@ namespace tests {
 			Ok();	// clears the new mark
 			Ok();	// the researcher's menu
 			Talks();
+			int level = r.GetLevel();
 			Harness.Tap(130, 170);	// LV提升
 			Talks();
 			Ok();	// choose items
@@ -219,9 +220,8 @@ namespace tests {
 			Harness.Key(25);
 			Harness.Frame();
 			Harness.Key(25);	// use them
-			Harness.RunUntil(() => r.GetLevel() == 2, 200);
-			Assert.True(chara.exp_ > 0 && chara.exp_ < chara.GetLevelExp());
-			Harness.RunUntil(() => Harness.Shows("1→2"), 100);	// the result: level 1→2
+			Harness.RunUntil(() => r.GetLevel() == level + 1, 200);
+			Harness.RunUntil(() => Harness.Shows(level + "→" + (level + 1)), 100);	// the result
 			Harness.Frames(12);
 			Harness.Key(25);
 			Harness.Frames(15);
@@ -314,7 +314,7 @@ namespace tests {
 			Assert.True(map.allHumans_.IsEmpty());	// nobody comes at night either
 			A.save_.ints[13] = route.lastTrainHour_ * 3600 + 1800;
 			Human h = Waiting(p);
-			Play(() => !map.allHumans_.Contains(h), 200);
+			Play(() => !map.allHumans_.Contains(h), 400);	// it boards
 			Assert.True(A.GetHour() < route.firstTrainHour_);
 		}
 

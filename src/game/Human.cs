@@ -388,7 +388,12 @@ public class Human {
 			if (!building.model_.Check(ChipModel.FLAG_VISIT) || building.GetCharge() > money_) {
 				continue;
 			}
-			candidates.Add(building);
+			// 促銷海報（種類 3 のアイテム）を貼った施設は (1 + value_) 倍寄られやすい
+			ItemData item = building.GetAttachedItem();
+			int weight = (item != null && item.type_ == 3) ? 1 + item.value_ : 1;
+			for (int i = 0; i < weight; ++i) {
+				candidates.Add(building);
+			}
 		}
 		if (candidates.IsEmpty()) {
 			return false;
