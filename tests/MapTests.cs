@@ -16,15 +16,32 @@ namespace tests {
 
 		/// <summary>Puts the cursor on a cell (as GameForm.ReplaceMode places it on a facility).</summary>
 		private static MapChip Aim(int floor, int xi, int yi) {
+			Harness.CloseOverlays();
 			MapChip c = M.GetMapChipAt(floor, xi, yi);
 			G.SetCursor(c.drawX_ + 30, c.drawY_ + 15);
 			return c;
 		}
 
-		/// <summary>A key press of its own (a key held on two frames in a row is no new press).</summary>
+		/// <summary>A key press of its own on the top form (a key held on two frames in a row is no new press).</summary>
 		private static void Press(int bit = 20) {
 			Harness.Frame();
 			Harness.Key(bit);
+		}
+
+		/// <summary>A key press on the play screen, after any talk that came up meanwhile.</summary>
+		private static void Play(int bit = 20) {
+			Harness.Frame();
+			Harness.CloseOverlays();
+			Harness.Key(bit);
+		}
+
+		/// <summary>Runs the play screen (closing talks that come up) until done.</summary>
+		private static void RunPlay(System.Func<bool> done, int max) {
+			for (int i = 0; i < max && !done(); i++) {
+				Harness.CloseOverlays();
+				Harness.Frame();
+			}
+			Assert.True(done());
 		}
 
 		private static int TopType => Harness.Top is SubForm s ? s.type_ : -1;
@@ -38,8 +55,11 @@ namespace tests {
 		}
 
 		/// <summary>Taps the middle of the top form's touch region with that id and value.</summary>
-		private static void TapRegion(int id, int value) {
+		private static void TapRegion(int id, int value, bool play = false) {
 			Harness.Frame();
+			if (play) {
+				Harness.CloseOverlays();
+			}
 			TouchComponent c = GameView.GetInstance().GetTouchComponents(Harness.Forms).Last(t => t.id == id && t.value == value);
 			Harness.Tap(c.x + c.w / 2, c.y + c.h / 2);
 		}
@@ -63,6 +83,7 @@ namespace tests {
 			float x0 = WorldTextX("路线选择");
 			int cx = A.save_.ints[1];
 			for (int i = 0; i < 30; i++) {
+				Harness.CloseOverlays();
 				Harness.Key(18);
 			}
 			Assert.True(A.save_.ints[1] > cx);
@@ -76,33 +97,34 @@ namespace tests {
 			int stock = bench.GetBuildStock();
 			int price = bench.GetPrice();
 			G.BuildMode(22);
+			long money = A.GetMoney();
 			MapChip a = Aim(1, 4, 1);
-			Press();
+			Play();
 			Assert.Same(bench, a.building_.model_);
 			Assert.Contains(a.building_, M.facilities_.List);
 			Assert.Equal(stock - 1, bench.GetBuildStock());
-			Assert.Equal(1000 - price, A.GetMoney());
+			Assert.Equal(money - price, A.GetMoney());
 			int no = a.building_.buildNo_;
 
-			// move: tap it in the main state, the move button, then OK on the new place (no charge)
+			// move: select it on the play screen, the move button, then OK on the new place (no charge)
 			G.ChangeState(GameForm.STATE_MAIN);
-			Harness.CloseOverlays();
 			Aim(1, 4, 1);
-			Press();
-			Harness.Key(25);
+			Play();
+			Play(25);
+			money = A.GetMoney();
 			MapChip b = Aim(1, 8, 1);
-			Press();
+			Play();
 			Assert.Null(a.building_);
 			Assert.Same(bench, b.building_.model_);
 			Assert.Equal(no, b.building_.buildNo_);
-			Assert.Equal(1000 - price, A.GetMoney());
+			Assert.Equal(money, A.GetMoney());
 			Assert.Equal(stock - 1, bench.GetBuildStock());
 
 			// remove: the stock comes back
 			Building moved = b.building_;
 			G.DestructMode();
 			Aim(1, 8, 1);
-			Press();
+			Play();
 			Assert.Null(b.building_);
 			Assert.DoesNotContain(moved, M.buildings_.List);
 			Assert.Equal(stock, bench.GetBuildStock());
@@ -116,11 +138,11 @@ namespace tests {
 				ChipModel bench = A.chipModels_[22];
 				int stock = bench.GetBuildStock();
 				int coinPrice = main.AppData.GetBuildCoinPrice(bench.GetPrice());
+				G.BuildMode(22);
 				A.save_.lngs[0] = 0;
 				A.sysSave_.ints[16] = 0;
-				G.BuildMode(22);
 				MapChip c = Aim(1, 4, 1);
-				Press();
+				Play();
 				Assert.Null(c.building_);
 				Assert.Equal(stock, bench.GetBuildStock());
 				Assert.Equal(93, ((SubForm)Harness.Top).dialogId_);	// "pay with coins?"
@@ -128,9 +150,8 @@ namespace tests {
 				Harness.CloseOverlays();
 				Assert.Null(c.building_);
 				A.sysSave_.ints[16] = coinPrice;
-				G.BuildMode(22);
 				Aim(1, 4, 1);
-				Press();
+				Play();
 				Press();
 				Harness.Frames(2);
 				Assert.Same(bench, c.building_.model_);
@@ -146,31 +167,31 @@ namespace tests {
 		public void FacilitiesGoOnlyOnOpenFreeGroundOfTheMap() {
 			Harness.NewGame(0);
 			G.BuildMode(22);
-			// rail, a ticket machine, an unopened area slot, the floor above (not opened)
-			foreach (int[] p in new[] { new[] { 1, 3, 5 }, new[] { 1, 2, 2 }, new[] { 1, 4, 7 }, new[] { 2, 4, 1 } }) {
+			long money = A.GetMoney();
+			// rail, a ticket machine, an unopened area slot, the floor above (not opened), unopened ground
+			foreach (int[] p in new[] { new[] { 1, 3, 5 }, new[] { 1, 2, 2 }, new[] { 1, 4, 7 }, new[] { 2, 4, 1 }, new[] { 1, 1, 1 } }) {
 				MapChip c = M.GetMapChipAt(p[0], p[1], p[2]);
 				Building before = c.building_;
 				Aim(p[0], p[1], p[2]);
-				Press();
+				Play();
 				Assert.Same(before, c.building_);
 			}
-			Assert.Equal(1000, A.GetMoney());
-			// a 2x2 shop reaching off the map's edge (anchored at its far corner)
+			// a 2x2 shop reaching over the map's edge (anchored at its far corner)
 			A.chipModels_[30].AddBuildStock(1);
 			G.BuildMode(30);
-			Aim(1, 0, 1);
-			Press();
-			Assert.Null(M.GetMapChipAt(1, 0, 1).building_);
-			Assert.Equal(1000, A.GetMoney());
+			Aim(1, 2, 0);
+			Play();
+			Assert.Null(M.GetMapChipAt(1, 2, 0).building_);
+			Assert.Equal(money, A.GetMoney());
 			// a bench likes the platform: there it is well placed, on the concourse it is not
 			G.BuildMode(22);
 			MapChip pl = Aim(1, 5, 4);
-			Press();
+			Play();
 			G.BuildMode(22);
 			MapChip fl = Aim(1, 4, 1);
-			Press();
+			Play();
 			G.ChangeState(GameForm.STATE_MAIN);
-			Harness.Frame();
+			RunPlay(() => M.invalidBuildings_.IsEmpty(), 10);
 			Assert.False(pl.building_.Check(Building.FLAG_BAD_LOCATION));
 			Assert.True(fl.building_.Check(Building.FLAG_BAD_LOCATION));
 			Assert.True(fl.building_.GetQuality() < pl.building_.GetQuality());
@@ -182,6 +203,7 @@ namespace tests {
 			int coins = A.sysSave_.ints[16];
 			try {
 				int cost = M.GetAddAreaCost() + M.GetAddFloorCost();
+				Harness.CloseOverlays();
 				Harness.Forms.Push(SubForm.CreateAddFloor(0));	// as the mail "可以增加楼层" opens it
 				Harness.Frames(2);
 				OkUntil(15);
@@ -190,17 +212,18 @@ namespace tests {
 				OkUntil(14);
 				Press(18);						// 拡張工事 (a floor area)
 				Press();
+				long money = A.GetMoney();
 				Press();						// 決定
 				Harness.RunUntil(() => M.GetFloorState(2) == Floor.STATE_OPEN, 60);
+				Assert.Equal(money - cost, A.GetMoney());
 				Harness.CloseOverlays();
-				Assert.Equal(1000 - cost, A.GetMoney());
 				Assert.Equal(1, A.save_.ints[24]);
 				ConstructArea work = M.constructAreas_.FirstElement();
 				Assert.Equal(2, work.floor_);
 				Assert.Null(M.SearchFloorArea(0, 2));
 
 				A.sysSave_.ints[16] = 10;
-				TapRegion(5, 65565);			// the work's gauge button
+				TapRegion(5, 65565, true);		// the work's gauge button
 				Press();						// [c10]结束
 				Harness.Frames(2);
 				Harness.CloseOverlays();
@@ -212,16 +235,12 @@ namespace tests {
 
 				// floor buttons: 1F and 2F shown; hide 2F, show it again; the last one stays
 				Assert.True(G.IsVisible(1) && G.IsVisible(2));
-				TapRegion(3, 0x170002);
-				Harness.CloseOverlays();
+				TapRegion(3, 0x170002, true);
 				Assert.False(G.IsVisible(2));
-				TapRegion(3, 0x170001);
-				Harness.CloseOverlays();
+				TapRegion(3, 0x170001, true);
 				Assert.True(G.IsVisible(1));
-				TapRegion(3, 0x170002);
-				Harness.CloseOverlays();
-				TapRegion(3, 0x170001);
-				Harness.CloseOverlays();
+				TapRegion(3, 0x170002, true);
+				TapRegion(3, 0x170001, true);
 				Assert.False(G.IsVisible(1));
 				Assert.True(G.IsVisible(2));
 			} finally {
@@ -244,9 +263,9 @@ namespace tests {
 			ChipModel stair = A.chipModels_[11], elevator = A.chipModels_[15];
 			int stairStock = stair.GetBuildStock(), elevatorStock = elevator.GetBuildStock();
 			G.BuildMode(11);
-			Press(30);							// turned to face 1: the upper part stands two cells back (-x), on 2F
+			Play(30);							// turned to face 1: the upper part stands two cells back (-x), on 2F
 			MapChip low = Aim(1, 9, 2);
-			Press();
+			Play();
 			MapChip up = M.GetMapChipAt(2, 7, 2);
 			Assert.Same(stair, low.building_.model_);
 			Assert.Equal(12, up.building_.model_.id_);
@@ -257,25 +276,39 @@ namespace tests {
 
 			G.BuildMode(15);
 			MapChip e1 = Aim(1, 4, 1);
-			Press();
+			Play();
 			MapChip e2 = M.GetMapChipAt(2, 4, 1);
 			Assert.Same(elevator, e1.building_.model_);
 			Assert.Same(elevator, e2.building_.model_);
 			Assert.Contains(e2, M.GetFloorLinks(e1).List);
+			G.ChangeState(GameForm.STATE_MAIN);		// move it: no stock comes or goes
+			Aim(2, 4, 1);
+			Play();
+			Play(25);
+			Aim(1, 3, 1);
+			Play();
+			e1 = M.GetMapChipAt(1, 3, 1);
+			e2 = M.GetMapChipAt(2, 3, 1);
+			Assert.Same(elevator, e2.building_.model_);
+			Assert.Null(M.GetMapChipAt(1, 4, 1).building_);
+			Assert.Equal(elevatorStock - 1, elevator.GetBuildStock());
 			Elevator car = M.elevators_.FirstElement();
 			int h = car.GetHeight();
-			G.ChangeState(GameForm.STATE_MAIN);
-			Harness.RunUntil(() => car.GetHeight() != h, 200);		// the car runs between 1F and 2F
+			RunPlay(() => car.GetHeight() != h, 200);	// the car runs between 1F and 2F
 
 			G.DestructMode();
+			Aim(2, 7, 2);							// the upper part is no facility of its own: nothing happens
+			Play();
+			Assert.NotNull(up.building_);
+			Assert.Equal(stairStock - 1, stair.GetBuildStock());
 			Aim(1, 9, 2);
-			Press();
+			Play();
 			Assert.Null(low.building_);
 			Assert.Null(up.building_);
 			Assert.True(M.stairs_.List.All(s => s.GetModel() != stair));
 			Assert.Equal(stairStock, stair.GetBuildStock());
-			Aim(2, 4, 1);
-			Press();
+			Aim(2, 3, 1);
+			Play();
 			Assert.Null(e1.building_);
 			Assert.Null(e2.building_);
 			Assert.True(M.elevators_.IsEmpty());
@@ -285,11 +318,7 @@ namespace tests {
 		/// <summary>Lets the one work in progress run out its last frames on the play screen.</summary>
 		private static void EndWorkByTime() {
 			M.constructAreas_.FirstElement().frame_ = ConstructArea.FRAME_MAX - 10;
-			for (int i = 0; i < 30 && !M.constructAreas_.IsEmpty(); i++) {
-				Harness.CloseOverlays();
-				Harness.Frame();
-			}
-			Assert.True(M.constructAreas_.IsEmpty());
+			RunPlay(() => M.constructAreas_.IsEmpty(), 30);
 		}
 
 		[Fact]
@@ -301,17 +330,17 @@ namespace tests {
 				int length = p.GetLength(), cost = M.GetExpandCost();
 				Assert.Equal(3, M.GetExpandableAreaNum());	// the platform both ways, the concourse to the left
 				G.ExpandMode(0);							// as the menu 站点延长 does
+				long money = A.GetMoney();
 				Aim(1, 12, 3);								// reserved ground right of the platform
-				Press();
+				Play();
 				Assert.Equal(95, ((SubForm)Harness.Top).dialogId_);
 				Press();
 				Harness.RunUntil(() => !M.constructAreas_.IsEmpty(), 30);
-				Harness.CloseOverlays();
-				Assert.Equal(1000 - cost, A.GetMoney());
+				Assert.Equal(money - cost, A.GetMoney());
 				Assert.True(M.GetExpandCost() > cost);
 				Assert.Equal(2, M.GetExpandableAreaNum());
 				A.sysSave_.ints[16] = 10;
-				TapRegion(5, 65565);
+				TapRegion(5, 65565, true);
 				Press();
 				Harness.Frames(2);
 				Harness.CloseOverlays();
@@ -322,11 +351,10 @@ namespace tests {
 
 				G.ExpandMode(0);
 				MapChip hidden = Aim(1, 1, 1);
-				Press();
+				Play();
 				Assert.Equal(94, ((SubForm)Harness.Top).dialogId_);
 				Press();
 				Harness.RunUntil(() => !M.constructAreas_.IsEmpty(), 30);
-				Harness.CloseOverlays();
 				Assert.False(hidden.IsPassable());
 				EndWorkByTime();
 				Assert.Equal(A.floorChip_, hidden.groundModel_);
@@ -343,18 +371,17 @@ namespace tests {
 			A.routeData_[1].ChangeState(RouteData.STATE_FINDED);	// a second route: a second platform may be added
 			int cost = M.GetAddAreaCost();
 			G.ExpandMode(1);						// as the menu 站点增设 does
+			long money = A.GetMoney();
 			Aim(1, 4, 7);
-			Press();
+			Play();
 			OkUntil(14);
 			Press();								// 新規設置
-			Harness.CloseOverlays();
-			Press(16);								// the rail on the band's top row instead
-			Press();
+			Play(16);								// the rail on the band's top row instead
+			Play();
 			Assert.Equal(96, ((SubForm)Harness.Top).dialogId_);
 			Press();
 			Harness.RunUntil(() => !M.constructAreas_.IsEmpty(), 30);
-			Harness.CloseOverlays();
-			Assert.Equal(1000 - cost, A.GetMoney());
+			Assert.Equal(money - cost, A.GetMoney());
 			Assert.Equal(1, A.save_.ints[24]);
 			EndWorkByTime();
 			Platform p = M.GetPlatform(1);
@@ -372,18 +399,17 @@ namespace tests {
 			Harness.NewGame(0);
 			ItemData ticket = A.itemData_[4];			// 补货券: stock comes back while it is attached
 			ticket.AddStock(2);
+			int items = ticket.GetStock();
 			G.ChipSelectMode(ticket);					// as the item list does
 			MapChip c = Aim(1, 13, 2);					// the shop
-			Press();
-			Harness.CloseOverlays();
+			Play();
 			Building b = c.building_;
 			Assert.Same(ticket, b.GetAttachedItem());
-			Assert.Equal(1, ticket.GetStock());
+			Assert.Equal(items - 1, ticket.GetStock());
 			G.ChipSelectMode(ticket);					// one at a time: the second is not spent
 			Aim(1, 13, 2);
-			Press();
-			Harness.CloseOverlays();
-			Assert.Equal(1, ticket.GetStock());
+			Play();
+			Assert.Equal(items - 1, ticket.GetStock());
 
 			b.AddStock(-b.GetStockMax());
 			M.SubBuildingsItemTime(3600);				// an hour attached
@@ -431,10 +457,10 @@ namespace tests {
 			M.ExpandArea(M.GetPlatform(0), 1);		// a work left running
 			G.BuildMode(15);
 			Aim(1, 4, 1);
-			Press();
+			Play();
 			G.BuildMode(22);
 			Aim(1, 6, 1);
-			Press();
+			Play();
 			Harness.Frame();
 			Harness.Soft(1);						// 完成: the build ends and the game is saved
 			Harness.CloseOverlays();

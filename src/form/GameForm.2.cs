@@ -663,7 +663,7 @@ namespace form
 			}
 			else if (model.type_ == 8)
 			{
-				map.DestructElevator(parent);
+				map.DestructElevator(parent, flag);
 			}
 			else
 			{

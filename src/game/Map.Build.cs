@@ -156,8 +156,8 @@ namespace game
 			}
 		}
 
-		/// <summary> removes the whole elevator shaft at parent's cell; one stock comes back per floor it climbed </summary>
-		public void DestructElevator(MapChip parent)
+		/// <summary> removes the whole elevator shaft at parent's cell; one stock comes back per floor it climbed, unless it is being moved </summary>
+		public void DestructElevator(MapChip parent, bool replace = false)
 		{
 			int xi = parent.xi_, yi = parent.yi_;
 			ChipModel model = parent.GetModel();
@@ -167,8 +167,11 @@ namespace game
 				if (s.GetModel().type_ == ChipModel.TYPE_ELEVATOR && s.xi_ == xi && s.yi_ == yi)
 				{
 					stairs_.RemoveElementAt(i);
-					model.AddBuildStock(1);
-					model.SubBuildNum(1);
+					if (!replace)
+					{
+						model.AddBuildStock(1);
+						model.SubBuildNum(1);
+					}
 				}
 			}
 			for (int f = 0; f < floor_.Length; f++)
