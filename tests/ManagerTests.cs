@@ -295,7 +295,7 @@ namespace tests {
 			Assert.True(Harness.Shows("10万"));
 
 			// December ends: the year's report, then the national ranking
-			Apdat.AddSales(2005433);	// 201万
+			Apdat.AddSales(20054330);	// 2005万
 			Apdat.save_.ints[AppData.DATA_MONTH] = 11;
 			long yearSales = records.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly);
 			EndOfDay();
@@ -315,8 +315,16 @@ namespace tests {
 			Assert.Equal("SubForm:44", Harness.Top.ToString());
 			Assert.True(Harness.Shows("年间全国排名"));
 			Assert.True(Harness.Shows(Apdat.save_.strs[AppData.SAVES_NAME]));
+			RankingData beaten = Apdat.GetRankingData(Apdat.GetCurrentMapHighscore());
+			Assert.NotNull(beaten);	// the year beat a rival: its prize comes next
+			long coins = Apdat.sysSave_.ints[16];
+			int[] stocks = beaten.items_.Select(i => Apdat.itemData_[i].GetStock()).ToArray();
 			Harness.Soft(2);
+			Harness.Frames(60);
+			Harness.Ok();
 			Harness.Frames(2);
+			Assert.Equal(coins + beaten.coin_, Apdat.sysSave_.ints[16]);
+			Assert.Equal(stocks.Select(n => n + 1), beaten.items_.Select(i => Apdat.itemData_[i].GetStock()));
 			Assert.Same(Apdat.frmGame_, Harness.Top);
 			Assert.Equal(0, records.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly));
 		}

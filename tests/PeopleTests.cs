@@ -166,27 +166,33 @@ namespace tests {
 		[Fact]
 		public void TheMailBoxOpensMailsRunsTheirGiftsAndShowsTheNews() {
 			Harness.NewGame(0);
-			// the opening sent the welcome mail (a system mail, kept on top) and the opening news
-			Assert.Equal(new[] { 0, 5 }, new[] { MailManager.GetMail(0).mailDataId_, MailManager.GetMail(1).mailDataId_ });
-			A.ExecuteScript(new[] { 16, 8, 1 });	// a customer's gift (100万), after the system mail
-			Assert.Equal(8, MailManager.GetMail(1).mailDataId_);
+			// the opening sent the welcome mail, then the opening news: the newest stands on top
+			Assert.Equal(new[] { 5, 0 }, new[] { MailManager.GetMail(0).mailDataId_, MailManager.GetMail(1).mailDataId_ });
+			A.ExecuteScript(new[] { 16, 8, 1 });	// a customer's gift (100万)
+			Assert.Equal(8, MailManager.GetMail(0).mailDataId_);
 			Assert.Equal(3, MailManager.GetUnreadMailsNum());
 			long money = A.GetMoney();
+			int posters = A.itemData_[3].GetStock();
 			Push(new SubForm(SubForm.TYPE_MAIL_BOX));	// the mail icon opens it
 			Assert.True(Harness.Shows("客人的礼物"));
-			Harness.Tap(10, 120);	// the second: the gift
+			Harness.Tap(10, 100);	// the first: the gift
 			Talks();
 			Assert.True(Harness.Shows("这个邮件在读取之后会被删除。"));
 			OkTillChange();	// take it
 			OkTillChange();
 			Assert.Equal(money + 100, A.GetMoney());
 			Assert.Equal(2, MailManager.GetAllMailsNum());	// read, then deleted
-			Harness.Tap(10, 120);	// the news mail
+			Harness.Tap(10, 120);	// the welcome mail: its 确定 hands on the poster
+			Talks();
+			Harness.RunUntil(() => Harness.Shows("欢迎来到车站！"), 200);
+			OkTillChange();
+			OkTillChange();
+			Assert.Equal(posters + 1, A.itemData_[3].GetStock());
+			Harness.Tap(10, 100);	// the news mail
 			Talks();
 			Assert.Equal("SubForm:" + SubForm.TYPE_NEWS, Harness.Top.ToString());
 			Assert.True(Harness.Shows(A.news_[0].title_));
-			Assert.True(MailManager.GetMail(1).read_);
-			Assert.Equal(1, MailManager.GetUnreadMailsNum());
+			Assert.True(MailManager.GetMail(0).read_);
 		}
 		[Fact]
 		public void AResearcherIsRecruitedLevelledAndLaidOff() {
