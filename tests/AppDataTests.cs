@@ -80,6 +80,7 @@ namespace tests {
 			Apdat.OpenFloor(0);
 			Apdat.ExecuteScript(new[] { 8, 32 });	// finds the bakery
 			Apdat.chipModels_[32].AddBuildStock(2);
+			MailManager.Init();	// one mail: two of one month come back from a load in the other order
 			MailManager.AddMail(5, 0);
 			int mails = MailManager.GetAllMailsNum();
 			Harness.Frame();

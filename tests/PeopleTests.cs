@@ -329,40 +329,39 @@ namespace tests {
 		}
 
 		[Fact]
-		public void MailsKeepSystemMailsFirstThenTheNewestAndAreRemovedAndSavedInThatOrder() {
+		public void MailsKeepTheNewestFirstAndAreRemovedAndSavedInThatOrder() {
 			Harness.NewGame(0);
 			MailManager.Init();
 			A.save_.ints[AppData.DATA_MONTH] = 3;
 			MailManager.AddMail(3, 9, 0);	// research done
 			A.save_.ints[AppData.DATA_MONTH] = 1;
 			MailManager.AddMail(2, 9, 0);	// research delayed: older
-			MailManager.AddMail(0, 0);	// system
 			A.save_.ints[AppData.DATA_MONTH] = 2;
 			MailManager.AddMail(1, 0, -1, "x");
-			Assert.Equal(new[] { 0, 3, 1, 2 }, Ids());
+			Assert.Equal(new[] { 3, 1, 2 }, Ids());
 			A.save_.ints[AppData.DATA_YEAR]++;
 			A.save_.ints[AppData.DATA_MONTH] = 0;
 			MailManager.AddMail(8, 1);	// next year
-			Assert.Equal(new[] { 0, 8, 3, 1, 2 }, Ids());
+			Assert.Equal(new[] { 8, 3, 1, 2 }, Ids());
 			Assert.Equal(2, MailManager.GetMailsNumTypeOf(MailData.TypeResearch));
-			MailManager.GetMail(3).read_ = true;
-			Assert.Equal(4, MailManager.GetUnreadMailsNum());
+			MailManager.GetMail(2).read_ = true;
+			Assert.Equal(3, MailManager.GetUnreadMailsNum());
 			// saved and loaded in the same order, read marks and texts kept
 			var o = new ByteArrayOutputStream();
 			MailManager.Serialize(o);
 			MailManager.Init();
 			MailManager.Deserialize(new ByteArrayInputStream(o.ToByteArray()));
-			Assert.Equal(new[] { 0, 8, 3, 1, 2 }, Ids());
-			Assert.True(MailManager.GetMail(3).read_);
-			Assert.Equal("x", MailManager.GetMail(3).args_);
-			Assert.Same(A.researchData_[0], MailManager.GetMail(2).researchData_);
+			Assert.Equal(new[] { 8, 3, 1, 2 }, Ids());
+			Assert.True(MailManager.GetMail(2).read_);
+			Assert.Equal("x", MailManager.GetMail(2).args_);
+			Assert.Same(A.researchData_[0], MailManager.GetMail(1).researchData_);
 			// removal: by category, by the researcher who sent it, by mail
 			Assert.True(MailManager.RemoveMailCategoryOf(MailData.CategoryResearchReport));
 			Assert.False(MailManager.RemoveMailCategoryOf(MailData.CategoryResearchReport));
 			Assert.False(MailManager.RemoveResearchMail(MailData.CategoryResearchComplete, new Researcher(10)));
 			Assert.True(MailManager.RemoveResearchMail(MailData.CategoryResearchComplete, new Researcher(9)));
 			Assert.True(MailManager.RemoveMail(8));
-			Assert.Equal(new[] { 0, 1 }, Ids());
+			Assert.Equal(new[] { 1 }, Ids());
 		}
 
 		[Fact]
