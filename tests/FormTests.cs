@@ -579,5 +579,134 @@ namespace tests {
 				A.sysSave_.ints[16] = coins;
 			}
 		}
+
+		[Fact]
+		public void TrainDevelopUnlocksAResearchAndStartsIt() {
+			ResearchManager rm = ResearchMenu();
+			data.ResearchData commuter = A.researchData_[0];
+			Step(TouchOption.TYPE_MENU | 0);
+			Assert.Equal(SubForm.TYPE_TRAIN_DEVELOP, Kind);
+			Assert.True(Harness.Shows("要投资就趁现在"));	// none open yet
+			Press(0x1001A);	// 查看条件
+			Assert.True(Harness.Shows("城镇LV3以上"));
+			Ok();	// the first locked one
+			Ok();	// 解除
+			Assert.True(Harness.Shows("#1 " + commuter.name_ + " 已解锁!"));
+			Talks(SubForm.TYPE_MESSAGE_BOX);
+			Talks();
+			Press(0x10019);	// 实施可能
+			Step(TouchOption.TYPE_MENU | 0);
+			Assert.Equal(SubForm.TYPE_TRAIN_DEVELOP_CONFIRM, Kind);
+			Assert.True(Harness.Shows("最大乘客数"));
+			long points = A.GetPoint();
+			Ok();
+			Ok();	// 決定
+			Harness.RunUntil(() => Harness.Shows("新的车辆开发"), 60);
+			Assert.Same(commuter, rm.GetResearcher(0).GetResearch());
+			Assert.Equal(points - commuter.cost_, A.GetPoint());
+		}
+
+		[Fact]
+		public void TargetCustomersArePickedChangedAndLeftToTheStaff() {
+			Harness.NewGame(0);
+			A.OpenMenu(10, false);
+			Menu(1, 3);
+			Assert.Equal(SubForm.TYPE_TARGET_CUSTOMER_SELECT, Kind);
+			Assert.True(Harness.Shows("未设定"));
+			Ok();	// an empty slot: the customer list
+			Talks();
+			Assert.Equal(SubForm.TYPE_CUSTOMER_LIST, Kind);
+			Ok();
+			int first = A.GetTargetCustomerId(0);
+			Assert.NotEqual(-1, first);
+			Ok();	// the slot set: its customer's info
+			Talks();
+			Assert.Equal(SubForm.TYPE_CUSTOMER_INFO, Kind);
+			Assert.True(Harness.Shows(A.characters_[first].name_ + "的预定"));
+			Press(0x10019);	// get变更
+			Talks();
+			Assert.Equal(SubForm.TYPE_CUSTOMER_LIST, Kind);
+			Press(TouchOption.TYPE_MENU | 1);
+			Assert.NotEqual(first, A.GetTargetCustomerId(0));
+			Assert.NotEqual(-1, A.GetTargetCustomerId(0));
+			Soft(1);	// 解除
+			Assert.Equal(-1, A.GetTargetCustomerId(0));
+			A.AddPoint(5, false);
+			Press(0);	// おまかせ, for 5 points
+			Harness.RunUntil(() => Kind == SubForm.TYPE_TALK, 100);
+			Talks();
+			Harness.Frames(30);
+			Assert.Equal(A.MakeRecommendedTargetCustomerIds(), Enumerable.Range(0, 6).Select(A.GetTargetCustomerId));
+			Assert.Equal(0, A.GetPoint());
+		}
+
+		[Fact]
+		public void RouteChosenFromTheMenuAsksForItsPlatform() {
+			Harness.NewGame(0);
+			Platform p = A.map_.GetPlatform(0);
+			p.Route = 0;
+			TrainManager tm = TrainManager.GetInstance();
+			tm.CreateTrainSet(tm.SearchEmptyTrainSetSlot(), new data.CarModel[] { A.carModels_[0] }).BindPlatform(p);
+			A.AddRoutePoint(30);	// finds the second route
+			Menu(1, 2);
+			Assert.Equal(SubForm.TYPE_ROUTE_SELECT, Kind);
+			Press(TouchOption.TYPE_MENU | 0);	// already runs: nothing
+			Assert.Equal(SubForm.TYPE_ROUTE_SELECT, Kind);
+			Step(TouchOption.TYPE_MENU | 1);
+			Assert.Equal(SubForm.TYPE_PLATFORM_SELECT, Kind);
+			Assert.True(Harness.Shows("要设定哪一条线路"));
+			Step(TouchOption.TYPE_MENU | 0);	// its one platform
+			string route = A.routeData_[1].name_;
+			Assert.True(Harness.Shows(route + "确认这样设定吗？"));
+			Press(TouchOption.TYPE_MENU | 0);	// 是
+			Talks();
+			Assert.Equal(1, p.Route);
+			Assert.True(Harness.Shows(route + "开通了！"));
+		}
+
+		[Fact]
+		public void AnOpenedItemShowsItsEventsAndPaysWhatTheyShow() {
+			Harness.NewGame(0);
+			data.ItemData envelope = A.itemData_[11];	// 红包: some money
+			envelope.AddStock(1);
+			long money = A.GetMoney();
+			Menu(2, 0);
+			Press(TouchOption.TYPE_MENU | A.MakeItemList(false).IndexOf(envelope));
+			Key(25);	// 使用
+			Assert.Equal(SubForm.TYPE_EVENT, Kind);
+			string got = Harness.Texts().First(t => t.StartsWith("获得了"));
+			Assert.Equal(money, A.GetMoney());
+			Harness.Frames(45);
+			Ok();
+			Assert.Equal(money + int.Parse(got.Substring(3, got.IndexOf('万') - 3)), A.GetMoney());
+			Assert.True(Harness.Shows("使用了" + envelope.name_));
+			Harness.RunUntil(() => Kind == SubForm.TYPE_ITEM_BOX, 100);
+			Assert.Equal(0, envelope.GetStock());
+		}
+
+		[Fact]
+		public void MonthlyReportOpensTheOtherStationsProfits() {
+			Harness.NewGame(0);
+			int[] other = A.GetSysGame(1).ints;
+			int[] kept = { other[1], other[6], other[7] };
+			try {
+				other[1] = 0;	// map 1 saved, with a year's profit
+				other[6] = 12000;
+				other[7] = 100;
+				A.save_.ints[13] = 86400 - A.GetAddTime();	// the month ends
+				Harness.Frames(5);
+				Assert.True(Harness.Shows("其他车站的销售额"));
+				Press(1);	// 详细
+				Assert.Equal(SubForm.TYPE_STATION_PROFITS, Kind);
+				Assert.True(Harness.Shows(A.mapList_[1].name_));
+				Assert.True(Harness.Shows(MyFormBase.Comma(A.GetMapLastProfits(1)) + "万"));
+				Back();
+				Assert.Same(A.frmGame_, Harness.Top);
+			} finally {
+				other[1] = kept[0];
+				other[6] = kept[1];
+				other[7] = kept[2];
+			}
+		}
 	}
 }

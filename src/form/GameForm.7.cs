@@ -832,6 +832,7 @@ public partial class GameForm : MyFormBase
 			Color(11, 164, 172, 255),
 			Color(42, 213, 222, 255)
 		});
+		GameView.AddTouch(g, GameView.ID_BUTTON, x + 160, y + 3, 28, 18, 1);
 		g.PopFont();
 		text = LT("<0>万", Comma(profits));
 		width = 16 + this.apdat_.GetNumImageWidth(text, KEYID_BUILDING_INFO_BUTTON, 100);
