@@ -573,7 +573,13 @@ namespace tests {
 				Talks();
 				Step(TouchOption.TYPE_MENU | Enumerable.Range(0, MailManager.GetAllMailsNum()).First(i => MailManager.GetMail(i).mailData_.category_ == 2));
 				Press(TouchOption.TYPE_MENU | 0);	// 确定
-				Harness.RunUntil(() => Harness.Shows("周边的开发完成!"), 40);
+				// a great success (by chance) hands on an item first: its event stands on top
+				Harness.RunUntil(() => {
+					if (Kind == SubForm.TYPE_EVENT) {
+						Ok();
+					}
+					return Harness.Shows("周边的开发完成!");
+				}, 200);
 				Assert.Equal(population + plaza.bonusValues_[6], A.save_.ints[18]);
 			} finally {
 				A.sysSave_.ints[16] = coins;
