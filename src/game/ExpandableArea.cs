@@ -21,7 +21,7 @@ namespace game
 			for (int i = 0; i < expandableRects_.Length; i++)
 			{
 				Rect r = expandableRects_[i];
-				if (r.width > 0 && r.height > 0 && r.x <= xi && xi < r.x + r.width && r.y <= yi && yi < r.y + r.height)
+				if (r.Contains(xi, yi))
 				{
 					return i;
 				}

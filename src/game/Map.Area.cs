@@ -578,8 +578,7 @@ namespace game
 		{
 			foreach (ConstructArea c in constructAreas_)
 			{
-				Rect r = c.rect_;
-				if (c.floor_ == floor && r.x <= xi && xi < r.x + r.width && r.y <= yi && yi < r.y + r.height)
+				if (c.floor_ == floor && c.rect_.Contains(xi, yi))
 				{
 					return true;
 				}

@@ -249,15 +249,13 @@ namespace game
 		/// <summary> the centre of a cell on the ground plane (a new array) </summary>
 		public int[] GetCellCenter(int xi, int yi)
 		{
-			int[] c = apdat_.GetCellCenter(xi, yi);
-			return new int[] { c[0], c[1] };
+			return apdat_.GetCellCenter(xi, yi);
 		}
 
 		/// <summary> the cell {xi, yi} under a point of the ground plane (a new array) </summary>
 		public int[] GetCellLocation(int x, int y)
 		{
-			int[] c = apdat_.GetCellLocation(x, y);
-			return new int[] { c[0], c[1] };
+			return apdat_.GetCellLocation(x, y);
 		}
 
 		/// <summary> the preview of a platform (tinted chips) is cleared </summary>

@@ -245,12 +245,11 @@ public class Train {
 	private void UpdateLeave() {
 		// 発車後は加速する
 		float v = Math.Min(speed_, 1f + frame_ * 0.2f);
-		float[] u = GetRunUnit();
-		x_ += u[0] * v;
-		y_ += u[1] * v;
-		leaveDist_ += v;
 		float[] step = GetStep();
 		float stepLen = (float)Math.Sqrt(step[0] * step[0] + step[1] * step[1]);
+		x_ += step[0] / stepLen * v;
+		y_ += step[1] / stepLen * v;
+		leaveDist_ += v;
 		float leaveMax = (map_.GetWidthNum(floor_) + (cars_.Size() + 1) * WIDTH) * stepLen;
 		if (leaveDist_ >= leaveMax) {
 			ChangeState(S_LEAVED);
@@ -322,13 +321,6 @@ public class Train {
 			}
 		}
 		return null;
-	}
-
-	/** 走る向きの単位ベクトル */
-	private float[] GetRunUnit() {
-		float[] step = GetStep();
-		float len = (float)Math.Sqrt(step[0] * step[0] + step[1] * step[1]);
-		return new float[] { step[0] / len, step[1] / len };
 	}
 
 	/** 走る向きに１マス進んだときのドット数 */
