@@ -214,20 +214,8 @@ public partial class AppData {
 		return n;
 	}
 	
-	/// <summary> 種類 type の SubForm を全部下ろす </summary>
+	/// <summary> 種類 type の SubForm を全部下ろす (-1 なら SubForm を全部) </summary>
 	public void RemoveSubForm(int type)
-	{
-		RemoveSubForms(type);
-	}
-	
-	/// <summary> SubForm を全部下ろす </summary>
-	public bool PopAllSubForms()
-	{
-		RemoveSubForms(-1);
-		return true;
-	}
-	
-	private void RemoveSubForms(int type)
 	{
 		var fm = FormManager.GetInstance();
 		for (var i = fm.GetFormsNum() - 1; i >= 0; --i)
@@ -238,6 +226,13 @@ public partial class AppData {
 				fm.RemoveForm(f);
 			}
 		}
+	}
+	
+	/// <summary> SubForm を全部下ろす </summary>
+	public bool PopAllSubForms()
+	{
+		RemoveSubForm(-1);
+		return true;
 	}
 	
 	/// <summary> ソフトキー label が押された (key が押されたときも) </summary>

@@ -160,6 +160,18 @@ public partial class AppData : SaveRecorder {
 		};
 	}
 	
+	/// <summary> 全データ表の全部の行 (空いた id の null は飛ばす) に action </summary>
+	private void ForEachRow(System.Action<BaseData> action)
+	{
+		foreach (var table in AllTables())
+		{
+			foreach (var row in table)
+			{
+				if (row != null)	{ action(row); }
+			}
+		}
+	}
+	
 	//------------------------------------------------------------------
 	// 定数
 	

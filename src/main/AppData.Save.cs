@@ -250,13 +250,7 @@ public partial class AppData {
 	/// <summary> データ表と管理者を新しいゲームの状態に </summary>
 	public void InitGameData()
 	{
-		foreach (var table in AllTables())
-		{
-			foreach (var row in table)
-			{
-				if (row != null)	{ row.NewGame(); }
-			}
-		}
+		ForEachRow(row => row.NewGame());
 		game_ = new Game();
 		customerLevelUpPopupBuffer_.RemoveAllElements();
 		delayEvents_.RemoveAllElements();
@@ -310,13 +304,7 @@ public partial class AppData {
 			if (sysSave_.bins[1].Length > 0)
 			{
 				ReadShare(new ByteArrayInputStream(sysSave_.bins[1]));
-				foreach (var table in AllTables())
-				{
-					foreach (var row in table)
-					{
-						if (row != null && row.share_)	{ row.Share(); }
-					}
-				}
+				ForEachRow(row => { if (row.share_)	{ row.Share(); } });
 			}
 			var md = mapList_[mapId];
 			save_ = NewProperty(SAVE_INTS, 4, 4, 0, 0);
@@ -359,13 +347,7 @@ public partial class AppData {
 		saveLine_ = 1;
 		map_.Serialize(stream);
 		saveLine_ = 2;
-		foreach (var table in AllTables())
-		{
-			foreach (var row in table)
-			{
-				if (row != null)	{ row.Serialize(stream); }
-			}
-		}
+		ForEachRow(row => row.Serialize(stream));
 		saveLine_ = 3;
 		game_.Serialize(stream);
 		TrainManager.GetInstance().Serialize(stream);
@@ -400,13 +382,7 @@ public partial class AppData {
 		map_ = new Map(mapId);
 		maps_[0] = map_;
 		map_.Deserialize(stream);
-		foreach (var table in AllTables())
-		{
-			foreach (var row in table)
-			{
-				if (row != null)	{ row.Deserialize(stream); }
-			}
-		}
+		ForEachRow(row => row.Deserialize(stream));
 		game_.Deserialize(stream);
 		TrainManager.GetInstance().Deserialize(stream);
 		MailManager.Deserialize(stream);
@@ -423,26 +399,14 @@ public partial class AppData {
 	/// <summary> 共有の部分: データ表の全部の行の共有の状態 (見つけたもの、レベル), ミッション, 共有メール </summary>
 	private void WriteShare(OutputStream stream)
 	{
-		foreach (var table in AllTables())
-		{
-			foreach (var row in table)
-			{
-				if (row != null)	{ row.SerializeShare(stream); }
-			}
-		}
+		ForEachRow(row => row.SerializeShare(stream));
 		game_.SerializeShare(stream);
 		MailManager.SerializeShare(stream);
 	}
 	
 	private void ReadShare(InputStream stream)
 	{
-		foreach (var table in AllTables())
-		{
-			foreach (var row in table)
-			{
-				if (row != null)	{ row.DeserializeShare(stream); }
-			}
-		}
+		ForEachRow(row => row.DeserializeShare(stream));
 		game_.DeserializeShare(stream);
 		MailManager.DeserializeShare(stream);
 	}
