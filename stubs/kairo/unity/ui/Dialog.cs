@@ -28,10 +28,6 @@ namespace kairo.unity.ui {
 			text_ = text;
 		}
 
-		public int GetDialogType() {
-			return type_;
-		}
-
 		public string GetTitle() {
 			return title_;
 		}

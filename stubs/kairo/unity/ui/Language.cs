@@ -1,12 +1,11 @@
 // Stand-in for the in-house framework's kairo.unity.ui.Language: the language of the device and
-// the tables of soft key labels and texts (rows of columns: column 0 the text as written in the
-// code, column 1 the text shown).
+// the table of texts (rows of columns: column 0 the text as written in the code, column 1 the text
+// shown). The table of soft key labels is taken and not used (the labels show as set).
 using System.Collections.Generic;
 using System.Globalization;
 
 namespace kairo.unity.ui {
 	public static class Language {
-		private static string[][] softLabels_ = new string[0][];
 		private static readonly Dictionary<string, string> texts_ = new Dictionary<string, string>();
 
 		/// <summary>The device's language, as a two-letter code ("ja", "zh", "en", ...).</summary>
@@ -15,11 +14,6 @@ namespace kairo.unity.ui {
 		}
 
 		public static void SetSoftLabelTable(string[][] table) {
-			softLabels_ = table;
-		}
-
-		public static string[][] GetSoftLabelTable() {
-			return softLabels_;
 		}
 
 		public static void SetTextTable(string[][] table) {

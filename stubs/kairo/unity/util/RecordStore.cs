@@ -6,7 +6,6 @@
 // "pack<record>.txt" where the game relies on the shape of a blank sprite, else empty.
 using System;
 using System.IO;
-using System.IO.Compression;
 
 namespace kairo.unity.util {
 	public class RecordStore {
@@ -54,21 +53,10 @@ namespace kairo.unity.util {
 
 		public static byte[] ReadRecord(int store, int rec) {
 			if (store == 1) {
-				string jar = Path.Combine(AppContext.BaseDirectory, "data.jar");
 				if (rec == 0) {
-					return File.ReadAllBytes(jar);
+					return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data.jar"));
 				}
-				using (ZipArchive zip = ZipFile.OpenRead(jar)) {
-					ZipArchiveEntry entry = zip.GetEntry("pack" + rec + ".txt");
-					if (entry == null) {
-						return new byte[0];
-					}
-					using (Stream s = entry.Open()) {
-						MemoryStream m = new MemoryStream();
-						s.CopyTo(m);
-						return m.ToArray();
-					}
-				}
+				return Storage.Read(0, false, "pack" + rec + ".txt");
 			}
 			lock (lock_) {
 				string path = RecordPath(store, rec);

@@ -78,40 +78,29 @@ namespace kairo.unity.util {
 			return b;
 		}
 
-		public static void WriteArray(OutputStream stream, int[] a, int size) {
+		private static void WriteArray<E>(OutputStream stream, E[] a, int size, Func<E, long> value) {
 			WriteInt(stream, a == null ? -1 : a.Length);
 			if (a != null) {
-				foreach (int v in a) {
-					WriteNumber(stream, v, size);
+				foreach (E v in a) {
+					WriteNumber(stream, value(v), size);
 				}
 			}
+		}
+
+		public static void WriteArray(OutputStream stream, int[] a, int size) {
+			WriteArray(stream, a, size, v => v);
 		}
 
 		public static void WriteArray(OutputStream stream, long[] a, int size) {
-			WriteInt(stream, a == null ? -1 : a.Length);
-			if (a != null) {
-				foreach (long v in a) {
-					WriteNumber(stream, v, size);
-				}
-			}
+			WriteArray(stream, a, size, v => v);
 		}
 
 		public static void WriteArray(OutputStream stream, bool[] a, int size) {
-			WriteInt(stream, a == null ? -1 : a.Length);
-			if (a != null) {
-				foreach (bool v in a) {
-					WriteNumber(stream, v ? 1 : 0, size);
-				}
-			}
+			WriteArray(stream, a, size, v => v ? 1 : 0);
 		}
 
 		public static void WriteArray(OutputStream stream, byte[] a, int size) {
-			WriteInt(stream, a == null ? -1 : a.Length);
-			if (a != null) {
-				foreach (byte v in a) {
-					WriteNumber(stream, v, size);
-				}
-			}
+			WriteArray(stream, a, size, v => v);
 		}
 
 		/// <summary>Reads an array written by WriteArray with the same element size: T is int[], long[], bool[] or byte[].</summary>
