@@ -42,18 +42,6 @@ namespace tests {
 			Harness.Frames(2);
 		}
 
-		/// <summary>Closes talks with OK and screens with their 返回 key until the play screen is on top.</summary>
-		private static void ToGame() {
-			for (int i = 0; i < 60 && Harness.Top != A.frmGame_; i++) {
-				if (Canvas.GetInstance().GetSoftLabel(1) == "返回") {
-					Harness.Soft(2);
-				} else {
-					Harness.Ok();
-				}
-				Harness.Frame();
-			}
-		}
-
 		/// <summary>The 返回 soft key.</summary>
 		private static void Back() {
 			Soft(2);
@@ -102,11 +90,7 @@ namespace tests {
 		/// <summary>The title with no slot saved, past its fade-in.</summary>
 		private static void Title() {
 			Harness.NewGame(0);
-			Harness.Forms.ChangeCurrentForm(A.frmTitle_);
-			A.AllInit();
-			for (int i = 0; i < AppData.SLOT_NUM; i++) {
-				A.GetSysGame(i).ints[1] = -1;
-			}
+			Harness.FreshTitle();
 			Harness.Frames(45);
 		}
 
@@ -567,7 +551,7 @@ namespace tests {
 				Harness.RunUntil(() => Harness.Shows("可以开始了"), 60);
 				Assert.Equal(0, A.sysSave_.ints[16]);
 				Assert.False(rm.GetResearcher(0).IsRunning());
-				ToGame();
+				Harness.ToGame();
 				int population = A.save_.ints[18];
 				Press(0x190004);
 				Talks();
@@ -648,11 +632,7 @@ namespace tests {
 
 		[Fact]
 		public void RouteChosenFromTheMenuAsksForItsPlatform() {
-			Harness.NewGame(0);
-			Platform p = A.map_.GetPlatform(0);
-			p.Route = 0;
-			TrainManager tm = TrainManager.GetInstance();
-			tm.CreateTrainSet(tm.SearchEmptyTrainSetSlot(), new data.CarModel[] { A.carModels_[0] }).BindPlatform(p);
+			Platform p = Harness.Served();
 			A.AddRoutePoint(30);	// finds the second route
 			Menu(1, 2);
 			Assert.Equal(SubForm.TYPE_ROUTE_SELECT, Kind);

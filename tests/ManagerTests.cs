@@ -32,14 +32,7 @@ namespace tests {
 
 		/// <summary>Closes talks with OK and menus with their 返回 key until the play screen is on top.</summary>
 		private static void ToGame() {
-			for (int i = 0; i < 60 && Harness.Top != Apdat.frmGame_; i++) {
-				if (Canvas.GetInstance().GetSoftLabel(1) == "返回") {
-					Harness.Soft(2);
-				} else {
-					Harness.Ok();
-				}
-				Harness.Frame();
-			}
+			Harness.ToGame();
 			Assert.Same(Apdat.frmGame_, Harness.Top);
 		}
 
@@ -53,15 +46,9 @@ namespace tests {
 			}
 		}
 
-		/// <summary>Taps the middle of the top form's touch region of that id and value (last frame's).</summary>
-		private static void TapRegion(int id, int value) {
-			var c = kairo.unity.surface.GameView.GetInstance().GetTouchComponents(Harness.Forms).Last(r => r.id == id && r.value == value);
-			Harness.Tap(c.x + c.w / 2, c.y + c.h / 2);
-		}
-
 		/// <summary>Taps the n-th entry of the open list.</summary>
 		private static void PickEntry(int n) {
-			TapRegion(11, 0xC0000 | n);
+			Harness.TapRegion(11, 0xC0000 | n);
 			Harness.Frames(2);
 		}
 
@@ -77,7 +64,7 @@ namespace tests {
 		/// <summary>The main menu's mission button (挑战 / 继续) on its 行动 tab.</summary>
 		private static void MissionButton() {
 			MenuTab(2);
-			TapRegion(39, 0);
+			Harness.TapRegion(39, 0);
 			SkipTalks();
 			ToGame();
 		}
@@ -137,7 +124,7 @@ namespace tests {
 			// outside the fever hours the button tells so and the gauge stays full
 			SetHour(20);
 			Harness.Frame();
-			TapRegion(5, 0x1001F);	// the fever button
+			Harness.TapRegion(5, 0x1001F);	// the fever button
 			WaitFor("庆典只能在白天举行");
 			Harness.CloseOverlays();
 			Assert.False(game.IsFever());
@@ -146,7 +133,7 @@ namespace tests {
 			// in the hours it starts the 1001-frame bonus and empties the gauge; gains meanwhile are dropped
 			SetHour(10);
 			Harness.Frame();
-			TapRegion(5, 0x1001F);	// the fever button
+			Harness.TapRegion(5, 0x1001F);	// the fever button
 			Assert.True(game.IsFever());
 			Assert.Equal(0, game.GetFeverGaugeRate());
 			WaitFor("庆典开始了");
@@ -195,9 +182,9 @@ namespace tests {
 				shop.Visit(human);
 			}
 			// suspended (the mission frame's button) it counts nothing, resumed it goes on from 3
-			TapRegion(39, 0);	// the mission frame's button
+			Harness.TapRegion(39, 0);	// the mission frame's button
 			WaitFor("要中断今天的任务吗？");
-			TapRegion(3, 0x20000);	// 是
+			Harness.TapRegion(3, 0x20000);	// 是
 			Harness.Frames(2);
 			Assert.True(mm.IsSuspended());
 			for (int i = 0; i < 10; i++) {
@@ -257,17 +244,17 @@ namespace tests {
 			Assert.True(Harness.Shows("客人多了人气会上升"));
 			Assert.Equal(2, tm.GetTargetType());	// the finger on the fever gauge
 			// the hint frame's tap goes on
-			TapRegion(5, 0x10017);
+			Harness.TapRegion(5, 0x10017);
 			Harness.Frames(2);
 			Assert.True(Harness.Shows("这里可以切换显示的楼层"));
-			TapRegion(5, 0x10017);
+			Harness.TapRegion(5, 0x10017);
 			Harness.Frames(2);
 			Assert.True(Harness.Shows("每天都有任务"));
 			// a script can send the tutorial back to a step
 			Apdat.ExecuteScript(new[] { (int)Script.Type.Tutorial, 6 });
 			Harness.Frame();
 			Assert.True(Harness.Shows("这里可以切换显示的楼层"));
-			TapRegion(5, 0x10017);
+			Harness.TapRegion(5, 0x10017);
 			Harness.Frames(2);
 			// the last: starting the day's mission
 			Apdat.OpenMenu(24, false);
@@ -343,7 +330,7 @@ namespace tests {
 			SeasonEventData data = Apdat.seasonEventData_[0];
 			Assert.Equal(50, SeasonEventManager.GetInstance().GetCost(data));	// at town level 1
 			long money = MoneyLessSales();
-			TapRegion(5, 0x10019);	// 決定
+			Harness.TapRegion(5, 0x10019);	// 決定
 			WaitFor("请老人们来赏花");
 			Assert.Equal(money - 50, MoneyLessSales());
 			Assert.Equal(1, data.execNum_);

@@ -60,8 +60,7 @@ namespace tests {
 			if (play) {
 				Harness.CloseOverlays();
 			}
-			TouchComponent c = GameView.GetInstance().GetTouchComponents(Harness.Forms).Last(t => t.id == id && t.value == value);
-			Harness.Tap(c.x + c.w / 2, c.y + c.h / 2);
+			Harness.TapRegion(id, value);
 		}
 
 		private static float WorldTextX(string text) {

@@ -57,16 +57,6 @@ namespace tests {
 			Talks();
 		}
 
-		/** A new game on map 0 whose platform runs route 0 with a one-car set (what choosing a route sets). */
-		private static Platform Served() {
-			Harness.NewGame(0);
-			Platform p = A.map_.GetPlatform(0);
-			p.Route = 0;
-			TrainManager tm = TrainManager.GetInstance();
-			tm.CreateTrainSet(tm.SearchEmptyTrainSetSlot(), new CarModel[] { A.carModels_[0] }).BindPlatform(p);
-			return p;
-		}
-
 		private static long Yen() {
 			return A.GetMoney() * 10000 + A.save_.ints[12];
 		}
@@ -108,7 +98,7 @@ namespace tests {
 
 		[Fact]
 		public void PassengersUseAnOpenFacilityAndAreSatisfied() {
-			Served();
+			Harness.Served();
 			Map map = A.map_;
 			Building bench = map.Build(22, 1, 9, 1, true, 0, false, true);
 			Human user = null;
@@ -243,7 +233,7 @@ namespace tests {
 
 		[Fact]
 		public void TheCustomerListCountsTheCustomersInTheStationAndOpensTheirInfo() {
-			Served();
+			Harness.Served();
 			Map map = A.map_;
 			Play(() => map.TotalCustomers() >= 2);
 			int staying = map.TotalCustomers();
@@ -271,7 +261,7 @@ namespace tests {
 
 		[Fact]
 		public void AWaitingPassengerBoardsOnlyAStoppedTrainWithRoomAndOtherwiseGivesUp() {
-			Platform p = Served();
+			Platform p = Harness.Served();
 			TrainManager tm = TrainManager.GetInstance();
 			Play(() => tm.SearchTrainStoppingAt(p.platformNo_) != null);
 			Train train = tm.SearchTrainStoppingAt(p.platformNo_);
@@ -307,7 +297,7 @@ namespace tests {
 
 		[Fact]
 		public void AfterServiceHoursATrainComesOnlyForCustomersStillWaiting() {
-			Platform p = Served();
+			Platform p = Harness.Served();
 			Map map = A.map_;
 			TrainManager tm = TrainManager.GetInstance();
 			RouteData route = A.routeData_[p.Route];
@@ -366,7 +356,7 @@ namespace tests {
 
 		[Fact]
 		public void TrainSetSlotsCountsBonusSetsAndASavedRunningTrain() {
-			Platform p = Served();	// slot 0
+			Platform p = Harness.Served();	// slot 0
 			TrainManager tm = TrainManager.GetInstance();
 			TrainSetManager tsm = TrainSetManager.GetInstance();
 			CarModel[] cars = A.carModels_;
