@@ -130,8 +130,10 @@ namespace tests {
 			Assert.Contains("[browser] " + kairo.common.cfg.Config.URL_SITE, printed.ToString());
 			Soft(2);
 			Key(16);
+			Assert.False(Harness.Ended);
 			Ok();	// 是
 			Assert.Equal(0, Harness.Forms.GetFormsNum());
+			Assert.True(Harness.Ended);
 		}
 
 		[Fact]
@@ -224,7 +226,13 @@ namespace tests {
 			Assert.True(Harness.Shows("关于这个游戏"));
 			Key(18);
 			Assert.True(Harness.Shows("方法 1 / 6"));
-			Ok();
+			Harness.TapRegion(6, 0x10000 | 18);	// the right arrow
+			Harness.Frame();
+			Assert.True(Harness.Shows("方法 2 / 6"));
+			Harness.Tap(40, 30);	// above the left arrow, within its margin
+			Harness.Frame();
+			Assert.True(Harness.Shows("方法 1 / 6"));
+			Harness.Tap(120, 200);	// the page itself: select
 			Assert.Equal(SubForm.TYPE_MAIN_MENU, Kind);
 		}
 
@@ -265,8 +273,10 @@ namespace tests {
 			Assert.Equal(SubForm.TYPE_MAIN_MENU, Kind);
 			Press(0xC0005);
 			Key(18);
+			Assert.False(Harness.Ended);
 			Ok();	// 是
 			Assert.Equal(0, Harness.Forms.GetFormsNum());
+			Assert.True(Harness.Ended);
 		}
 
 		[Fact]

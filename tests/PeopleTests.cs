@@ -126,7 +126,14 @@ namespace tests {
 			Talks();
 			Harness.Tap(120, 240);	// the second car of the list
 			Talks();
-			OkTillChange();	// buy it
+			int spent = (int)money - bought.GetPrice() + 1;
+			A.SubMoney(spent, false);
+			Harness.TapRegion(3, 0x10014);	// 购入, with too little money
+			Talks();
+			Assert.Equal(0, bought.GetStock());
+			A.AddMoney(spent, false);
+			Harness.TapRegion(3, 0x10014);	// 购入
+			OkTillChange();
 			Harness.Frames(30);
 			Assert.Equal(money - bought.GetPrice(), A.GetMoney());
 			Harness.Key(25);	// 编成完了

@@ -28,9 +28,7 @@ namespace tests {
 			string dir = Path.Combine(Path.GetTempPath(), "program-fresh-" + Guid.NewGuid().ToString("N"));
 			string output = RunPlayer(dir, "wait 100\nyes\nwait 5\nscreen\nquit\n");
 			Assert.Contains("[dialog] 错误: 注册认证失败。", output);
-			string screen = output.Substring(output.IndexOf("=== screen"));
-			Assert.Contains("forms (bottom to top):\n", screen.Replace("\r", ""));
-			Assert.DoesNotContain("TitleForm", screen);
+			Assert.DoesNotContain("=== screen", output);	// the game ended there
 			// Nothing passes the check: the next boot registers again and stops at the same error.
 			Assert.Contains("注册认证失败", RunPlayer(dir, "wait 100\nno\nquit\n"));
 		}

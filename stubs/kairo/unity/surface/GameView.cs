@@ -2,16 +2,18 @@
 // touch panel. While the forms draw a frame they register touch regions (AddTouch, AddButton),
 // each with an id and a value, owned by the form being drawn. The touches that the host gives
 // (TouchDown, TouchMove, TouchUp) reach the forms at the start of the next frame: the region at
-// the point where the finger went down (the last registered on top; a window begun with
+// the point where the finger went down (a rectangle under it, else the nearest rectangle whose
+// margins reach it, else a whole-screen region; the last registered on top; a window begun with
 // BeginWindow hides the regions registered before it; only the top form's regions count) gets the
 // events DOWN, MOVE..., UP, CLICK (released on it) and TAP (no move) through its form's
 // OnTouchEvent. When that returns true on a tap, the framework acts on it: it presses the option's
 // keys, then for the region's value and each of the option's extend values v (n = the low 16 bits
 // of v as a signed number): v = 0x10000|n presses key bit n; v = T|n with a type T >= 0x20000 is
 // handed to the form's SetTouchValue(v, n), and for T = TYPE_MENU select is pressed too, unless
-// the option has FLAG_NO_SELECT. A whole-screen region without value or keys has the value 0x10014
-// (it presses select). A slider region (TouchOption.Drag with a track) hands its type with the step
-// under the finger as n, also while dragging.
+// the option has FLAG_NO_SELECT. A whole-screen region without value or keys, and a rectangle
+// without value or option, have the value 0x10014 (they press select). A slider region
+// (TouchOption.Drag with a track) hands its type with the step under the finger as n, also while
+// dragging.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +26,7 @@ namespace kairo.unity.surface {
 		public const int ID_BUTTON = 39;
 
 		private const int FULL = 100000;
-		/// <summary>Value of a whole-screen region without value: key bit 20, the select key.</summary>
+		/// <summary>Value of a region without value (see AddTouch): key bit 20, the select key.</summary>
 		private const int VALUE_SELECT = 0x10014;
 
 		private static readonly GameView instance_ = new GameView();
@@ -103,6 +105,9 @@ namespace kairo.unity.surface {
 		public static void AddTouch(Graphics g, int id, int x, int y, int w, int h, int value, TouchOption option) {
 			int ox = g != null ? g.GetOriginX() : 0;
 			int oy = g != null ? g.GetOriginY() : 0;
+			if (value == 0 && option == null) {
+				value = VALUE_SELECT;
+			}
 			instance_.Add(new TouchComponent { id = id, value = value, option = option, x = ox + x, y = oy + y, w = w, h = h });
 		}
 
@@ -193,15 +198,18 @@ namespace kairo.unity.surface {
 
 		private TouchComponent HitTest(FormManagerBase manager, int x, int y) {
 			FormBase top = manager != null ? manager.GetTopForm() : null;
-			for (int pass = 0; pass < 2; pass++) {
+			TouchComponent hit = null;
+			int hitDistance = int.MaxValue;
+			for (int pass = 0; pass < 3 && hit == null; pass++) {
 				for (int i = components_.Count - 1; i >= windowStart_; i--) {
 					TouchComponent c = components_[i];
-					if ((c.form == null || c.form == top) && c.Contains(x, y, pass == 1)) {
-						return c;
+					if ((c.form == null || c.form == top) && c.full == (pass == 2) && c.Contains(x, y, pass == 1) && c.Distance(x, y) < hitDistance) {
+						hit = c;
+						hitDistance = c.Distance(x, y);
 					}
 				}
 			}
-			return null;
+			return hit;
 		}
 
 		/// <summary>Hands the touches given since the last frame to the forms (called by the framework before the update).</summary>

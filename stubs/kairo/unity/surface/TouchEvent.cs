@@ -1,6 +1,7 @@
 // Stand-in for the in-house framework's kairo.unity.surface.TouchEvent, TouchComponent and
 // TouchEffect: a touch event handed to a form, the touch region it concerns, and a touch effect
 // (a visual marker; nothing is drawn).
+using System;
 using kairo.unity.form;
 
 namespace kairo.unity.surface {
@@ -43,6 +44,16 @@ namespace kairo.unity.surface {
 				b = option.marginBottom;
 			}
 			return px >= x - l && px < x + w + r && py >= y - t && py < y + h + b;
+		}
+
+		/// <summary>How far the point lies outside the rectangle (0 inside it or for the whole screen), squared.</summary>
+		internal int Distance(int px, int py) {
+			if (full) {
+				return 0;
+			}
+			int dx = Math.Max(0, Math.Max(x - px, px - (x + w - 1)));
+			int dy = Math.Max(0, Math.Max(y - py, py - (y + h - 1)));
+			return dx * dx + dy * dy;
 		}
 	}
 

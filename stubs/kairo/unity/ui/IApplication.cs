@@ -3,7 +3,7 @@
 // OnUpdate, OnDraw, OnResume, OnSuspend, OnDestroy); the host (the Player) drives it through
 // RunCreate, RunFrame, RunResume, RunSuspend and RunDestroy. A frame is OnUpdate then OnDraw (the
 // game runs its FormManager there: see FormManagerBase.Execute and OnDraw), then the coroutines
-// of the Unity stand-in advance.
+// of the Unity stand-in advance. When a frame leaves no form, the application ends (Terminate).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -130,11 +130,15 @@ namespace kairo.unity.ui {
 			OnCreate();
 		}
 
-		/// <summary>Runs one frame: update, then draw.</summary>
+		/// <summary>Runs one frame: update, then draw; the application ends when no form is left.</summary>
 		public void RunFrame() {
 			OnUpdate();
 			OnDraw();
 			UnityEngine.MonoBehaviour.StepCoroutines();
+			FormManagerBase fm = GetFormManager();
+			if (fm != null && fm.GetFormsNum() == 0) {
+				Terminate();
+			}
 		}
 
 		public void RunResume() {
