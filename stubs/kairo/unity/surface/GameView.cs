@@ -203,9 +203,12 @@ namespace kairo.unity.surface {
 			for (int pass = 0; pass < 3 && hit == null; pass++) {
 				for (int i = components_.Count - 1; i >= windowStart_; i--) {
 					TouchComponent c = components_[i];
-					if ((c.form == null || c.form == top) && c.full == (pass == 2) && c.Contains(x, y, pass == 1) && c.Distance(x, y) < hitDistance) {
-						hit = c;
-						hitDistance = c.Distance(x, y);
+					if ((c.form == null || c.form == top) && c.full == (pass == 2) && c.Contains(x, y, pass == 1)) {
+						int distance = c.Distance(x, y);
+						if (distance < hitDistance) {
+							hit = c;
+							hitDistance = distance;
+						}
 					}
 				}
 			}
