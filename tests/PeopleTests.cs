@@ -248,6 +248,11 @@ namespace tests {
 			Push(SubForm.CreateCustomerList(0));
 			Assert.True(Harness.Shows(found + "名"));
 			Assert.True(Harness.Shows(staying + "名"));
+			// the page arrows send the left and right keys: a page on, and back
+			Harness.Tap(200, 53);
+			Assert.True(Harness.Shows("客人 2/4"));
+			Harness.Tap(40, 53);
+			Assert.True(Harness.Shows("客人 1/4"));
 			Character first = A.characters_.First(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FINDED && c.generation_ == 0);
 			Ok();
 			Talks();

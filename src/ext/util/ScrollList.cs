@@ -269,7 +269,8 @@ namespace ext.util
 		/// <summary>
 		/// With keys, the up and down keys (left and right when horizontal) scroll by one row;
 		/// pressed at the start or the end of the list they give RESULT_PAGE_LEFT or
-		/// RESULT_PAGE_RIGHT, the value returned, as a sideways flick on a vertical list does.
+		/// RESULT_PAGE_RIGHT, the value returned. On a vertical list the left and right keys
+		/// give them too, as a sideways flick does.
 		/// </summary>
 		public int Update(bool keys = false)
 		{
@@ -288,6 +289,10 @@ namespace ext.util
 					} else {
 						result_ |= RESULT_PAGE_RIGHT;
 					}
+				} else if (Orientation == 0 && canvas.CheckKeyRepeat(KEY_LEFT)) {
+					result_ |= RESULT_PAGE_LEFT;
+				} else if (Orientation == 0 && canvas.CheckKeyRepeat(KEY_RIGHT)) {
+					result_ |= RESULT_PAGE_RIGHT;
 				}
 			}
 			ClampScroll();
