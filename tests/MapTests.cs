@@ -98,7 +98,13 @@ namespace tests {
 			G.BuildMode(22);
 			long money = A.GetMoney();
 			MapChip a = Aim(1, 4, 1);
-			Play();
+			// the bottom bar: its information button shows the chip, its build button builds at the cursor
+			TapRegion(5, 0x10001, true);
+			Assert.Equal(SubForm.TYPE_BUILD_INFO, TopType);
+			Harness.Frame();
+			Assert.True(Harness.Shows(bench.name_));
+			Harness.Soft(2);
+			TapRegion(5, 0x10014, true);
 			Assert.Same(bench, a.building_.model_);
 			Assert.Contains(a.building_, M.facilities_.List);
 			Assert.Equal(stock - 1, bench.GetBuildStock());
