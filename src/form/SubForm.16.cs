@@ -218,6 +218,10 @@ namespace form
 							}
 						}
 					}
+					else
+					{
+						g.PopFont();
+					}
 				}
 				else
 				{

@@ -385,6 +385,7 @@ public partial class SubForm : MyFormBase, JRunnable
 
 		// The main-menu kind draws nothing while another form is above it.
 		if( (type_==2 && !apdat_.IsTopForm(this)) ) {
+			view_.EndWindow();
 			return;
 		}
 
