@@ -245,7 +245,7 @@ namespace form
 			{
 				if ( BitUtil.Check( anchor, 64 ) )
 				{
-					y += h - g.GetFont().StringWidth( str );
+					y += h - g.GetFont().GetHeight();
 				}
 			}
 			g.SetColor( color );
