@@ -526,7 +526,7 @@ namespace form
 		{
 			// 画像から描画
 			apdat_.resCom_.DrawSeb(g, x, y, 17);
-			apdat_.DrawSebScale(g, x + 2, y, apdat_.resCom_.seb[17], 1, 100 - 6, 24);
+			apdat_.DrawSebScale(g, x + 2, y, apdat_.resCom_.seb[17], 1, 94 - 4, 24);
 			apdat_.resCom_.DrawSeb(g, x + 2 + 94-4, y, 17, 2);
 
 			apdat_.resCom_.DrawSeb(g, x + 5, y + 4, 102);
