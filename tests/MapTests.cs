@@ -87,6 +87,16 @@ namespace tests {
 			}
 			Assert.True(A.save_.ints[1] > cx);
 			Assert.True(WorldTextX("路线选择") < x0);
+			// ground that is a wooden device draws at the map's corners, where its neighbours are missing
+			foreach (MapChip c in new[] { M.GetMapChipAt(1, 13, 0), M.GetMapChipAt(1, 0, 11) }) {
+				ChipModel m = c.GetModel(false);
+				long flag = m.flag_;
+				m.flag_ |= ChipModel.FLAG_WOODEN_DEVICE;
+				G.SetCursor(c.drawX_ + 30, c.drawY_ + 15);
+				Harness.Frame();
+				m.flag_ = flag;
+				Assert.True(Harness.Shows(MyFormBase.Comma(A.GetMoney()) + "万"));	// the frame is drawn
+			}
 		}
 
 		[Fact]
@@ -268,6 +278,9 @@ namespace tests {
 			ChipModel stair = A.chipModels_[11], elevator = A.chipModels_[15];
 			int stairStock = stair.GetBuildStock(), elevatorStock = elevator.GetBuildStock();
 			G.BuildMode(11);
+			MapChip back = Aim(1, 4, 1);		// on the back row its upper part would stand off the map
+			Play();
+			Assert.Null(back.building_);
 			Play(30);							// turned to face 1: the upper part stands two cells back (-x), on 2F
 			MapChip low = Aim(1, 9, 2);
 			Play();
@@ -397,6 +410,17 @@ namespace tests {
 			Assert.Equal(13, M.SearchTrainAppearChip(p).xi_);
 			Assert.Equal(0, M.GetAddablePlatformNum());
 			Assert.Equal(1, M.GetAddableAreaNum(1));	// the last slot may be opened now
+			// on a floor that opens with it, the dialog shows the floor's cost too, as it charges
+			A.routeData_[2].ChangeState(RouteData.STATE_FINDED);
+			cost = M.GetAddAreaCost() + M.GetAddFloorCost();
+			G.PlatformMode(0, 2, true);				// as 新規設置 does after the add-floor screen chose 2F
+			money = A.GetMoney();
+			Play();
+			Harness.Frame();
+			Assert.True(Harness.Shows("费用 " + MyFormBase.Comma(cost) + "万"));
+			Press();
+			Harness.RunUntil(() => !M.constructAreas_.IsEmpty(), 30);
+			Assert.Equal(money - cost, A.GetMoney());
 		}
 
 		[Fact]

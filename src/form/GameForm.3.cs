@@ -52,7 +52,7 @@ namespace form
 
 			//  スケールを許容範囲に収める
 			int smax = 0; 
-			smax = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()+40) ; 
+			smax = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()) ; 
 			if( smax != scale_ ){
 				SetScale(smax);
 			}

@@ -310,7 +310,7 @@ namespace form{
 								var n30 = map.GetNeighborChip(chip, 3);
 								if(n00 == null || (!n00.GetModel(false).Check(ChipModel.FLAG_WOODEN_DEVICE) && n00.GetModelType(false) != ChipModel.TYPE_WALL))
 								{	int type = 0;
-									if(!n10.GetModel(false).Check(ChipModel.FLAG_WOODEN_DEVICE))
+									if(n10 == null || !n10.GetModel(false).Check(ChipModel.FLAG_WOODEN_DEVICE))
 									{	type = 4;
 									}
 									apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, sebInd, type, x, y);
@@ -326,7 +326,7 @@ namespace form{
 									if(chip.CheckChild())
 										prior = chip.GetParent().depth_;
 									int type = 2;
-									if(!n30.GetModel(false).Check(ChipModel.FLAG_WOODEN_DEVICE))
+									if(n30 == null || !n30.GetModel(false).Check(ChipModel.FLAG_WOODEN_DEVICE))
 									{	type = 6;
 									}
 									apdat_.InsertZSortObject(chip.landId_, 4, prior + 997, sebInd, type, x, y);

@@ -896,7 +896,7 @@ namespace form
                 else if (canvas_.CheckKeyPulse(1048576))
                 {
                     game.Map map = apdat_.maps_[0];
-                    dialog_ = SubForm.MakeDialog(LT("家具追加费用\n费用 <0>万", Comma(map.GetAddAreaCost())), "決定", 0, "确认");
+                    dialog_ = SubForm.MakeDialog(LT("家具追加费用\n费用 <0>万", Comma(map.GetAddAreaCost() + (platformAddFloor_ ? map.GetAddFloorCost() : 0))), "決定", 0, "确认");
                     dialog_.dialogId_ = DLGID_ADD_PLATFORM;
                     base.Push(dialog_);
 
