@@ -133,10 +133,10 @@ namespace form {
             SetupBgOffscreen();
             ChangeState(0);
             regist_ = null;
+            loadElapsedTimeStrs_ = new Vector<string[]>();
             th_ = new JThread(this);
             th_.Start();
             oldUpdateTime_ = JSystem.CurrentTimeMillis();
-            loadElapsedTimeStrs_ = new Vector<string[]>();
             if (flag) {
                 Config.ADMOB_ENABLE = false;
             }
@@ -326,7 +326,7 @@ namespace form {
 
         private void Load() {
             long startTimeMs;
-            loadMax_ = 33;
+            loadMax_ = 34;
             loadCnt_ = 0;
             object[][] dst = {
                 new object[] {
@@ -404,8 +404,13 @@ namespace form {
             Lib.AddLifeImage(apdat_.resCom_);
             startTimeMs = JSystem.CurrentTimeMillis();
             RecordStore store = RecordStore.OpenRecordStore(1);
-            byte[] src = store.ReadRecord(0);
-            store.CloseRecordStore();
+            byte[] src;
+            try {
+                src = store.ReadRecord(0);
+            }
+            finally {
+                store.CloseRecordStore();
+            }
             JarInflater inflater = null;
             int index = -1;
             int num4 = -1;
@@ -568,23 +573,23 @@ namespace form {
                             apdat_.hideChip_ = 0;
                             Log.Println("[BootForm.Load] 未開拓床チップが見つかりません。");
                         }
-                        else if (apdat_.wildChip_ == -1) {
+                        if (apdat_.wildChip_ == -1) {
                             apdat_.wildChip_ = 0;
                             Log.Println("[BootForm.Load] 未開拓チップが見つかりません。");
                         }
-                        else if (apdat_.expandableChip_ == -1) {
+                        if (apdat_.expandableChip_ == -1) {
                             apdat_.expandableChip_ = 0;
                             Log.Println("[BootForm.Load] 拡張可能チップが見つかりません。");
                         }
-                        else if (apdat_.floorChip_ == -1) {
+                        if (apdat_.floorChip_ == -1) {
                             apdat_.floorChip_ = 0;
                             Log.Println("[BootForm.Load] 床チップが見つかりません。");
                         }
-                        else if (apdat_.atriumChip_ == -1) {
+                        if (apdat_.atriumChip_ == -1) {
                             apdat_.atriumChip_ = 0;
                             Log.Println("[BootForm.Load] 吹き抜けチップが見つかりません。");
                         }
-                        else if (apdat_.destructChip_ == -1) {
+                        if (apdat_.destructChip_ == -1) {
                             apdat_.destructChip_ = 0;
                             Log.Println("[BootForm.Load] 撤去チップが見つかりません。");
                         }
