@@ -529,6 +529,11 @@ namespace tests {
 		public void BuildInvestStartsTheResearchItPaysFor() {
 			ResearchManager rm = ResearchMenu();
 			data.ResearchData bakery = A.researchData_[5];
+			Step(TouchOption.TYPE_MENU | 1);
+			Assert.True(Harness.Shows("要投资就趁现在"));	// none open yet: OK does nothing
+			Ok();
+			Assert.Equal(SubForm.TYPE_BUILD_INVEST, Kind);
+			Back();
 			bakery.ChangeState(data.ResearchData.STATE_FINDED);
 			Step(TouchOption.TYPE_MENU | 1);
 			Assert.Equal(SubForm.TYPE_BUILD_INVEST, Kind);
@@ -550,6 +555,11 @@ namespace tests {
 			try {
 				A.sysSave_.ints[16] = 5;
 				data.ResearchData plaza = A.researchData_[10];
+				Step(TouchOption.TYPE_MENU | 2);
+				Assert.True(Harness.Shows("要投资就趁现在"));	// none open yet: OK does nothing
+				Ok();
+				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, Kind);
+				Back();
 				plaza.ChangeState(data.ResearchData.STATE_FINDED);
 				Step(TouchOption.TYPE_MENU | 2);
 				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, Kind);

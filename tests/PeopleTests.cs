@@ -224,7 +224,7 @@ namespace tests {
 			Harness.Frame();
 			Harness.Key(25);	// use them
 			Harness.RunUntil(() => r.GetLevel() == level + 1, 200);
-			Harness.RunUntil(() => Harness.Shows(level + "→" + (level + 1)), 100);	// the result
+			Harness.RunUntil(() => Harness.Shows(level + "→" + (level + 2)), 100);	// the result: all the books' exp (doubled: they suit him)
 			Harness.Frames(12);
 			Harness.Key(25);
 			Harness.Frames(15);

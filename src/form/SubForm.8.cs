@@ -516,7 +516,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				frame2_ = 0;
 			}
 			
-			if(frame_ > 20 && frame2_ == -1 )
+			if(frame_ > 30 && frame2_ == -1 )
 			{
 				frame_ = 0;
 				if( researcher_.GetLevel() > value4_ )
@@ -751,8 +751,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				}
 			}
 			
-			g.PopClip();
-			g.PopFont();
+			if( processStep_ != 5)
+			{
+				g.PopClip();
+				g.PopFont();
+			}
 			
 			if( processStep_ == 4 )
 			{

@@ -103,8 +103,10 @@ namespace form {
             if (canvas_.CheckKeyPulse(1048576)) {
                 // 実施可能
                 if (page_ == 0) {
-                    ResearchData research = ary1_.ElementAt(select_) as ResearchData;
-                    return base.Push(CreateTownDevelopConfirm(value1_, research));
+                    if (!ary1_.IsEmpty()) {
+                        ResearchData research = ary1_.ElementAt(select_) as ResearchData;
+                        return base.Push(CreateTownDevelopConfirm(value1_, research));
+                    }
                 }
                 else {
                     if (!ary2_.IsEmpty()) {

@@ -871,6 +871,9 @@ namespace form
 								// Page 0 offers the selected unlocked item for investment at its
 								// cost, or with an instant finish for 5 coins.
 								if (page_ == 0) {
+										if (ary1_.IsEmpty ()) {
+												return true;
+										}
 										ResearchData diag1 = ary1_.ElementAt (select_) as ResearchData;
 										dialog_ = MakeDialog (4, "设备的投资\n" + diag1.name_ + "\n" + LT ("費用 <pic=lamp><0>", Comma (diag1.cost_)), "決定\t[c" + 5 + "]完成", 0, "确认", null);
 										dialog_.research_ = diag1;
