@@ -688,6 +688,11 @@ namespace tests {
 			Assert.True(Harness.Shows("使用了" + envelope.name_));
 			Harness.RunUntil(() => Kind == SubForm.TYPE_ITEM_BOX, 100);
 			Assert.Equal(0, envelope.GetStock());
+			Harness.Forms.Push(SubForm.MakeEvent(SubForm.EVENT_REMOVAL_REQUEST));	// a shop asks to leave
+			var model = typeof(SubForm).GetField("chipModel_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			var shown = Enumerable.Range(0, 60).Select(i => { Harness.Frame(); return model.GetValue(Harness.Top); }).ToList();
+			Assert.Equal(SubForm.TYPE_EVENT, Kind);
+			Assert.Single(shown.Distinct());	// the same building all along
 		}
 
 		[Fact]

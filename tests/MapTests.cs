@@ -212,6 +212,10 @@ namespace tests {
 				Harness.Forms.Push(SubForm.CreateAddFloor(0));	// as the mail "可以增加楼层" opens it
 				Harness.Frames(2);
 				OkUntil(15);
+				Press();						// the cursor starts on the first floor to add: B1
+				Harness.Frames(2);
+				Assert.True(Harness.Shows("地下1的扩建需要"));
+				Harness.Soft(2);				// 返回
 				TapRegion(11, 0x20000 | 0);		// the top row: 2F
 				Press();						// 決定
 				OkUntil(14);

@@ -208,12 +208,12 @@ namespace form
 		
 		private void InitEventRemovalRequest()
 		{
+			chipModel_ = apdat_.chipModels_[Lib.Random(apdat_.chipModels_.Length)];
 			base.SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[3], null, null);
 		}
 		
 		private bool UpdateEventRemovalNormal()
 		{
-			chipModel_ = apdat_.chipModels_[Lib.Random(apdat_.chipModels_.Length)];
 			if (canvas_.CheckKeyPulse(1048576))
 			{
 				apdat_.PayCost((int)RemovalRequestCost, 1, delegate(bool paid)

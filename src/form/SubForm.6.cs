@@ -168,9 +168,8 @@ namespace form {
 							}
 						}
 					}
-					
+					g.PopFont();
 				}
-				g.PopFont();
 
 				x = 4;
 				y = 115;
