@@ -532,7 +532,7 @@ namespace form
 			offscreen_ = Image.CreateImage(num, num2, Image.Format.RGB888);
 			Offscreen.Render(offscreen_, (Graphics g, Offscreen offscreen) =>
 			{
-				int num3 = num / 33 + 1;
+				int num3 = num / 32 + 1;
 				// Tiles of 32 pixels are laid in rows and columns past the image edge, and the
 				// extra rows cover the bottom of the image.
 				int num4 = num2 / 32 + 4;

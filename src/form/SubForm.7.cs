@@ -292,7 +292,8 @@ namespace form{
 				TrainSet trainSet=trainManager.GetTrainSet(select_);
 				if(trainSet==null){
 					if(select_==0 || trainManager.GetTrainSet(select_-1)!=null){
-						return this.Push(CreateTrainSet(select_));
+						dialog_=CreateTrainSet(select_);
+						return this.Push(this.dialog_);
 					}
 					// それ以外はなにもしない
 					return true;

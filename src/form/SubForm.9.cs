@@ -260,7 +260,7 @@ namespace form {
                 }
             }
             if (canvas_.CheckKeyPulse(1048576)) {
-                dialog_ = MakeDialog(4, LT("<0>的周边", "健康城") + 
+                dialog_ = MakeDialog(4, LT("<0>的周边", apdat_.map_.GetMapData().name_) + 
                         "\n" + this.research_.name_ +
                         "\n" + LT("费用 <0>万", Comma(this.research_.cost_)),
                         "決定\t[c" + 5 + "]完成", 0, "确认", null);

@@ -365,6 +365,7 @@ namespace form
             {
                 apdat_.ExecEvent(15);
                 Pop();
+                return;
             }
 
             if (mode_ == 0)
