@@ -529,6 +529,11 @@ namespace tests {
 		public void BuildInvestStartsTheResearchItPaysFor() {
 			ResearchManager rm = ResearchMenu();
 			data.ResearchData bakery = A.researchData_[5];
+			Step(TouchOption.TYPE_MENU | 1);
+			Assert.True(Harness.Shows("要投资就趁现在"));	// none open yet: OK does nothing
+			Ok();
+			Assert.Equal(SubForm.TYPE_BUILD_INVEST, Kind);
+			Back();
 			bakery.ChangeState(data.ResearchData.STATE_FINDED);
 			Step(TouchOption.TYPE_MENU | 1);
 			Assert.Equal(SubForm.TYPE_BUILD_INVEST, Kind);
@@ -550,6 +555,11 @@ namespace tests {
 			try {
 				A.sysSave_.ints[16] = 5;
 				data.ResearchData plaza = A.researchData_[10];
+				Step(TouchOption.TYPE_MENU | 2);
+				Assert.True(Harness.Shows("要投资就趁现在"));	// none open yet: OK does nothing
+				Ok();
+				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, Kind);
+				Back();
 				plaza.ChangeState(data.ResearchData.STATE_FINDED);
 				Step(TouchOption.TYPE_MENU | 2);
 				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, Kind);
@@ -678,6 +688,11 @@ namespace tests {
 			Assert.True(Harness.Shows("使用了" + envelope.name_));
 			Harness.RunUntil(() => Kind == SubForm.TYPE_ITEM_BOX, 100);
 			Assert.Equal(0, envelope.GetStock());
+			Harness.Forms.Push(SubForm.MakeEvent(SubForm.EVENT_REMOVAL_REQUEST));	// a shop asks to leave
+			var model = typeof(SubForm).GetField("chipModel_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			var shown = Enumerable.Range(0, 60).Select(i => { Harness.Frame(); return model.GetValue(Harness.Top); }).ToList();
+			Assert.Equal(SubForm.TYPE_EVENT, Kind);
+			Assert.Single(shown.Distinct());	// the same building all along
 		}
 
 		[Fact]
