@@ -31,19 +31,24 @@ namespace ext.util {
 					string textureFile = files[0];
 					
 					string capturePath = Application.persistentDataPath;
-					// Keeps the persistent data path up to where "/Android" begins, so the path
-					// must contain that segment.
-					capturePath = capturePath.Substring(0, capturePath.IndexOf("/Android"));
+					// Keeps the persistent data path up to where "/Android" begins; a path without
+					// that segment (iOS, the editor) is kept whole.
+					int androidIndex = capturePath.IndexOf("/Android");
+					capturePath = androidIndex < 0 ? capturePath : capturePath.Substring(0, androidIndex);
 					capturePath = capturePath + "/" + "welmelia";
 					string textureUrl = capturePath + "/" + textureFile;
 					
 					Log.Println("textureUrl = " + textureUrl);
 					
 					GameObject obj = new GameObject("SNSShare");
-					MonoBehaviour script = obj.AddComponent<MonoBehaviour>();
+					MonoBehaviour script = obj.AddComponent<ShareBehaviour>();
 					script.StartCoroutine(Share(obj, text, url, textureUrl));
 				}
 			);
+		}
+		
+		// The engine adds no bare MonoBehaviour, so the coroutine runs on this empty subclass.
+		private class ShareBehaviour : MonoBehaviour {
 		}
 		
 		private static IEnumerator Share(GameObject obj, string text, string url, string textureUrl) {
