@@ -131,7 +131,7 @@ namespace data {
 
       costRate = Math.Max( costRate, 1 );
 
-      return (int)price_ * costRate / 100;
+      return (int)(price_ * costRate / 100);
       }
 
     public int GetStock() { return stock_; }

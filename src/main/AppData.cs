@@ -225,7 +225,7 @@ public partial class AppData : SaveRecorder {
 	
 	public static int GetBuildCoinPrice(long moneyPrice)
 	{
-		return ClampMin((int)moneyPrice / 10, 1);
+		return ClampMin((int)(moneyPrice / 10), 1);
 	}
 	
 	public int GetCoinPrice()

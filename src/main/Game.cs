@@ -132,6 +132,11 @@ namespace main
 			}
 			// The value is passed through ClampMin with 1 before it is added.
 			this.feverGauge_.AddValue(AppData.ClampMin(value, 1));
+			// A finished sequence starts again from the slide-in.
+			if (this.feverGaugeFrame_ == -1)
+			{
+				this.feverGaugeStep_ = 0;
+			}
 			this.feverGaugeFrame_ = 0;
 		}
 
