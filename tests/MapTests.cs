@@ -231,6 +231,8 @@ namespace tests {
 				OkUntil(14);
 				Press(18);						// 拡張工事 (a floor area)
 				Press();
+				Harness.Frames(2);
+				Assert.True(Harness.Shows("费用 " + MyFormBase.Comma(cost) + "万"));	// the floor's cost shown too
 				long money = A.GetMoney();
 				Press();						// 決定
 				Harness.RunUntil(() => M.GetFloorState(2) == Floor.STATE_OPEN, 60);

@@ -30,7 +30,8 @@ namespace form
 		public void Capture(GameView view, string[] tables, Action<string[]> onCaptured)
 		{
 			string dir = UnityEngine.Application.persistentDataPath;
-			dir = dir.Substring(0, dir.IndexOf("/Android")) + "/welmelia";
+			int androidIndex = dir.IndexOf("/Android");
+			dir = (androidIndex < 0 ? dir : dir.Substring(0, androidIndex)) + "/welmelia";
 			Directory.CreateDirectory(dir);
 			string[] files = new string[tables.Length];
 			for (int i = 0; i < tables.Length; i++)

@@ -646,7 +646,7 @@ namespace form
 					apdat_.frmGame_.PlatformMode(value1_, value2_, bool1_);
 					return apdat_.PopAllSubForms();
 				} else if (select_ == 1) {	// 拡張工事
-					dialog_ = MakeDialog(MyFormBase.LT("扩建需要\n费用 <0>万", MyFormBase.Comma(map.GetAddAreaCost())), "決定", 0, "确认");
+					dialog_ = MakeDialog(MyFormBase.LT("扩建需要\n费用 <0>万", MyFormBase.Comma(map.GetAddAreaCost() + (bool1_ ? map.GetAddFloorCost() : 0))), "決定", 0, "确认");
 					return Push(dialog_);
 				}
 			} else if (canvas_.CheckKeyRepeat(262144)) {
