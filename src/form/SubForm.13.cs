@@ -76,7 +76,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     "×", // 記号
                     "难过街", // 効果名
                     ChipModel.PARAM_NAMES[i], // パラメータ名
-                    "-" + SubForm.DLGID_RENEW + "%" // 補正値
+                    "-" + 90 + "%" // 補正値
                 });
             }
         }
@@ -295,14 +295,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
         if (chara == null)
         {
-            ext.util.Lib.FillBox(g, x, y, 40, TYPE_SHOP_SELECT, new int[] {
+            ext.util.Lib.FillBox(g, x, y, 40, 54, new int[] {
                 ext.util.Lib.GetColorOfRGB(109, 116, 103),
-                ext.util.Lib.GetColorOfRGB(84, DLGID_PURCHASE_HIGHSPEED_MODE, 82)
+                ext.util.Lib.GetColorOfRGB(84, 99, 82)
             });
             return;
         }
 
-        ext.util.Lib.FillBox(g, x, y, 40, TYPE_SHOP_SELECT, new int[] {
+        ext.util.Lib.FillBox(g, x, y, 40, 54, new int[] {
             ext.util.Lib.GetColorOfRGB(211, 249, 253),
             ext.util.Lib.GetColorOfRGB(74, 174, 255)
         });
@@ -330,23 +330,23 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         if (chara.IsLevelLocked())
         {
             // ロックマーク
-            apdat_.resCom_.DrawSeb(g, x + 1, y + 1, TYPE_PAY_COST);
+            apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 62);
             apdat_.resCom_.DrawSeb(g, x + 10, y + 3 + loopCounter_ / 10 % 2, 135);
 
             {
                 int touchX = x;
                 int touchY = y;
                 int touchW = 40;
-                int touchH = TYPE_SHOP_SELECT;
-                if (touchY < TYPE_HIGHSCORE)
+                int touchH = 54;
+                if (touchY < 49)
                 {
-                    touchY = TYPE_HIGHSCORE;
-                    touchH = main.AppData.Clamp(TYPE_SHOP_SELECT - (TYPE_HIGHSCORE - y), 0, TYPE_SHOP_SELECT);
+                    touchY = 49;
+                    touchH = main.AppData.Clamp(54 - (49 - y), 0, 54);
                 }
-                else if (touchY > TYPE_HIGHSCORE + scrollList_.GetAreaHeight() - touchH)
+                else if (touchY > 49 + scrollList_.GetAreaHeight() - touchH)
                 {
-                    touchY = main.AppData.Clamp(touchY, TYPE_HIGHSCORE, TYPE_HIGHSCORE + scrollList_.GetAreaHeight());
-                    touchH = main.AppData.Clamp(TYPE_HIGHSCORE + scrollList_.GetAreaHeight() - touchY, 0, TYPE_SHOP_SELECT);
+                    touchY = main.AppData.Clamp(touchY, 49, 49 + scrollList_.GetAreaHeight());
+                    touchH = main.AppData.Clamp(49 + scrollList_.GetAreaHeight() - touchY, 0, 54);
                 }
 
                 if (touchH > 0)
@@ -451,7 +451,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     g.DrawString("偏好", boxX + 3, boxY + 23);
                     DrawAttributeIcon(g, chara.attribute_, boxX + 31, boxY + 19);
 
-                    apdat_.DrawNumImage(g, 2L, TYPE_TRAIN_SET_APPLY, boxX + 49, boxY + 22, 1, false, 100);
+                    apdat_.DrawNumImage(g, 2L, 52, boxX + 49, boxY + 22, 1, false, 100);
 
                     g.SetColor(15, 124, 245);
                     g.DrawString("EXP", boxX + 3, boxY + 39);
