@@ -16,16 +16,16 @@ namespace form
 		private void DrawCarBox(Graphics g, int x, int y, CarModel model, bool current, int frame = 2)
 		{
 			if (current)
-				Lib.FillBox(g, x, y, TYPE_MAP_LOAD, TYPE_TRADER_SELECT, Color(245, 242, 228), Color(239, 208, 83));
+				Lib.FillBox(g, x, y, 50, 51, Color(245, 242, 228), Color(239, 208, 83));
 			else
-				Lib.FillBox(g, x, y, TYPE_MAP_LOAD, TYPE_TRADER_SELECT, Color(245, 242, 228), Color(155, 142, 105));
+				Lib.FillBox(g, x, y, 50, 51, Color(245, 242, 228), Color(155, 142, 105));
 
 			g.ClipRect(x + 1, y + 1, 48, 49);
-			apdat_.DrawCar(g, x + TYPE_CAMERA_MOVE, y + TYPE_RECRUIT_SELECT, model.seb_, frame, model, TYPE_MAP_LOAD);
+			apdat_.DrawCar(g, x + 39, y + 45, model.seb_, frame, model, 50);
 			g.PopClip();
 
 			if (!current && model.new_) {
-				apdat_.resCom_.DrawSeb(g, x + 1, y + 1, CoinShopBoxHeight);
+				apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 65);
 			}
 
 			g.PushFont(6);
@@ -34,17 +34,17 @@ namespace form
 			g.PopFont();
 
 			if (!current) {
-				apdat_.DrawNumImage(g, "×" + model.GetStock(), 78, x + TYPE_HIGHSCORE, y + 1, 4, false, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage(g, "×" + model.GetStock(), 78, x + 49, y + 1, 4, false, 100);
 			}
 			
 			if (current) {
-				apdat_.resCom_.DrawSebAnchor(g, x + 25, y + TYPE_CAMERA_MOVE, 66, 2);
+				apdat_.resCom_.DrawSebAnchor(g, x + 25, y + 39, 66, 2);
 			} else {
-				apdat_.DrawNumImage(g, LT("<0>万", model.GetPrice()), 77, x + TYPE_ITEM_BUY, y + TYPE_MAP_LEVEL_UP, 4, false, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage(g, LT("<0>万", model.GetPrice()), 77, x + 46, y + 42, 4, false, 100);
 			}
 
 			if (model.GetStock() <= 0 && !apdat_.CheckMoney(model.GetPrice())) {
-				Lib.FillAlpha(g, Lib.BLACK, x, y, TYPE_MAP_LOAD, TYPE_TRADER_SELECT);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, 50, 51);
 			}
 
 			model.deleteNew_ = true;
@@ -72,17 +72,17 @@ namespace form
 
 			if (index != select3_) {
 				Lib.FillAlpha(g, Lib.BLACK, x, y, w, h);
-				GameView.AddTouch(g, 5, x, y, w, h, 0x10000 | TYPE_TRAIN_PLACE + index, TouchOption.Create().Margin(10, 10, 10, 10));
+				GameView.AddTouch(g, 5, x, y, w, h, 0x10000 | 26 + index, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 		}
 
 		private void DrawAffinityListBox(Graphics g, int x, int y, int generation, int gender, int affinity, int change)
 		{
 			DrawAffinityBox(g, x, y, generation, gender, affinity);
-			apdat_.resCom_.DrawSeb(g, x + TYPE_TRAIN_PLACE, y + 2, TYPE_SEASON_EVENT, gender);
+			apdat_.resCom_.DrawSeb(g, x + 26, y + 2, 59, gender);
 			g.SetColor(change >= 0 ? AppData.ColorBlue : AppData.ColorRed);
-			g.DrawString(Character.GENERATION_STRS[generation], x + TYPE_TRADER_SELECT, y + 1, 2);
-			g.DrawString(change.ToString("+#;-#;#"), x + TYPE_TRADER_SELECT, y + 12, 2);
+			g.DrawString(Character.GENERATION_STRS[generation], x + 51, y + 1, 2);
+			g.DrawString(change.ToString("+#;-#;#"), x + 51, y + 12, 2);
 		}
 
 		private void DrawTrainPlaceListBoxRender(Graphics g, int index, int x, int y)
@@ -99,22 +99,22 @@ namespace form
 			bool notOperation = trainSet != null && trainSet.platformNo_ == -1;
 
 			if (isEmpty) {
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, Color(167, 171, 163), Color(213, 218, 213));
+				Lib.FillBox(g, x, y, 220, 60, Color(167, 171, 163), Color(213, 218, 213));
 			} else {
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, Color(167, 171, 163), Color(231, 231, 231));
+				Lib.FillBox(g, x, y, 220, 60, Color(167, 171, 163), Color(231, 231, 231));
 			}
 
 			int x3 = x + 1;
 			int y3 = y + 1;
 
 			if (isEmpty) {
-				Lib.FillBox(g, x3, y3, 70, TYPE_SEASON_EVENT_SELECT, Color(173, 173, 173));
-				apdat_.resCom_.DrawSeb(g, x3 + 6, y3 + TYPE_TRAIN_PLACE, DialogBoxHeight);
+				Lib.FillBox(g, x3, y3, 70, 58, Color(173, 173, 173));
+				apdat_.resCom_.DrawSeb(g, x3 + 6, y3 + 26, 75);
 			} else {
-				Lib.FillBox(g, x3, y3, 70, TYPE_SEASON_EVENT_SELECT, trainBgColor);
+				Lib.FillBox(g, x3, y3, 70, 58, trainBgColor);
 				CarModel model = trainSet[0];
-				apdat_.DrawCar(g, x3 + TYPE_ITEM_EQUIP, y3 + TYPE_TRADER_SELECT, model.seb_, 2, model, TYPE_MAP_LOAD);
-				apdat_.resCom_.DrawSeb(g, x3 + TYPE_TRAIN_DEVELOP_CONFIRM, y3 + 21 + (loopCounter_ / 10 % 2), 128, array1_[index]);
+				apdat_.DrawCar(g, x3 + 48, y3 + 51, model.seb_, 2, model, 50);
+				apdat_.resCom_.DrawSeb(g, x3 + 35, y3 + 21 + (loopCounter_ / 10 % 2), 128, array1_[index]);
 			}
 
 			int x4 = x + 71;
@@ -135,11 +135,11 @@ namespace form
 			}
 
 			if (trainSet == trainSet_ || platform.Route == -1) {
-				Lib.FillAlpha(g, Lib.BLACK, x, y, 220, TYPE_LOBI);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, 220, 60);
 			}
 
 			if (trainSet == trainSet_) {
-				apdat_.resCom_.DrawSebAnchor(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + TYPE_MAIL_BOX, 66, 34);
+				apdat_.resCom_.DrawSebAnchor(g, x + 35, y + 31, 66, 34);
 			}
 		}
 
@@ -161,12 +161,12 @@ namespace form
 				int x2 = x + 1;
 				int y2 = y + 1;
 
-				Lib.FillBox(g, x2, y2, TYPE_SEASON_EVENT_SELECT, TYPE_TARGET_CUSTOMER_SELECT, Color(DLGID_INVEST_UNLOCK, 120, 147), Color(112, 149, 255));
+				Lib.FillBox(g, x2, y2, 58, 38, Color(92, 120, 147), Color(112, 149, 255));
 				g.SetColor(AppData.ColorWhite);
-				g.DrawLine(x2 + 1, y2 + 2, x2 + 1 + TYPE_PLATFORM_SELECT, y2 + 2, 1);
-				g.DrawLine(x2 + 1, y2 + 1, x2 + 1, y2 + 1 + TYPE_TOWN_DEVELOP);
+				g.DrawLine(x2 + 1, y2 + 2, x2 + 1 + 55, y2 + 2, 1);
+				g.DrawLine(x2 + 1, y2 + 1, x2 + 1, y2 + 1 + 36);
 				g.SetColor(141, 175, 229);
-				g.DrawLine(x2 + 1 + TYPE_PLATFORM_SELECT, y2 + 1, x2 + 1 + TYPE_PLATFORM_SELECT, y2 + 1 + TYPE_TOWN_DEVELOP);
+				g.DrawLine(x2 + 1 + 55, y2 + 1, x2 + 1 + 55, y2 + 1 + 36);
 
 				// 地面の雰囲気画像
 				apdat_.resCom_.DrawSeb(g, x2 + 13, y2 + 23, 104, 0);
@@ -177,11 +177,11 @@ namespace form
 				if (route.Check(2))
 					apdat_.resCom_.DrawSeb(g, x2 - 1, y2 - 1, 67);
 				if (route.new_)
-					apdat_.resCom_.DrawSeb(g, x2 + 2, y2 + 2, CoinShopBoxHeight);
+					apdat_.resCom_.DrawSeb(g, x2 + 2, y2 + 2, 65);
 			}
 
 			// 矩形（右）
-			int x3 = x + TYPE_SEASON_EVENT;
+			int x3 = x + 59;
 			int y3 = y + 1;
 			g.PushFont(10);
 			g.ClipRect(x3 + 3, y3, 154, 18);
@@ -223,7 +223,7 @@ namespace form
 			// 運賃
 			Lib.FillBox(g, x3 + 3, y3 + 18, 154, 19, Color(195, 231, 247));
 			g.SetColor(AppData.ColorBlue);
-			g.DrawString("运费", x3 + TYPE_HIGHSCORE, y3 + 23);
+			g.DrawString("运费", x3 + 49, y3 + 23);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(LT("<0>円～", Comma(route.GetFareMin())), x3 + 117, y3 + 23, 4);
 			g.DrawString(LT("<0>円", Comma(route.GetFareMax())), x3 + 155, y3 + 23, 4);
@@ -237,7 +237,7 @@ namespace form
 
 				// 周期
 				g.SetColor(AppData.ColorWhite);
-				g.DrawStringBold(LT("<0>月目", route.GetPeriodMonth() + 1), x + TYPE_RESEARCH_MENU, y + 23, AppData.ColorBlack, 2);
+				g.DrawStringBold(LT("<0>月目", route.GetPeriodMonth() + 1), x + 29, y + 23, AppData.ColorBlack, 2);
 
 				g.DrawStringBold(LT("<0>号线运行中", platform + 1), x + 109, y + 20, AppData.ColorBlack, 34);
 			}
@@ -260,14 +260,14 @@ namespace form
 
 		private void DrawUnfindedRouteBox(Graphics g, int x, int y, RouteData route)
 		{
-			Lib.FillBox(g, x, y, 218, 40, AppData.ColorWhite, Color(57, TYPE_TRAIN_SET_APPLY, 83));
+			Lib.FillBox(g, x, y, 218, 40, AppData.ColorWhite, Color(57, 52, 83));
 
 			g.PushFont(10);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString("？？？？", x + 15, y + 20, TYPE_MAIL);
+			g.DrawString("？？？？", x + 15, y + 20, 32);
 
 			int map = apdat_.map_.GetMapData().id_;
-			g.DrawString(LT("路线点数 <0>发现", route.foundRoutePoints_[map]), x + 122, y + 20, TYPE_MAIL);
+			g.DrawString(LT("路线点数 <0>发现", route.foundRoutePoints_[map]), x + 122, y + 20, 32);
 
 			g.PopFont();
 		}
@@ -276,15 +276,15 @@ namespace form
 		{
 			apdat_.resCom_.DrawSeb(g, x, y, 81);
 			apdat_.resCom_.DrawSebAnchor(g, x + 23, y + 1, 82, generation, 2);
-			apdat_.resCom_.DrawSeb(g, x + 1, y + 24, TYPE_SEASON_EVENT, 0);
+			apdat_.resCom_.DrawSeb(g, x + 1, y + 24, 59, 0);
 			apdat_.resCom_.DrawSeb(g, x + 8, y + 16, 74, generation * 2);
-			apdat_.resCom_.DrawSeb(g, x + TYPE_TARGET_CUSTOMER_SELECT, y + 24, TYPE_SEASON_EVENT, 1);
-			apdat_.resCom_.DrawSeb(g, x + TYPE_TRAIN_PLACE, y + 16, 74, generation * 2 + 1);
+			apdat_.resCom_.DrawSeb(g, x + 38, y + 24, 59, 1);
+			apdat_.resCom_.DrawSeb(g, x + 26, y + 16, 74, generation * 2 + 1);
 		}
 
 		private void DrawResearchTypeNumBox(Graphics g, int x, int y, int type)
 		{
-			Lib.FillGradationRect2(g, x, y, 73, TYPE_RESEARCH, AppData.ColorWhite, Color(161, 198, 243), Color(TYPE_BACKGROUND_LOAD, 139, 231));
+			Lib.FillGradationRect2(g, x, y, 73, 28, AppData.ColorWhite, Color(161, 198, 243), Color(63, 139, 231));
 			g.SetColor(AppData.ColorWhite);
 			g.DrawString(AppData.ResearchStrs[type], x + 24, y + 14);
 
@@ -308,25 +308,25 @@ namespace form
 
 			g.PushFont(10);
 			if (index == openSlots) {
-				Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD, Color(112, 112, ItemShopBoxWidth), AppData.ColorGray);
-				Lib.FillBox(g, x2, y2, TYPE_ITEM_BUY, TYPE_ITEM_BUY, Color(BUILD_BUTTON_WIDTH, BUILD_BUTTON_WIDTH, DLGID_HIGHSPEED_MODE_RENTAL));
-				apdat_.resCom_.DrawSebAnchor(g, x2 + 23, y2 + 23, TYPE_PAY_COST, 34);
+				Lib.FillBox(g, x, y, 222, 50, Color(112, 112, 106), AppData.ColorGray);
+				Lib.FillBox(g, x2, y2, 46, 46, Color(102, 102, 88));
+				apdat_.resCom_.DrawSebAnchor(g, x2 + 23, y2 + 23, 62, 34);
 
-				apdat_.resCom_.DrawSeb(g, x + CoinShopBoxHeight, y + 17, TYPE_PLATFORM_SELECT);
-				apdat_.DrawNumImage(g, manager.GetOpenSlotCoinCost(), TYPE_TRAIN_PLACE, x + 83, y + 20, 1, false, SHOP_SELECT_MENU_SIZE);
+				apdat_.resCom_.DrawSeb(g, x + 65, y + 17, 55);
+				apdat_.DrawNumImage(g, manager.GetOpenSlotCoinCost(), 26, x + 83, y + 20, 1, false, 100);
 
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString("研究员追加", x + CoinShopBoxWidth, y + 25, TYPE_MAIL);
+				g.DrawString("研究员追加", x + 110, y + 25, 32);
 			}
 			else if (index > openSlots) {
-				Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD, Color(112, 112, ItemShopBoxWidth), AppData.ColorGray);
-				Lib.FillBox(g, x2, y2, TYPE_ITEM_BUY, TYPE_ITEM_BUY, Color(BUILD_BUTTON_WIDTH, BUILD_BUTTON_WIDTH, DLGID_HIGHSPEED_MODE_RENTAL));
-				Lib.FillAlpha(g, Lib.BLACK, x, y, 222, TYPE_MAP_LOAD);
-				apdat_.resCom_.DrawSebAnchor(g, x2 + 23, y2 + 23, TYPE_PAY_COST, 34);
+				Lib.FillBox(g, x, y, 222, 50, Color(112, 112, 106), AppData.ColorGray);
+				Lib.FillBox(g, x2, y2, 46, 46, Color(102, 102, 88));
+				Lib.FillAlpha(g, Lib.BLACK, x, y, 222, 50);
+				apdat_.resCom_.DrawSebAnchor(g, x2 + 23, y2 + 23, 62, 34);
 			}
 			else if (researcher == null) {
-				Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD, Color(112, 112, ItemShopBoxWidth), AppData.ColorGray);
-				Lib.FillBox(g, x2, y2, TYPE_ITEM_BUY, TYPE_ITEM_BUY, Color(BUILD_BUTTON_WIDTH, BUILD_BUTTON_WIDTH, DLGID_HIGHSPEED_MODE_RENTAL));
+				Lib.FillBox(g, x, y, 222, 50, Color(112, 112, 106), AppData.ColorGray);
+				Lib.FillBox(g, x2, y2, 46, 46, Color(102, 102, 88));
 
 				g.SetColor(AppData.ColorWhite);
 				g.DrawString("研究员募集", x + 111, y + 25, 34);
@@ -334,23 +334,23 @@ namespace form
 			else {
 				Character character = researcher.GetCharacter();
 				if (character.newEmploy_) {
-					Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD, Color(EventBgHeight, 154, 255), AppData.ColorWhite, Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199));
-					DrawStringBold(g, LT("<0>采用", researcher.GetCharacter().name_), x, y, 222, TYPE_MAP_LOAD, AppData.ColorBlack, 34, AppData.ColorWhite);
+					Lib.FillBox(g, x, y, 222, 50, Color(130, 154, 255), AppData.ColorWhite, Color(48, 97, 199));
+					DrawStringBold(g, LT("<0>采用", researcher.GetCharacter().name_), x, y, 222, 50, AppData.ColorBlack, 34, AppData.ColorWhite);
 				} else {
 					// 背景
-					Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD, Color(224, 224, 212), AppData.ColorWhite);
-					Lib.FillBox(g, x2, y2, TYPE_ITEM_BUY, TYPE_ITEM_BUY, Color(204, 204, 176));
+					Lib.FillBox(g, x, y, 222, 50, Color(224, 224, 212), AppData.ColorWhite);
+					Lib.FillBox(g, x2, y2, 46, 46, Color(204, 204, 176));
 
-					apdat_.DrawHuman(g, x2 + 22, y2 + 44, 1, loopCounter_, character, SHOP_SELECT_MENU_SIZE, -1);
+					apdat_.DrawHuman(g, x2 + 22, y2 + 44, 1, loopCounter_, character, 100, -1);
 
 					if (researcher.IsRunning()) {
 						int baseX = x2 + 44;
 						int baseY = y2;
 						apdat_.resCom_.DrawSeb(g, x2 + 2, y2 + 2, 83);
-						apdat_.resCom_.DrawSeb(g, x2, y2 + TYPE_TOWN_DEVELOP, 84);
-						int remainDay = AppData.ClampMin(researcher.GetRemainingTime() / TYPE_LOBI / TYPE_LOBI, 1);
-						apdat_.DrawNumImage(g, remainDay, 77, baseX - 4, baseY + TYPE_TOWN_DEVELOP_CONFIRM, 4, false, SHOP_SELECT_MENU_SIZE);
-						apdat_.resCom_.DrawSebAnchor(g, baseX, baseY + TYPE_TOWN_DEVELOP_CONFIRM, 77, TYPE_ROUTE_SELECT, 4);
+						apdat_.resCom_.DrawSeb(g, x2, y2 + 36, 84);
+						int remainDay = AppData.ClampMin(researcher.GetRemainingTime() / 60 / 60, 1);
+						apdat_.DrawNumImage(g, remainDay, 77, baseX - 4, baseY + 37, 4, false, 100);
+						apdat_.resCom_.DrawSebAnchor(g, baseX, baseY + 37, 77, 27, 4);
 					}
 
 					int maxLen;
@@ -363,7 +363,7 @@ namespace form
 						maxLen = 119;
 						msg = "怎么办？";
 					}
-					apdat_.DrawFukidashi(g, msg, AppData.ColorBlack, x + TYPE_ROUTE_SELECT, y + 2, maxLen, 25, 11, 34, true, 0);
+					apdat_.DrawFukidashi(g, msg, AppData.ColorBlack, x + 27, y + 2, maxLen, 25, 11, 34, true, 0);
 
 					if (researcher.IsDelay() && loopCounter_ / 20 % 2 == 0) {
 						g.SetColor(AppData.ColorRed);
@@ -371,14 +371,14 @@ namespace form
 					}
 
 					if (!researcher.IsRunning()) {
-						Lib.FillBox(g, x + 159, y + 4, TYPE_TOWN_DEVELOP_COMPLETE, 16, Color(236, 240, 227), Color(212, 218, 201));
+						Lib.FillBox(g, x + 159, y + 4, 61, 16, Color(236, 240, 227), Color(212, 218, 201));
 						g.SetColor(AppData.ColorBlack);
 						g.DrawString("指示", x + 159 + 30, y + 4 + 8, 34);
 					}
 
 					g.SetColor(AppData.ColorLightGray);
 					if (loopCounter_ / 40 % 2 == 0) {
-						g.DrawString(LT("得意:<0>", character.GetSkill().name_), x + TYPE_TRADER_SELECT, y + 34);
+						g.DrawString(LT("得意:<0>", character.GetSkill().name_), x + 51, y + 34);
 						// 最大レベルのとき表示を少し変えます
 						bool levelMax = researcher.IsLevelMax();
 						string levelStr = levelMax ? "MAX" : "" + researcher.GetLevel();
@@ -386,7 +386,7 @@ namespace form
 						g.SetColor(levelMax ? AppData.ColorRed : AppData.ColorLightGray);
 						g.DrawString(levelStr, x + 216, y + 34, 4);
 					} else {
-						g.DrawString(character.name_, x + TYPE_TRADER_SELECT, y + 34);
+						g.DrawString(character.name_, x + 51, y + 34);
 						g.DrawString("工资", x + 172, y + 34);
 						g.DrawString(LT("<0>万", researcher.GetSalary()), x + 216, y + 34, 4);
 					}
@@ -399,11 +399,11 @@ namespace form
 		private void DrawTotalSalary(Graphics g, int x, int y)
 		{
 			int salary = ResearchManager.GetInstance().TotalSalary();
-			Lib.FillBox(g, x, y, 224, 18, Color(TYPE_BACKGROUND_LOAD, ItemShopBoxWidth, 125), AppData.ColorWhite, Color(112, 151, 163));
+			Lib.FillBox(g, x, y, 224, 18, Color(63, 106, 125), AppData.ColorWhite, Color(112, 151, 163));
 			g.PushFont(10);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString("合计工资", x + 112 - 8, y + 9, TYPE_TOWN_DEVELOP);
-			g.DrawString(LT("", salary), x + 112 + 8, y + 9, TYPE_MAIL);
+			g.DrawString("合计工资", x + 112 - 8, y + 9, 36);
+			g.DrawString(LT("", salary), x + 112 + 8, y + 9, 32);
 			g.PopFont();
 		}
 
@@ -449,15 +449,15 @@ namespace form
 
 			ChipModel model = apdat_.chipModels_[research.dataId_];
 
-			Lib.FillBox(g, x, y, 216, TYPE_TOWN_DEVELOP, Color(193, 193, 193), AppData.ColorWhite);
+			Lib.FillBox(g, x, y, 216, 36, Color(193, 193, 193), AppData.ColorWhite);
 			int x2 = x + 2;
 			int y2 = y + 2;
-			Lib.FillBox(g, x2, y2, TYPE_MAP_LOAD, TYPE_MAIL, Color(184, 204, 185));
+			Lib.FillBox(g, x2, y2, 50, 32, Color(184, 204, 185));
 			g.ClipRect(x2, y2, 50, 32);
-			int scale = SHOP_SELECT_MENU_SIZE;
+			int scale = 100;
 			if (model.sizeWidth_ > 1 || model.sizeHeight_ > 1)
-				scale = TYPE_MAP_LOAD;
-			DrawScaledChipModel(g, model, x2 + 25 - 30 * scale / SHOP_SELECT_MENU_SIZE, y2 + TYPE_MAIL - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE, scale);
+				scale = 50;
+			DrawScaledChipModel(g, model, x2 + 25 - 30 * scale / 100, y2 + 32 - 29 * scale / 100, scale);
 			g.PopClip();
 
 			if (model.state_ == 1) {
@@ -468,7 +468,7 @@ namespace form
 			}
 
 			if (research.new_) {
-				apdat_.resCom_.DrawSeb(g, x2 + 1, y2 + 21, CoinShopBoxHeight);
+				apdat_.resCom_.DrawSeb(g, x2 + 1, y2 + 21, 65);
 			}
 			
 			g.SetColor(AppData.ColorBlack);
@@ -477,25 +477,25 @@ namespace form
 
 			g.PushFont(10);
 			g.SetColor(AppData.ColorLightGray);
-			g.DrawString(LT("所要:<0>", LT("<0>时间", research.periodHour_)), x + TYPE_RANKING_BONUS, y + 21);
+			g.DrawString(LT("所要:<0>", LT("<0>时间", research.periodHour_)), x + 56, y + 21);
 			g.PopFont();
 
-			int c = apdat_.CheckPoint(research.cost_) ? TYPE_TRAIN_PLACE : 112;
-			int width = apdat_.DrawNumImage(g, Comma(research.cost_), c, x + 209, y + 22, 4, false, SHOP_SELECT_MENU_SIZE);
+			int c = apdat_.CheckPoint(research.cost_) ? 26 : 112;
+			int width = apdat_.DrawNumImage(g, Comma(research.cost_), c, x + 209, y + 22, 4, false, 100);
 			DrawCurrencyIcon(g, research.currency_, x + 209 - width - 2, y + 20, 4);
 		}
 
 		private void DrawInvestTermBox(Graphics g, int index, int x, int y, ResearchData research)
 		{
-			Lib.FillBox(g, x, y, 216, TYPE_TOWN_DEVELOP, Color(164, 164, 164), Color(210, 215, 217));
-			apdat_.resCom_.DrawSeb(g, x + 10, y + 8, TYPE_PAY_COST);
+			Lib.FillBox(g, x, y, 216, 36, Color(164, 164, 164), Color(210, 215, 217));
+			apdat_.resCom_.DrawSeb(g, x + 10, y + 8, 62);
 			g.PushFont(10);
 			DrawString(g, LT("#<0>", research.number_), x + 17, y + 25, 2, AppData.ColorBlack);
 			g.PopFont();
 
 			string[][] strTable = textTables_[index];
 			for (int cnt = 0; cnt < strTable.Length; cnt++) {
-				int x2 = x + TYPE_TRAIN_DEVELOP_CONFIRM;
+				int x2 = x + 35;
 				int y2 = y + 4 + cnt * 16;
 				DrawString(g, strTable[cnt][0], x2, y2, 1, AppData.ColorBlack);
 				g.PushFont(10);
@@ -543,10 +543,10 @@ namespace form
 		{
 			g.SetColor(AppData.ColorLightGray);
 			g.DrawRect2(x + 1, y + 1, 62, 22);
-			Lib.FillBox(g, x, y, TYPE_PAY_COST, 22, AppData.ColorLightGray, Color(232, 232, 232));
+			Lib.FillBox(g, x, y, 62, 22, AppData.ColorLightGray, Color(232, 232, 232));
 
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(MailData.MailStrs[mailType], x + TYPE_MAIL_BOX, y + 11, 34);
+			g.DrawString(MailData.MailStrs[mailType], x + 31, y + 11, 34);
 
 			if (num > 0) {
 				apdat_.DrawNumberCircle(g, x - 7, y - 1, num);
