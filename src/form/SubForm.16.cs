@@ -51,7 +51,7 @@ namespace form
 
 		private void DrawMainMenuUnderBox(Graphics g, int x, int y)
 		{
-			apdat_.resCom_.DrawSeb(g, x, y, DLGID_LAYOFF);
+			apdat_.resCom_.DrawSeb(g, x, y, 93);
 			int z = MAIN_MENU[select_];
 
 
@@ -227,8 +227,8 @@ namespace form
 				{
 					int x_ = x + 1;
 					int y_ = y + 1;
-					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, x_, y_, 234, TYPE_MESSAGE_BOX, new int[]{Color(139, 138, 146, 255)});
-					GameView.AddTouch(g, 5, x_, y_, 234, TYPE_MESSAGE_BOX, 1 << 16 | 25);
+					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, x_, y_, 234, 53, new int[]{Color(139, 138, 146, 255)});
+					GameView.AddTouch(g, 5, x_, y_, 234, 53, 1 << 16 | 25);
 				}
 			}
 			else
@@ -253,17 +253,17 @@ namespace form
 				g.SetColor(AppData.ColorBlack);
 				// 人口表示
 				g.DrawString("人口", x+ 9, y + 17);
-				g.DrawString(":", x + TYPE_TRAIN_SET_APPLY, y + 17);
+				g.DrawString(":", x + 52, y + 17);
 				g.DrawString(LT("<0>人", apdat_.save_.ints[18]), x + 46, y + 17);
 								
 				// 合計財產表示
 				g.DrawString("合计财产", x+ 9, y + 34);
-				g.DrawString(":", x + TYPE_TRAIN_SET_APPLY, y + 34);
+				g.DrawString(":", x + 52, y + 34);
 				g.DrawString(LT("<0>万", Comma(value2_)), x + 46, y + 34);
 								
 				// 品質平均表示
 				g.DrawString("品质平均", x+ 9, y + 51);
-				g.DrawString(":", x + TYPE_TRAIN_SET_APPLY, y + 51);
+				g.DrawString(":", x + 52, y + 51);
 				g.DrawString(LT("<0>", value3_), x + 46, y + 51);
 
 				x += 30;
@@ -478,7 +478,7 @@ namespace form
 			// 画像から描画
 			DrawButtonBase(g, x, y, w);
 			
-			g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor(50, 50, 50);
 			int strW = Lib.StringWidth(g, str);
 			Match match = Regex.Match(str, "<[^>]*>");
 			if (match.Success)
@@ -487,7 +487,7 @@ namespace form
 				str = str.Replace(speical, "");
 				g.DrawString(speical,  x + w / 2  - strW / 2, y + 12, 17); 
 			}
-			g.DrawStringBold(str,  x + w / 2  + strW / 2, y + 12, Lib.GetColorOfRGB(215, 215, 215), TYPE_TOWN_DEVELOP); 
+			g.DrawStringBold(str,  x + w / 2  + strW / 2, y + 12, Lib.GetColorOfRGB(215, 215, 215), 36); 
 
 			// タッチ領域を生成
 			if (touchId != 0)
@@ -503,7 +503,7 @@ namespace form
 			int h = rect[5];
 			apdat_.resCom_.DrawSeb(g, x, y, seb);
 
-			g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor(50, 50, 50);
 			TextLayout.Draw(g, str, x, y + 4, w, h - 8, color, Graphics.HCENTER, 34);
 			if (touchId != 0)
 			{
@@ -531,7 +531,7 @@ namespace form
 
 			apdat_.resCom_.DrawSeb(g, x + 5, y + 4, 102);
 			apdat_.DrawNumImage(g, coinNum, 58, x + 17, y + 12, 1, false, 100);
-			g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor(50, 50, 50);
 			g.DrawStringBold(str, x + 24, y + 12, Lib.GetColorOfRGB(215, 215, 215), 34); 
 
 			// タッチ領域を生成
@@ -611,7 +611,7 @@ namespace form
 
 		private void DrawItemIcon(Graphics g, ItemData item, int x, int y, bool drawsStock = false, bool darkNoStock = true, bool darkNoMoney = false, bool newMark = true)
 		{
-			g.DrawImage(apdat_.resCom_.img[TYPE_RECRUIT_SELECT], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
+			g.DrawImage(apdat_.resCom_.img[45], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
 			if (drawsStock)
 			{
 				apdat_.DrawNumImage(g, "×" + item.GetStock(), 102, x+24, y + 24, 4, false, 100);
