@@ -388,7 +388,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     // -------------------------------
     void DrawCustomerBoxFooter(kairo.unity.ui.Graphics g, int x, int y, data.Character chara)
     {
-        if (type_ == 20 || type_ == 19)
+        if (type_ == TYPE_CUSTOMER_LIST || type_ == TYPE_CUSTOMER_INFO)
         {
             apdat_.resCom_.DrawSeb(g, x + 2, y + 43, 59, chara.gender_);
         }
@@ -442,7 +442,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             // レベル、経験値
             if (chara != null)
             {
-                if (type_ == 20 || loopCounter_ / 40 % 2 == 0)
+                if (type_ == TYPE_CUSTOMER_LIST || loopCounter_ / 40 % 2 == 0)
                 {
                     g.SetColor(AppData.DEF_COLOR_BLACK);
                     g.DrawString(chara.name_, boxX + BoxWidth / 2, boxY + 4, 2);
@@ -501,7 +501,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
         g.PopFont();
 
-        if(type_ == 20 && mode_ == 1)
+        if(type_ == TYPE_CUSTOMER_LIST && mode_ == CUSTOMER_LIST_MODE_TARGET_SELECT)
         {
             if(apdat_.IsTargetCustomer(chara.id_) == true)
             {
@@ -543,7 +543,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         int trainBgColor = Color(141, 225, 122, 255);
         DrawTrainSetBox(g, index, x, y, trainBgColor);
 
-        if (index == 0 && game.TutorialManager.GetInstance().GetTargetMenu() == 8)
+        if (index == 0 && game.TutorialManager.GetInstance().GetTargetMenu() == MENU_TRAIN_SET)
         {
             apdat_.resCom_.DrawSeb(g, x + 70 + loopCounter_ / 10 % 2, y + 21, 139);
         }
@@ -554,7 +554,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         game.TrainManager trainManager = game.TrainManager.GetInstance();
         game.TrainSet trainSet = trainManager.GetTrainSet(index);
         bool dark = false;
-        if(type_ == 23)
+        if(type_ == TYPE_TRAIN_SET_SELECT)
         {
             if(trainSet == null && index > 0)
             {

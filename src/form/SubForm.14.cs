@@ -515,11 +515,11 @@ namespace form
 			if (apdat_.CheckCoin(research.unlockCost_)) {
 				apdat_.SubCoin(research.unlockCost_);
 				ResearchManager.GetInstance().UnlockResearch(research);
-				if (type_ == 34)
+				if (type_ == TYPE_TRAIN_DEVELOP)
 					InitTrainDevelop();
 				else if (type_ == TYPE_TOWN_DEVELOP)
 					InitTownDevelop();
-				else if (type_ == 30)
+				else if (type_ == TYPE_BUILD_INVEST)
 					InitBuildInvest();
 				scrollList_.SetElementsNum(ary2_.Size());
 				scrollList_.SetElementsMaxNum(ary2_.Size());

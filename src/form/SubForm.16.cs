@@ -55,7 +55,7 @@ namespace form
 			int z = MAIN_MENU[select_];
 
 
-			if (z == 0)
+			if (z == MENU_DEVELOP)
 			{
 				g.PushFont(10);
 				Lib.DrawTextBox(g, "下一目标", AppData.ColorWhite, x + 82, y + 5, 76, 14, new int[]{Color(255, 175, 190, 255), Color(237, 69, 89, 255)});
@@ -111,7 +111,7 @@ namespace form
 				}
 				g.PopFont();
 			}
-			else if (z == 1)
+			else if (z == MENU_MANAGE)
 			{
 				g.SetColor(AppData.ColorBlack);
 
@@ -159,9 +159,9 @@ namespace form
 					}
 				}
 			}
-			else if (z == 2)
+			else if (z == MENU_ACTION)
 			{
-				if (apdat_.IsMenuOpen(24))
+				if (apdat_.IsMenuOpen(MENU_MISSION))
 				{
 					// ミッション表示
 					g.PushFont(10);
@@ -212,7 +212,7 @@ namespace form
 
 							// チュートリアル
 							TutorialManager tm = TutorialManager.GetInstance();
-							if (tm.IsTutoring() && tm.GetTargetMenu() == 24)
+							if (tm.IsTutoring() && tm.GetTargetMenu() == MENU_MISSION)
 							{
 								apdat_.resCom_.DrawSeb(g, _x + 86 + 2 + loopCounter_ / 10 % 2, _y + 2, 139);
 							}
