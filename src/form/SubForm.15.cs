@@ -66,7 +66,7 @@ namespace form
 			// month 1.
 			int num = mail.year_ + 1;
 			int num2 = mail.month_ + 1;
-			Lib.FillBox(g, x, y, 218, 22, new int[2] { Color(196, 196, 196, byte.MaxValue), AppData.ColorWhite });
+			Lib.FillBox(g, x, y, 218, 22, new int[2] { Color(196, 196, 196, 255), AppData.ColorWhite });
 			g.SetColor(AppData.ColorLightGray);
 			// The two numbers go to LT as one tab-separated string, in the order of the
 			// placeholders <0> and <1>.
@@ -231,8 +231,8 @@ namespace form
 			{
 				Lib.FillBox(g, x, y, 32, 32, new int[2]
 				{
-					Color(60, 133, 78, byte.MaxValue),
-					Color(167, 229, 181, byte.MaxValue)
+					Color(60, 133, 78, 255),
+					Color(167, 229, 181, 255)
 				});
 				if (addable)
 				{
@@ -287,12 +287,12 @@ namespace form
 			CarModel carModel = apdat_.carModels_[research.dataId_];
 			Lib.FillBox(g, x, y, 216, 36, new int[2]
 			{
-				Color(193, 193, 193, byte.MaxValue),
+				Color(193, 193, 193, 255),
 				AppData.ColorWhite
 			});
 			int x2 = x + 2;
 			int num = y + 2;
-			Lib.FillBox(g, x2, num, 50, 32, Color(184, 204, 185, byte.MaxValue));
+			Lib.FillBox(g, x2, num, 50, 32, Color(184, 204, 185, 255));
 			g.ClipRect(x2, num, 50f, 32f);
 			apdat_.DrawCar(g, x2 + 32, num + 27, carModel.seb_, 2, carModel, 25);
 			g.PopClip();
@@ -382,15 +382,15 @@ namespace form
 			// A null effect draws a plain dark box with no text, as an empty effect slot.
 			if (effect == null)
 			{
-				Lib.FillBox(g, x, y, 107, 15, Color(112, 90, 78, byte.MaxValue));
+				Lib.FillBox(g, x, y, 107, 15, Color(112, 90, 78, 255));
 			}
 			else
 			{
 				Lib.FillBox(g, x, y, 107, 15, new int[3]
 				{
-					Color(235, 189, 167, byte.MaxValue),
-					Color(255, 205, 151, byte.MaxValue),
-					Color(255, 189, 116, byte.MaxValue)
+					Color(235, 189, 167, 255),
+					Color(255, 205, 151, 255),
+					Color(255, 189, 116, 255)
 				});
 				g.SetColor(AppData.ColorBrown);
 				g.DrawString(effect, x + 53, y + 7 + 1, 34);
@@ -471,12 +471,12 @@ namespace form
 		{
 			Lib.FillBox(g, x, y, 220, 60, new int[2]
 			{
-				Color(167, 171, 163, byte.MaxValue),
-				Color(231, 231, 231, byte.MaxValue)
+				Color(167, 171, 163, 255),
+				Color(231, 231, 231, 255)
 			});
 			int x2 = x + 1;
 			int num = y + 1;
-			Lib.FillBox(g, x2, num, 70, 58, Color(141, 225, 122, byte.MaxValue));
+			Lib.FillBox(g, x2, num, 70, 58, Color(141, 225, 122, 255));
 			apdat_.DrawCar(g, x2 + 48, num + 51, model.seb_, 2, model, 50);
 			if (model.new_)
 			{
@@ -498,8 +498,8 @@ namespace form
 		{
 			Lib.FillBox(g, x, y, 229, 22, new int[2]
 			{
-				Color(121, 150, 130, byte.MaxValue),
-				Color(28, 32, 32, byte.MaxValue)
+				Color(121, 150, 130, 255),
+				Color(28, 32, 32, 255)
 			});
 			// The coin flag picks which icon is drawn on the left.
 			if (coin)
@@ -562,9 +562,9 @@ namespace form
 		{
 			Lib.FillBox(g, x, y, 222, 30, new int[3]
 			{
-				Color(153, 169, 179, byte.MaxValue),
-				Color(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue),
-				Color(56, 81, 238, byte.MaxValue)
+				Color(153, 169, 179, 255),
+				Color(255, 255, 255, 255),
+				Color(56, 81, 238, 255)
 			});
 			g.SetColor(AppData.ColorWhite);
 			g.DrawString(title, x + 111, y + 15, 34);
@@ -641,8 +641,8 @@ namespace form
 				int height = 34 + num * 2;
 				Lib.FillBox(g, x2, y2, width, height, new int[3]
 				{
-					Color(64, 140, 255, byte.MaxValue),
-					Color(148, 191, 255, byte.MaxValue),
+					Color(64, 140, 255, 255),
+					Color(148, 191, 255, 255),
 					0
 				});
 			}
@@ -666,8 +666,8 @@ namespace form
 			int num = y + 3;
 			Lib.FillBox(g, x2, num, 213, 34, new int[2]
 			{
-				Color(130, 190, 185, byte.MaxValue),
-				Color(195, 247, 243, byte.MaxValue)
+				Color(130, 190, 185, 255),
+				Color(195, 247, 243, 255)
 			});
 		}
 
@@ -676,9 +676,9 @@ namespace form
 		{
 			Lib.FillBox(g, x, y, 74, 66, new int[3]
 			{
-				Color(149, 163, 139, byte.MaxValue),
-				Color(238, 238, 238, byte.MaxValue),
-				Color(208, 236, 188, byte.MaxValue)
+				Color(149, 163, 139, 255),
+				Color(238, 238, 238, 255),
+				Color(208, 236, 188, 255)
 			});
 			g.SetColor(AppData.ColorBlack);
 			TextLayout.Draw(g, str, x, y, 74f, 66f, AppData.ColorBlack, 4, 34);
@@ -808,7 +808,7 @@ namespace form
 				Lib.FillBox(g, x, y, 219, 39, new int[2]
 				{
 					AppData.ColorWhite,
-					Color(170, 223, 192, byte.MaxValue)
+					Color(170, 223, 192, 255)
 				});
 			}
 			else
@@ -816,7 +816,7 @@ namespace form
 				Lib.FillBox(g, x, y, 219, 39, new int[2]
 				{
 					AppData.ColorWhite,
-					Color(114, 145, 135, byte.MaxValue)
+					Color(114, 145, 135, 255)
 				});
 			}
 
@@ -827,16 +827,16 @@ namespace form
 			{
 				Lib.FillBox(g, x2, num, 34, 37, new int[2]
 				{
-					Color(184, 240, 142, byte.MaxValue),
-					Color(153, 220, 100, byte.MaxValue)
+					Color(184, 240, 142, 255),
+					Color(153, 220, 100, 255)
 				});
 			}
 			else
 			{
 				Lib.FillBox(g, x2, num, 34, 37, new int[2]
 				{
-					Color(134, 134, 134, byte.MaxValue),
-					Color(74, 90, 84, byte.MaxValue)
+					Color(134, 134, 134, 255),
+					Color(74, 90, 84, 255)
 				});
 			}
 
@@ -896,9 +896,9 @@ namespace form
 				int num4 = y + 4;
 				Lib.FillBox(g, num3, num4, 30, 30, new int[3]
 				{
-					Color(34, 137, 203, byte.MaxValue),
-					Color(128, 220, 253, byte.MaxValue),
-					Color(57, 168, 244, byte.MaxValue)
+					Color(34, 137, 203, 255),
+					Color(128, 220, 253, 255),
+					Color(57, 168, 244, 255)
 				});
 				g.PushFont(10);
 				g.SetColor(AppData.ColorWhite);
