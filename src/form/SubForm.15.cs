@@ -64,13 +64,13 @@ namespace form
 			MailData mailData = mail.mailData_;
 			// The year and month are stored from zero and shown from one, so month_ 0 is shown as
 			// month 1.
-			int num = mail.year_ + 1;
-			int num2 = mail.month_ + 1;
+			int year = mail.year_ + 1;
+			int month = mail.month_ + 1;
 			Lib.FillBox(g, x, y, 218, 22, new int[2] { Color(196, 196, 196, 255), AppData.ColorWhite });
 			g.SetColor(AppData.ColorLightGray);
 			// The two numbers go to LT as one tab-separated string, in the order of the
 			// placeholders <0> and <1>.
-			g.DrawString(LT("<0>年<1>月", num + "\t" + num2), x + 8, y + 6);
+			g.DrawString(LT("<0>年<1>月", year + "\t" + month), x + 8, y + 6);
 			// The portrait slot depends on the mail type: types 0 and 1 draw a clipped character,
 			// type 2 draws a fixed sprite, and any other type leaves the slot empty.
 			if (mailData.type_ == 0)
@@ -110,8 +110,8 @@ namespace form
 			{
 				// For type 2 the subject is the news title whose index is the second value of the
 				// first script entry, and it is drawn in blue and not black.
-				int index2 = mailData.script_[0][1];
-				text = apdat_.news_[index2].title_;
+				int newsIndex = mailData.script_[0][1];
+				text = apdat_.news_[newsIndex].title_;
 				g.SetColor(AppData.ColorBlue);
 			}
 			else
@@ -153,10 +153,10 @@ namespace form
 				// stays -1, which later turns off the extra event.
 				if (mailData.script_.Length > 0)
 				{
-					int[] array = mailData.script_[0];
-					if (array[0] == 15)
+					int[] entry = mailData.script_[0];
+					if (entry[0] == 15)
 					{
-						param = array[1];
+						param = entry[1];
 					}
 				}
 
@@ -176,31 +176,31 @@ namespace form
 					// _, _, 500}, every character in state 1 gets 3 extra property, the population
 					// grows by 500, the route points grow by 20, and no script runs because slot 2
 					// is -1.
-					int num = researchData.bonusValues_[0];
-					int num2 = researchData.bonusValues_[6];
-					int num3 = researchData.bonusValues_[3];
+					int property = researchData.bonusValues_[0];
+					int population = researchData.bonusValues_[6];
+					int routePoint = researchData.bonusValues_[3];
 					for (int i = 0; i < apdat_.characters_.Length; i++)
 					{
 						Character character = apdat_.characters_[i];
 						if (character.state_ == 1)
 						{
-							character.AddExtraProperty(num);
+							character.AddExtraProperty(property);
 						}
 					}
 
-					int ab_LINE_ID_OF_TOWN_DEVELOP_COMPLETE_FORM = apdat_.save_.ints[18];
+					int currentPopulation = apdat_.save_.ints[18];
 					// The completion form is pushed before the script, the population and the
 					// route points change, so it is created from the bonus values alone and not
 					// from the updated totals.
-					apdat_.Push(CreateTownDevelopComplete(num, num2, num3, ab_LINE_ID_OF_TOWN_DEVELOP_COMPLETE_FORM));
-					int num4 = researchData.bonusValues_[2];
-					if (num4 != -1)
+					apdat_.Push(CreateTownDevelopComplete(property, population, routePoint, currentPopulation));
+					int residentId = researchData.bonusValues_[2];
+					if (residentId != -1)
 					{
-						apdat_.ExecuteScript(new int[2] { 27, num4 });
+						apdat_.ExecuteScript(new int[2] { 27, residentId });
 					}
 
-					apdat_.AddPopulation(num2);
-					apdat_.AddRoutePoint(num3);
+					apdat_.AddPopulation(population);
+					apdat_.AddRoutePoint(routePoint);
 					if (param != -1)
 					{
 						apdat_.Push(MakeGetEvent(5, param, 1, false));
@@ -268,13 +268,13 @@ namespace form
 			// invest-term rows from ary2_, which also get the row index.
 			if (this.page_ == 0)
 			{
-				ResearchData obj = ary1_.ElementAt(index) as ResearchData;
-				DrawTrainDevelopBox(g, x, y, obj);
+				ResearchData research = ary1_.ElementAt(index) as ResearchData;
+				DrawTrainDevelopBox(g, x, y, research);
 			}
 			else
 			{
-				ResearchData obj2 = ary2_.ElementAt(index) as ResearchData;
-				DrawInvestTermBox(g, index, x, y, obj2);
+				ResearchData research = ary2_.ElementAt(index) as ResearchData;
+				DrawInvestTermBox(g, index, x, y, research);
 			}
 		}
 
@@ -291,22 +291,22 @@ namespace form
 				AppData.ColorWhite
 			});
 			int x2 = x + 2;
-			int num = y + 2;
-			Lib.FillBox(g, x2, num, 50, 32, Color(184, 204, 185, 255));
-			g.ClipRect(x2, num, 50f, 32f);
-			apdat_.DrawCar(g, x2 + 32, num + 27, carModel.seb_, 2, carModel, 25);
+			int y2 = y + 2;
+			Lib.FillBox(g, x2, y2, 50, 32, Color(184, 204, 185, 255));
+			g.ClipRect(x2, y2, 50f, 32f);
+			apdat_.DrawCar(g, x2 + 32, y2 + 27, carModel.seb_, 2, carModel, 25);
 			g.PopClip();
 			if (carModel.state_ == 1)
 			{
 				g.PushFont(10);
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString("所有完成", x2 + 25, num + 21, 2);
+				g.DrawString("所有完成", x2 + 25, y2 + 21, 2);
 				g.PopFont();
 			}
 
 			if (research.new_)
 			{
-				apdat_.resCom_.DrawSeb(g, x2 + 1, num + 21, 65);
+				apdat_.resCom_.DrawSeb(g, x2 + 1, y2 + 21, 65);
 			}
 
 			g.SetColor(AppData.ColorBlack);
@@ -316,10 +316,10 @@ namespace form
 			g.SetColor(AppData.ColorLightGray);
 			g.DrawString(LT("所要:<0>", LT("<0>时间", research.periodHour_)), x + 56, y + 21);
 			g.PopFont();
-			// The cost is drawn with flag 26 when CheckPoint says the player can pay and with flag
+			// The cost is drawn with font 26 when CheckPoint says the player can pay and with font
 			// 112 when not.
-			int flag = apdat_.CheckPoint(research.cost_) ? 26 : 112;
-			int width = apdat_.DrawNumImage(g, Comma(research.cost_), flag, x + 209, y + 22, 4);
+			int font = apdat_.CheckPoint(research.cost_) ? 26 : 112;
+			int width = apdat_.DrawNumImage(g, Comma(research.cost_), font, x + 209, y + 22, 4);
 			// The number ends at x + 209, so the currency icon goes just left of its width. For
 			// example, a number 30 pixels wide puts the icon at x + 177.
 			DrawCurrencyIcon(g, research.currency_, x + 209 - width - 2, y + 20, 4);
@@ -330,13 +330,13 @@ namespace form
 		{
 			if (page_ == 0)
 			{
-				ResearchData obj = ary1_.ElementAt(index) as ResearchData;
-				DrawTownDevelopBox(g, x, y, obj);
+				ResearchData research = ary1_.ElementAt(index) as ResearchData;
+				DrawTownDevelopBox(g, x, y, research);
 			}
 			else
 			{
-				ResearchData obj2 = ary2_.ElementAt(index) as ResearchData;
-				DrawInvestTermBox(g, index, x, y, obj2);
+				ResearchData research = ary2_.ElementAt(index) as ResearchData;
+				DrawInvestTermBox(g, index, x, y, research);
 			}
 		}
 
@@ -371,8 +371,8 @@ namespace form
 			g.SetColor(AppData.ColorLightGray);
 			g.DrawString(LT("所要:<0>", LT("<0>时间", research.periodHour_)), x + 34, y + 24);
 			g.PopFont();
-			int flag = apdat_.CheckMoney(research.cost_) ? 26 : 112;
-			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(research.cost_)), flag, x + 209, y + 24, 4);
+			int font = apdat_.CheckMoney(research.cost_) ? 26 : 112;
+			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(research.cost_)), font, x + 209, y + 24, 4);
 			DrawCurrencyIcon(g, research.currency_, x + 209 - width - 2, y + 22, 4);
 		}
 
@@ -408,33 +408,33 @@ namespace form
 				chara = apdat_.characters_[targetCustomerId];
 			}
 
-			int num = 0;
+			int offsetY = 0;
 			// During step 1 each row runs a 10-frame fade-and-drop that starts 2 frames after the
 			// row above it. The row fades out and moves down 10 pixels over 5 frames, then fades
-			// back in and rises over the next 5. For example, with frame2_ at 7, row 1 gets num2 =
+			// back in and rises over the next 5. For example, with frame2_ at 7, row 1 gets rowFrame =
 			// 5 and starts the return phase.
 			if (processStep_ == 1)
 			{
-				int num2 = frame2_ - index * 2;
-				int num3;
-				// Rows whose start lies ahead of frame2_ get a negative num2 and fall into the
+				int rowFrame = frame2_ - index * 2;
+				int alpha;
+				// Rows whose start lies ahead of frame2_ get a negative rowFrame and fall into the
 				// first branch.
-				if (num2 < 5)
+				if (rowFrame < 5)
 				{
-					num3 = Graph.Easing(255, 0, 5, num2);
-					num = Graph.Easing(0, 10, 5, num2);
+					alpha = Graph.Easing(255, 0, 5, rowFrame);
+					offsetY = Graph.Easing(0, 10, 5, rowFrame);
 				}
 				else
 				{
-					int num4 = num2 - 5;
-					num3 = Graph.Easing(0, 255, 5, num4);
-					num = Graph.Easing(10, 0, 5, num4);
+					int returnFrame = rowFrame - 5;
+					alpha = Graph.Easing(0, 255, 5, returnFrame);
+					offsetY = Graph.Easing(10, 0, 5, returnFrame);
 				}
 
-				g.SetRenderMode(1, num3);
+				g.SetRenderMode(1, alpha);
 			}
 
-			DrawCustomerListBox(g, index, x, y + num, chara);
+			DrawCustomerListBox(g, index, x, y + offsetY, chara);
 			if (processStep_ == 1)
 			{
 				// The render mode is reset after the row, so the alpha set for one row does not
@@ -475,19 +475,19 @@ namespace form
 				Color(231, 231, 231, 255)
 			});
 			int x2 = x + 1;
-			int num = y + 1;
-			Lib.FillBox(g, x2, num, 70, 58, Color(141, 225, 122, 255));
-			apdat_.DrawCar(g, x2 + 48, num + 51, model.seb_, 2, model, 50);
+			int y2 = y + 1;
+			Lib.FillBox(g, x2, y2, 70, 58, Color(141, 225, 122, 255));
+			apdat_.DrawCar(g, x2 + 48, y2 + 51, model.seb_, 2, model, 50);
 			if (model.new_)
 			{
-				apdat_.resCom_.DrawSeb(g, x2, num, 65);
+				apdat_.resCom_.DrawSeb(g, x2, y2, 65);
 			}
 
 			int x3 = x + 71;
-			int num2 = y + 1;
+			int y3 = y + 1;
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(model.name_, x3 + 3, num2 + 5);
-			DrawCarParams(g, x3 + 3, num2 + 20, model, 0);
+			g.DrawString(model.name_, x3 + 3, y3 + 5);
+			DrawCarParams(g, x3 + 3, y3 + 20, model, 0);
 			// deleteNew_ is set after the new_ badge is drawn, so the badge shows in the first
 			// pass in which the model appears.
 			model.deleteNew_ = true;
@@ -527,18 +527,18 @@ namespace form
 
 			// The image is 32 pixels larger than the game area on each side, so shifting it by up
 			// to 32 pixels in DrawRankingBg still covers the screen.
-			int num = view_.GetGameWidth() + 32;
-			int num2 = view_.GetGameHeight() + 32;
-			offscreen_ = Image.CreateImage(num, num2, Image.Format.RGB888);
+			int width = view_.GetGameWidth() + 32;
+			int height = view_.GetGameHeight() + 32;
+			offscreen_ = Image.CreateImage(width, height, Image.Format.RGB888);
 			Offscreen.Render(offscreen_, (Graphics g, Offscreen offscreen) =>
 			{
-				int num3 = num / 32 + 1;
+				int columns = width / 32 + 1;
 				// Tiles of 32 pixels are laid in rows and columns past the image edge, and the
 				// extra rows cover the bottom of the image.
-				int num4 = num2 / 32 + 4;
-				for (int i = 0; i < num4; i++)
+				int rows = height / 32 + 4;
+				for (int i = 0; i < rows; i++)
 				{
-					for (int j = 0; j < num3; j++)
+					for (int j = 0; j < columns; j++)
 					{
 						apdat_.resCom_.DrawSeb(g, j * 32, i * 32, 94);
 					}
@@ -576,13 +576,13 @@ namespace form
 			DrawRankingListFrame(g, x, y);
 			// textTable_ holds three columns with one entry per ranking row, and the third column
 			// is right-aligned at x + 202.
-			string text = textTable_[0][index];
-			string text2 = textTable_[1][index];
-			string text3 = textTable_[2][index];
+			string rankStr = textTable_[0][index];
+			string nameStr = textTable_[1][index];
+			string pointStr = textTable_[2][index];
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(text, x + 9, y + 7);
-			g.DrawString(text2, x + 43, y + 7);
-			g.DrawString(text3, x + 202, y + 7, 4);
+			g.DrawString(rankStr, x + 9, y + 7);
+			g.DrawString(nameStr, x + 43, y + 7);
+			g.DrawString(pointStr, x + 202, y + 7, 4);
 		}
 
 		// ランキングリストの枠
@@ -632,13 +632,13 @@ namespace form
 			DrawItemIcon(g, itemData, x, y, true, true, false, true);
 			if (index == select_)
 			{
-				// num switches between 0 and 1 every 10 frames, so the selection frame grows by
+				// pulse switches between 0 and 1 every 10 frames, so the selection frame grows by
 				// one pixel on each side and pulses around the 32-pixel icon.
-				int num = loopCounter_ / 10 % 2;
-				int x2 = x - 1 - num;
-				int y2 = y - 1 - num;
-				int width = 34 + num * 2;
-				int height = 34 + num * 2;
+				int pulse = loopCounter_ / 10 % 2;
+				int x2 = x - 1 - pulse;
+				int y2 = y - 1 - pulse;
+				int width = 34 + pulse * 2;
+				int height = 34 + pulse * 2;
 				Lib.FillBox(g, x2, y2, width, height, new int[3]
 				{
 					Color(64, 140, 255, 255),
@@ -663,8 +663,8 @@ namespace form
 		{
 			Lib.FillBox(g, x, y, 217, 40, AppData.ColorWhite);
 			int x2 = x + 2;
-			int num = y + 3;
-			Lib.FillBox(g, x2, num, 213, 34, new int[2]
+			int y2 = y + 3;
+			Lib.FillBox(g, x2, y2, 213, 34, new int[2]
 			{
 				Color(130, 190, 185, 255),
 				Color(195, 247, 243, 255)
@@ -702,8 +702,8 @@ namespace form
 			{
 				IntExtensions.DrawSebImg(apdat_.resCom_, g, x, y, 64, mapData.imgId_, 0, -1);
 				// The badge at the top is drawn when the map has no save data yet.
-				bool flag = apdat_.SaveDataExists(index);
-				if (!flag)
+				bool saveExists = apdat_.SaveDataExists(index);
+				if (!saveExists)
 				{
 					apdat_.resCom_.DrawSebAnchor(g, x + 30, y + 4, 65, 2);
 				}
@@ -715,13 +715,13 @@ namespace form
 					apdat_.resCom_.DrawSebAnchor(g, x + 30, y + 20, 66, 2);
 				}
 
-				if (flag)
+				if (saveExists)
 				{
 					Property property = apdat_.sysSave_.pros[index];
-					int num = property.ints[5];
+					int rank = property.ints[5];
 					// Ranks up to 100 are shown as a place, and higher values as 圏外. For example,
 					// 37 gives 37位 and 150 gives 圏外.
-					string text = (num <= 100) ? LT("<0>位", num) : "圏外";
+					string text = (rank <= 100) ? LT("<0>位", rank) : "圏外";
 					g.SetColor(AppData.ColorWhite);
 					g.DrawString(LT("年间 <0>", text), x + 30, y + 73, 2);
 				}
@@ -744,51 +744,51 @@ namespace form
 			ary2_ = new Vector();
 			foreach (TraderData traderData in ary1_)
 			{
-				int[] array = traderData.@params_;
+				int[] traderParams = traderData.@params_;
 				// Parameter slots 0, 1, 2 and 5 are shown, and only when they are positive. Slots
 				// 0, 2 and 5 are shown as percentages and slot 1 as a plain number.
-				int num = array[0];
-				int num2 = array[1];
-				int num3 = array[2];
-				int num4 = array[5];
-				Vector<string[]> vector = new Vector<string[]>();
-				if (num > 0)
+				int qualityRate = traderParams[0];
+				int stock = traderParams[1];
+				int chargeRate = traderParams[2];
+				int rentRate = traderParams[5];
+				Vector<string[]> paramStrs = new Vector<string[]>();
+				if (qualityRate > 0)
 				{
-					vector.Add(new string[2]
+					paramStrs.Add(new string[2]
 					{
 						ChipModel.PARAM_NAMES[0],
-						LT("+<0>%", num)
+						LT("+<0>%", qualityRate)
 					});
 				}
 
-				if (num2 > 0)
+				if (stock > 0)
 				{
-					vector.Add(new string[2]
+					paramStrs.Add(new string[2]
 					{
 						ChipModel.PARAM_NAMES[1],
-						LT("+<0>", num2)
+						LT("+<0>", stock)
 					});
 				}
 
-				if (num3 > 0)
+				if (chargeRate > 0)
 				{
-					vector.Add(new string[2]
+					paramStrs.Add(new string[2]
 					{
 						"使用",
-						LT("+<0>%", num3)
+						LT("+<0>%", chargeRate)
 					});
 				}
 
-				if (num4 > 0)
+				if (rentRate > 0)
 				{
-					vector.Add(new string[2]
+					paramStrs.Add(new string[2]
 					{
 						ChipModel.PARAM_NAMES[5],
-						LT("+<0>%", num4)
+						LT("+<0>%", rentRate)
 					});
 				}
 
-				ary2_.Add(vector);
+				ary2_.Add(paramStrs);
 			}
 		}
 
@@ -802,8 +802,8 @@ namespace form
 			TraderData traderData = ary1_.ElementAt(index) as TraderData;
 			// Whether the trader's id is in building_.appliedTraders_ decides the colours, the
 			// pose, the label, the parameter line and the 決定 button.
-			bool flag = building_.appliedTraders_.Contains(traderData.id_);
-			if (flag)
+			bool applied = building_.appliedTraders_.Contains(traderData.id_);
+			if (applied)
 			{
 				Lib.FillBox(g, x, y, 219, 39, new int[2]
 				{
@@ -822,10 +822,10 @@ namespace form
 
 			g.PushFont(10);
 			int x2 = x + 1;
-			int num = y + 1;
-			if (flag)
+			int y2 = y + 1;
+			if (applied)
 			{
-				Lib.FillBox(g, x2, num, 34, 37, new int[2]
+				Lib.FillBox(g, x2, y2, 34, 37, new int[2]
 				{
 					Color(184, 240, 142, 255),
 					Color(153, 220, 100, 255)
@@ -833,7 +833,7 @@ namespace form
 			}
 			else
 			{
-				Lib.FillBox(g, x2, num, 34, 37, new int[2]
+				Lib.FillBox(g, x2, y2, 34, 37, new int[2]
 				{
 					Color(134, 134, 134, 255),
 					Color(74, 90, 84, 255)
@@ -845,43 +845,43 @@ namespace form
 			// applied and pose 1 when not.
 			if (character.imgId_ != -1)
 			{
-				apdat_.DrawEventChara(g, x2 + 17, num + 35, character, false);
+				apdat_.DrawEventChara(g, x2 + 17, y2 + 35, character, false);
 			}
 			else
 			{
-				int num2 = flag ? 5 : 1;
-				apdat_.DrawHuman(g, x2 + 17, num + 35, num2, loopCounter_, traderData.chara_);
+				int pose = applied ? 5 : 1;
+				apdat_.DrawHuman(g, x2 + 17, y2 + 35, pose, loopCounter_, traderData.chara_);
 			}
 
-			if (flag)
+			if (applied)
 			{
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("要!", x2 + 17, num + 2, 2);
+				g.DrawString("要!", x2 + 17, y2 + 2, 2);
 			}
 			else
 			{
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString("嗯", x2 + 17, num + 2, 2);
+				g.DrawString("嗯", x2 + 17, y2 + 2, 2);
 			}
 
-			DrawRankStars(g, x2 + 1, num + 25, traderData.rank_, 3);
+			DrawRankStars(g, x2 + 1, y2 + 25, traderData.rank_, 3);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(TraderData.TYPE_NAMES[traderData.type_], x + 39, y + 5);
 			g.DrawString(traderData.name_, x + 87, y + 5);
 			g.PopFont();
-			if (flag)
+			if (applied)
 			{
 				g.SetColor(3, 98, 227);
 				// The parameter pairs are set out in columns 70 pixels apart, with the value 30
 				// pixels right of its name. Four pairs reach x + 279, past the 219-pixel row.
-				Vector<string[]> vector = ary2_.ElementAt(index) as Vector<string[]>;
-				for (int i = 0; i < vector.Size(); i++)
+				Vector<string[]> paramStrs = ary2_.ElementAt(index) as Vector<string[]>;
+				for (int i = 0; i < paramStrs.Size(); i++)
 				{
 					int x3 = x + 39 + i * 70;
-					int y2 = y + 22;
-					string[] array = vector.ElementAt(i);
-					g.DrawString(array[0], x3, y2);
-					g.DrawString(array[1], x3 + 30, y2);
+					int y3 = y + 22;
+					string[] strs = paramStrs.ElementAt(i);
+					g.DrawString(strs[0], x3, y3);
+					g.DrawString(strs[1], x3 + 30, y3);
 				}
 			}
 			else
@@ -890,11 +890,11 @@ namespace form
 				g.DrawString("没有申请人…", x + 39, y + 22);
 			}
 
-			if (flag)
+			if (applied)
 			{
-				int num3 = x + 186;
-				int num4 = y + 4;
-				Lib.FillBox(g, num3, num4, 30, 30, new int[3]
+				int buttonX = x + 186;
+				int buttonY = y + 4;
+				Lib.FillBox(g, buttonX, buttonY, 30, 30, new int[3]
 				{
 					Color(34, 137, 203, 255),
 					Color(128, 220, 253, 255),
@@ -902,7 +902,7 @@ namespace form
 				});
 				g.PushFont(10);
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString("決定", num3 + 15, num4 + 15, 34);
+				g.DrawString("決定", buttonX + 15, buttonY + 15, 34);
 				g.PopFont();
 			}
 		}
@@ -919,17 +919,17 @@ namespace form
 			});
 			g.PushFont(10);
 			g.SetColor(AppData.ColorGray);
-			bool flag = researcher.IsLevelMax();
-			string text = LT("得意：<0>", researcher.GetSkill().name_);
-			string text2 = flag ? "MAX" : (string.Empty + researcher.GetLevel());
-			string text3 = text + " Lv" + text2;
-			int num = Lib.StringWidth(g, text3);
-			g.DrawString(text, x + 112 - num / 2, y + 5);
+			bool levelMax = researcher.IsLevelMax();
+			string skillStr = LT("得意：<0>", researcher.GetSkill().name_);
+			string levelStr = levelMax ? "MAX" : (string.Empty + researcher.GetLevel());
+			string lineStr = skillStr + " Lv" + levelStr;
+			int lineWidth = Lib.StringWidth(g, lineStr);
+			g.DrawString(skillStr, x + 112 - lineWidth / 2, y + 5);
 			// Lv is aligned to end where the level begins, and the level is aligned to the right
 			// edge of the centred line. A maximum level is shown as a red MAX.
-			g.DrawString("Lv", x + 112 + num / 2 - Lib.StringWidth(g, text2), y + 5, 4);
-			g.SetColor(flag ? AppData.ColorRed : AppData.ColorGray);
-			g.DrawString(text2, x + 112 + num / 2, y + 5, 4);
+			g.DrawString("Lv", x + 112 + lineWidth / 2 - Lib.StringWidth(g, levelStr), y + 5, 4);
+			g.SetColor(levelMax ? AppData.ColorRed : AppData.ColorGray);
+			g.DrawString(levelStr, x + 112 + lineWidth / 2, y + 5, 4);
 			g.SetColor(AppData.ColorGray);
 			g.DrawString(researcher.GetSkill().explain_, x + 112, y + 19, 2);
 			g.PopFont();
