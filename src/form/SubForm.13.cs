@@ -520,12 +520,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     static SubForm MakeCharaLevelUnlockDialog(int charaId)
     {
         data.Character chara = AppData.GetInstance().characters_[charaId];
-        SubForm drm = MakeDialog(LT("等级上限提升\nLv<0> → Lv<1>", chara.level_ + "\t" + chara.GetNextLockLevel()), "<pic=lamp>" + data.Character.GetLevelUnlockCost(chara.level_), 0, "信息");
-        drm.dialogId_ = DLGID_CHARA_LEVEL_UNLOCK;
+        SubForm dialog = MakeDialog(LT("等级上限提升\nLv<0> → Lv<1>", chara.level_ + "\t" + chara.GetNextLockLevel()), "<pic=lamp>" + data.Character.GetLevelUnlockCost(chara.level_), 0, "信息");
+        dialog.dialogId_ = DLGID_CHARA_LEVEL_UNLOCK;
 
         AppData.GetInstance().ExecEvent(109, null, string.Empty, -1);
 
-        return drm;
+        return dialog;
     }
     // -------------------------------
     void UnlockCharaLevel(int charaId)
@@ -798,11 +798,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             int _x = affX + i * 20;
             int _y = affY;
-            int id = i / 2;
-            int ii = i % 2;
-            int value = affinities[id][ii];
+            int generation = i / 2;
+            int gender = i % 2;
+            int value = affinities[generation][gender];
 
-            DrawAffinityBox(g, _x, _y, id, ii, value);
+            DrawAffinityBox(g, _x, _y, generation, gender, value);
             if (value <= 0)
             {
                 ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, _x, _y, 20, 22);
@@ -850,11 +850,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                 continue;
             }
 
-            int[] affinitys = apdat_.GetGroundUnderAffinities(ts.carModelIds_, platform.platformNo_, false, true);
-            for (int j = 0; j < affinitys.Length; j++)
+            int[] affinities = apdat_.GetGroundUnderAffinities(ts.carModelIds_, platform.platformNo_, false, true);
+            for (int j = 0; j < affinities.Length; j++)
             {
-                upperUnderAffinities[i] = affinitys[j];
-                if (affinitys[j] != 0)
+                upperUnderAffinities[i] = affinities[j];
+                if (affinities[j] != 0)
                 {
                     break;
                 }

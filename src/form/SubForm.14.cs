@@ -149,7 +149,7 @@ namespace form
 			if (route.state_ == 1)
 				DrawRouteBox(g, x, y, route);
 			else
-				DrawUnfindedRouteBox(g, x, y, route);
+				DrawUnfoundRouteBox(g, x, y, route);
 		}
 
 		private void DrawRouteBox(Graphics g, int x, int y, RouteData route)
@@ -199,16 +199,16 @@ namespace form
 
 					for (int generation = rates.Length - 1; generation >= 0; generation--) {
 						for (int gender = rates[generation].Length - 1; gender >= 0; gender--) {
-							int num = rates[generation][gender];
-							if (num == 0)
+							int rate = rates[generation][gender];
+							if (rate == 0)
 								continue;
 
 							// 最低1（人数の４分の１）でとぎります
-							int num2 = AppData.ClampMin(num / 25, 1);
+							int iconNum = AppData.ClampMin(rate / 25, 1);
 
-							DrawGenerationRate(g, x4, y4, generation, gender, num2, cnt);
+							DrawGenerationRate(g, x4, y4, generation, gender, iconNum, cnt);
 
-							x4 -= AppData.ClampMax(num2, 2) * 11;
+							x4 -= AppData.ClampMax(iconNum, 2) * 11;
 						}
 					}
 				}
@@ -258,7 +258,7 @@ namespace form
 			}
 		}
 
-		private void DrawUnfindedRouteBox(Graphics g, int x, int y, RouteData route)
+		private void DrawUnfoundRouteBox(Graphics g, int x, int y, RouteData route)
 		{
 			Lib.FillBox(g, x, y, 218, 40, AppData.ColorWhite, Color(57, 52, 83));
 
@@ -348,8 +348,8 @@ namespace form
 						int baseY = y2;
 						apdat_.resCom_.DrawSeb(g, x2 + 2, y2 + 2, 83);
 						apdat_.resCom_.DrawSeb(g, x2, y2 + 36, 84);
-						int remainDay = AppData.ClampMin(researcher.GetRemainingTime() / 60 / 60, 1);
-						apdat_.DrawNumImage(g, remainDay, 77, baseX - 4, baseY + 37, 4, false, 100);
+						int remainHours = AppData.ClampMin(researcher.GetRemainingTime() / 60 / 60, 1);
+						apdat_.DrawNumImage(g, remainHours, 77, baseX - 4, baseY + 37, 4, false, 100);
 						apdat_.resCom_.DrawSebAnchor(g, baseX, baseY + 37, 77, 27, 4);
 					}
 
@@ -480,8 +480,8 @@ namespace form
 			g.DrawString(LT("所要:<0>", LT("<0>时间", research.periodHour_)), x + 56, y + 21);
 			g.PopFont();
 
-			int c = apdat_.CheckPoint(research.cost_) ? 26 : 112;
-			int width = apdat_.DrawNumImage(g, Comma(research.cost_), c, x + 209, y + 22, 4, false, 100);
+			int font = apdat_.CheckPoint(research.cost_) ? 26 : 112;
+			int width = apdat_.DrawNumImage(g, Comma(research.cost_), font, x + 209, y + 22, 4, false, 100);
 			DrawCurrencyIcon(g, research.currency_, x + 209 - width - 2, y + 20, 4);
 		}
 

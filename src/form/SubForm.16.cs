@@ -52,10 +52,10 @@ namespace form
 		private void DrawMainMenuUnderBox(Graphics g, int x, int y)
 		{
 			apdat_.resCom_.DrawSeb(g, x, y, 93);
-			int z = MAIN_MENU[select_];
+			int menu = MAIN_MENU[select_];
 
 
-			if (z == MENU_DEVELOP)
+			if (menu == MENU_DEVELOP)
 			{
 				g.PushFont(10);
 				Lib.DrawTextBox(g, "下一目标", AppData.ColorWhite, x + 82, y + 5, 76, 14, new int[]{Color(255, 175, 190, 255), Color(237, 69, 89, 255)});
@@ -111,7 +111,7 @@ namespace form
 				}
 				g.PopFont();
 			}
-			else if (z == MENU_MANAGE)
+			else if (menu == MENU_MANAGE)
 			{
 				g.SetColor(AppData.ColorBlack);
 
@@ -159,7 +159,7 @@ namespace form
 					}
 				}
 			}
-			else if (z == MENU_ACTION)
+			else if (menu == MENU_ACTION)
 			{
 				if (apdat_.IsMenuOpen(MENU_MISSION))
 				{
@@ -201,8 +201,8 @@ namespace form
 							int touchValue = 129;
 							apdat_.resCom_.DrawSeb(g, _x, _y, touchValue);
 							g.SetColor(AppData.ColorWhite);
-							string closStr = mm.IsSuspended() ? "继续" : "挑战";
-							g.DrawString(closStr, _x + 43, _y + 11, Graphics.HCENTER | Graphics.VCENTER);
+							string buttonStr = mm.IsSuspended() ? "继续" : "挑战";
+							g.DrawString(buttonStr, _x + 43, _y + 11, Graphics.HCENTER | Graphics.VCENTER);
 
 							// 残りプレイ回数
 							apdat_.DrawNumberCircle(g, _x + 86 - 5, _y, mm.GetTodayRemainingMissionNum());
@@ -225,10 +225,10 @@ namespace form
 				}
 				else
 				{
-					int x_ = x + 1;
-					int y_ = y + 1;
-					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, x_, y_, 234, 53, new int[]{Color(139, 138, 146, 255)});
-					GameView.AddTouch(g, 5, x_, y_, 234, 53, 1 << 16 | 25);
+					int boxX = x + 1;
+					int boxY = y + 1;
+					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, boxX, boxY, 234, 53, new int[]{Color(139, 138, 146, 255)});
+					GameView.AddTouch(g, 5, boxX, boxY, 234, 53, 1 << 16 | 25);
 				}
 			}
 			else
@@ -483,9 +483,9 @@ namespace form
 			Match match = Regex.Match(str, "<[^>]*>");
 			if (match.Success)
 			{
-				string speical = match.Value;
-				str = str.Replace(speical, "");
-				g.DrawString(speical,  x + w / 2  - strW / 2, y + 12, 17); 
+				string special = match.Value;
+				str = str.Replace(special, "");
+				g.DrawString(special,  x + w / 2  - strW / 2, y + 12, 17); 
 			}
 			g.DrawStringBold(str,  x + w / 2  + strW / 2, y + 12, Lib.GetColorOfRGB(215, 215, 215), 36); 
 
