@@ -612,7 +612,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, _x, _y, IMAGE_AREA_WIDTH, HEIGHT - 2);
                 }
 
-                data.CarModel head = (data.CarModel)trainSet[0];
+                data.CarModel head = trainSet[0];
                 apdat_.DrawCar(g, _x + 48, _y + 51, head.seb_, 2, head, 50);
 
                 if (index != -1)
@@ -838,7 +838,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         int[] upperUnderAffinities = new int[trainSets.Length];
         for (int i = 0; i < trainSets.Length; i++)
         {
-            game.TrainSet ts = (game.TrainSet)trainSets[i];
+            game.TrainSet ts = trainSets[i];
             if (ts == null)
             {
                 continue;

@@ -700,7 +700,7 @@ namespace form
 			}
 			else
 			{
-				IntExtensions.DrawSebImg(apdat_.resCom_, g, x, y, 64, mapData.imgId_, 0, -1);
+				apdat_.resCom_.DrawSebImg(g, x, y, 64, mapData.imgId_, 0, -1);
 				// The badge at the top is drawn when the map has no save data yet.
 				bool saveExists = apdat_.SaveDataExists(index);
 				if (!saveExists)
@@ -744,7 +744,7 @@ namespace form
 			ary2_ = new Vector();
 			foreach (TraderData traderData in ary1_)
 			{
-				int[] traderParams = traderData.@params_;
+				int[] traderParams = traderData.params_;
 				// Parameter slots 0, 1, 2 and 5 are shown, and only when they are positive. Slots
 				// 0, 2 and 5 are shown as percentages and slot 1 as a plain number.
 				int qualityRate = traderParams[0];

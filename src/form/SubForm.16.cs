@@ -584,8 +584,8 @@ namespace form
 			Seb seb = apdat_.resChip_.seb[model.seb_];
 			int[] rect = seb.GetSprite(0, 0);
 
-			int w = (int)(rect[4] * scale / 100);
-			int h = (int)(rect[5] * scale / 100);
+			int w = rect[4] * scale / 100;
+			int h = rect[5] * scale / 100;
 
 			int f = 0;
 			if (!model.Check(8192))
@@ -659,9 +659,6 @@ namespace form
 			scrollList_.ClipRect(g, px, py, sumColW);
 			int scroll = scrollList_.GetScroll();
 			
-
-			int ww = scrollList_.GetWidth();
-			int wh = scrollList_.GetWidth() * scrollList_.GetHeight();
 			for (int i = 0; i < scrollList_.elementsNum; i++)
 			{
 				int _x, _y;
