@@ -42,8 +42,8 @@ namespace form
 		private void DrawArrowLR( Graphics g, int y, int w, int h, int touchAnchor, int leftKey = 16, int rightKey = 18, int touchFlag = 0 )
 		{
 			int gameViewWidth = AppData.WINDOW_SIZES[this.winType_][0];
-			this.apdat_.resCom_.DrawSeb( g, (float)( gameViewWidth / 2 - w / 2 ), (float)y, 40, this.loopCounter_, 0 );
-			this.apdat_.resCom_.DrawSeb( g, (float)( gameViewWidth / 2 + w / 2 ), (float)y, 40, this.loopCounter_, 1 );
+			this.apdat_.resCom_.DrawSeb( g, gameViewWidth / 2 - w / 2, y, 40, this.loopCounter_, 0 );
+			this.apdat_.resCom_.DrawSeb( g, gameViewWidth / 2 + w / 2, y, 40, this.loopCounter_, 1 );
 			if ( BitUtil.Check( touchAnchor, 16 ) )
 			{
 				kairo.unity.surface.GameView.AddTouch( g, 6, 0, 0, 120, 27, 65536 | leftKey, TouchOption.Create( touchFlag ).Margin( 120, 120, 120, 20 ) );
@@ -61,12 +61,12 @@ namespace form
 		{
 			// Sprite 74's frame is generation * 2 + gender, so generation 1 with gender 1 picks
 			// frame 3.
-			this.apdat_.resCom_.DrawSeb( g, (float)x, (float)y, 71 );
-			this.apdat_.resCom_.DrawSeb( g, (float)x, (float)( y + 8 ), 74, generation * 2 + gender );
+			this.apdat_.resCom_.DrawSeb( g, x, y, 71 );
+			this.apdat_.resCom_.DrawSeb( g, x, y + 8, 74, generation * 2 + gender );
 			int w = this.apdat_.DrawNumImage( g, (long)affinity, 99, x + 20, y + 1, 4, true, 100 );
 			// The icon's x comes from the width the number drawing returned, so the icon sits 2 px
 			// left of the number whatever its digit count.
-			this.apdat_.resCom_.DrawSebAnchor( g, (float)( x + 20 - w - 2 ), (float)( y + 1 ), 69, 4 );
+			this.apdat_.resCom_.DrawSebAnchor( g, x + 20 - w - 2, y + 1, 69, 4 );
 		}
 
 		private string MakeFloorStr( Map map, int floor, string prefix, string suffix )
@@ -88,7 +88,7 @@ namespace form
 				string str = strs[ i ];
 				if ( str != null && str.Length != 0 )
 				{
-					g.DrawString( str, (float)x, (float)( y + i * step ), anchor );
+					g.DrawString( str, x, y + i * step, anchor );
 				}
 			}
 			g.PopFont();
@@ -106,7 +106,7 @@ namespace form
 				if ( str != null && str.Length != 0 )
 				{
 					g.SetColor( colors[ i ] );
-					g.DrawString( str, (float)x, (float)( y + i * step ), anchor );
+					g.DrawString( str, x, y + i * step, anchor );
 				}
 			}
 			g.PopFont();
@@ -127,7 +127,7 @@ namespace form
 					color = minusColor;
 				}
 				g.SetColor( color );
-				g.DrawString( MyFormBase.LT( str, MyFormBase.Comma( values[ i ] ) ), (float)x, (float)( y + i * step ), anchor );
+				g.DrawString( MyFormBase.LT( str, MyFormBase.Comma( values[ i ] ) ), x, y + i * step, anchor );
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace form
 			g.SetColor( color );
 			for ( int i = 0; i < values.Length; i++ )
 			{
-				g.DrawString( MyFormBase.LT( formats[ i ], MyFormBase.Comma( values[ i ] ) ), (float)x, (float)( y + i * step ), anchor );
+				g.DrawString( MyFormBase.LT( formats[ i ], MyFormBase.Comma( values[ i ] ) ), x, y + i * step, anchor );
 			}
 		}
 
@@ -151,19 +151,19 @@ namespace form
 			{
 				int px = x;
 				int py = y + i * step;
-				g.DrawLine( (float)px, (float)py, (float)( px + width ), (float)py, 1f );
+				g.DrawLine( px, py, px + width, py, 1f );
 			}
 		}
 
 		private void DrawString( Graphics g, string str, int x, int y, int anchor = 0 )
 		{
-			g.DrawString( str, (float)x, (float)y, anchor );
+			g.DrawString( str, x, y, anchor );
 		}
 
 		private void DrawString( Graphics g, string str, int x, int y, int anchor, int color )
 		{
 			g.SetColor( color );
-			g.DrawString( str, (float)x, (float)y, anchor );
+			g.DrawString( str, x, y, anchor );
 		}
 
 		private void DrawString( Graphics g, string str, int x, int y, int w, int h, int anchor )
@@ -179,13 +179,13 @@ namespace form
 
 		private void DrawStringBold( Graphics g, string str, int x, int y, int outlineColor, int anchor = 0 )
 		{
-			g.DrawStringBold( str, (float)x, (float)y, outlineColor, anchor );
+			g.DrawStringBold( str, x, y, outlineColor, anchor );
 		}
 
 		private void DrawStringBold( Graphics g, string str, int x, int y, int outlineColor, int anchor, int color )
 		{
 			g.SetColor( color );
-			g.DrawStringBold( str, (float)x, (float)y, outlineColor, anchor );
+			g.DrawStringBold( str, x, y, outlineColor, anchor );
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace form
 					y -= h;
 				}
 			}
-			g.DrawStringBold( str, (float)x, (float)y, outlineColor, anchor );
+			g.DrawStringBold( str, x, y, outlineColor, anchor );
 		}
 
 		/// <summary>
@@ -249,7 +249,7 @@ namespace form
 				}
 			}
 			g.SetColor( color );
-			g.DrawStringBold( str, (float)x, (float)y, outlineColor, anchor );
+			g.DrawStringBold( str, x, y, outlineColor, anchor );
 		}
 
 		private void FillBox( Graphics g, int x, int y, int w, int h, params int[] colors )
@@ -274,22 +274,22 @@ namespace form
 
 		private void DrawSeb( Graphics g, int x, int y, int res, int seb )
 		{
-			this.apdat_.GetResourceManager( res ).DrawSeb( g, (float)x, (float)y, seb );
+			this.apdat_.GetResourceManager( res ).DrawSeb( g, x, y, seb );
 		}
 
 		private void DrawSeb( Graphics g, int x, int y, int res, int seb, int frame )
 		{
-			this.apdat_.GetResourceManager( res ).DrawSeb( g, (float)x, (float)y, seb, frame );
+			this.apdat_.GetResourceManager( res ).DrawSeb( g, x, y, seb, frame );
 		}
 
 		private void DrawSebAnchor( Graphics g, int x, int y, int res, int seb, int anchor )
 		{
-			this.apdat_.GetResourceManager( res ).DrawSebAnchor( g, (float)x, (float)y, seb, anchor );
+			this.apdat_.GetResourceManager( res ).DrawSebAnchor( g, x, y, seb, anchor );
 		}
 
 		private void DrawSebAnchor( Graphics g, int x, int y, int res, int seb, int frame, int anchor )
 		{
-			this.apdat_.GetResourceManager( res ).DrawSebAnchor( g, (float)x, (float)y, seb, frame, anchor );
+			this.apdat_.GetResourceManager( res ).DrawSebAnchor( g, x, y, seb, frame, anchor );
 		}
 
 		private void DrawSaleBox( Graphics g, int x, int y )
@@ -312,8 +312,8 @@ namespace form
 			} );
 			g.SetColor( AppData.ColorWhite );
 			// The text starts 48 px in, past the icon, and is drawn at half the 24 px box height.
-			g.DrawString( str, (float)( x + 48 ), (float)( y + 12 ), 32 );
-			this.apdat_.resCom_.DrawSeb( g, (float)x, (float)y, 106, this.apdat_.save_.ints[ 9 ] );
+			g.DrawString( str, x + 48, y + 12, 32 );
+			this.apdat_.resCom_.DrawSeb( g, x, y, 106, this.apdat_.save_.ints[ 9 ] );
 		}
 
 		/// <summary>
@@ -322,10 +322,10 @@ namespace form
 		/// </summary>
 		public static void DrawFukidashi( Graphics g, string str, int x, int y, int color )
 		{
-			AppData.GetInstance().resCom_.DrawSeb( g, (float)x, (float)y, 113 );
+			AppData.GetInstance().resCom_.DrawSeb( g, x, y, 113 );
 			g.PushFont( 10 );
 			g.SetColor( color );
-			g.DrawString( str, (float)x, (float)( y - 12 ), 34 );
+			g.DrawString( str, x, y - 12, 34 );
 			g.PopFont();
 		}
 
@@ -363,14 +363,14 @@ namespace form
 				h += 2;
 			}
 			g.SetColor( 70, 255, 15 );
-			g.DrawRect2( (float)x, (float)y, (float)w, (float)h );
+			g.DrawRect2( x, y, w, h );
 			// A second rectangle 1 px inside the first gives a 2 px border.
-			g.DrawRect2( (float)( x + 1 ), (float)( y + 1 ), (float)( w - 2 ), (float)( h - 2 ) );
+			g.DrawRect2( x + 1, y + 1, w - 2, h - 2 );
 		}
 
 		private void DrawCurrencyIcon( Graphics g, int currency, int x, int y, int anchor = 0 )
 		{
-			this.apdat_.resCom_.DrawSebAnchor( g, (float)x, (float)y, AppData.CURRENCY_ICONS[ currency ], anchor );
+			this.apdat_.resCom_.DrawSebAnchor( g, x, y, AppData.CURRENCY_ICONS[ currency ], anchor );
 		}
 
 		private void DrawAssistFukidashi( Graphics g, string text, int x, int y, int w, int h, int anchor, int assistOfy = 0 )
@@ -391,7 +391,7 @@ namespace form
 			data.CarModel carModel = this.apdat_.carModels_[ carId ];
 			// Icons are 40x24 cells in image 96, so iconU_ 2 and iconV_ 1 read the cell at (80,
 			// 24).
-			g.DrawImage( this.apdat_.resCom_.img[ 96 ], (float)x, (float)y, carModel.iconU_ * 40, carModel.iconV_ * 24, 40, 24 );
+			g.DrawImage( this.apdat_.resCom_.img[ 96 ], x, y, carModel.iconU_ * 40, carModel.iconV_ * 24, 40, 24 );
 		}
 
 		private int DrawCostNumImage( Graphics g, int currency, int cost, int seb, int x, int y, int anchor = 17 )
@@ -400,7 +400,7 @@ namespace form
 			// px left of the returned width and 3 px higher. The width is returned so callers can
 			// place more content.
 			int w = this.apdat_.DrawNumImage( g, MyFormBase.Comma( cost ), seb, x, y, anchor, false, 100 );
-			this.apdat_.resCom_.DrawSebAnchor( g, (float)( x - w - 2 ), (float)( y - 3 ), AppData.CURRENCY_ICONS[ currency ], 4 );
+			this.apdat_.resCom_.DrawSebAnchor( g, x - w - 2, y - 3, AppData.CURRENCY_ICONS[ currency ], 4 );
 			return w;
 		}
 
@@ -414,7 +414,7 @@ namespace form
 			this.DrawItemIcon( g, item, x + 1, y + 1, false, false, false, false );
 			g.PushFont( 10 );
 			g.SetColor( AppData.ColorBlack );
-			g.DrawString( item.name_, (float)( x + 36 ), (float)( y + 5 ) );
+			g.DrawString( item.name_, x + 36, y + 5 );
 			// Parameter strings run left to right after the name, and each x moves by the previous
 			// string's measured width plus a 10 px gap.
 			int sx = x + 36 + Lib.StringWidth( g, item.name_ ) + 10;
@@ -422,11 +422,11 @@ namespace form
 			for ( int i = 0; i < paramStrs.Length; i++ )
 			{
 				string str = paramStrs[ i ];
-				g.DrawString( str, (float)sx, (float)sy );
+				g.DrawString( str, sx, sy );
 				sx += Lib.StringWidth( g, str ) + 10;
 			}
 			g.SetColor( 130, 195, 186 );
-			g.DrawString( item.explain_, (float)( x + 35 + 89 ), (float)( y + 18 ), 2 );
+			g.DrawString( item.explain_, x + 35 + 89, y + 18, 2 );
 			g.PopFont();
 		}
 
