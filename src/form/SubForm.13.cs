@@ -36,7 +36,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             // 家賃効果は家賃センターじゃないときには表示しない
             for(int i=0; i<6; i++)
             {
-                if (i == 5 && !building_.IsRent())
+                if (i == ChipModel.PARAM_RENT && !building_.IsRent())
                 {
                     continue;
                 }
@@ -58,15 +58,15 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             }
         }
 
-        if (building_.Check(1) == true)
+        if (building_.Check(game.Building.FLAG_NARROW) == true)
         {
             for (int i = 0; i < 6; i++)
             {
-                if (i == 3 || i == 4)
+                if (i == ChipModel.PARAM_FARE || i == ChipModel.PARAM_EQUIP_MAX)
                 {
                     continue;
                 }
-                if (i == 5 && !building_.IsRent())
+                if (i == ChipModel.PARAM_RENT && !building_.IsRent())
                 {
                     continue;
                 }
@@ -76,19 +76,19 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     "×", // 記号
                     "难过街", // 効果名
                     ChipModel.PARAM_NAMES[i], // パラメータ名
-                    "-" + 90 + "%" // 補正値
+                    "-" + game.Building.NARROW_RATE + "%" // 補正値
                 });
             }
         }
-        if (building_.Check(2) == true)
+        if (building_.Check(game.Building.FLAG_BAD_LOCATION) == true)
         {
             for (int i = 0; i < 6; i++)
             {
-                if (i == 1 || i == 4)
+                if (i == ChipModel.PARAM_STOCK_MAX || i == ChipModel.PARAM_EQUIP_MAX)
                 {
                     continue;
                 }
-                if (i == 5 && !building_.IsRent())
+                if (i == ChipModel.PARAM_RENT && !building_.IsRent())
                 {
                     continue;
                 }
@@ -98,7 +98,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     "×", // 記号
                     building_.model_.goodLocation_ == 0 ? "站点相性" : "候车厅相性", // 効果名
                     ChipModel.PARAM_NAMES[i], // パラメータ名
-                    "-" + 30 + "%" // 補正値
+                    "-" + game.Building.BAD_LOCATION_RATE + "%" // 補正値
                 });
             }
         }
@@ -109,7 +109,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             {
                 "○", // 記号
                 "季节奖励", // 効果名
-                ChipModel.PARAM_NAMES[0], // パラメータ名
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_QUALITY], // パラメータ名
                 "+" + building_.GetSeasonBonus() // 補正値
             });
         }
@@ -153,10 +153,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             return;
         }
 
-        int v1 = building_.GetEquipmentParam(0);
-        int v2 = building_.GetEquipmentParam(1);
-        int v3 = building_.GetEquipmentParam(2);
-        int v6 = building_.GetEquipmentParam(5);
+        int v1 = building_.GetEquipmentParam(ChipModel.PARAM_QUALITY);
+        int v2 = building_.GetEquipmentParam(ChipModel.PARAM_STOCK_MAX);
+        int v3 = building_.GetEquipmentParam(ChipModel.PARAM_CHARGE);
+        int v6 = building_.GetEquipmentParam(ChipModel.PARAM_RENT);
 
         if (v1 > 0)
         {
@@ -209,7 +209,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[0], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_QUALITY], // 見出し語
                 LT("+<0>%", v1) // 補正値
             });
         }
@@ -217,7 +217,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[1], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_STOCK_MAX], // 見出し語
                 LT("+<0>", v2) // 補正値
             });
         }
@@ -225,7 +225,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[2], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_CHARGE], // 見出し語
                 LT("+<0>%", v3) // 補正値
             });
         }
@@ -233,7 +233,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[5], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_RENT], // 見出し語
                 LT("+<0>%", v6) // 補正値
             });
         }
