@@ -18,7 +18,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             int affinityId = entry[0]; // アフィニティID
             int addValue = entry[1]; // 追加値
             AffinityData data = apdat_.affinityData_[affinityId];
-            if (data.effectType_ == 5 && !building_.IsRent())
+            if (data.effectType_ == ChipModel.PARAM_RENT && !building_.IsRent())
             {
                 // 賃貸でないのに家賃効果
                 // 何も表示しない

@@ -747,16 +747,16 @@ namespace form
 				int[] traderParams = traderData.params_;
 				// Parameter slots 0, 1, 2 and 5 are shown, and only when they are positive. Slots
 				// 0, 2 and 5 are shown as percentages and slot 1 as a plain number.
-				int qualityRate = traderParams[0];
-				int stock = traderParams[1];
-				int chargeRate = traderParams[2];
-				int rentRate = traderParams[5];
+				int qualityRate = traderParams[ChipModel.PARAM_QUALITY];
+				int stock = traderParams[ChipModel.PARAM_STOCK_MAX];
+				int chargeRate = traderParams[ChipModel.PARAM_CHARGE];
+				int rentRate = traderParams[ChipModel.PARAM_RENT];
 				Vector<string[]> paramStrs = new Vector<string[]>();
 				if (qualityRate > 0)
 				{
 					paramStrs.Add(new string[2]
 					{
-						ChipModel.PARAM_NAMES[0],
+						ChipModel.PARAM_NAMES[ChipModel.PARAM_QUALITY],
 						LT("+<0>%", qualityRate)
 					});
 				}
@@ -765,7 +765,7 @@ namespace form
 				{
 					paramStrs.Add(new string[2]
 					{
-						ChipModel.PARAM_NAMES[1],
+						ChipModel.PARAM_NAMES[ChipModel.PARAM_STOCK_MAX],
 						LT("+<0>", stock)
 					});
 				}
@@ -783,7 +783,7 @@ namespace form
 				{
 					paramStrs.Add(new string[2]
 					{
-						ChipModel.PARAM_NAMES[5],
+						ChipModel.PARAM_NAMES[ChipModel.PARAM_RENT],
 						LT("+<0>%", rentRate)
 					});
 				}
