@@ -51,11 +51,11 @@ namespace form
 
 		private void DrawMainMenuUnderBox(Graphics g, int x, int y)
 		{
-			apdat_.resCom_.DrawSeb(g, x, y, DLGID_LAYOFF);
-			int z = MAIN_MENU[select_];
+			apdat_.resCom_.DrawSeb(g, x, y, 93);
+			int menu = MAIN_MENU[select_];
 
 
-			if (z == 0)
+			if (menu == MENU_DEVELOP)
 			{
 				g.PushFont(10);
 				Lib.DrawTextBox(g, "下一目标", AppData.ColorWhite, x + 82, y + 5, 76, 14, new int[]{Color(255, 175, 190, 255), Color(237, 69, 89, 255)});
@@ -111,7 +111,7 @@ namespace form
 				}
 				g.PopFont();
 			}
-			else if (z == 1)
+			else if (menu == MENU_MANAGE)
 			{
 				g.SetColor(AppData.ColorBlack);
 
@@ -159,9 +159,9 @@ namespace form
 					}
 				}
 			}
-			else if (z == 2)
+			else if (menu == MENU_ACTION)
 			{
-				if (apdat_.IsMenuOpen(24))
+				if (apdat_.IsMenuOpen(MENU_MISSION))
 				{
 					// ミッション表示
 					g.PushFont(10);
@@ -201,8 +201,8 @@ namespace form
 							int touchValue = 129;
 							apdat_.resCom_.DrawSeb(g, _x, _y, touchValue);
 							g.SetColor(AppData.ColorWhite);
-							string closStr = mm.IsSuspended() ? "继续" : "挑战";
-							g.DrawString(closStr, _x + 43, _y + 11, Graphics.HCENTER | Graphics.VCENTER);
+							string buttonStr = mm.IsSuspended() ? "继续" : "挑战";
+							g.DrawString(buttonStr, _x + 43, _y + 11, Graphics.HCENTER | Graphics.VCENTER);
 
 							// 残りプレイ回数
 							apdat_.DrawNumberCircle(g, _x + 86 - 5, _y, mm.GetTodayRemainingMissionNum());
@@ -212,7 +212,7 @@ namespace form
 
 							// チュートリアル
 							TutorialManager tm = TutorialManager.GetInstance();
-							if (tm.IsTutoring() && tm.GetTargetMenu() == 24)
+							if (tm.IsTutoring() && tm.GetTargetMenu() == MENU_MISSION)
 							{
 								apdat_.resCom_.DrawSeb(g, _x + 86 + 2 + loopCounter_ / 10 % 2, _y + 2, 139);
 							}
@@ -225,10 +225,10 @@ namespace form
 				}
 				else
 				{
-					int x_ = x + 1;
-					int y_ = y + 1;
-					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, x_, y_, 234, TYPE_MESSAGE_BOX, new int[]{Color(139, 138, 146, 255)});
-					GameView.AddTouch(g, 5, x_, y_, 234, TYPE_MESSAGE_BOX, 1 << 16 | 25);
+					int boxX = x + 1;
+					int boxY = y + 1;
+					Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite, boxX, boxY, 234, 53, new int[]{Color(139, 138, 146, 255)});
+					GameView.AddTouch(g, 5, boxX, boxY, 234, 53, 1 << 16 | 25);
 				}
 			}
 			else
@@ -253,17 +253,17 @@ namespace form
 				g.SetColor(AppData.ColorBlack);
 				// 人口表示
 				g.DrawString("人口", x+ 9, y + 17);
-				g.DrawString(":", x + TYPE_TRAIN_SET_APPLY, y + 17);
+				g.DrawString(":", x + 52, y + 17);
 				g.DrawString(LT("<0>人", apdat_.save_.ints[18]), x + 46, y + 17);
 								
 				// 合計財產表示
 				g.DrawString("合计财产", x+ 9, y + 34);
-				g.DrawString(":", x + TYPE_TRAIN_SET_APPLY, y + 34);
+				g.DrawString(":", x + 52, y + 34);
 				g.DrawString(LT("<0>万", Comma(value2_)), x + 46, y + 34);
 								
 				// 品質平均表示
 				g.DrawString("品质平均", x+ 9, y + 51);
-				g.DrawString(":", x + TYPE_TRAIN_SET_APPLY, y + 51);
+				g.DrawString(":", x + 52, y + 51);
 				g.DrawString(LT("<0>", value3_), x + 46, y + 51);
 
 				x += 30;
@@ -478,16 +478,16 @@ namespace form
 			// 画像から描画
 			DrawButtonBase(g, x, y, w);
 			
-			g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor(50, 50, 50);
 			int strW = Lib.StringWidth(g, str);
 			Match match = Regex.Match(str, "<[^>]*>");
 			if (match.Success)
 			{
-				string speical = match.Value;
-				str = str.Replace(speical, "");
-				g.DrawString(speical,  x + w / 2  - strW / 2, y + 12, 17); 
+				string special = match.Value;
+				str = str.Replace(special, "");
+				g.DrawString(special,  x + w / 2  - strW / 2, y + 12, 17); 
 			}
-			g.DrawStringBold(str,  x + w / 2  + strW / 2, y + 12, Lib.GetColorOfRGB(215, 215, 215), TYPE_TOWN_DEVELOP); 
+			g.DrawStringBold(str,  x + w / 2  + strW / 2, y + 12, Lib.GetColorOfRGB(215, 215, 215), 36); 
 
 			// タッチ領域を生成
 			if (touchId != 0)
@@ -503,7 +503,7 @@ namespace form
 			int h = rect[5];
 			apdat_.resCom_.DrawSeb(g, x, y, seb);
 
-			g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor(50, 50, 50);
 			TextLayout.Draw(g, str, x, y + 4, w, h - 8, color, Graphics.HCENTER, 34);
 			if (touchId != 0)
 			{
@@ -531,7 +531,7 @@ namespace form
 
 			apdat_.resCom_.DrawSeb(g, x + 5, y + 4, 102);
 			apdat_.DrawNumImage(g, coinNum, 58, x + 17, y + 12, 1, false, 100);
-			g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor(50, 50, 50);
 			g.DrawStringBold(str, x + 24, y + 12, Lib.GetColorOfRGB(215, 215, 215), 34); 
 
 			// タッチ領域を生成
@@ -584,8 +584,8 @@ namespace form
 			Seb seb = apdat_.resChip_.seb[model.seb_];
 			int[] rect = seb.GetSprite(0, 0);
 
-			int w = (int)(rect[4] * scale / 100);
-			int h = (int)(rect[5] * scale / 100);
+			int w = rect[4] * scale / 100;
+			int h = rect[5] * scale / 100;
 
 			int f = 0;
 			if (!model.Check(8192))
@@ -611,7 +611,7 @@ namespace form
 
 		private void DrawItemIcon(Graphics g, ItemData item, int x, int y, bool drawsStock = false, bool darkNoStock = true, bool darkNoMoney = false, bool newMark = true)
 		{
-			g.DrawImage(apdat_.resCom_.img[TYPE_RECRUIT_SELECT], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
+			g.DrawImage(apdat_.resCom_.img[45], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
 			if (drawsStock)
 			{
 				apdat_.DrawNumImage(g, "×" + item.GetStock(), 102, x+24, y + 24, 4, false, 100);
@@ -659,9 +659,6 @@ namespace form
 			scrollList_.ClipRect(g, px, py, sumColW);
 			int scroll = scrollList_.GetScroll();
 			
-
-			int ww = scrollList_.GetWidth();
-			int wh = scrollList_.GetWidth() * scrollList_.GetHeight();
 			for (int i = 0; i < scrollList_.elementsNum; i++)
 			{
 				int _x, _y;

@@ -18,7 +18,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             int affinityId = entry[0]; // アフィニティID
             int addValue = entry[1]; // 追加値
             AffinityData data = apdat_.affinityData_[affinityId];
-            if (data.effectType_ == 5 && !building_.IsRent())
+            if (data.effectType_ == ChipModel.PARAM_RENT && !building_.IsRent())
             {
                 // 賃貸でないのに家賃効果
                 // 何も表示しない
@@ -36,7 +36,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             // 家賃効果は家賃センターじゃないときには表示しない
             for(int i=0; i<6; i++)
             {
-                if (i == 5 && !building_.IsRent())
+                if (i == ChipModel.PARAM_RENT && !building_.IsRent())
                 {
                     continue;
                 }
@@ -58,15 +58,15 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             }
         }
 
-        if (building_.Check(1) == true)
+        if (building_.Check(game.Building.FLAG_NARROW) == true)
         {
             for (int i = 0; i < 6; i++)
             {
-                if (i == 3 || i == 4)
+                if (i == ChipModel.PARAM_FARE || i == ChipModel.PARAM_EQUIP_MAX)
                 {
                     continue;
                 }
-                if (i == 5 && !building_.IsRent())
+                if (i == ChipModel.PARAM_RENT && !building_.IsRent())
                 {
                     continue;
                 }
@@ -76,19 +76,19 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     "×", // 記号
                     "难过街", // 効果名
                     ChipModel.PARAM_NAMES[i], // パラメータ名
-                    "-" + SubForm.DLGID_RENEW + "%" // 補正値
+                    "-" + game.Building.NARROW_RATE + "%" // 補正値
                 });
             }
         }
-        if (building_.Check(2) == true)
+        if (building_.Check(game.Building.FLAG_BAD_LOCATION) == true)
         {
             for (int i = 0; i < 6; i++)
             {
-                if (i == 1 || i == 4)
+                if (i == ChipModel.PARAM_STOCK_MAX || i == ChipModel.PARAM_EQUIP_MAX)
                 {
                     continue;
                 }
-                if (i == 5 && !building_.IsRent())
+                if (i == ChipModel.PARAM_RENT && !building_.IsRent())
                 {
                     continue;
                 }
@@ -98,7 +98,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     "×", // 記号
                     building_.model_.goodLocation_ == 0 ? "站点相性" : "候车厅相性", // 効果名
                     ChipModel.PARAM_NAMES[i], // パラメータ名
-                    "-" + 30 + "%" // 補正値
+                    "-" + game.Building.BAD_LOCATION_RATE + "%" // 補正値
                 });
             }
         }
@@ -109,7 +109,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             {
                 "○", // 記号
                 "季节奖励", // 効果名
-                ChipModel.PARAM_NAMES[0], // パラメータ名
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_QUALITY], // パラメータ名
                 "+" + building_.GetSeasonBonus() // 補正値
             });
         }
@@ -153,10 +153,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             return;
         }
 
-        int v1 = building_.GetEquipmentParam(0);
-        int v2 = building_.GetEquipmentParam(1);
-        int v3 = building_.GetEquipmentParam(2);
-        int v6 = building_.GetEquipmentParam(5);
+        int v1 = building_.GetEquipmentParam(ChipModel.PARAM_QUALITY);
+        int v2 = building_.GetEquipmentParam(ChipModel.PARAM_STOCK_MAX);
+        int v3 = building_.GetEquipmentParam(ChipModel.PARAM_CHARGE);
+        int v6 = building_.GetEquipmentParam(ChipModel.PARAM_RENT);
 
         if (v1 > 0)
         {
@@ -209,7 +209,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[0], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_QUALITY], // 見出し語
                 LT("+<0>%", v1) // 補正値
             });
         }
@@ -217,7 +217,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[1], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_STOCK_MAX], // 見出し語
                 LT("+<0>", v2) // 補正値
             });
         }
@@ -225,7 +225,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[2], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_CHARGE], // 見出し語
                 LT("+<0>%", v3) // 補正値
             });
         }
@@ -233,7 +233,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             ary3_.Add(new string[]
             {
-                ChipModel.PARAM_NAMES[5], // 見出し語
+                ChipModel.PARAM_NAMES[ChipModel.PARAM_RENT], // 見出し語
                 LT("+<0>%", v6) // 補正値
             });
         }
@@ -295,14 +295,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
         if (chara == null)
         {
-            ext.util.Lib.FillBox(g, x, y, 40, TYPE_SHOP_SELECT, new int[] {
+            ext.util.Lib.FillBox(g, x, y, 40, 54, new int[] {
                 ext.util.Lib.GetColorOfRGB(109, 116, 103),
-                ext.util.Lib.GetColorOfRGB(84, DLGID_PURCHASE_HIGHSPEED_MODE, 82)
+                ext.util.Lib.GetColorOfRGB(84, 99, 82)
             });
             return;
         }
 
-        ext.util.Lib.FillBox(g, x, y, 40, TYPE_SHOP_SELECT, new int[] {
+        ext.util.Lib.FillBox(g, x, y, 40, 54, new int[] {
             ext.util.Lib.GetColorOfRGB(211, 249, 253),
             ext.util.Lib.GetColorOfRGB(74, 174, 255)
         });
@@ -330,23 +330,23 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         if (chara.IsLevelLocked())
         {
             // ロックマーク
-            apdat_.resCom_.DrawSeb(g, x + 1, y + 1, TYPE_PAY_COST);
+            apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 62);
             apdat_.resCom_.DrawSeb(g, x + 10, y + 3 + loopCounter_ / 10 % 2, 135);
 
             {
                 int touchX = x;
                 int touchY = y;
                 int touchW = 40;
-                int touchH = TYPE_SHOP_SELECT;
-                if (touchY < TYPE_HIGHSCORE)
+                int touchH = 54;
+                if (touchY < 49)
                 {
-                    touchY = TYPE_HIGHSCORE;
-                    touchH = main.AppData.Clamp(TYPE_SHOP_SELECT - (TYPE_HIGHSCORE - y), 0, TYPE_SHOP_SELECT);
+                    touchY = 49;
+                    touchH = main.AppData.Clamp(54 - (49 - y), 0, 54);
                 }
-                else if (touchY > TYPE_HIGHSCORE + scrollList_.GetAreaHeight() - touchH)
+                else if (touchY > 49 + scrollList_.GetAreaHeight() - touchH)
                 {
-                    touchY = main.AppData.Clamp(touchY, TYPE_HIGHSCORE, TYPE_HIGHSCORE + scrollList_.GetAreaHeight());
-                    touchH = main.AppData.Clamp(TYPE_HIGHSCORE + scrollList_.GetAreaHeight() - touchY, 0, TYPE_SHOP_SELECT);
+                    touchY = main.AppData.Clamp(touchY, 49, 49 + scrollList_.GetAreaHeight());
+                    touchH = main.AppData.Clamp(49 + scrollList_.GetAreaHeight() - touchY, 0, 54);
                 }
 
                 if (touchH > 0)
@@ -388,7 +388,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     // -------------------------------
     void DrawCustomerBoxFooter(kairo.unity.ui.Graphics g, int x, int y, data.Character chara)
     {
-        if (type_ == 20 || type_ == 19)
+        if (type_ == TYPE_CUSTOMER_LIST || type_ == TYPE_CUSTOMER_INFO)
         {
             apdat_.resCom_.DrawSeb(g, x + 2, y + 43, 59, chara.gender_);
         }
@@ -442,7 +442,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             // レベル、経験値
             if (chara != null)
             {
-                if (type_ == 20 || loopCounter_ / 40 % 2 == 0)
+                if (type_ == TYPE_CUSTOMER_LIST || loopCounter_ / 40 % 2 == 0)
                 {
                     g.SetColor(AppData.DEF_COLOR_BLACK);
                     g.DrawString(chara.name_, boxX + BoxWidth / 2, boxY + 4, 2);
@@ -451,7 +451,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     g.DrawString("偏好", boxX + 3, boxY + 23);
                     DrawAttributeIcon(g, chara.attribute_, boxX + 31, boxY + 19);
 
-                    apdat_.DrawNumImage(g, 2L, TYPE_TRAIN_SET_APPLY, boxX + 49, boxY + 22, 1, false, 100);
+                    apdat_.DrawNumImage(g, 2L, 52, boxX + 49, boxY + 22, 1, false, 100);
 
                     g.SetColor(15, 124, 245);
                     g.DrawString("EXP", boxX + 3, boxY + 39);
@@ -501,7 +501,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
         g.PopFont();
 
-        if(type_ == 20 && mode_ == 1)
+        if(type_ == TYPE_CUSTOMER_LIST && mode_ == CUSTOMER_LIST_MODE_TARGET_SELECT)
         {
             if(apdat_.IsTargetCustomer(chara.id_) == true)
             {
@@ -520,12 +520,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     static SubForm MakeCharaLevelUnlockDialog(int charaId)
     {
         data.Character chara = AppData.GetInstance().characters_[charaId];
-        SubForm drm = MakeDialog(LT("等级上限提升\nLv<0> → Lv<1>", chara.level_ + "\t" + chara.GetNextLockLevel()), "<pic=lamp>" + data.Character.GetLevelUnlockCost(chara.level_), 0, "信息");
-        drm.dialogId_ = DLGID_CHARA_LEVEL_UNLOCK;
+        SubForm dialog = MakeDialog(LT("等级上限提升\nLv<0> → Lv<1>", chara.level_ + "\t" + chara.GetNextLockLevel()), "<pic=lamp>" + data.Character.GetLevelUnlockCost(chara.level_), 0, "信息");
+        dialog.dialogId_ = DLGID_CHARA_LEVEL_UNLOCK;
 
         AppData.GetInstance().ExecEvent(109, null, string.Empty, -1);
 
-        return drm;
+        return dialog;
     }
     // -------------------------------
     void UnlockCharaLevel(int charaId)
@@ -543,7 +543,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         int trainBgColor = Color(141, 225, 122, 255);
         DrawTrainSetBox(g, index, x, y, trainBgColor);
 
-        if (index == 0 && game.TutorialManager.GetInstance().GetTargetMenu() == 8)
+        if (index == 0 && game.TutorialManager.GetInstance().GetTargetMenu() == MENU_TRAIN_SET)
         {
             apdat_.resCom_.DrawSeb(g, x + 70 + loopCounter_ / 10 % 2, y + 21, 139);
         }
@@ -554,7 +554,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         game.TrainManager trainManager = game.TrainManager.GetInstance();
         game.TrainSet trainSet = trainManager.GetTrainSet(index);
         bool dark = false;
-        if(type_ == 23)
+        if(type_ == TYPE_TRAIN_SET_SELECT)
         {
             if(trainSet == null && index > 0)
             {
@@ -612,7 +612,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, _x, _y, IMAGE_AREA_WIDTH, HEIGHT - 2);
                 }
 
-                data.CarModel head = (data.CarModel)trainSet[0];
+                data.CarModel head = trainSet[0];
                 apdat_.DrawCar(g, _x + 48, _y + 51, head.seb_, 2, head, 50);
 
                 if (index != -1)
@@ -798,11 +798,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             int _x = affX + i * 20;
             int _y = affY;
-            int id = i / 2;
-            int ii = i % 2;
-            int value = affinities[id][ii];
+            int generation = i / 2;
+            int gender = i % 2;
+            int value = affinities[generation][gender];
 
-            DrawAffinityBox(g, _x, _y, id, ii, value);
+            DrawAffinityBox(g, _x, _y, generation, gender, value);
             if (value <= 0)
             {
                 ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, _x, _y, 20, 22);
@@ -838,7 +838,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         int[] upperUnderAffinities = new int[trainSets.Length];
         for (int i = 0; i < trainSets.Length; i++)
         {
-            game.TrainSet ts = (game.TrainSet)trainSets[i];
+            game.TrainSet ts = trainSets[i];
             if (ts == null)
             {
                 continue;
@@ -850,11 +850,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                 continue;
             }
 
-            int[] affinitys = apdat_.GetGroundUnderAffinities(ts.carModelIds_, platform.platformNo_, false, true);
-            for (int j = 0; j < affinitys.Length; j++)
+            int[] affinities = apdat_.GetGroundUnderAffinities(ts.carModelIds_, platform.platformNo_, false, true);
+            for (int j = 0; j < affinities.Length; j++)
             {
-                upperUnderAffinities[i] = affinitys[j];
-                if (affinitys[j] != 0)
+                upperUnderAffinities[i] = affinities[j];
+                if (affinities[j] != 0)
                 {
                     break;
                 }
