@@ -220,7 +220,7 @@ namespace form
 		private RouteData route_;
 		private static readonly string[] MENU_STR = { "开发", "经营", "行动", "情报", "建筑", "站点延长", "站点增设", "研究", "车辆编成", "路线选择", "动向调查get", "道具选择", "去商店", "获取硬币", "攻略情报信息", "客人", "车辆图鉴", "收支报告", "保存", "设定变更", "方法", "最高分", "返回标题", "结束游戏", "任务" };
 		public static readonly int[] MENU_STATES = { 0, 0, 0, 0, 0, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 1 };
-		public static readonly int[] MAIN_MENU = { 0, 1, TYPE_MAIN_MENU, 3 };
+		public static readonly int[] MAIN_MENU = { 0, 1, 2, 3 };
 		public static readonly int[][] SUB_MENU = {
 			new int[] { 4, 5, 6 }, new int[] { 7, 8, 9, 10 }, new int[] { 11, 12, 13, 14, 21 }, new int[] { 15, 16, 18, 19, 20, 23 }
 		};
@@ -262,7 +262,7 @@ namespace form
 		private const int DLGID_PURCHASE_HIGHSPEED_MODE = 99;
 		private const int DLGID_EXIT = 98;
 		private const int DLGID_TRAIN_SET_CONFIRM = 97;
-		private const int DLGID_BACK_NO_CAHNGE_TRAIN_SET = 96;
+		private const int DLGID_BACK_NO_CHANGE_TRAIN_SET = 96;
 		private const int DLGID_SPEED_UP = 95;
 		private const int DLGID_OPEN_RESEARCHER_SLOT = 94;
 		private const int DLGID_LAYOFF = 93;
@@ -357,7 +357,7 @@ namespace form
 		private ScrollList scrollList_;
 
 		private ScrollListElementRenderMethod ScrollListElementRender;
-		private ScrollListElementRenderMethod ScrollListBgRedner;
+		private ScrollListElementRenderMethod ScrollListBgRender;
 
 		private int winType_;
 		private int winW_;
@@ -602,7 +602,7 @@ namespace form
 		private const int ITEM_BUY_STEP_FADE_OUT = 2;
 		private const int ITEM_EQUIP_STEP_FADE_IN = 0;
 		private const int ITEM_EQUIP_STEP_FADE_WAITING = 1;
-		private const int ITEM_EQIUP_STEP_FADE_OUT = 2;
+		private const int ITEM_EQUIP_STEP_FADE_OUT = 2;
 
 		private const int CUSTOMER_LIST_MODE_READ_ONLY = 0;
 		private const int CUSTOMER_LIST_MODE_TARGET_SELECT = 1;
@@ -710,14 +710,14 @@ namespace form
 		private long RemovalRequestCost = 100L;
 
 		public SubForm()
-			: base(4)
+			: base(FORMID_SUB)
 		{
 			untilActiveHide_ = true;
 			wait_ = 0;
 		}
 
 		public SubForm(int type)
-			: base(4)
+			: base(FORMID_SUB)
 		{
 			type_ = type;
 			select_ = 0;
@@ -726,7 +726,7 @@ namespace form
 		}
 
 		public SubForm(int type, int x, int y)
-			: base(4)
+			: base(FORMID_SUB)
 		{
 			type_ = type;
 			x_ = x;
