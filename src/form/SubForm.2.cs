@@ -58,47 +58,47 @@ public partial class SubForm : MyFormBase, JRunnable
 		// Kinds with no case here (for example 9, 10, 11 and 13) get only the shared setup above.
 		switch(type_)
 		{
-		case 0:	InitTalk();break;
-		case 1:	InitDialog();break;
-		case 3:	InitEvent();break;
-		case 4:	InitConfig();break;
-		case 5:	InitManual();break;
-		case 6:	InitSave();break;
-		case 7:	InitNews();break;
-		case 8:	InitWait();break;
-		case 2:	InitMainMenu();break;
-		case 12:	InitBuild();break;
-		case 14:	InitExpand();break;
-		case 15:	InitAddFloor();break;
-		case 16:	InitItemShop();break;
-		case 17:	InitCoinShop();break;
-		case 18:	InitBuildInfo();break;
-		case 19:	InitCustomerInfo();break;
-		case 20:	InitCustomerList();break;
-		case 21:	InitMapSelect();break;
-		case 22:	InitMapSelectMenu();break;
-		case 23:	InitTrainSetSelect();break;
-		case 24:	InitTrainSet();break;
-		case 25:	InitTrainSetConfirm();break;
+		case TYPE_TALK:	InitTalk();break;
+		case TYPE_DIALOG:	InitDialog();break;
+		case TYPE_EVENT:	InitEvent();break;
+		case TYPE_CONFIG:	InitConfig();break;
+		case TYPE_MANUAL:	InitManual();break;
+		case TYPE_SAVE:	InitSave();break;
+		case TYPE_NEWS:	InitNews();break;
+		case TYPE_WAIT:	InitWait();break;
+		case TYPE_MAIN_MENU:	InitMainMenu();break;
+		case TYPE_BUILD:	InitBuild();break;
+		case TYPE_EXPAND:	InitExpand();break;
+		case TYPE_ADD_FLOOR:	InitAddFloor();break;
+		case TYPE_ITEM_SHOP:	InitItemShop();break;
+		case TYPE_COIN_SHOP:	InitCoinShop();break;
+		case TYPE_BUILD_INFO:	InitBuildInfo();break;
+		case TYPE_CUSTOMER_INFO:	InitCustomerInfo();break;
+		case TYPE_CUSTOMER_LIST:	InitCustomerList();break;
+		case TYPE_MAP_SELECT:	InitMapSelect();break;
+		case TYPE_MAP_SELECT_MENU:	InitMapSelectMenu();break;
+		case TYPE_TRAIN_SET_SELECT:	InitTrainSetSelect();break;
+		case TYPE_TRAIN_SET:	InitTrainSet();break;
+		case TYPE_TRAIN_SET_CONFIRM:	InitTrainSetConfirm();break;
 		case TYPE_TRAIN_PLACE:	InitTrainPlace();break;
 		case TYPE_ROUTE_SELECT:	InitRouteSelect();break;
 		case TYPE_RESEARCH:	InitResearch();break;
 		case TYPE_RESEARCH_MENU:	InitResearchMenu();break;
-		case 30:	InitBuildInvest();break;
+		case TYPE_BUILD_INVEST:	InitBuildInvest();break;
 		case TYPE_MAIL_BOX:	InitMailBox();break;
 		case TYPE_MAIL:	InitMail();break;
 		case TYPE_RESEARCHER_LEVEL_UP:	InitResearcherLevelUp();break;
-		case 34:	InitTrainDevelop();break;
+		case TYPE_TRAIN_DEVELOP:	InitTrainDevelop();break;
 		case TYPE_TRAIN_DEVELOP_CONFIRM:	InitTrainDevelopConfirm();break;
 		case TYPE_TOWN_DEVELOP:	InitTownDevelop();break;
 		case TYPE_TOWN_DEVELOP_CONFIRM:	InitTownDevelopConfirm();break;
 		case TYPE_TARGET_CUSTOMER_SELECT:	InitTargetCustomerSelect();break;
 		case TYPE_CAMERA_MOVE:	InitCameraMove();break;
-		case 40:	InitCarPictureBook();break;
+		case TYPE_CAR_PICTURE_BOOK:	InitCarPictureBook();break;
 		case TYPE_BALANCE_REPORT:	InitBalanceReport();break;
 		case TYPE_MAP_LEVEL_UP:	InitMapLevelUp();break;
 		case TYPE_YEARLY_REPORT:	InitYearlyReport();break;
-		case 44:	InitNationalRanking();break;
+		case TYPE_NATIONAL_RANKING:	InitNationalRanking();break;
 		case TYPE_RECRUIT_SELECT:	InitRecruitSelect();break;
 		case TYPE_ITEM_BUY:	InitItemBuy();break;
 		case TYPE_ITEM_BOX:	InitItemBox();break;
@@ -111,7 +111,7 @@ public partial class SubForm : MyFormBase, JRunnable
 		case TYPE_SHOP_SELECT:	InitShopSelect();break;
 		case TYPE_PLATFORM_SELECT:	InitPlatformSelect();break;
 		case TYPE_RANKING_BONUS:	InitRankingBonus();break;
-		case 57:	InitStationProfits();break;
+		case TYPE_STATION_PROFITS:	InitStationProfits();break;
 		case TYPE_SEASON_EVENT_SELECT:	InitSeasonEventSelect();break;
 		case TYPE_SEASON_EVENT:	InitSeasonEvent();break;
 		case TYPE_LOBI:	InitLobi();break;
@@ -133,7 +133,7 @@ public partial class SubForm : MyFormBase, JRunnable
 	{
 		// Kind 1 is the dialog; InitDialog, UpdateDialog and DrawDialog later read the fields set
 		// here.
-		SubForm f=new SubForm(1);
+		SubForm f=new SubForm(TYPE_DIALOG);
 		f.dialogType_=type;
 		f.text_=text;
 		// Button captions are tab-separated, so "A\tB" gives two buttons with select_ indexing
@@ -312,47 +312,47 @@ public partial class SubForm : MyFormBase, JRunnable
 		// through Pop inside the handlers.
 		switch(type_)
 		{
-		case 0:	UpdateTalk();break;
-		case 1:	UpdateDialog();break;
-		case 3:	UpdateEvent();break;
-		case 4:	UpdateConfig();break;
-		case 5:	UpdateManual();break;
-		case 6:	UpdateSave();break;
-		case 7:	UpdateNews();break;
-		case 8:	UpdateWait();break;
-		case 2:	UpdateMainMenu();break;
-		case 12:	UpdateBuild();break;
-		case 14:	UpdateExpand();break;
-		case 15:	UpdateAddFloor();break;
-		case 16:	UpdateItemShop();break;
-		case 17:	UpdateCoinShop();break;
-		case 18:	UpdateBuildInfo();break;
-		case 19:	UpdateCustomerInfo();break;
-		case 20:	UpdateCustomerList();break;
-		case 21:	UpdateMapSelect();break;
-		case 22:	UpdateMapSelectMenu();break;
-		case 23:	UpdateTrainSetSelect();break;
-		case 24:	UpdateTrainSet();break;
-		case 25:	UpdateTrainSetConfirm();break;
+		case TYPE_TALK:	UpdateTalk();break;
+		case TYPE_DIALOG:	UpdateDialog();break;
+		case TYPE_EVENT:	UpdateEvent();break;
+		case TYPE_CONFIG:	UpdateConfig();break;
+		case TYPE_MANUAL:	UpdateManual();break;
+		case TYPE_SAVE:	UpdateSave();break;
+		case TYPE_NEWS:	UpdateNews();break;
+		case TYPE_WAIT:	UpdateWait();break;
+		case TYPE_MAIN_MENU:	UpdateMainMenu();break;
+		case TYPE_BUILD:	UpdateBuild();break;
+		case TYPE_EXPAND:	UpdateExpand();break;
+		case TYPE_ADD_FLOOR:	UpdateAddFloor();break;
+		case TYPE_ITEM_SHOP:	UpdateItemShop();break;
+		case TYPE_COIN_SHOP:	UpdateCoinShop();break;
+		case TYPE_BUILD_INFO:	UpdateBuildInfo();break;
+		case TYPE_CUSTOMER_INFO:	UpdateCustomerInfo();break;
+		case TYPE_CUSTOMER_LIST:	UpdateCustomerList();break;
+		case TYPE_MAP_SELECT:	UpdateMapSelect();break;
+		case TYPE_MAP_SELECT_MENU:	UpdateMapSelectMenu();break;
+		case TYPE_TRAIN_SET_SELECT:	UpdateTrainSetSelect();break;
+		case TYPE_TRAIN_SET:	UpdateTrainSet();break;
+		case TYPE_TRAIN_SET_CONFIRM:	UpdateTrainSetConfirm();break;
 		case TYPE_TRAIN_PLACE:	UpdateTrainPlace();break;
 		case TYPE_ROUTE_SELECT:	UpdateRouteSelect();break;
 		case TYPE_RESEARCH:	UpdateResearch();break;
 		case TYPE_RESEARCH_MENU:	UpdateResearchMenu();break;
-		case 30:	UpdateBuildInvest();break;
+		case TYPE_BUILD_INVEST:	UpdateBuildInvest();break;
 		case TYPE_MAIL_BOX:	UpdateMailBox();break;
 		case TYPE_MAIL:	UpdateMail();break;
 		case TYPE_RESEARCHER_LEVEL_UP:	UpdateResearcherLevelUp();break;
-		case 34:	UpdateTrainDevelop();break;
+		case TYPE_TRAIN_DEVELOP:	UpdateTrainDevelop();break;
 		case TYPE_TRAIN_DEVELOP_CONFIRM:	UpdateTrainDevelopConfirm();break;
 		case TYPE_TOWN_DEVELOP:	UpdateTownDevelop();break;
 		case TYPE_TOWN_DEVELOP_CONFIRM:	UpdateTownDevelopConfirm();break;
 		case TYPE_TARGET_CUSTOMER_SELECT:	UpdateTargetCustomerSelect();break;
 		case TYPE_CAMERA_MOVE:	UpdateCameraMove();break;
-		case 40:	UpdateCarPictureBook();break;
+		case TYPE_CAR_PICTURE_BOOK:	UpdateCarPictureBook();break;
 		case TYPE_BALANCE_REPORT:	UpdateBalanceReport();break;
 		case TYPE_MAP_LEVEL_UP:	UpdateMapLevelUp();break;
 		case TYPE_YEARLY_REPORT:	UpdateYearlyReport();break;
-		case 44:	UpdateNationalRanking();break;
+		case TYPE_NATIONAL_RANKING:	UpdateNationalRanking();break;
 		case TYPE_RECRUIT_SELECT:	UpdateRecruitSelect();break;
 		case TYPE_ITEM_BUY:	UpdateItemBuy();break;
 		case TYPE_ITEM_BOX:	UpdateItemBox();break;
@@ -365,7 +365,7 @@ public partial class SubForm : MyFormBase, JRunnable
 		case TYPE_SHOP_SELECT:	UpdateShopSelect();break;
 		case TYPE_PLATFORM_SELECT:	UpdatePlatformSelect();break;
 		case TYPE_RANKING_BONUS:	UpdateRankingBonus();break;
-		case 57:	UpdateStationProfits();break;
+		case TYPE_STATION_PROFITS:	UpdateStationProfits();break;
 		case TYPE_SEASON_EVENT_SELECT:	UpdateSeasonEventSelect();break;
 		case TYPE_SEASON_EVENT:	UpdateSeasonEvent();break;
 		case TYPE_LOBI:	UpdateLobi();break;
@@ -384,7 +384,7 @@ public partial class SubForm : MyFormBase, JRunnable
 		view_.BeginWindow(g);
 
 		// The main-menu kind draws nothing while another form is above it.
-		if( (type_==2 && !apdat_.IsTopForm(this)) ) {
+		if( (type_==TYPE_MAIN_MENU && !apdat_.IsTopForm(this)) ) {
 			view_.EndWindow();
 			return;
 		}
@@ -409,10 +409,10 @@ public partial class SubForm : MyFormBase, JRunnable
 		if(view_.GetGameWidth()>240 || view_.GetGameHeight()>240){
 			FormBase f=formMan_.GetForm(0);
 			int id=f.GetId();
-			if(id==2 && IsMenu()){
+			if(id==FORMID_GAME && IsMenu()){
 				//何もしない
 			}
-			else if(id==1 && type_==11){
+			else if(id==FORMID_TITLE && type_==TYPE_SAVE_MENU){
 				cx+=((view_.GetGameWidth()-240)/2);
 				if(view_.GetGameHeight()>240){
 					// The vertical shift shrinks on short screens: height 300 gives
@@ -421,10 +421,10 @@ public partial class SubForm : MyFormBase, JRunnable
 					cy+=40-main.AppData.Clamp(310-view_.GetGameHeight(),0,40);
 				}
 			}
-			else if(id==1 && view_.GetGameHeight()>240) {
+			else if(id==FORMID_TITLE && view_.GetGameHeight()>240) {
 				cy+=40;
 			}
-			else if(type_==4) {
+			else if(type_==TYPE_CONFIG) {
 				cx+=(view_.GetGameWidth()-240)/2;
 				cy+=(view_.GetGameHeight()-240)/2;
 				// If the centered config window would reach the bottom edge (cy+235 >= height), it
@@ -470,7 +470,7 @@ public partial class SubForm : MyFormBase, JRunnable
 			{
 				FormBase f=formMan_.GetForm(i-1);
 				SubForm s=null;
-				if(f.GetId()==4)
+				if(f.GetId()==FORMID_SUB)
 					s=(SubForm)f;
 				s.untilActiveHide_=false;
 			}
@@ -481,47 +481,47 @@ public partial class SubForm : MyFormBase, JRunnable
 		}
 
 			// Independent ifs rather than else-if; only the drawer matching type_ runs.
-			if(type_==0)	DrawTalk(g);
-			if(type_==1)	DrawDialog(g);
-			if(type_==3)	DrawEvent(g);
-			if(type_==4)	DrawConfig(g);
-			if(type_==5)	DrawManual(g);
-			if(type_==6)	DrawSave(g);
-			if(type_==7)	DrawNews(g);
-			if(type_==8)	DrawWait(g);
-			if(type_==2)	DrawMainMenu(g);
-			if(type_==12)	DrawBuild(g);
-			if(type_==14)	DrawExpand(g);
-			if(type_==15)	DrawAddFloor(g);
-			if(type_==16)	DrawItemShop(g);
-			if(type_==17)	DrawCoinShop(g);
-			if(type_==18)	DrawBuildInfo(g);
-			if(type_==19)	DrawCustomerInfo(g);
-			if(type_==20)	DrawCustomerList(g);
-			if(type_==21)	DrawMapSelect(g);
-			if(type_==22)	DrawMapSelectMenu(g);
-			if(type_==23)	DrawTrainSetSelect(g);
-			if(type_==24)	DrawTrainSet(g);
-			if(type_==25)	DrawTrainSetConfirm(g);
+			if(type_==TYPE_TALK)	DrawTalk(g);
+			if(type_==TYPE_DIALOG)	DrawDialog(g);
+			if(type_==TYPE_EVENT)	DrawEvent(g);
+			if(type_==TYPE_CONFIG)	DrawConfig(g);
+			if(type_==TYPE_MANUAL)	DrawManual(g);
+			if(type_==TYPE_SAVE)	DrawSave(g);
+			if(type_==TYPE_NEWS)	DrawNews(g);
+			if(type_==TYPE_WAIT)	DrawWait(g);
+			if(type_==TYPE_MAIN_MENU)	DrawMainMenu(g);
+			if(type_==TYPE_BUILD)	DrawBuild(g);
+			if(type_==TYPE_EXPAND)	DrawExpand(g);
+			if(type_==TYPE_ADD_FLOOR)	DrawAddFloor(g);
+			if(type_==TYPE_ITEM_SHOP)	DrawItemShop(g);
+			if(type_==TYPE_COIN_SHOP)	DrawCoinShop(g);
+			if(type_==TYPE_BUILD_INFO)	DrawBuildInfo(g);
+			if(type_==TYPE_CUSTOMER_INFO)	DrawCustomerInfo(g);
+			if(type_==TYPE_CUSTOMER_LIST)	DrawCustomerList(g);
+			if(type_==TYPE_MAP_SELECT)	DrawMapSelect(g);
+			if(type_==TYPE_MAP_SELECT_MENU)	DrawMapSelectMenu(g);
+			if(type_==TYPE_TRAIN_SET_SELECT)	DrawTrainSetSelect(g);
+			if(type_==TYPE_TRAIN_SET)	DrawTrainSet(g);
+			if(type_==TYPE_TRAIN_SET_CONFIRM)	DrawTrainSetConfirm(g);
 			if(type_==TYPE_TRAIN_PLACE)	DrawTrainPlace(g);
 			if(type_==TYPE_ROUTE_SELECT)	DrawRouteSelect(g);
 			if(type_==TYPE_RESEARCH)	DrawResearch(g);
 			if(type_==TYPE_RESEARCH_MENU)	DrawResearchMenu(g);
-			if(type_==30)	DrawBuildInvest(g);
+			if(type_==TYPE_BUILD_INVEST)	DrawBuildInvest(g);
 			if(type_==TYPE_MAIL_BOX)	DrawMailBox(g);
 			if(type_==TYPE_MAIL)	DrawMail(g);
 			if(type_==TYPE_RESEARCHER_LEVEL_UP)	DrawResearcherLevelUp(g);
-			if(type_==34)	DrawTrainDevelop(g);
+			if(type_==TYPE_TRAIN_DEVELOP)	DrawTrainDevelop(g);
 			if(type_==TYPE_TRAIN_DEVELOP_CONFIRM)	DrawTrainDevelopConfirm(g);
 			if(type_==TYPE_TOWN_DEVELOP)	DrawTownDevelop(g);
 			if(type_==TYPE_TOWN_DEVELOP_CONFIRM)	DrawTownDevelopConfirm(g);
 			if(type_==TYPE_TARGET_CUSTOMER_SELECT)	DrawTargetCustomerSelect(g);
 			if(type_==TYPE_CAMERA_MOVE)	DrawCameraMove(g);
-			if(type_==40)	DrawCarPictureBook(g);
+			if(type_==TYPE_CAR_PICTURE_BOOK)	DrawCarPictureBook(g);
 			if(type_==TYPE_BALANCE_REPORT)	DrawBalanceReport(g);
 			if(type_==TYPE_MAP_LEVEL_UP)	DrawMapLevelUp(g);
 			if(type_==TYPE_YEARLY_REPORT)	DrawYearlyReport(g);
-			if(type_==44)	DrawNationalRanking(g);
+			if(type_==TYPE_NATIONAL_RANKING)	DrawNationalRanking(g);
 			if(type_==TYPE_RECRUIT_SELECT)	DrawRecruitSelect(g);
 			if(type_==TYPE_ITEM_BUY)	DrawItemBuy(g);
 			if(type_==TYPE_ITEM_BOX)	DrawItemBox(g);
@@ -534,7 +534,7 @@ public partial class SubForm : MyFormBase, JRunnable
 			if(type_==TYPE_SHOP_SELECT)	DrawShopSelect(g);
 			if(type_==TYPE_PLATFORM_SELECT)	DrawPlatformSelect(g);
 			if(type_==TYPE_RANKING_BONUS)	DrawRankingBonus(g);
-			if(type_==57)	DrawStationProfits(g);
+			if(type_==TYPE_STATION_PROFITS)	DrawStationProfits(g);
 			if(type_==TYPE_SEASON_EVENT_SELECT)	DrawSeasonEventSelect(g);
 			if(type_==TYPE_SEASON_EVENT)	DrawSeasonEvent(g);
 			if(type_==TYPE_LOBI)	DrawLobi(g);
@@ -569,7 +569,7 @@ public partial class SubForm : MyFormBase, JRunnable
 		// each confirm press moves to the next page.
 		text=dat.Replace(text,arg);
 		string[] texts=StringUtil.Split(text,"\t");
-		SubForm f=new SubForm(0);
+		SubForm f=new SubForm(TYPE_TALK);
 		f.textAry_=texts;
 		f.textIdx_=0;
 		f.humanCharaIndex_=charaIndex;
@@ -665,12 +665,12 @@ public partial class SubForm : MyFormBase, JRunnable
 	{
 		// The flag is inverted when encoded: isFullScreen true writes 0, which the string overload
 		// parses back to true.
-		return MakeEvent(id+"&"+title+"&"+text+"&"+(isFullScreen?(sbyte)0:1),arg,scr,save);
+		return MakeEvent(id+"&"+title+"&"+text+"&"+(isFullScreen?0:1),arg,scr,save);
 	}
 
 	public static SubForm MakeEvent(string eventData,string arg,int[] scr=null,bool save=false)
 	{
-		SubForm evf=new SubForm(3);
+		SubForm evf=new SubForm(TYPE_EVENT);
 		// Fields are split on '&', so a title or text containing '&' shifts the later fields and
 		// breaks parsing.
 		string[] s=StringUtil.Split(eventData,"&");
