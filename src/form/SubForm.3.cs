@@ -729,11 +729,11 @@ namespace form
     {
       if (menus == null)
         menus = new int[0];
-      int[] sourceArray = new int[menus.Length + 1];
+      int[] newMenus = new int[menus.Length + 1];
       if (menus.Length > 0)
-        JSystem.Arraycopy(menus, 0, sourceArray, 0, menus.Length);
-      sourceArray[menus.Length] = menuId;
-      menus = sourceArray;
+        Array.Copy(menus, 0, newMenus, 0, menus.Length);
+      newMenus[menus.Length] = menuId;
+      menus = newMenus;
     }
 
     private void InitMainMenu()

@@ -13,11 +13,6 @@ namespace java.lang
 	public static class JSystem
 	{
 		public static long CurrentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
-
-		public static void Arraycopy(Array src, int srcPos, Array dest, int destPos, int length)
-		{
-			Array.Copy(src, srcPos, dest, destPos, length);
-		}
 	}
 
 	// A thread that runs a JRunnable. As in Java, an exception left uncaught ends only this thread (it is printed).
