@@ -223,7 +223,7 @@ namespace form
       int touchValue = GetTouchValue(CONFIG_VALUES[select_], 0);
       if (CONFIG_VALUE_REVERSE[select_])
         touchValue = (touchValue + 1) % 2;
-      if (select_ == 12)
+      if (select_ == CONFIG_ORIENTATION)
       {
         if (touchValue == -1)
         {
@@ -243,7 +243,7 @@ namespace form
       {
         if (CONFIG_VALUE_REVERSE[select_])
           touchValue = (touchValue + 1) % 2;
-        if (select_ == 12)
+        if (select_ == CONFIG_ORIENTATION)
         {
           if (touchValue == 0)
             touchValue = -1;
@@ -299,9 +299,9 @@ namespace form
       {
         if (index > page_ * 9 + 8)
           break;
-        if (index == 9 || index == 10)
+        if (index == CONFIG_BGM || index == CONFIG_SE)
           labelWidth = 54;
-        else if (index == 12)
+        else if (index == CONFIG_ORIENTATION)
           labelWidth = 48;
         if (select_ == index)
         {
@@ -318,7 +318,7 @@ namespace form
         int value = GetTouchValue(CONFIG_VALUES[index], 0);
         if (CONFIG_VALUE_REVERSE[index])
           value = (value + 1) % 2;
-        if (index == 9 || index == 10)
+        if (index == CONFIG_BGM || index == CONFIG_SE)
         {
           g.SetColor(main.AppData.ColorBlack);
           g.DrawString(value, valueLeft - 12, y, 4);
@@ -332,7 +332,7 @@ namespace form
           {
             int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(valueLeft, valueRight, 2, valueIndex, main.AppData.ClampMin(CONFIG_VALUE_NAMES[index].Length, 2));
             bool selected = false;
-            if (index == 12)
+            if (index == CONFIG_ORIENTATION)
             {
               if (valueIndex == 0 && value == -1)
                 selected = true;
@@ -350,11 +350,11 @@ namespace form
               g.FillRect(evenlyDivisionArea[0] + (evenlyDivisionArea[1] - evenlyDivisionArea[0]) / 2 - (highlightWidth + 4) / 2 - 1, y - 1, highlightWidth + 4 + 2, 14);
             }
             g.SetColor(30, 30, 30);
-            if (index == 12 && valueIndex == 0 && Config.ADMOB_ENABLE)
+            if (index == CONFIG_ORIENTATION && valueIndex == 0 && Config.ADMOB_ENABLE)
               g.SetColor(128, 128, 128);
             g.DrawString(CONFIG_VALUE_NAMES[index][valueIndex], evenlyDivisionArea[0] + (evenlyDivisionArea[1] - evenlyDivisionArea[0]) / 2, y, 2);
             int touchValue;
-            if (index == 12)
+            if (index == CONFIG_ORIENTATION)
             {
               touchValue = valueIndex != 0 ? app_.GetOrientation() : -1;
             }
@@ -563,7 +563,7 @@ namespace form
       DrawWindow(g, "信息", 0);
       int boxX = 8;
       int boxY = 33;
-      Lib.FillBox(g, boxX, boxY, 214, 75, new int[2]
+      Lib.FillBox(g, boxX, boxY, DialogBoxWidth, DialogBoxHeight, new int[2]
       {
         Lib.GetColorOfRGB(197, 205, 219),
         Lib.GetColorOfRGB(245, 251, 247)
@@ -579,7 +579,7 @@ namespace form
       {
         int x = buttonsLeft + 120 * index;
         int y = buttonY;
-        DrawButton(g, selectButtons_[index], x, y, 94, 0, 0, null);
+        DrawButton(g, selectButtons_[index], x, y, DialogButtonW, 0, 0, null);
       }
       GameView.AddTouch(2);
     }
@@ -594,7 +594,7 @@ namespace form
       main.AppData instance = main.AppData.GetInstance();
       data.News news = instance.news_[id];
       string text = instance.Replace(news.text_, arg);
-      SubForm subForm = new SubForm(7);
+      SubForm subForm = new SubForm(TYPE_NEWS);
       subForm.x_ = 0;
       subForm.y_ = 0;
       subForm.select_ = 0;
@@ -690,7 +690,7 @@ namespace form
     /// <param name="wait">ウェイト</param>
     public static SubForm CreateWait(int wait)
     {
-      return new SubForm(8) { wait_ = wait };
+      return new SubForm(TYPE_WAIT) { wait_ = wait };
     }
 
     private void InitWait()
