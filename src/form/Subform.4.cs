@@ -23,36 +23,36 @@ namespace form
 	{
 		private bool UpdateMainMenu()
 		{
-			apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+			apdat_.resCom_.seb[65].Frame();
 			apdat_.resCom_.seb[107].Frame();
 
 			if (dialog_ != null) {
 				SubForm temp = dialog_;
 				dialog_ = null;
 
-				if ((int)temp.dialogId_ == DLGID_PURCHASE_HIGHSPEED_MODE) {
-					if ((int)temp.result_ == 0) {	// レンタル
-						dialog_ = MakeDialog(1, "重启游戏的话\n高速模式就会中断。\n※游戏中断后会被关闭。", MyFormBase.LT("", 20), 0, "确认");
+				if (temp.dialogId_ == DLGID_PURCHASE_HIGHSPEED_MODE) {
+					if (temp.result_ == 0) {	// レンタル
+						dialog_ = MakeDialog(DIALOG_SIDE_CHARAS, "重启游戏的话\n高速模式就会中断。\n※游戏中断后会被关闭。", MyFormBase.LT("", 20), 0, "确认");
 						dialog_.dialogId_ = DLGID_HIGHSPEED_MODE_RENTAL;
 						dialog_.fontSize_ = 10;
 
 						return Push(dialog_);
-					} else if ((int)temp.result_ == 1) {	// 永続的に使用可能
+					} else if (temp.result_ == 1) {	// 永続的に使用可能
 						system.billing.MyBilling billing = system.billing.MyBilling.GetInstance();
 						BillingForm billingForm = new BillingForm(3);
 						billingForm.item_ = billing.GetItem(1);
 						return formMan_.Push(billingForm);
 					}
-				} else if ((int)temp.dialogId_ == DLGID_HIGHSPEED_MODE_RENTAL) {
-					if ((int)temp.result_ == 0) {
+				} else if (temp.dialogId_ == DLGID_HIGHSPEED_MODE_RENTAL) {
+					if (temp.result_ == 0) {
 						apdat_.PayCost(20, 2, (paid) => {
 							apdat_.RentHighspeedMode();
 						});
 
 						return true;
 					}
-				} else if ((int)temp.dialogId_ == DLGID_EXIT) {
-					if ((int)temp.result_ == 1) {
+				} else if (temp.dialogId_ == DLGID_EXIT) {
+					if (temp.result_ == 1) {
 						return formMan_.RemoveAllForms();
 					}
 				}
@@ -71,25 +71,25 @@ namespace form
 					return true;
 				}
 
-				if (type != 13 && type != 14) {
+				if (type != MENU_INSTALL_BONUS && type != MENU_LOBI_CHAT) {
 					apdat_.DeleteSubMenuNew(type);
 				}
 
 				if (select_ == 0) {
-					if (type == 4) {
+					if (type == MENU_BUILD) {
 						Pop();
-						return Push(new SubForm(12));
-					} else if (type == 5) {
+						return Push(new SubForm(TYPE_BUILD));
+					} else if (type == MENU_EXPAND) {
 						if (apdat_.map_.GetExpandableAreaNum() == 0) {
 							apdat_.ExecEvent(82);
 							return true;
 						} else {
 							apdat_.ExecEvent(40);
 							apdat_.frmGame_.ExpandMode(0);
-							PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请选择一个场所", true);
+							PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请选择一个场所", true);
 							return Pop();
 						}
-					} else if (type == 6) {
+					} else if (type == MENU_ADD_AREA) {
 						Area target = apdat_.map_.GetYoungestAddableArea();
 						if (target == null) {
 							apdat_.ExecEvent(83);
@@ -105,27 +105,27 @@ namespace form
 							int[] xy = apdat_.map_.GetAreaCenter(target.floor_, target.rect_);
 							SubForm sub = CreateCameraMove(xy, () => {
 								apdat_.ExecEvent(42);
-								PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请选择一个场所", true);
+								PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请选择一个场所", true);
 							});
 							apdat_.Push(sub);
 						}
 					}
 				} else if (select_ == 1) {
-					if (type == 7) {
+					if (type == MENU_RESEARCH) {
 						return Push(new SubForm(TYPE_RESEARCH));
-					} else if (type == 8) {
-						return Push(new SubForm(23));
-					} else if (type == 9) {
+					} else if (type == MENU_TRAIN_SET) {
+						return Push(new SubForm(TYPE_TRAIN_SET_SELECT));
+					} else if (type == MENU_ROUTE_SELECT) {
 						return Push(CreateRouteSelect(null));
-					} else if (type == 10) {
+					} else if (type == MENU_TARGET_CUSTOMER) {
 						return Push(new SubForm(TYPE_TARGET_CUSTOMER_SELECT));
 					}
 				} else if (select_ == 2) {
-					if (type == 11) {
+					if (type == MENU_ITEM_BOX) {
 						return Push(CreateItemBox(0));
-					} else if (type == 12) {
+					} else if (type == MENU_SHOP_SELECT) {
 						return Push(new SubForm(TYPE_SHOP_SELECT));
-					} else if (type == 13) {
+					} else if (type == MENU_INSTALL_BONUS) {
 						apdat_.ExecEvent(68);
 
 						if (KairoPlugin.IsInstalledApplication(KairoClub.PACKAGE_NAME)) {
@@ -133,7 +133,7 @@ namespace form
 						}
 
 						return Push(new InstallForm(0));
-					} else if (type == 14) {
+					} else if (type == MENU_LOBI_CHAT) {
 						apdat_.ExecEvent(69);
 
 						if (KairoPlugin.IsInstalledApplication(KairoClub.PACKAGE_NAME)) {
@@ -141,36 +141,36 @@ namespace form
 						}
 
 						return Push(CreateLobi(0, MyLobi.CHAT_NUMBER_GENERAL));
-					} else if ((int)type == 21) {
-						apdat_.sysSave_.ints[TYPE_RESEARCH] = 1;
-					return Push(new SubForm((int)TYPE_HIGHSCORE));
+					} else if (type == MENU_HIGHSCORE) {
+						apdat_.sysSave_.ints[28] = 1;
+					return Push(new SubForm(TYPE_HIGHSCORE));
 				}
 			} else if (select_ == 3) {
-					if (type == 15) {
-						return Push(new SubForm(20));
-					} else if (type == 16) {
-						return Push(new SubForm(40));
-					} else if (type == 17) {
+					if (type == MENU_CUSTOMER_LIST) {
+						return Push(new SubForm(TYPE_CUSTOMER_LIST));
+					} else if (type == MENU_CAR_PICTURE_BOOK) {
+						return Push(new SubForm(TYPE_CAR_PICTURE_BOOK));
+					} else if (type == MENU_BALANCE_REPORT) {
 						return Push(new SubForm(TYPE_BALANCE_REPORT));
-					} else if (type == 18) {
-						return Push(new SubForm(6));
-					} else if (type == 19) {
-						return Push(new SubForm(4));
-					} else if (type == 20) {
-						return Push(new SubForm(5));
-					} else if (type == 22) {
+					} else if (type == MENU_SAVE) {
+						return Push(new SubForm(TYPE_SAVE));
+					} else if (type == MENU_CONFIG) {
+						return Push(new SubForm(TYPE_CONFIG));
+					} else if (type == MENU_MANUAL) {
+						return Push(new SubForm(TYPE_MANUAL));
+					} else if (type == MENU_TITLE) {
 						// ゲーム保存
 						apdat_.OnSaveGame(true);
 						apdat_.reservedAllInit_ = true;
 						return formMan_.ChangeCurrentForm(apdat_.frmTitle_);
-					} else if (type == 23) {
+					} else if (type == MENU_EXIT) {
 						dialog_ = MakeDialog("结束游戏", "否\t是", 0, "信息");
 						dialog_.dialogId_ = DLGID_EXIT;
 						return Push(dialog_);
 					}
 				}
 			} else if (canvas_.CheckKeyPulse(33554432)) {
-				if (!apdat_.IsMenuOpen(24)) {
+				if (!apdat_.IsMenuOpen(MENU_MISSION)) {
 					// 未開
 					apdat_.ExecEvent(13);
 					return true;
@@ -204,7 +204,7 @@ namespace form
 			} else if (apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			} else if (apdat_.IsPushSoftLabel(7)) {
-				return Push(new SubForm(6));
+				return Push(new SubForm(TYPE_SAVE));
 			} else if (apdat_.IsPushSoftLabel(11)) {
 				Canvas.OpenBrowser(Config.URL_SITE);
 			}
@@ -214,11 +214,11 @@ namespace form
 
 		private void UpdateSoftLabel()
 		{
-			if ((int)type_ == 2) {
-				if (MAIN_MENU[select_] == 3) {
-					SetSoftLabel(AppData.softLabels_[11], AppData.softLabels_[3], (string)null, (string)null);
+			if (type_ == TYPE_MAIN_MENU) {
+				if (MAIN_MENU[select_] == MENU_INFO) {
+					SetSoftLabel(AppData.softLabels_[11], AppData.softLabels_[3], null, null);
 				} else {
-					SetSoftLabel(AppData.softLabels_[7], AppData.softLabels_[3], (string)null, (string)null);
+					SetSoftLabel(AppData.softLabels_[7], AppData.softLabels_[3], null, null);
 				}
 			}
 		}
@@ -234,27 +234,27 @@ namespace form
 			}
 
 			int offsetX, offsetY;
-			int width, height;
+			int tabWidth, tabHeight;
 
 			int[] arr = apdat_.resCom_.seb[14].GetSprite();
 			offsetX = arr[4];
 
 			arr = apdat_.resCom_.seb[15].GetSprite();
-			width = arr[4];
-			height = arr[5];
+			tabWidth = arr[4];
+			tabHeight = arr[5];
 
 			arr = apdat_.resCom_.seb[13].GetSprite();
-			int width2 = arr[4];
-			int height2 = arr[5];
+			int iconWidth = arr[4];
+			int iconHeight = arr[5];
 
 			arr = apdat_.resCom_.seb[12].GetSprite();
-			int width3 = arr[4];
-			int height3 = arr[5];
+			int buttonWidth = arr[4];
+			int buttonHeight = arr[5];
 
 			apdat_.resCom_.DrawSeb(g, 0, 0, 14);
 			apdat_.resCom_.DrawSeb(g, offsetX - 1, 0, 11);
 
-			int lineH = TYPE_ITEM_EQUIP;
+			int lineH = 48;
 
 			apdat_.resCom_.DrawSeb(g, 0, select_ * lineH, 15);
 
@@ -266,18 +266,18 @@ namespace form
 
 				int type = menus_[i];
 
-				if ((int)i == select_) {
+				if (i == select_) {
 					g.SetColor(AppData.DEF_COLOR_BLACK);
 
-					g.DrawString(MENU_STR[type], px + TYPE_RESEARCHER_LEVEL_UP, py + 21);
+					g.DrawString(MENU_STR[type], px + 33, py + 21);
 				} else {
 					g.SetColor(AppData.DEF_COLOR_WHITE);
 					g.DrawStringBold(MENU_STR[type], px + 30, py + 21, Lib.GetColorOfRGB(70, 70, 70));
 				}
 
 				{
-					int w = width2 / 2;
-					int h = height2 / 2;
+					int w = iconWidth / 2;
+					int h = iconHeight / 2;
 
 					apdat_.DrawSebScale(g, px, py + 12, apdat_.resCom_.seb[13], i, w, h);
 				}
@@ -289,30 +289,30 @@ namespace form
 				}
 
 				if (apdat_.IsMainMenuNew(i)) {
-					apdat_.resCom_.DrawSeb(g, px + 1, py + TYPE_TOWN_DEVELOP, CoinShopBoxHeight);
+					apdat_.resCom_.DrawSeb(g, px + 1, py + 36, 65);
 				}
 
-				GameView.AddTouch(g, 3, px, py, width, height, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+				GameView.AddTouch(g, 3, px, py, tabWidth, tabHeight, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 			}
 
 			int ox = offsetX + 9;
 			int oy = 9;
 			int elementH = scrollList_.GetElementHeight();
-			int w2 = width3;
+			int listWidth = buttonWidth;
 
-			scrollList_.DrawScrollBar(g, ox + w2 + 2, oy);
-			scrollList_.AddAreaTouch(g, ox, oy, w2);
-			scrollList_.ClipRect(g, ox, oy, w2);
+			scrollList_.DrawScrollBar(g, ox + listWidth + 2, oy);
+			scrollList_.AddAreaTouch(g, ox, oy, listWidth);
+			scrollList_.ClipRect(g, ox, oy, listWidth);
 
 			int scroll = scrollList_.GetScroll();
-			int w3 = scrollList_.GetWidth();
-			int h3 = scrollList_.GetAreaHeight();
+			int columns = scrollList_.GetWidth();
+			int areaHeight = scrollList_.GetAreaHeight();
 
 			for (int i = 0; i < subMenus_.Length; i++) {
 				int px = ox;
-				int py = oy + elementH * (i / w3) + scroll;
+				int py = oy + elementH * (i / columns) + scroll;
 
-				if (py + elementH < oy || py > oy + h3) {
+				if (py + elementH < oy || py > oy + areaHeight) {
 					continue;
 				}
 
@@ -321,36 +321,36 @@ namespace form
 				apdat_.resCom_.DrawSeb(g, px, py, 12);
 
 				if (!apdat_.IsMenuOpen(type)) {
-					Lib.FillAlpha(g, Lib.BLACK, px, py, w2, height3);
+					Lib.FillAlpha(g, Lib.BLACK, px, py, listWidth, buttonHeight);
 					g.SetColor(201, 218, 255);
-					g.DrawString("? ? ? ?", px + (w2 / 2), py + (height3 / 2), 34);
+					g.DrawString("? ? ? ?", px + (listWidth / 2), py + (buttonHeight / 2), 34);
 				} else {
 					g.SetColor(54, 54, 54);
 
-					if (type == 5 || type == 6) {
-						g.DrawString(MENU_STR[type], px + 20, py + (height3 / 2), 32);
+					if (type == MENU_EXPAND || type == MENU_ADD_AREA) {
+						g.DrawString(MENU_STR[type], px + 20, py + (buttonHeight / 2), 32);
 
-						int cost = (type == 5) ? apdat_.map_.GetExpandCost() : apdat_.map_.GetAddAreaCost();
+						int cost = (type == MENU_EXPAND) ? apdat_.map_.GetExpandCost() : apdat_.map_.GetAddAreaCost();
 
-						int w = apdat_.DrawNumImage(g, MyFormBase.LT("<0>万～", MyFormBase.Comma((int)cost)), 26, px + w2 - 6, py + (height3 / 2), 36, false, 100);
-						apdat_.resCom_.DrawSebAnchor(g, px + w2 - w - 8, py + (height3 / 2), 34, 36);
+						int w = apdat_.DrawNumImage(g, MyFormBase.LT("<0>万～", MyFormBase.Comma(cost)), 26, px + listWidth - 6, py + (buttonHeight / 2), 36, false, 100);
+						apdat_.resCom_.DrawSebAnchor(g, px + listWidth - w - 8, py + (buttonHeight / 2), 34, 36);
 
-						if (type == 5 && apdat_.map_.GetExpandableAreaNum() == 0) {
+						if (type == MENU_EXPAND && apdat_.map_.GetExpandableAreaNum() == 0) {
 							Lib.FillAlpha(g, Lib.BLACK, px, py, 152, 36);
-						} else if (type == 6 && apdat_.map_.GetAddableAreaNum() == 0) {
+						} else if (type == MENU_ADD_AREA && apdat_.map_.GetAddableAreaNum() == 0) {
 							Lib.FillAlpha(g, Lib.BLACK, px, py, 152, 36);
 						}
-					} else if (type == 7) {
-						g.DrawString(MENU_STR[type], px + 5, py + (height3 / 2), TYPE_MAIL);
+					} else if (type == MENU_RESEARCH) {
+						g.DrawString(MENU_STR[type], px + 5, py + (buttonHeight / 2), 32);
 
-						DrawMiniResearcherList(g, px + TYPE_MAIL, py + 3);
+						DrawMiniResearcherList(g, px + 32, py + 3);
 					} else {
-						g.DrawString(MENU_STR[type], px + (w2 / 2), py + (height3 / 2), 34);
+						g.DrawString(MENU_STR[type], px + (listWidth / 2), py + (buttonHeight / 2), 34);
 					}
 
 					int newNum = 0;
 
-					if (type == 11) {
+					if (type == MENU_ITEM_BOX) {
 						foreach (data.ItemData item in apdat_.itemData_) {
 							if (item.category_ != 0 || item.type_ == 0 || item.state_ != 1 || item.GetStock() <= 0) {
 								continue;
@@ -358,7 +358,7 @@ namespace form
 
 							newNum++;
 						}
-					} else if (type == 13) {	// KC
+					} else if (type == MENU_INSTALL_BONUS) {	// KC
 						MyInstall install = MyInstall.GetInstance();
 						long lastMillis = install.lastReceivedTimeMillis_;
 						int lastDay = apdat_.GetRealDay(lastMillis);
@@ -367,13 +367,13 @@ namespace form
 						if (lastMillis == 0 || realDay != lastDay) {
 							newNum = 1;
 						}
-					} else if ((int)type == 21) {	// ハイスコア
-						int dayMax = apdat_.sysSave_.ints[TYPE_RESEARCH];
+					} else if (type == MENU_HIGHSCORE) {	// ハイスコア
+						int highscoreSeen = apdat_.sysSave_.ints[28];
 
-						if ((int)dayMax == 0) {
+						if (highscoreSeen == 0) {
 							newNum = 1;
 						}
-					} else if (type == 15) {
+					} else if (type == MENU_CUSTOMER_LIST) {
 						foreach (data.Character chara in apdat_.characters_) {
 							if (chara.state_ != 1 || chara.type_ != 1 || !chara.new_) {
 								continue;
@@ -381,7 +381,7 @@ namespace form
 
 							newNum++;
 						}
-					} else if (type == 16) {
+					} else if (type == MENU_CAR_PICTURE_BOOK) {
 						foreach (CarModel carModel in apdat_.carModels_) {
 							if (carModel.state_ != 1 || !carModel.new_) {
 								continue;
@@ -396,7 +396,7 @@ namespace form
 					}
 
 					if (apdat_.IsSubMenuNew(type)) {
-						apdat_.resCom_.DrawSeb(g, px + 1, py + 1, CoinShopBoxHeight);
+						apdat_.resCom_.DrawSeb(g, px + 1, py + 1, 65);
 					}
 
 					// セール
@@ -407,12 +407,12 @@ namespace form
 					// チュートリアル
 					TutorialManager tm2 = TutorialManager.GetInstance();
 
-					if (tm2.IsTutoring() && (int)type == tm2.GetTargetMenu()) {
+					if (tm2.IsTutoring() && type == tm2.GetTargetMenu()) {
 						apdat_.resCom_.DrawSeb(g, px + 119 + (loopCounter_ / 10 % 2), py + 9, 139);
 					}
 				}
 
-				scrollList_.AddElementTouch(g, px, py, width3, height3, oy, h3, i, 1);
+				scrollList_.AddElementTouch(g, px, py, buttonWidth, buttonHeight, oy, areaHeight, i, 1);
 			}
 
 			scrollList_.PopClip(g);
@@ -474,32 +474,32 @@ namespace form
 			scrollList_ = new ScrollList(2, 4, imax, imax, 57, 1, 786432, 6, true).SetElementSize(BUILD_BUTTON_WIDTH, 57).SetListAreaHeightMax(186).SetTouchOptionFlag(17);
 			ScrollListElementRender = new ScrollListElementRenderMethod(DrawBuildListBoxRender);
 
-			bool flag = true;
+			bool noStock = true;
 
 			foreach (Vector aryList in aryList_) {
 				foreach (int chipId in aryList) {
 					if (apdat_.chipModels_[chipId].GetBuildStock() > 0) {	// ストックがある
-						flag = false;
+						noStock = false;
 						break;
 					}
 				}
 
-				if (!flag) {
+				if (!noStock) {
 					break;
 				}
 			}
 
-			if (flag) {
+			if (noStock) {
 				apdat_.ExecEvent(116);
 			} else {
-				apdat_.ExecEvent(TYPE_TRAIN_DEVELOP_CONFIRM);
+				apdat_.ExecEvent(35);
 			}
 		}
 
 		private bool UpdateBuild()
 		{
 			apdat_.resCom_.seb[107].Frame();
-			apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+			apdat_.resCom_.seb[65].Frame();
 
 			scrollList_.Update();
 
@@ -508,7 +508,7 @@ namespace form
 				ChipModel chipModel = apdat_.chipModels_[chipId];
 				chipModel.new_ = false;
 
-				if (chipId == (int)apdat_.destructChip_) {
+				if (chipId == apdat_.destructChip_) {
 					apdat_.frmGame_.DestructMode();
 				} else {
 					apdat_.frmGame_.BuildMode(chipId);
@@ -520,18 +520,18 @@ namespace form
 					}
 				}
 
-				if (chipId == (int)TYPE_TRADER_SELECT) {
+				if (chipId == 51) {
 					apdat_.ExecEvent(6);
 				}
 
 				formMan_.PushTmpStack(this);
-				PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, chipModel.explain_, false);
+				PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, chipModel.explain_, false);
 
 				return Pop();
 			} else if (apdat_.IsPushSoftLabel(19)) {
 				bool1_ = !bool1_;
 			} else if (apdat_.IsPushSoftLabel(3)) {
-				if (apdat_.sysSave_.ints[TYPE_TOWN_DEVELOP] == 0) {
+				if (apdat_.sysSave_.ints[SAVE_INTS_AUTO_SAVE] == 0) {
 					apdat_.OnSaveGame(true);
 				}
 
@@ -549,7 +549,7 @@ namespace form
 				DrawSeb(g, 4, 5, 3, 107);
 			}
 
-			DrawBuildTabs(g, TYPE_RESEARCH, TYPE_RESEARCH);
+			DrawBuildTabs(g, 28, 28);
 
 			if (aryList_[select_].IsEmpty()) {
 				DrawAssistFukidashi(g, "尚未发现…", 40, 113, 164, 24, 34);
@@ -565,13 +565,13 @@ namespace form
 		// 地域拡張画面生成
 		public static SubForm CreateExpand(MapChip mapchip)
 		{
-			return CreateExpand((int)mapchip.floor_, mapchip.expandableAreaId_, false);
+			return CreateExpand(mapchip.floor_, mapchip.expandableAreaId_, false);
 		}
 
 		// 地域拡張画面生成
 		public static SubForm CreateExpand(int floor, int expandAreaId, bool addFloor)
 		{
-			return new SubForm(14) {
+			return new SubForm(TYPE_EXPAND) {
 				value1_ = expandAreaId,
 				value2_ = floor,
 				bool1_ = addFloor,
@@ -669,15 +669,15 @@ namespace form
 			int py = 33;
 
 			Lib.FillBox(g, px, py, 224, 52, new int[]{Lib.GetColorOfRGB(174, 173, 172), Lib.GetColorOfRGB(234, 234, 234)});
-			apdat_.DrawFukidashi(g, "扩建站点。\n要进行扩建吗？", Lib.GetColorOfRGB(DialogBoxHeight, DialogBoxHeight, DialogBoxHeight), px + 2, py - 4, 220, 41, 203, 32, false, 0);
+			apdat_.DrawFukidashi(g, "扩建站点。\n要进行扩建吗？", Lib.GetColorOfRGB(75, 75, 75), px + 2, py - 4, 220, 41, 203, 32, false, 0);
 
 			apdat_.DrawChara(g, px + 212, py + 50, 39, frame_, 28, 100);
 
 			Map map = apdat_.maps_[0];
 
 			px = 14;
-			py = DLGID_RENEW_PAY;
-			int w = SHOP_SELECT_MENU_SIZE;
+			py = 89;
+			int w = 100;
 			int h = 70;
 
 			for (int i = 0; i < EXPAND_TYPE_NAMES.Length; i++) {
@@ -725,7 +725,7 @@ namespace form
 
 		public static SubForm CreateAddFloor(int mode)
 		{
-			return new SubForm(15) {
+			return new SubForm(TYPE_ADD_FLOOR) {
 				mode_ = mode,
 			};
 		}
@@ -788,7 +788,7 @@ namespace form
 					if (state == 1) {
 						string floorStr = MakeFloorStr(apdat_.map_, floorNo, "地下", "楼");
 
-						dialog_ = MakeDialog(1, MyFormBase.LT("<0>的扩建需要\n费用 <1>万", floorStr + "\t" + MyFormBase.Comma((int)apdat_.map_.GetAddFloorCost())), "決定", 0, "确认", null);
+						dialog_ = MakeDialog(DIALOG_SIDE_CHARAS, MyFormBase.LT("<0>的扩建需要\n费用 <1>万", floorStr + "\t" + MyFormBase.Comma(apdat_.map_.GetAddFloorCost())), "決定", 0, "确认", null);
 						return Push(dialog_);
 					}
 				} else if (mode_ == 1) {
