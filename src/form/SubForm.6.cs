@@ -33,51 +33,51 @@ namespace form {
 			DrawWindow(g, title, 1);
 			if(page_ == 0)
 			{
-				int x = 4, y = TYPE_RESEARCH_MENU;
-				int w = isBuild ? SHOP_SELECT_MENU_SIZE : 228;
+				int x = 4, y = 29;
+				int w = isBuild ? 100 : 228;
 				int h = 85;
 				Lib.FillGradationRect2(g, x, y, w, h, Lib.GetColorOfRGB( 169, 169, 157 ), Lib.GetColorOfRGB( 247, 246, 233 ), Lib.GetColorOfRGB( 219, 219, 203 ));
 				g.PushClip( x + 1, y + 1, w - 2, h - 2 );
 
-				int viewSize = SHOP_SELECT_MENU_SIZE;
+				int viewSize = 100;
 				int chipDy = 0;
 				
 				if(chipModel_.sizeWidth_ == 1 && chipModel_.sizeHeight_ == 1)
 				{
-					viewSize = SHOP_SELECT_MENU_SIZE;
+					viewSize = 100;
 					chipDy = 5;
 				}
 				else if(chipModel_.sizeWidth_ == 2 || chipModel_.sizeHeight_ == 2)
 				{
-					viewSize = SHOP_SELECT_MENU_SIZE;
+					viewSize = 100;
 				}
 				else
 				{
-					viewSize = TYPE_MAP_LOAD;
+					viewSize = 50;
 				}
 
-				DrawScaledChipModel(g, chipModel_, x + w / 2 - 30 * viewSize / SHOP_SELECT_MENU_SIZE, (y + h) - TYPE_RESEARCH_MENU * viewSize / SHOP_SELECT_MENU_SIZE - (3 + chipDy), viewSize);
+				DrawScaledChipModel(g, chipModel_, x + w / 2 - 30 * viewSize / 100, (y + h) - 29 * viewSize / 100 - (3 + chipDy), viewSize);
 				g.PopClip();
 				if(isBuild)
 				{
 					DrawAttributeIcon(g, chipModel_.attribute_, x + 2, y + 2);
 					if(building_ != null && building_.GetAttributeValue() > 0)
 					{
-						apdat_.DrawNumImage(g, building_.GetAttributeValue(), TYPE_TRAIN_SET_APPLY, x + 20, y + 5, 1, false, SHOP_SELECT_MENU_SIZE);
+						apdat_.DrawNumImage(g, building_.GetAttributeValue(), 52, x + 20, y + 5, 1, false, 100);
 					}
 
 					if(building_ != null && building_.trader_ != null)
 					{
-						DrawRankStars(g, x + TYPE_ENTRANCE_LOAD, y + 4, building_.trader_.rank_, 3, 0);
+						DrawRankStars(g, x + 64, y + 4, building_.trader_.rank_, 3, 0);
 					}
 
 					if(building_ != null && building_.model_.rewardType_ == 1 && building_.GetCharge() > 0 && loopCounter_ / 40 % 2 == 0)
 					{
 	                    int dy2 = loopCounter_ / 10 % 2;
-					    apdat_.resCom_.DrawSeb(g, x + TYPE_MAP_LOAD, y + TYPE_TARGET_CUSTOMER_SELECT + dy2, 113);
+					    apdat_.resCom_.DrawSeb(g, x + 50, y + 38 + dy2, 113);
 						g.PushFont(Graphics.SIZE_SMALL);
-						g.SetColor(TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD);
-						g.DrawString(LT("使用<0>円～", Comma(building_.GetCharge())), x + TYPE_MAP_LOAD - 30, y + TYPE_TARGET_CUSTOMER_SELECT - 17 + dy2);
+						g.SetColor(64, 64, 64);
+						g.DrawString(LT("使用<0>円～", Comma(building_.GetCharge())), x + 50 - 30, y + 38 - 17 + dy2);
 						g.PopFont();
 					}
 
@@ -87,9 +87,9 @@ namespace form {
 					g.DrawStringBold(lv, x + w/2, y + 70, Lib.GetColorOfRGB(67, 68, 67), Graphics.HCENTER);
 					
 					x = 105;
-					y = TYPE_RESEARCH_MENU;
+					y = 29;
 					Lib.FillBox(g, x, y, 120, 85, new int[]{Lib.GetColorOfRGB(210, 211, 211), Lib.GetColorOfRGB(86, 86, 86)});
-					Lib.FillBox(g, (int)(x + 2), (int)(y + TYPE_BACKGROUND_LOAD), (int)116, (int)20, Color(TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, 255));
+					Lib.FillBox(g, x + 2, y + 63, 116, 20, Color(64, 64, 64, 255));
 					g.SetColor(main.AppData.DEF_COLOR_WHITE);
 					g.PushFont(Graphics.SIZE_SMALL);
 					if(mapchip_ != null)
@@ -100,7 +100,7 @@ namespace form {
 					g.DrawString(chipModel_.name_, x + 30, y + 8);
 					if(building_ != null)
 					{
-					   	g.DrawString(LT("#<0>", building_.GetBuildNo()), (int)(x + 116), (int)(y + 8), Graphics.TOP | Graphics.RIGHT);
+					   	g.DrawString(LT("#<0>", building_.GetBuildNo()), x + 116, y + 8, Graphics.TOP | Graphics.RIGHT);
 				   	}
 					if(building_ != null)
 					{
@@ -121,7 +121,7 @@ namespace form {
 							if(n==3)
 							{
 								dy += 5;
-							    apdat_.resGame_.DrawSeb(g, dx-1, dy-4, TYPE_TOWN_DEVELOP, chipModel_.rewardType_);
+							    apdat_.resGame_.DrawSeb(g, dx-1, dy-4, 36, chipModel_.rewardType_);
 								g.DrawString(a, dx + 17, dy - 1);
 							}
 							else
@@ -129,7 +129,7 @@ namespace form {
 								g.DrawString(a, dx, dy);
 							}
 							
-							int ux = apdat_.DrawNumImage(g, b, TYPE_TRAIN_PLACE, dx + 111, dy, 4, false, SHOP_SELECT_MENU_SIZE);
+							int ux = apdat_.DrawNumImage(g, b, 26, dx + 111, dy, 4, false, 100);
 							if(n==2)
 							{
 							    apdat_.resCom_.DrawSebAnchor(g, dx+111-ux-3, dy-1, 34, Graphics.RIGHT);
@@ -154,14 +154,14 @@ namespace form {
 							if(n==3)
 							{
 								dy += 5;
-							    apdat_.resGame_.DrawSeb(g, dx-1, dy-4, TYPE_TOWN_DEVELOP, chipModel_.rewardType_);
+							    apdat_.resGame_.DrawSeb(g, dx-1, dy-4, 36, chipModel_.rewardType_);
 								g.DrawString(a, dx + 17, dy - 1);
 							}
 							else
 							{
 								g.DrawString(a, dx, dy);
 							}
-							int ux = apdat_.DrawNumImage(g, b, TYPE_TRAIN_PLACE, dx + 111, dy, 4, false, SHOP_SELECT_MENU_SIZE);
+							int ux = apdat_.DrawNumImage(g, b, 26, dx + 111, dy, 4, false, 100);
 							if(n==2)
 							{
 							    apdat_.resCom_.DrawSebAnchor(g, dx+111-ux-3, dy-1, 34, Graphics.RIGHT);
@@ -180,8 +180,8 @@ namespace form {
 				{
 					for(int i = 0;i < 10;i++)
 					{
-						int dx = x + 2 + (i % 5) * TYPE_MAIL;
-						int dy = ( y + 4 ) + ( i / 5 ) * TYPE_RESEARCHER_LEVEL_UP;
+						int dx = x + 2 + (i % 5) * 32;
+						int dy = ( y + 4 ) + ( i / 5 ) * 33;
 						int itemId = -1;
 						if(building_ != null)
 						{
@@ -189,45 +189,45 @@ namespace form {
 						}
 						if(itemId == -1)
 						{
-						    Lib.FillBox(g, dx, dy, TYPE_MAIL, TYPE_MAIL, Lib.GetColorOfRGB(108, 108, 108));
-							int mo = chipModel_.GetEquipmentMax();
+						    Lib.FillBox(g, dx, dy, 32, 32, Lib.GetColorOfRGB(108, 108, 108));
+							int equipmentMax = chipModel_.GetEquipmentMax();
 							if(building_ != null)
 							{
-								mo = building_.GetEquipmentMax();
+								equipmentMax = building_.GetEquipmentMax();
 							}
-							if(i < mo)
+							if(i < equipmentMax)
 						    {
-								g.SetColor(TYPE_LOBI, 134, 76);
+								g.SetColor(60, 134, 76);
 								
 								g.DrawRect2(dx, dy, 32, 32);
 								g.SetColor(0xd1, 0xf7, 0xf2);
-								g.DrawString("空缺", (int)(dx + 16), (int)(dy + 16), Graphics.VCENTER | Graphics.HCENTER);
-						        GameView.AddTouch(g, 11, dx, dy, TYPE_MAIL, TYPE_MAIL, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+								g.DrawString("空缺", dx + 16, dy + 16, Graphics.VCENTER | Graphics.HCENTER);
+						        GameView.AddTouch(g, 11, dx, dy, 32, 32, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 						  	}
 						}
 						else
 						{
-							DrawItemIcon(g, apdat_.itemData_[itemId], (int)dx, (int)dy, false, false, false, false);
+							DrawItemIcon(g, apdat_.itemData_[itemId], dx, dy, false, false, false, false);
 							if(i >= building_.GetEquipmentMax())
 							{
-								Lib.FillAlpha(g, Lib.BLACK, dx, dy, TYPE_MAIL, TYPE_MAIL);
-								Lib.FillBox(g, dx, (int)dy + 10, TYPE_MAIL, 11, Lib.GetColorOfRGB(156, 169, 175));
+								Lib.FillAlpha(g, Lib.BLACK, dx, dy, 32, 32);
+								Lib.FillBox(g, dx, dy + 10, 32, 11, Lib.GetColorOfRGB(156, 169, 175));
 								g.SetColor(main.AppData.DEF_COLOR_BLACK);
-								g.DrawString("粹不足", (int)(dx + 16), (int)(dy + 10 + 5), Graphics.VCENTER | Graphics.HCENTER);
+								g.DrawString("粹不足", dx + 16, dy + 10 + 5, Graphics.VCENTER | Graphics.HCENTER);
 							}
 							if(i == select_ && item_ != null)
 							{
-								DrawCursorRect( g, dx, dy, TYPE_MAIL, TYPE_MAIL );
+								DrawCursorRect( g, dx, dy, 32, 32 );
 							}
-							GameView.AddTouch(g, 11, dx, (int)dy, TYPE_MAIL, TYPE_MAIL, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+							GameView.AddTouch(g, 11, dx, dy, 32, 32, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 						}
 					}
 					g.PopFont();
 
-					Lib.FillBox(g, x + 163, (int)(y + 4), 57, CoinShopBoxHeight, new int[]{Lib.GetColorOfRGB( 241, 254, 252 ), Lib.GetColorOfRGB( 171, 227, 245 )});
+					Lib.FillBox(g, x + 163, y + 4, 57, 65, new int[]{Lib.GetColorOfRGB( 241, 254, 252 ), Lib.GetColorOfRGB( 171, 227, 245 )});
 					g.PushFont(Graphics.SIZE_SMALL);
 					g.SetColor(0, 0, 0);
-					g.DrawStringBold("设备", x + 163 + TYPE_RESEARCH, y + 4+3, main.AppData.DEF_COLOR_WHITE, Graphics.TOP | Graphics.HCENTER);
+					g.DrawStringBold("设备", x + 163 + 28, y + 4+3, main.AppData.DEF_COLOR_WHITE, Graphics.TOP | Graphics.HCENTER);
 
 					for(int i = 0;i < ary2_.Size();i++)
 					{
@@ -237,46 +237,46 @@ namespace form {
 						string[] ary = (string[])ary2_.ElementAt(i);
 						g.SetColor(80, 86, 253);
 						g.DrawString(ary[0], dx, dy);
-						g.SetColor(TYPE_ITEM_BUY, TYPE_ITEM_BUY, TYPE_ITEM_BUY);
-						g.DrawString(ary[1], dx + TYPE_TRADER_SELECT, dy, Graphics.RIGHT);
+						g.SetColor(46, 46, 46);
+						g.DrawString(ary[1], dx + 51, dy, Graphics.RIGHT);
 					}
 
-					Lib.FillBox(g, (int)(x + 1), (int)(y + 70), 219, TYPE_RESEARCHER_LEVEL_UP, new int[]{main.AppData.DEF_COLOR_WHITE, Lib.GetColorOfRGB(0xBB, 0xE5, 0xD7)});
+					Lib.FillBox(g, x + 1, y + 70, 219, 33, new int[]{main.AppData.DEF_COLOR_WHITE, Lib.GetColorOfRGB(0xBB, 0xE5, 0xD7)});
 
 					if(chipModel_.levelMax_ > 1 && chipModel_.levelTermChara_ != -1)
 					{
 						if(chipModel_.level_ >= chipModel_.levelMax_)
 						{
-							g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+							g.SetColor(45, 45, 45);
 							g.DrawString("等级最大。", x + 109, y + 70 + 12, Graphics.HCENTER);
 						}
 						else
 						{
 	    					Character chara = apdat_.characters_[chipModel_.levelTermChara_];
-							apdat_.DrawHuman(g, x + 1 + 16, y + 70 + TYPE_MAIL_BOX, 1, loopCounter_, chara, SHOP_SELECT_MENU_SIZE, -1);
+							apdat_.DrawHuman(g, x + 1 + 16, y + 70 + 31, 1, loopCounter_, chara, 100, -1);
 	    					
-	    					g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
-							Lib.DrawString2(g, LT("<0> <co=ff1e1e><1>回</co>利用LV提升", chara.name_ + "\t" + Comma(chipModel_.remainingUseCountToLevelUp_)), (int)(x + 1 + TYPE_TRAIN_PLACE), (int)(y + 70 + 1), 188, TYPE_MAIL_BOX, Graphics.VCENTER | Graphics.HCENTER);
+	    					g.SetColor(45, 45, 45);
+							Lib.DrawString2(g, LT("<0> <co=ff1e1e><1>回</co>利用LV提升", chara.name_ + "\t" + Comma(chipModel_.remainingUseCountToLevelUp_)), x + 1 + 26, y + 70 + 1, 188, 31, Graphics.VCENTER | Graphics.HCENTER);
 	    				}
 	    			}
 				}
 				else
 				{
 					int dx = x + 2, dy = y + 3;
-   					Lib.FillBox(g, (int)dx, (int)dy, 224, 101, Color(0x6c, 0x6c, 0x6c, 255));
+   					Lib.FillBox(g, dx, dy, 224, 101, Color(0x6c, 0x6c, 0x6c, 255));
 				
 					g.SetColor(main.AppData.ColorWhite);
 					if(mapchip_ != null)
 					{
   						MapData data = apdat_.mapList_[map_.dataId_];
-					    g.DrawString(MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), (int)(dx + TYPE_PLATFORM_SELECT), (int)(dy + 18));
+					    g.DrawString(MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), dx + 55, dy + 18);
 					}
-					g.DrawString(chipModel_.name_, (int)(dx + 78), (int)(dy + 18));
+					g.DrawString(chipModel_.name_, dx + 78, dy + 18);
 					if(building_ != null)
 					{
-			        	g.DrawString(LT("#<0>", building_.GetBuildNo()), (int)(dx + 154), (int)(dy + 18));
+			        	g.DrawString(LT("#<0>", building_.GetBuildNo()), dx + 154, dy + 18);
 					}
-					g.DrawString("等级最大", (int)(dx + 112), (int)(dy + TYPE_PLATFORM_SELECT), 2);
+					g.DrawString("等级最大", dx + 112, dy + 55, 2);
 				}
 				g.PopFont();
 
@@ -288,10 +288,10 @@ namespace form {
 			else if(page_ == 1)
 			{
 				//周辺施設の相性
-				g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+				g.SetColor(50, 50, 50);
 				g.DrawString("周边设备的相性", winW_ / 2, 32, Graphics.TOP | Graphics.HCENTER);
 				
-				int x = 4, y = TYPE_ITEM_EQUIP;
+				int x = 4, y = 48;
 				Lib.FillBox(g, x, y, 221, 174, new int[]{Lib.GetColorOfRGB( 0xff, 0xff, 0xff ), Lib.GetColorOfRGB( 0xdd, 0xdd, 0xdd )});
 				DrawScrollList(g, x + 13, y + 8);
 			}
@@ -299,19 +299,19 @@ namespace form {
 			{
 				int sx = winW_/2;
 				int y = 224;
-				g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+				g.SetColor(45, 45, 45);
 				
 				g.DrawString(chipModel_.explain_, sx, y, Graphics.HCENTER);
 				
 				if(isBuild)
 				{
-					GameView.AddTouch(g, 13, 226, TYPE_RESEARCH_MENU, 6, 195, 917504, TouchOption.Create(new int[]{pagesNum_, 1, 917504}).Flag(2));
+					GameView.AddTouch(g, 13, 226, 29, 6, 195, 917504, TouchOption.Create(new int[]{pagesNum_, 1, 917504}).Flag(2));
 				
-					apdat_.resCom_.DrawSeb(g, winW_ / 2, -1, TYPE_HIGHSCORE, loopCounter_, 0);
-					apdat_.resCom_.DrawSeb(g, winW_ / 2, winH_ + 1, TYPE_HIGHSCORE, loopCounter_, 1);
+					apdat_.resCom_.DrawSeb(g, winW_ / 2, -1, 49, loopCounter_, 0);
+					apdat_.resCom_.DrawSeb(g, winW_ / 2, winH_ + 1, 49, loopCounter_, 1);
 				
-					GameView.AddTouch(g, 6, winW_ / 2 - 14, -11, TYPE_RESEARCH, 11, 65553, TouchOption.Create(2).Margin(120, 120, 120, 10));
-					GameView.AddTouch(g, 6, winW_ / 2 - 14, winH_ + 1, TYPE_RESEARCH, 11, 65555, TouchOption.Create(2).Margin(120, 120, 10, 120));
+					GameView.AddTouch(g, 6, winW_ / 2 - 14, -11, 28, 11, 65553, TouchOption.Create(2).Margin(120, 120, 120, 10));
+					GameView.AddTouch(g, 6, winW_ / 2 - 14, winH_ + 1, 28, 11, 65555, TouchOption.Create(2).Margin(120, 120, 10, 120));
 				}
 			}
 		}
@@ -321,7 +321,7 @@ namespace form {
 
 		public static SubForm CreateCustomerInfo(Character chara, int mode)
 		{
-			return new SubForm(19){ chara_ = chara, mode_ = mode };
+			return new SubForm(TYPE_CUSTOMER_INFO){ chara_ = chara, mode_ = mode };
 		}
 
 		private void InitCustomerInfo()
@@ -348,7 +348,7 @@ namespace form {
 			}
 			textTable2_ = v.ToArray();
 
-			scrollList_ = new ext.util.ScrollList(1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, TYPE_ROUTE_SELECT, true).SetElementSize(196, 9);
+			scrollList_ = new ext.util.ScrollList(1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, 27, true).SetElementSize(196, 9);
 			ScrollListElementRender = DrawCustomerPlan;
 		}
 		
@@ -391,13 +391,13 @@ namespace form {
 			DrawWindow(g, "客人情报", 1);
 
 			// 顧客名・世代
-			int x = TYPE_TRAIN_SET_APPLY, y = TYPE_MAIL_BOX;
+			int x = 52, y = 31;
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
 			g.DrawString(chara_.name_, x, y, Graphics.HCENTER);
 
 			x = 139;
-			y = TYPE_MAIL_BOX;
-			apdat_.resCom_.DrawSeb(g, x, y, TYPE_SEASON_EVENT_SELECT, chara_.generation_);
+			y = 31;
+			apdat_.resCom_.DrawSeb(g, x, y, 58, chara_.generation_);
 			string genStr =  Character.GENERATION_STRS[chara_.generation_];
 			if(chara_.generation_ != 3)
 			{
@@ -407,18 +407,18 @@ namespace form {
 			
 			// 属性・所持金・体力・EXP・財産
 			g.PushFont(Graphics.SIZE_SMALL);
-			x = TYPE_RECRUIT_SELECT; y = TYPE_ITEM_BOX;
-			int w = 181, h = TYPE_SHOP_SELECT;
+			x = 45; y = 47;
+			int w = 181, h = 54;
 			Lib.FillBox(g, x, y, w, h, new int[]{Lib.GetColorOfRGB( 255, 255, 255 ), Lib.GetColorOfRGB( 211, 211, 211 )});
 			for(int i = 0;i < textTable_.Length;i++)
 			{
-				int x2 = x + 5 + (i % 2) * DLGID_RENEW_PAY;
+				int x2 = x + 5 + (i % 2) * 89;
 				int y2 = y + 9 + (i / 2) * 14;
 				string[] m = textTable_[i];
-				g.SetColor(0, TYPE_LOBI, 255);
+				g.SetColor(0, 60, 255);
 				g.DrawString(m[0], x2, y2);
 				g.SetColor(main.AppData.DEF_COLOR_BLACK);
-				g.DrawString(m[1], i % 2 == 0 ? x2 + TYPE_MAP_LOAD : x2 + 81, y2, i % 2 == 0 ? Graphics.HCENTER : Graphics.RIGHT);
+				g.DrawString(m[1], i % 2 == 0 ? x2 + 50 : x2 + 81, y2, i % 2 == 0 ? Graphics.HCENTER : Graphics.RIGHT);
 				if(i == 0)
 				{
 					DrawAttributeIcon(g, chara_.attribute_, x2 + 23, y2 - 3);
@@ -433,18 +433,18 @@ namespace form {
 				}
 				else if(i == 5)
 				{
-					apdat_.resCom_.DrawSeb(g, x2 - 14, y2 - 1, TYPE_MAP_LOAD, 0, 0);
+					apdat_.resCom_.DrawSeb(g, x2 - 14, y2 - 1, 50, 0, 0);
 				}
 			}
 			
 			// 顧客パラメータボックス
 			x = 6;
-			y = TYPE_ITEM_BOX;
+			y = 47;
 			DrawCustomerBox(g, x, y, chara_, 0);
 			
 			// プラン情報
 			x = 6;
-			y = BUILD_BUTTON_WIDTH;
+			y = 102;
 			w = 220;
 			h = 120;
 			Lib.FillBox(g, x, y, w, h, new int[]{Lib.GetColorOfRGB( 171, 171, 171 ), Lib.GetColorOfRGB( 255, 255, 255 )});
@@ -456,7 +456,7 @@ namespace form {
 			DrawScrollList(g, lx, ly);
 			
 			// 解説
-			x = winW_ / 2; y = EventBgWidth;
+			x = winW_ / 2; y = 230;
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
 			g.DrawString2(chara_.text_, x, y, Graphics.HCENTER);
 			
@@ -481,7 +481,7 @@ namespace form {
 
 		public static SubForm CreateCustomerList(int mode)
 		{
-			return new SubForm(20){ mode_ = mode };
+			return new SubForm(TYPE_CUSTOMER_LIST){ mode_ = mode };
 		}
 
 		private void InitCustomerList()
@@ -496,7 +496,7 @@ namespace form {
 				{
 					if(c.state_ == 1 && c.type_ == 1 && c.generation_ == i)
 					{
-						((java.util.Vector)aryList_[i]).Add(c);
+						aryList_[i].Add(c);
 					}
 				}
 			}
@@ -513,8 +513,8 @@ namespace form {
 			Map map = apdat_.maps_[0];//town
 			// 時間ごとの延べ顧客数はではなく、現在いる顧客数を数える
 			value2_ = map.TotalCustomers();
-			int n = ((java.util.Vector)aryList_[page_]).Size();
-			scrollList_ = new ext.util.ScrollList(2, 3, n, n, TYPE_RANKING_BONUS, 0, 131072, 0, true).SetElementSize(109, TYPE_RANKING_BONUS).SetScrollBarOffset(2);
+			int n = aryList_[page_].Size();
+			scrollList_ = new ext.util.ScrollList(2, 3, n, n, 56, 0, 131072, 0, true).SetElementSize(109, 56).SetScrollBarOffset(2);
 			ScrollListElementRender = DrawCustomerListBoxRender;
 
 			if(mode_ == 0)
@@ -523,7 +523,7 @@ namespace form {
 			}
 			else if(mode_ == 1)
 			{
-				apdat_.ExecEvent(CoinShopBoxHeight, null, string.Empty, -1);
+				apdat_.ExecEvent(65, null, string.Empty, -1);
 			}
 		}
 		
@@ -535,13 +535,13 @@ namespace form {
 				dialog_ = null;
 				if(dialog.dialogId_ == DLGID_CHARA_LEVEL_UNLOCK && dialog.result_ == 0)
 				{
-					Character chara = (Character)((java.util.Vector)aryList_[page_]).ElementAt(select_);
+					Character chara = (Character)aryList_[page_].ElementAt(select_);
 					UnlockCharaLevel(chara.id_);
 				}
 			}
 
 			frame_ = ( frame_ + 1 ) % int.MaxValue;
-			apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+			apdat_.resCom_.seb[65].Frame();
 			int rs = scrollList_.Update(true);
 			bool pageUpdate = false;
 			if(BitUtil.Check(rs, 0x00040000))
@@ -557,17 +557,17 @@ namespace form {
 			
 			if(pageUpdate)
 			{
-				scrollList_.SetElementsNum(((java.util.Vector)aryList_[page_]).Size());
-				scrollList_.SetElementsMaxNum(((java.util.Vector)aryList_[page_]).Size());
+				scrollList_.SetElementsNum(aryList_[page_].Size());
+				scrollList_.SetElementsMaxNum(aryList_[page_].Size());
 				scrollList_.ResetScroll();
 			}
 			if(canvas_.CheckKeyPulse(1048576))
 			{
-				if(((java.util.Vector)aryList_[page_]).IsEmpty())
+				if(aryList_[page_].IsEmpty())
 				{
 					return true;
 				}
-				Character chara = (Character)((java.util.Vector)aryList_[page_]).ElementAt(select_);
+				Character chara = (Character)aryList_[page_].ElementAt(select_);
 				if(mode_ == 0)
 				{
 					chara.new_ = false;
@@ -600,11 +600,11 @@ namespace form {
 			}
 			else if(canvas_.CheckKeyPulse(33554432))
 			{
-				if(((java.util.Vector)aryList_[page_]).IsEmpty())
+				if(aryList_[page_].IsEmpty())
 				{
 					return true;
 				}
-			    Character chara = (Character)((java.util.Vector)aryList_[page_]).ElementAt(select_);
+			    Character chara = (Character)aryList_[page_].ElementAt(select_);
 				dialog_ = MakeCharaLevelUnlockDialog(chara.id_);
 				return base.Push(dialog_);
 			}
@@ -631,8 +631,8 @@ namespace form {
 			string name = LT("客人") + " " + (page_ + 1) + "/" + pagesNum_;
 			DrawWindow(g, name, 0);
 			
-			int x = winW_ / 2, y = TYPE_MAIL;
-			apdat_.resCom_.DrawSeb(g, x - 66, y, TYPE_SEASON_EVENT_SELECT, page_);
+			int x = winW_ / 2, y = 32;
+			apdat_.resCom_.DrawSeb(g, x - 66, y, 58, page_);
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
 			string genStr =  Character.GENERATION_STRS[page_];
 			if(page_ != 3)
@@ -646,21 +646,21 @@ namespace form {
 				DrawArrowLR(g, y + 6, 148, 18, 16, 16, 18, 0);
 			}
 			
-			if(((java.util.Vector)aryList_[page_]).IsEmpty())
+			if(aryList_[page_].IsEmpty())
 			{
 				DrawAssistFukidashi(g, "尚未发现…", 40, 113, 164, 24, 34, 0);
 			}
 			else
 			{
 				x = 6;
-				y = TYPE_HIGHSCORE;
+				y = 49;
 				DrawScrollList(g, x, y);
 			}
 			
 			g.SetColor(main.AppData.DEF_COLOR_BLACK);
-			x = TYPE_ITEM_BOX; y = 222;
+			x = 47; y = 222;
 			g.DrawString("发现", x, y);
-			g.DrawString(LT("<0>名", value1_), x + TYPE_PLATFORM_SELECT, y, Graphics.RIGHT);
+			g.DrawString(LT("<0>名", value1_), x + 55, y, Graphics.RIGHT);
 			x = 119;
 			g.DrawString("滞在中", x, y);
 			g.DrawString(LT("<0>名", value2_), x + 67, y, Graphics.RIGHT);
@@ -671,7 +671,7 @@ namespace form {
 		
 		public static SubForm CreateMapSelect(bool save, bool firstGame)
 		{
-			return new SubForm(21){ bool1_ = save, bool2_ = firstGame };
+			return new SubForm(TYPE_MAP_SELECT){ bool1_ = save, bool2_ = firstGame };
 		}
 		private void InitMapSelect()
 		{
@@ -728,7 +728,7 @@ namespace form {
 				}
 			}
 			
-			apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+			apdat_.resCom_.seb[65].Frame();
 
 			textLay_.Frame();
 		
