@@ -189,11 +189,11 @@ namespace form
 				{
 						int x = 0;
 						int y = 0;
-						int num = this.ary1_.Size ();
-						bool show_diff = num >= value3_;
-						int tmp_num = value3_ - (num - 1);
+						int carsNum = this.ary1_.Size ();
+						bool show_diff = carsNum >= value3_;
+						int tmp_num = value3_ - (carsNum - 1);
 						if (show_diff) {
-								CarModel model = ary1_.ElementAt (num - 1) as CarModel;
+								CarModel model = ary1_.ElementAt (carsNum - 1) as CarModel;
 								if (model.id_ != CarModel.IdDummy) {
 										tmp_num--;
 								}
@@ -208,23 +208,23 @@ namespace form
 						CarModel modelBefore = apdat_.carModels_ [value1_];
 						CarModel modelAfter = apdat_.carModels_ [value2_];
 
-						apdat_.DrawCar (g, x + 70, y + 82, modelBefore.seb_, 2, modelBefore, TYPE_MAP_LOAD);
+						apdat_.DrawCar (g, x + 70, y + 82, modelBefore.seb_, 2, modelBefore, 50);
 						g.SetColor (AppData.ColorWhite);
-						g.DrawStringBold (LT ("Lv<0>", modelBefore.level_), x + TYPE_SHOP_SELECT, y + 79, AppData.ColorBlack, 2);
+						g.DrawStringBold (LT ("Lv<0>", modelBefore.level_), x + 54, y + 79, AppData.ColorBlack, 2);
 		
-						apdat_.DrawCar (g, x + 193, y + 82, modelAfter.seb_, 2, modelAfter, TYPE_MAP_LOAD);
+						apdat_.DrawCar (g, x + 193, y + 82, modelAfter.seb_, 2, modelAfter, 50);
 						g.SetColor (AppData.ColorWhite);
 						g.DrawStringBold (LT ("Lv<0>", modelAfter.level_), x + 182, y + 79, AppData.ColorBlack, 2);
 
 						// The stock count changes colour when the candidate has no stock.
 						int color = modelAfter.GetStock () > 0 ? 78 : 111;
-						apdat_.DrawNumImage (g, "×" + modelAfter.GetStock (), color, x + 199, y + 34, 1, false, SHOP_SELECT_MENU_SIZE);
+						apdat_.DrawNumImage (g, "×" + modelAfter.GetStock (), color, x + 199, y + 34, 1, false, 100);
 						
 						for (int i = 0; i < 3; i++) {
-								apdat_.resCom_.DrawSeb (g, x + SHOP_SELECT_MENU_SIZE + i * 12, y + TYPE_HIGHSCORE, 68);
+								apdat_.resCom_.DrawSeb (g, x + 100 + i * 12, y + 49, 68);
 						}
-						this.DrawCarParamSwitchBox (g, DLGID_24H_AD, 84);
-						Lib.FillBox (g, 13, DLGID_TRAIN_SET_CONFIRM, 210, CoinShopBoxWidth, new int[] {
+						this.DrawCarParamSwitchBox (g, 87, 84);
+						Lib.FillBox (g, 13, 97, 210, 110, new int[] {
 								Color (185, 185, 185, 255),
 								AppData.ColorWhite
 						});
@@ -280,7 +280,7 @@ namespace form
 						// run before the first draw.
 						int[][] sumCustomerAffinity = tripleArray_ [select3_];
 						for (int i = 0; i < 3; i++) {
-								int num2 = TYPE_BALANCE_REPORT;
+								int x2 = 41;
 								int y2 = 134 + i * 23;
 								int[] customerSituation = sumCustomerAffinity [i];
 								// Each box shows the selected total and a delta: the candidate's
@@ -294,22 +294,22 @@ namespace form
 										benefitValue -= modelBefore.GetCustomerAffinity (ground1) [i] [1];
 								}
 				
-								DrawAffinityListBox (g, num2 + 1, y2 + 1, i, 0, customerSituation [0], crowdValue);
-								DrawAffinityListBox (g, num2 + 1 + 84, y2 + 1, i, 1, customerSituation [1], benefitValue);
+								DrawAffinityListBox (g, x2 + 1, y2 + 1, i, 0, customerSituation [0], crowdValue);
+								DrawAffinityListBox (g, x2 + 1 + 84, y2 + 1, i, 1, customerSituation [1], benefitValue);
 								g.SetColor (156, 183, 219);
-								g.DrawRect2 (num2, y2, 170, 24);
+								g.DrawRect2 (x2, y2, 170, 24);
 						}
 						g.PopFont ();
 						// Both buttons register touch 3, so buying and deciding reach Update
 						// through the same input.
 						if (modelAfter.GetStock () <= 0) {
-								x = TYPE_BALANCE_REPORT;
+								x = 41;
 								y = 210;
 								DrawButtonBase (g, x, y, 156);
 								apdat_.resCom_.DrawSeb (g, x + 9, y + 5, 34);
-								apdat_.DrawNumImage (g, LT ("<0>万", Comma (modelAfter.GetPrice ())), TYPE_TRAIN_PLACE, x + 25, y + 7, 1, false, SHOP_SELECT_MENU_SIZE);
-								g.SetColor (TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
-								g.DrawStringBold ("购入", x + 122, y + 12, Lib.GetColorOfRGB (215, 215, 215), TYPE_MAIL);
+								apdat_.DrawNumImage (g, LT ("<0>万", Comma (modelAfter.GetPrice ())), 26, x + 25, y + 7, 1, false, 100);
+								g.SetColor (50, 50, 50);
+								g.DrawStringBold ("购入", x + 122, y + 12, Lib.GetColorOfRGB (215, 215, 215), 32);
 								kairo.unity.surface.GameView.AddTouch (g, 3, x, y, 156, 24);
 						} else {
 								x = 71;
@@ -317,8 +317,8 @@ namespace form
 								DrawButton (g, "決定", x, y, 94, 0, 0, null);
 								kairo.unity.surface.GameView.AddTouch (g, 3, x, y, 94, 24);
 						}
-						apdat_.DrawChara (g, 24, 235, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-						apdat_.DrawChara (g, 213, 235, TYPE_CAMERA_MOVE, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+						apdat_.DrawChara (g, 24, 235, 38, loopCounter_, 34, 100);
+						apdat_.DrawChara (g, 213, 235, 39, loopCounter_, 34, 100);
 						if (apdat_.IsSeason (2)) {
 								this.DrawSaleBox (g, 7, 241);
 						}
@@ -358,8 +358,8 @@ namespace form
 			
 						int itemsNum = ary1_.Size ();
 			
-						scrollList_ = new ScrollList (1, 3, itemsNum, itemsNum, TYPE_LOBI, 1, 131072, 0, true)
-								.SetElementSize (220, TYPE_LOBI)
+						scrollList_ = new ScrollList (1, 3, itemsNum, itemsNum, 60, 1, 131072, 0, true)
+								.SetElementSize (220, 60)
 								.SetScrollBarOffset (2)
 								.SetListAreaHeightMax (131);
 						
@@ -410,10 +410,10 @@ namespace form
 						DrawWindow (g, "车辆的配置", 0);
 						g.PushFont (10);
 						x = 5;
-						y = TYPE_RESEARCH_MENU;
-						DrawTrainSetBox (g, x, y, -1, this.trainSet_, Color (DLGID_EXIT, 213, 209, 255), false);
+						y = 29;
+						DrawTrainSetBox (g, x, y, -1, this.trainSet_, Color (98, 213, 209, 255), false);
 			
-						g.SetColor (TYPE_MESSAGE_BOX, TYPE_HIGHSCORE, 247);
+						g.SetColor (53, 49, 247);
 						g.DrawString ("更换地点", winW_ / 2, 90, 2);
 						g.DrawLine (5, 95, 95, 95, 1);
 						g.DrawLine (140, 95, 225, 95, 1);
@@ -426,7 +426,7 @@ namespace form
 						x = 18;
 						y = 242;
 						apdat_.DrawFukidashi (g, "要配置哪条班线", Color (117, 116, 116, 255), x, y, 202, 19, 158, 34, false, 0);
-						apdat_.DrawChara (g, x + 166, y + TYPE_BALANCE_REPORT, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+						apdat_.DrawChara (g, x + 166, y + 41, 39, loopCounter_, 28, 100);
 				}
 		
 				/// <summary>
@@ -447,10 +447,10 @@ namespace form
 				/// </summary>
 				private void InitRouteSelect ()
 				{
-						int num = apdat_.map_.GetMapData ().id_;
+						int mapId = apdat_.map_.GetMapData ().id_;
 						ary1_ = new Vector ();
 						foreach (RouteData routeData in apdat_.routeData_) {
-								if (routeData.state_ == 0 && routeData.foundRoutePoints_ [num] == 0) {
+								if (routeData.state_ == 0 && routeData.foundRoutePoints_ [mapId] == 0) {
 										continue;
 								}
 								ary1_.Add (routeData);
@@ -461,7 +461,7 @@ namespace form
 	 							.SetElementSize (218, 40);
 						ScrollListElementRender = DrawRouteSelectListBoxRender;
 						if (platform_ == null) {
-								apdat_.ExecEvent (TYPE_TRAIN_SET_APPLY, null, string.Empty, -1);
+								apdat_.ExecEvent (52, null, string.Empty, -1);
 						} else {
 								apdat_.ExecEvent (117, null, string.Empty, -1);
 						}
@@ -469,7 +469,7 @@ namespace form
 		
 				private bool UpdateRouteSelect ()
 				{
-						apdat_.resCom_.seb [CoinShopBoxHeight].Frame ();
+						apdat_.resCom_.seb [65].Frame ();
 						// A platform-select result other than -1 stores the platform and simulates
 						// pulse 1048576. The next Update then runs the selection path again, now
 						// with platform_ set, and so opens the confirm dialog.
@@ -496,12 +496,12 @@ namespace form
 												if (tm.SearchTrainSet (platform_.platformNo_) == null) {
 														Map map = apdat_.maps_ [0];
 
-														int num = tm.SearchEmptyTrainSetSlot ();
-														if (num == -1) {
+														int slot = tm.SearchEmptyTrainSetSlot ();
+														if (slot == -1) {
 																apdat_.ExecEvent (18, null, string.Empty, -1);
 																return true;
 														}
-														TrainSet trainSet = tm.CreateTrainSet (num, new CarModel[] {
+														TrainSet trainSet = tm.CreateTrainSet (slot, new CarModel[] {
 																apdat_.carModels_ [0]
 														});
 														trainSet.BindPlatform (platform_);
@@ -513,7 +513,7 @@ namespace form
 												apdat_.PopAllSubForms ();
 												apdat_.frmGame_.UpdateStaticRender ();
 												base.Push (MakeEvent (5, routeData.name_, null, false));
-												apdat_.ExecEvent (TYPE_MESSAGE_BOX, null, string.Empty, -1);
+												apdat_.ExecEvent (53, null, string.Empty, -1);
 												return true;
 										}
 										// When the form opened without a platform, a declined
@@ -552,9 +552,9 @@ namespace form
 				{
 						int x = 0;
 						int y = 0;
-						// The title appends the value of save_.ints at index TYPE_RESEARCH_MENU
+						// The title appends the value of save_.ints at index 29
 						// after the route points label.
-						DrawWindow (g, LT ("连接的路线") + "    " + LT ("路线点数") + " " + apdat_.save_.ints [TYPE_RESEARCH_MENU], 0);
+						DrawWindow (g, LT ("连接的路线") + "    " + LT ("路线点数") + " " + apdat_.save_.ints [29], 0);
 						x = 6;
 						y = 30;
 						DrawScrollList (g, x, y);
@@ -562,7 +562,7 @@ namespace form
 						y = 241;
 						g.PushFont (10);
 						for (int i = 0; i < 3; i++) {
-								DrawGenerationBox (g, x + i * TYPE_ITEM_EQUIP, y, i);
+								DrawGenerationBox (g, x + i * 48, y, i);
 						}
 						g.PopFont ();
 				}
@@ -574,13 +574,13 @@ namespace form
 				private void InitResearch ()
 				{
 						ResearchManager.GetInstance ().UpdateResearchList (false);
-						int num = 10;
-						scrollList_ = new ScrollList (1, 4, num, num, TYPE_MAP_LOAD, 1, 131072, 0, true)
-	 							.SetElementSize (222, TYPE_MAP_LOAD)
+						int rowsNum = 10;
+						scrollList_ = new ScrollList (1, 4, rowsNum, rowsNum, 50, 1, 131072, 0, true)
+	 							.SetElementSize (222, 50)
 	 							.SetScrollBarOffset (1)
 	 							.SetListAreaHeightMax (179);
 						ScrollListElementRender = ResearchListBoxRender;
-						apdat_.ExecEvent (TYPE_SHOP_SELECT, null, string.Empty, -1);
+						apdat_.ExecEvent (54, null, string.Empty, -1);
 				}
 		
 				private bool UpdateResearch ()
@@ -602,7 +602,7 @@ namespace form
 												apdat_.ExecNotEnoughEvent (2);
 												return true;
 										}
-								} else if (dialog.dialogId_ == 94 && dialog.result_ == 0) {
+								} else if (dialog.dialogId_ == DLGID_OPEN_RESEARCHER_SLOT && dialog.result_ == 0) {
 										ResearchManager manager = ResearchManager.GetInstance ();
 										int addSlotCost = manager.GetOpenSlotCoinCost ();
 										if (apdat_.CheckCoin (addSlotCost)) {
@@ -630,7 +630,7 @@ namespace form
 								// ignored.
 								if (select_ == openSlotsNum) {
 										dialog_ = MakeDialog ("研究员要增加吗？", "[c" + research.GetOpenSlotCoinCost () + "]追加", 0, "确认");
-										dialog_.dialogId_ = 94;
+										dialog_.dialogId_ = DLGID_OPEN_RESEARCHER_SLOT;
 										return base.Push (dialog_);
 								}
 								if (select_ > openSlotsNum) {
@@ -649,7 +649,7 @@ namespace form
 										ResearchData researchData = researcher.GetResearch ();
 										// The 5 in this text must match CheckCoin(5) and
 										// SubCoin(5) in the result handling above.
-										dialog_ = MakeDialog (5, LT ("研究中的「<0>」\n想要立即完成吗？", researchData.name_), "[c" + 5 + "]完成", 0, "确认", null);
+										dialog_ = MakeDialog (DIALOG_SPEED_UP, LT ("研究中的「<0>」\n想要立即完成吗？", researchData.name_), "[c" + 5 + "]完成", 0, "确认", null);
 										dialog_.dialogId_ = DLGID_SPEED_UP;
 										dialog_.researcher_ = researcher;
 										return base.Push (dialog_);
@@ -671,7 +671,7 @@ namespace form
 						int y = 0;
 						DrawWindow (g, "研究投资", 0);
 						x = 7;
-						y = TYPE_RESEARCH;
+						y = 28;
 						for (int i = 0; i < 3; i++) {
 								int x2 = x + i * 74;
 								int y2 = y;
@@ -699,7 +699,7 @@ namespace form
 						// GetCharacter is called at once, so the slot must hold a researcher;
 						// UpdateResearch opens this menu only for a non-null one.
 						researcher_ = ResearchManager.GetInstance ().GetResearcher (value1_);
-						apdat_.ExecEvent (TYPE_RANKING_BONUS, null, string.Empty, researcher_.GetCharacter ().id_);
+						apdat_.ExecEvent (56, null, string.Empty, researcher_.GetCharacter ().id_);
 				}
 		
 				private bool UpdateResearchMenu ()
@@ -738,7 +738,7 @@ namespace form
 										return base.Push (CreateRecruitSelect (value1_));
 								}
 								if (select_ == 5) {
-										apdat_.ExecEvent (DLGID_TRAIN_SET_CONFIRM, null, string.Empty, -1);
+										apdat_.ExecEvent (97, null, string.Empty, -1);
 										dialog_ = MakeDialog (LT ("<0>\n要解雇吗?", researcher_.GetCharacter ().name_), "否\t是", 0, "确认");
 										dialog_.dialogId_ = DLGID_LAYOFF;
 										return base.Push (dialog_);
@@ -754,37 +754,37 @@ namespace form
 						int x = 0;
 						int y = 0;
 						DrawWindow (g, "研究投资", 1);
-						x = TYPE_RESEARCH;
-						y = TYPE_TRAIN_DEVELOP_CONFIRM;
-						string[] price_names = new string[] {
+						x = 28;
+						y = 35;
+						string[] labels = new string[] {
 								AppData.ResearchStrs [0],
 								AppData.ResearchStrs [1],
 								AppData.ResearchStrs [2],
 								"LV提升"
 						};
-						// A 2 by 2 grid where num3 = i + j * 2 gives 0 to 3. Cells 0 to 2 show the
+						// A 2 by 2 grid where cell = i + j * 2 gives 0 to 3. Cells 0 to 2 show the
 						// unlocked research count of that type, and cell 3 shows the researcher
 						// for the level-up.
 						for (int j = 0; j < 2; j++) {
 								for (int i = 0; i < 2; i++) {
-										int x2 = x + i * DLGID_SPEED_UP;
-										int num2 = y + j * DLGID_24H_AD;
-										int num3 = i + j * 2;
-										apdat_.resCom_.DrawSeb (g, x2, num2, TYPE_BACKGROUND_LOAD);
-										if (num3 != 3) {
+										int x2 = x + i * 95;
+										int y2 = y + j * 87;
+										int cell = i + j * 2;
+										apdat_.resCom_.DrawSeb (g, x2, y2, 63);
+										if (cell != 3) {
 												ResearchManager research = ResearchManager.GetInstance ();
-												apdat_.DrawNumberCircle (g, x2 - 6, num2 - 6, research.GetNumUnlockedResearchOf (num3));
+												apdat_.DrawNumberCircle (g, x2 - 6, y2 - 6, research.GetNumUnlockedResearchOf (cell));
 										}
 										g.SetColor (AppData.ColorBlack);
-										g.DrawString (price_names [num3], x2 + 40, num2 + 11, 2);
-										apdat_.resCom_.DrawSebAnchor (g, x2 + 40, num2 + TYPE_ITEM_BUY, 115, num3, 34);
-										if (num3 == 3) {
-												apdat_.DrawHuman (g, x2 + 40, num2 + TYPE_PAY_COST, 2, this.loopCounter_, this.researcher_.GetCharacter (), SHOP_SELECT_MENU_SIZE, -1);
+										g.DrawString (labels [cell], x2 + 40, y2 + 11, 2);
+										apdat_.resCom_.DrawSebAnchor (g, x2 + 40, y2 + 46, 115, cell, 34);
+										if (cell == 3) {
+												apdat_.DrawHuman (g, x2 + 40, y2 + 62, 2, this.loopCounter_, this.researcher_.GetCharacter (), 100, -1);
 										}
-										GameView.AddTouch (g, 3, x2, num2, 80, 80, 0x20000 | num3);
+										GameView.AddTouch (g, 3, x2, y2, 80, 80, 0x20000 | cell);
 								}
 						}
-						DrawButton (g, "更换", TYPE_RESEARCH, 208, 80, 3, 0x20004, null);
+						DrawButton (g, "更换", 28, 208, 80, 3, 0x20004, null);
 						DrawButton (g, "解雇", 123, 208, 80, 3, 0x20005, null);
 						DrawSkillBox (g, 6, 241, researcher_);
 				}
@@ -794,7 +794,7 @@ namespace form
 				/// </summary>
 				public static SubForm CreateBuildInvest (int researcherIndex)
 				{
-						return new SubForm (30) {
+						return new SubForm (TYPE_BUILD_INVEST) {
 								value1_ = researcherIndex
 						};
 				}
@@ -811,14 +811,14 @@ namespace form
 						textTables_ = manager.MakeTermTexts (1);
 			
 						int itemsNum = ary1_.Size ();
-						scrollList_ = new ScrollList (1, 5, itemsNum, itemsNum, TYPE_TOWN_DEVELOP, 1, 131072, 0, true).SetElementSize (216, TYPE_TOWN_DEVELOP);
+						scrollList_ = new ScrollList (1, 5, itemsNum, itemsNum, 36, 1, 131072, 0, true).SetElementSize (216, 36);
 						ScrollListElementRender = BuildInvestListBoxRender;
-						apdat_.ExecEvent (TYPE_SEASON_EVENT_SELECT, null, string.Empty, -1);
+						apdat_.ExecEvent (58, null, string.Empty, -1);
 				}
 		
 				private bool UpdateBuildInvest ()
 				{
-						apdat_.resCom_.seb [CoinShopBoxHeight].Frame ();
+						apdat_.resCom_.seb [65].Frame ();
 						if (dialog_ != null) {
 								SubForm dialog = dialog_;
 								dialog_ = null;
@@ -874,9 +874,9 @@ namespace form
 										if (ary1_.IsEmpty ()) {
 												return true;
 										}
-										ResearchData diag1 = ary1_.ElementAt (select_) as ResearchData;
-										dialog_ = MakeDialog (4, "设备的投资\n" + diag1.name_ + "\n" + LT ("費用 <pic=lamp><0>", Comma (diag1.cost_)), "決定\t[c" + 5 + "]完成", 0, "确认", null);
-										dialog_.research_ = diag1;
+										ResearchData unlocked = ary1_.ElementAt (select_) as ResearchData;
+										dialog_ = MakeDialog (DIALOG_RESEARCH, "设备的投资\n" + unlocked.name_ + "\n" + LT ("費用 <pic=lamp><0>", Comma (unlocked.cost_)), "決定\t[c" + 5 + "]完成", 0, "确认", null);
+										dialog_.research_ = unlocked;
 										return base.Push (dialog_);
 								}
 								// select_ is clamped to the locked list; 4 items with select_ 6
@@ -885,8 +885,8 @@ namespace form
 										if (select_ >= ary2_.Size ()) {
 												select_ = ary2_.Size () - 1;
 										}
-										ResearchData selected2 = ary2_.ElementAt (select_) as ResearchData;
-										dialog_ = MakeInvestUnlockDialog (selected2);
+										ResearchData locked = ary2_.ElementAt (select_) as ResearchData;
+										dialog_ = MakeInvestUnlockDialog (locked);
 										dialog_.dialogId_ = DLGID_INVEST_UNLOCK;
 										base.Push (dialog_);
 								}
@@ -915,10 +915,10 @@ namespace form
 						DrawWindow (g, "设备的投资", 0);
 						// An empty page 0 shows a placeholder bubble instead of the list.
 						if (page_ == 0 && ary1_.IsEmpty ()) {
-								DrawNoInvestFukidashi (g, 8, ItemShopBoxWidth);
+								DrawNoInvestFukidashi (g, 8, 106);
 						} else {
 								x = 8;
-								y = TYPE_CAMERA_MOVE;
+								y = 39;
 								DrawScrollList (g, x, y);
 						}
 						x = 15;
@@ -945,11 +945,11 @@ namespace form
 				private void InitMailBox ()
 				{
 						array1_ = GetMailsNumEachType ();
-						frame2_ = TYPE_MAP_LOAD;
+						frame2_ = 50;
 						value1_ = MailManager.GetAllMailsNum ();
 						scrollList_ = new ScrollList (1, 8, value1_, value1_, 22, 1, 131072, 0, true).SetElementSize (218, 22);
 						ScrollListElementRender = MailBoxListBoxRender;
-						apdat_.ExecEvent (TYPE_BACKGROUND_LOAD, null, string.Empty, -1);
+						apdat_.ExecEvent (63, null, string.Empty, -1);
 				}
 		}
 }
