@@ -19,19 +19,19 @@ namespace form
     {
         private void DrawMapLevelUp(Graphics g)
         {
-            int a = Graph.Easing(0, 255, 5, loopCounter2_, 80);
-            int b = Graph.Easing(15, 0, 5, loopCounter2_, 80);
-            g.SetRenderMode(1, a);
+            int alpha = Graph.Easing(0, 255, 5, loopCounter2_, 80);
+            int dy = Graph.Easing(15, 0, 5, loopCounter2_, 80);
+            g.SetRenderMode(1, alpha);
 
             // 背景描画
-            AppData.SetOffsetPosCenter(g, 240, 111, b);
+            AppData.SetOffsetPosCenter(g, 240, 111, dy);
             int originX = 0;
             int originY = 0;
             Lib.FillGradationRectV(g, originX, originY, 240, 111, Color(255, 255, 245, 255), Color(255, 239, 158, 255), 2);
 
             int x = originX + 10;
             int y = originY + 6;
-            apdat_.resCom_.DrawSeb(g, x, y, DLGID_RENEW, value1_);
+            apdat_.resCom_.DrawSeb(g, x, y, 90, value1_);
 
             // 発展のお知らせ描画
             int x2 = x + 25;
@@ -46,11 +46,11 @@ namespace form
             g.DrawString(map.GetMapData().name_, x2 + 85, y2 + 4, 2);
             g.DrawString(LT("", popLevel), x2 + 85, y2 + 19, 2);
 
-            apdat_.DrawChara(g, x + 22, y + 80, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + 199, y + 80, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 22, y + 80, 41, loopCounter_, 34, 100);
+            apdat_.DrawChara(g, x + 199, y + 80, 41, loopCounter_, 28, 100);
 
-            g.DrawString(LT("", cost), originX + 120, originY + DLGID_SPEED_UP, 2);
-            apdat_.resCom_.DrawSebAnchor(g, originX + 120, originY - 13, DLGID_24H_AD, 2);
+            g.DrawString(LT("", cost), originX + 120, originY + 95, 2);
+            apdat_.resCom_.DrawSebAnchor(g, originX + 120, originY - 13, 87, 2);
 
             originX = 5;
             originY = 114;
@@ -78,42 +78,42 @@ namespace form
             CreateBgOffscreen();
 
             BalanceRecordManager recordManager = BalanceRecordManager.GetInstance();
-            long uriage = array1_[0];
-            long uriage2 = array1_[1];
-            long uriage3 = array1_[2];
-            int num = array1_[3];
-            int num2 = array1_[4];
-            int num3 = array1_[5];
-            int num4 = array1_[6];
-            int[] array = new int[]
+            long sales = array1_[0];
+            long expenses = array1_[1];
+            long profit = array1_[2];
+            int stationUsers = array1_[3];
+            int populationIncrease = array1_[4];
+            int totalSatisfaction = array1_[5];
+            int totalProperty = array1_[6];
+            int[] points = new int[]
             {
                 0,
                 0,
-                (int)uriage3,
+                (int)profit,
                 0,
-                AppData.ClampMin(num / 10, 1),
-                AppData.ClampMin(num2 / 1, 1),
+                AppData.ClampMin(stationUsers / 10, 1),
+                AppData.ClampMin(populationIncrease / 1, 1),
                 0,
-                AppData.ClampMin(num3 / SHOP_SELECT_MENU_SIZE, 1),
-                AppData.ClampMin(num4 / SHOP_SELECT_MENU_SIZE, 1)
+                AppData.ClampMin(totalSatisfaction / 100, 1),
+                AppData.ClampMin(totalProperty / 100, 1)
             };
 
-            value1_ = Lib.Sum(array);
+            value1_ = Lib.Sum(points);
 
             var mapInfo = apdat_.map_.GetMapData();
             int id = mapInfo.id_;
 
             apdat_.GetSysGame(id).ints[8] = value1_;
-            int num9 = 0;
-            int num10 = 0;
+            int equipmentMax = 0;
+            int emptySlots = 0;
             foreach (Building current in apdat_.map_.facilities_)
             {
-                num9 += current.GetEquipmentMax();
-                num10 += current.GetEmptyEquipSlotsNum();
+                equipmentMax += current.GetEquipmentMax();
+                emptySlots += current.GetEmptyEquipSlotsNum();
             }
 
-            apdat_.GetSysGame(id).ints[10] = num9;
-            apdat_.GetSysGame(id).ints[9] = num10;
+            apdat_.GetSysGame(id).ints[10] = equipmentMax;
+            apdat_.GetSysGame(id).ints[9] = emptySlots;
 
             if (value1_ > apdat_.GetMapHighscore(id))
             {
@@ -121,7 +121,7 @@ namespace form
                 if (value1_ > apdat_.GetHighScore())
                 {
                     apdat_.SetHighScore(value1_);
-                    apdat_.sysSave_.ints[TYPE_RESEARCH] = 0;
+                    apdat_.sysSave_.ints[28] = 0;
                 }
             }
 
@@ -130,21 +130,21 @@ namespace form
                 new string[] {"销售", "经费", "利益", string.Empty, "站利用", "人口増加", string.Empty, "合计满足", "合计财产"},
                 new string[]
                 {
-                    LT("<0>万", Comma(uriage)), LT("<0>万", Comma(uriage2)), LT("<0>万", Comma(uriage3)), 
-                    string.Empty, LT("<0>人", Comma(num)), LT("<0>人", Comma(num2)), string.Empty,
-                    Comma(num3), Comma(num4)
+                    LT("<0>万", Comma(sales)), LT("<0>万", Comma(expenses)), LT("<0>万", Comma(profit)), 
+                    string.Empty, LT("<0>人", Comma(stationUsers)), LT("<0>人", Comma(populationIncrease)), string.Empty,
+                    Comma(totalSatisfaction), Comma(totalProperty)
                 },
                 new string[]
                 {
-                    string.Empty, string.Empty, LT("<0>pt", array[2]), string.Empty,
-                    LT("<0>pt", array[4]), LT("<0>pt", array[5]), string.Empty,
-                    LT("<0>pt", array[7]), LT("<0>pt", array[8])
+                    string.Empty, string.Empty, LT("<0>pt", points[2]), string.Empty,
+                    LT("<0>pt", points[4]), LT("<0>pt", points[5]), string.Empty,
+                    LT("<0>pt", points[7]), LT("<0>pt", points[8])
                 },
             };
 
             array1_ = new int[]
             {
-                AppData.ColorBlack, AppData.ColorBlack, (uriage3 >= 0) ? AppData.ColorBlack : AppData.ColorRed, 0,
+                AppData.ColorBlack, AppData.ColorBlack, (profit >= 0) ? AppData.ColorBlack : AppData.ColorRed, 0,
                 AppData.ColorBlack, AppData.ColorBlack, 0, AppData.ColorBlack, AppData.ColorBlack
             };
 
@@ -169,25 +169,25 @@ namespace form
             DrawRankingBg(g);
             view_.BeginWindow(g);
 
-            DrawRankingTitleBox(g, LT("<0>年目的年间报告书", apdat_.GetYear()), 9, TYPE_TOWN_DEVELOP_CONFIRM);
+            DrawRankingTitleBox(g, LT("<0>年目的年间报告书", apdat_.GetYear()), 9, 37);
             Lib.FillBox(g, 4, 70, 232, 200, new int[]
             {
                 Color(140, 140, 140, 255),
                 Color(255, 255, 255, 255)
             });
 
-            var textTable_rows = this.textTable_[0].Length;
-            DrawLines(g, textTable_rows, 5, DLGID_HIGHSPEED_MODE_RENTAL, EventBgWidth, 16, Color(213, 245, 255, 255));
+            var rows = this.textTable_[0].Length;
+            DrawLines(g, rows, 5, 88, 230, 16, Color(213, 245, 255, 255));
             DrawStringArray(g, textTable_[0], 10, 76, 16, AppData.ColorBlue, 1, 10);
-            DrawStringArray(g, textTable_[1], 174, DialogBoxHeight, 16, array1_, 4, 12);
+            DrawStringArray(g, textTable_[1], 174, 75, 16, array1_, 4, 12);
 
-            for (int i = 0; i < textTable_rows; i++)
+            for (int i = 0; i < rows; i++)
             {
                 if (this.textTable_[2][i].Length != 0)
                 {
-                    int boxWidth = 176;
+                    int boxX = 176;
                     int y = 72 + i * 16;
-                    Lib.FillBox(g, boxWidth, y, TYPE_SEASON_EVENT, 15, Color(TYPE_LOBI, TYPE_LOBI, TYPE_LOBI, 255));
+                    Lib.FillBox(g, boxX, y, 59, 15, Color(60, 60, 60, 255));
                 }
             }
 
@@ -205,12 +205,12 @@ namespace form
             g.PopFont();
 
             g.PushFont(18);
-            g.SetColor(83, 246, TYPE_PAY_COST);
+            g.SetColor(83, 246, 62);
             g.DrawStringBold(LT("", value1_), 229f, 246f, AppData.ColorBlack, 4);
             g.PopFont();
 
-            apdat_.DrawFukidashi(g, "近年蒸蒸日上。", AppData.ColorBlack, 9, view_.GetGameHeight() - TYPE_MAP_LEVEL_UP, 222, 25, 210, 34, false, 0);
-            apdat_.DrawChara(g, 227, view_.GetGameHeight() - 2, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawFukidashi(g, "近年蒸蒸日上。", AppData.ColorBlack, 9, view_.GetGameHeight() - 42, 222, 25, 210, 34, false, 0);
+            apdat_.DrawChara(g, 227, view_.GetGameHeight() - 2, 39, loopCounter_, 28, 100);
 
             GameView.AddTouch(2);
             g.PopOrigin();
@@ -239,24 +239,24 @@ namespace form
 
             for (int i = 0; i < length; i++)
             {
-                int[] array = this.apdat_.ranking_[i];
-                int value = array[3];
-                int index = array[1];
-                int value2 = array[2];
-                string value3 = "---";
+                int[] entry = this.apdat_.ranking_[i];
+                int rank = entry[3];
+                int id = entry[1];
+                int points = entry[2];
+                string name = "---";
 
-                if (array[0] == 0)
+                if (entry[0] == 0)
                 {
-                    value3 = this.apdat_.GetStationName(index);
+                    name = this.apdat_.GetStationName(id);
                 }
-                else if (array[0] == 1)
+                else if (entry[0] == 1)
                 {
-                    value3 = this.apdat_.rankingData_[index].name_;
+                    name = this.apdat_.rankingData_[id].name_;
                 }
 
-                this.textTable_[0][i] = LT("", value);
-                this.textTable_[1][i] = value3;
-                this.textTable_[2][i] = LT("<0>pt", Comma(value2));
+                this.textTable_[0][i] = LT("", rank);
+                this.textTable_[1][i] = name;
+                this.textTable_[2][i] = LT("<0>pt", Comma(points));
             }
 
             string text;
@@ -270,14 +270,14 @@ namespace form
             }
 
             textAry_ = new string[] { LT("", value1_), text, LT("<0>pt", Comma(value2_)) };
-            int num = apdat_.rankingData_.Length;
-            scrollList_ = new ext.util.ScrollList(1, 10, num, num, TYPE_TRAIN_PLACE, 1, 131072, 0, true).SetElementSize(212, TYPE_TRAIN_PLACE).SetScrollBarOffset(2);
+            int count = apdat_.rankingData_.Length;
+            scrollList_ = new ext.util.ScrollList(1, 10, count, count, 26, 1, 131072, 0, true).SetElementSize(212, 26).SetScrollBarOffset(2);
             ScrollListElementRender = NationalRankingListRender;
         }
 
         private bool UpdateNationalRanking()
         {
-            apdat_.resCom_.seb[DLGID_SPEED_UP].Frame();
+            apdat_.resCom_.seb[95].Frame();
             scrollList_.Update();
 
             if (apdat_.IsPushSoftLabel(21))
@@ -302,23 +302,23 @@ namespace form
             DrawRankingBg(g);
             view_.BeginWindow(g);
             DrawRankingTitleBox(g, "年间全国排名", 9, 7);
-            DrawScrollList(g, 14, TYPE_CAMERA_MOVE);
+            DrawScrollList(g, 14, 39);
 
             // 画面下部のテキスト描画
             int x = 0;
             int y = view_.GetGameHeight() - 25;
-            apdat_.DrawSebScale(g, x, y, apdat_.resCom_.seb[DLGID_TRAIN_SET_CONFIRM], 0, view_.GetGameWidth(), 25);
+            apdat_.DrawSebScale(g, x, y, apdat_.resCom_.seb[97], 0, view_.GetGameWidth(), 25);
 
             g.PushFont(10);
             g.SetColor(AppData.ColorYellow);
             g.DrawString(textAry_[0], x + 10, y + 7);
-            g.DrawString(textAry_[1], x + TYPE_MESSAGE_BOX, y + 7);
-            g.DrawString(textAry_[2], x + EventBgWidth, y + 7, 4);
+            g.DrawString(textAry_[1], x + 53, y + 7);
+            g.DrawString(textAry_[2], x + 230, y + 7, 4);
             g.PopFont();
 
             if (bool1_)
             {
-                apdat_.resCom_.DrawSeb(g, x + 4, y - 8, DLGID_SPEED_UP);
+                apdat_.resCom_.DrawSeb(g, x + 4, y - 8, 95);
             }
             g.PopOrigin();
         }
@@ -345,12 +345,12 @@ namespace form
                     if (character.state_ != 2 && researchers.SearchResearcher(character.id_) == null)
                     {
                         character.ChangeState(1);
-                        ((Vector<object>)ary1_).Add(character);
+                        ary1_.Add(character);
                     }
                 }
             }
 
-            pagesNum_ = ((Vector<object>)ary1_).Size();
+            pagesNum_ = ary1_.Size();
 
             if (ResearchManager.GetInstance().GetResearcher(value1_) == null)
             {
@@ -361,7 +361,7 @@ namespace form
                 mode_ = 1;
             }
 
-            if (((Vector<object>)ary1_).IsEmpty())
+            if (ary1_.IsEmpty())
             {
                 apdat_.ExecEvent(15);
                 Pop();
@@ -370,24 +370,24 @@ namespace form
 
             if (mode_ == 0)
             {
-                apdat_.ExecEvent(TYPE_PLATFORM_SELECT);
+                apdat_.ExecEvent(55);
             }
             else if (mode_ == 1)
             {
-                apdat_.ExecEvent(TYPE_TOWN_DEVELOP_COMPLETE);
+                apdat_.ExecEvent(61);
             }
         }
 
         private bool UpdateRecruitSelect()
         {
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
 
             if (apdat_.IsPushSoftLabel(3))
             {
                 return Pop();
             }
 
-            if (((Vector<object>)ary1_).IsEmpty())
+            if (ary1_.IsEmpty())
             {
                 return true;
             }
@@ -403,7 +403,7 @@ namespace form
 
             if (canvas_.CheckKeyPulse(1048576))
             {
-                data.Character chara = (((Vector<object>)ary1_).ElementAt(page_) as data.Character);
+                data.Character chara = (ary1_.ElementAt(page_) as data.Character);
                 apdat_.PayCost(chara.recruitCost_, 1, (bool paid) =>
                 {
                     if (mode_ == 0)
@@ -429,32 +429,32 @@ namespace form
 
         private void DrawRecruitSelect(Graphics g)
         {
-            if (((Vector<object>)ary1_).IsEmpty())
+            if (ary1_.IsEmpty())
             {
                 return;
             }
 
             DrawWindow(g, LT("研究员") + " " + (page_ + 1) + "/" + pagesNum_, 0);
             int x = 3;
-            int  y = TYPE_RESEARCH;
+            int  y = 28;
 
-            data.Character chara = (((Vector<object>)ary1_).ElementAt(page_) as data.Character);
+            data.Character chara = (ary1_.ElementAt(page_) as data.Character);
 
-            if (((Vector<object>)ary1_).Size() > 1)
+            if (ary1_.Size() > 1)
             {
                 DrawArrowLR(g, 14, 178, 18, 16, 16, 18);
             }
 
-            apdat_.resCom_.DrawSeb(g, x, y, DLGID_EXIT);
+            apdat_.resCom_.DrawSeb(g, x, y, 98);
 
             g.PushFont(10);
-            apdat_.DrawFukidashi(g, chara.text_, Color(CoinShopBoxHeight, 109, 166, 255), x + 6, y, 219, 34, 125, TYPE_MAIL, true, 0);
+            apdat_.DrawFukidashi(g, chara.text_, Color(65, 109, 166, 255), x + 6, y, 219, 34, 125, 32, true, 0);
             g.PopFont();
 
             apdat_.DrawHuman(g, x + 117, y + 86, 1, loopCounter_, chara, 200, -1);
 
-            x = TYPE_ENTRANCE_LOAD;
-            y = ItemShopBoxWidth;
+            x = 64;
+            y = 106;
             int width = 113;
             int height = 18;
             Lib.FillBox(g, x, y, width, height, new int[]
@@ -465,15 +465,15 @@ namespace form
 
             g.PushFont(10);
             g.SetColor(AppData.ColorWhite);
-            g.DrawString("获得", x + 7, y + 9, TYPE_MAIL);
+            g.DrawString("获得", x + 7, y + 9, 32);
             g.PopFont();
 
-            int wordWidth = apdat_.DrawNumImage(g, LT("<0>万", Comma(chara.recruitCost_)), TYPE_TRAIN_PLACE, x + 107, y + 9, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
-            apdat_.resCom_.DrawSebAnchor(g, x + 107 - wordWidth - 3, y + 9, 34, TYPE_TOWN_DEVELOP);
+            int wordWidth = apdat_.DrawNumImage(g, LT("<0>万", Comma(chara.recruitCost_)), 26, x + 107, y + 9, 36, false, 100);
+            apdat_.resCom_.DrawSebAnchor(g, x + 107 - wordWidth - 3, y + 9, 34, 36);
 
             x = 11;
             y = 129;
-            width = DialogBoxWidth;
+            width = 214;
             height = 80;
             Lib.FillBox(g, x, y, width, height, new int[]
             {
@@ -481,25 +481,25 @@ namespace form
                 AppData.ColorWhite
             });
 
-            g.SetColor(67, CoinShopBoxWidth, 167);
+            g.SetColor(67, 110, 167);
             DrawString(g, chara.name_, x + 7, y + 5);
 
             if (chara.new_)
             {
-                apdat_.resCom_.DrawSeb(g, x + 7, y + 20, CoinShopBoxHeight);
+                apdat_.resCom_.DrawSeb(g, x + 7, y + 20, 65);
             }
 
             DrawString(g, "工资", x + 127, y + 5);
-            string text2 = LT("<0>万", Comma(chara.GetSalaryMin()));
-            apdat_.resCom_.DrawSebAnchor(g, x + 209 - Lib.StringWidth(g, text2) - 5, y + 4, 34, 4);
-            DrawString(g, text2, x + 209, y + 5, 4);
-            DrawString(g, "得意", x + TYPE_ITEM_BUY, y + TYPE_RESEARCH);
-            DrawString(g, chara.GetSkill().name_, x + 120, y + TYPE_RESEARCH, 2);
-            DrawString(g, LT("Lv<0>", chara.level_), x + TYPE_ITEM_BUY, y + 44);
-            apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, x + 72, y + 44, Researcher.GetExpRate(chara));
+            string salary = LT("<0>万", Comma(chara.GetSalaryMin()));
+            apdat_.resCom_.DrawSebAnchor(g, x + 209 - Lib.StringWidth(g, salary) - 5, y + 4, 34, 4);
+            DrawString(g, salary, x + 209, y + 5, 4);
+            DrawString(g, "得意", x + 46, y + 28);
+            DrawString(g, chara.GetSkill().name_, x + 120, y + 28, 2);
+            DrawString(g, LT("Lv<0>", chara.level_), x + 46, y + 44);
+            apdat_.DrawHorizontalMeter(g, 88, x + 72, y + 44, Researcher.GetExpRate(chara));
 
             g.PushFont(10);
-            g.DrawString(chara.GetSkill().explain_, x + 107, y + TYPE_TOWN_DEVELOP_COMPLETE, 2);
+            g.DrawString(chara.GetSkill().explain_, x + 107, y + 61, 2);
             g.PopFont();
 
             y = 212;
@@ -512,7 +512,7 @@ namespace form
             {
                 Researcher researcher = ResearchManager.GetInstance().GetResearcher(value1_);
                 data.Character character = researcher.GetCharacter();
-                DrawButtonWithChara(g, LT("<0>交换", character.name_), TYPE_RESEARCH, y, 175, character, 3, 0, null);
+                DrawButtonWithChara(g, LT("<0>交换", character.name_), 28, y, 175, character, 3, 0, null);
             }
         }
 
@@ -563,32 +563,32 @@ namespace form
 
         private void DrawItemBuy(Graphics g)
         {
-            AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
-            int a = 0;
-            int num = 255;
+            AppData.SetOffsetPosCenter(g, 225, 48);
+            int dy = 0;
+            int alpha = 255;
 
             if (processStep_ == 0)
             {
-                a = Graph.Easing(-10, 0, 3, frame_, -100);
-                num = Graph.Easing(0, 255, 3, frame_, -100);
+                dy = Graph.Easing(-10, 0, 3, frame_, -100);
+                alpha = Graph.Easing(0, 255, 3, frame_, -100);
             }
             else if (processStep_ == 2)
             {
-                a = Graph.Easing(0, 10, 3, frame_, -100);
-                num = Graph.Easing(255, 0, 3, frame_, -100);
+                dy = Graph.Easing(0, 10, 3, frame_, -100);
+                alpha = Graph.Easing(255, 0, 3, frame_, -100);
             }
 
-            g.SetRenderMode(1, num);
-            Lib.FillBox(g, 0, a, 225, TYPE_ITEM_EQUIP, new int[]
+            g.SetRenderMode(1, alpha);
+            Lib.FillBox(g, 0, dy, 225, 48, new int[]
             {
-                Color(EventBgHeight, 154, 255, 255),
+                Color(130, 154, 255, 255),
                 AppData.ColorWhite,
-                Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255)
+                Color(48, 97, 199, 255)
             });
 
             g.SetColor(AppData.ColorWhite);
-            g.DrawStringBold(LT("<0> 购入", item_.name_), 112f, (float)(a + 8), AppData.ColorBlack, 2);
-            g.DrawStringBold(LT("现在 <0>个", item_.GetStock()), 112f, (float)(a + TYPE_TRAIN_PLACE), AppData.ColorBlack, 2);
+            g.DrawStringBold(LT("<0> 购入", item_.name_), 112f, (float)(dy + 8), AppData.ColorBlack, 2);
+            g.DrawStringBold(LT("现在 <0>个", item_.GetStock()), 112f, (float)(dy + 26), AppData.ColorBlack, 2);
             g.SetRenderMode();
             GameView.AddTouch(2);
         }
@@ -606,12 +606,12 @@ namespace form
             bool eligibleFlag = (mode_ == 1);
             ary1_ = apdat_.MakeItemList(eligibleFlag);
 
-            if (!((Vector<object>)ary1_).IsEmpty())
+            if (!ary1_.IsEmpty())
             {
-                textAry_ = MakeItemParamStrs((((Vector<object>)ary1_).FirstElement() as data.ItemData));
+                textAry_ = MakeItemParamStrs((ary1_.FirstElement() as data.ItemData));
             }
 
-            scrollList_ = new ext.util.ScrollList(6, 4, ((Vector<object>)ary1_).Size(), ((Vector<object>)ary1_).Size(), 40, 1, 131072, 3, true).SetElementSize(TYPE_MAIL, TYPE_MAIL).SetScrollBarOffset(8).SetListAreaOffsetX(-5).SetListAreaOffsetY(-4).SetListAreaWidthMax(217).SetListAreaHeightMax(163);
+            scrollList_ = new ext.util.ScrollList(6, 4, ary1_.Size(), ary1_.Size(), 40, 1, 131072, 3, true).SetElementSize(32, 32).SetScrollBarOffset(8).SetListAreaOffsetX(-5).SetListAreaOffsetY(-4).SetListAreaWidthMax(217).SetListAreaHeightMax(163);
             ScrollListElementRender += ItemBoxListBgRender;
             ScrollListElementRender += ItemBoxListRender;
             apdat_.ExecEvent(72);
@@ -630,20 +630,20 @@ namespace form
                         if(subForm.result_ == 0)
                         {
                             item_.SubStock(1);
-                            int value = subForm.value1_;
-                            int num = Lib.Random(item_.value_);
-                            foreach(Building current in apdat_.map_.facilities_)
+                            int floor = subForm.value1_;
+                            int rate = Lib.Random(item_.value_);
+                            foreach(Building building in apdat_.map_.facilities_)
                             {
-                                if(current.mapchip_.floor_ == value)
+                                if(building.mapchip_.floor_ == floor)
                                 {
-                                    int stockMax = current.GetStockMax();
+                                    int stockMax = building.GetStockMax();
                                     if(stockMax > 0)
                                     {
-                                        current.AddStock(stockMax * num / SHOP_SELECT_MENU_SIZE);
+                                        building.AddStock(stockMax * rate / 100);
                                     }
                                 }
                             }
-                            base.Push(MakeEvent(0, "活动", LT("<0>的设施的库存恢复了！", MakeFloorStr(apdat_.map_, value, "B", "F")), false, string.Empty, null, false));
+                            base.Push(MakeEvent(0, "活动", LT("<0>的设施的库存恢复了！", MakeFloorStr(apdat_.map_, floor, "B", "F")), false, string.Empty, null, false));
                         }
                     }
                     else if(item_.type_ == 7)
@@ -651,34 +651,34 @@ namespace form
                         if(subForm.result_ != -1)
                         {
                             item_.SubStock(1);
-                            int result_ = subForm.result_;
-                            data.Character character = apdat_.characters_[result_];
-                            data.CharaEventData.ExecEvent(character.level_, character.charaEvent_, result_);
+                            int charaId = subForm.result_;
+                            data.Character character = apdat_.characters_[charaId];
+                            data.CharaEventData.ExecEvent(character.level_, character.charaEvent_, charaId);
                         }
                     }
                     item_ = null;
                 }
             }
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
             scrollList_.Update();
             if(canvas_.CheckKeyPulse(1048576))
             {
-                if(((Vector<object>)ary1_).IsEmpty())
+                if(ary1_.IsEmpty())
                 {
                     return true;
                 }
-                textAry_ = MakeItemParamStrs((((Vector<object>)ary1_).ElementAt(select_) as data.ItemData));
+                textAry_ = MakeItemParamStrs((ary1_.ElementAt(select_) as data.ItemData));
             }
             else if(canvas_.CheckKeyPulse(33554432))
             {
-                if(((Vector<object>)ary1_).IsEmpty())
+                if(ary1_.IsEmpty())
                 {
                     return true;
                 }
 
                 if(mode_ == 0)
                 {
-                    data.ItemData itemData = (((Vector<object>)ary1_).ElementAt(select_) as data.ItemData);
+                    data.ItemData itemData = (ary1_.ElementAt(select_) as data.ItemData);
                     item_ = itemData;
                     if(itemData.type_ == 0 || itemData.type_ == 12)
                     {
@@ -693,7 +693,7 @@ namespace form
                     {
                         if(apdat_.map_.facilities_.IsEmpty())
                         {
-                            apdat_.ExecEvent(TYPE_MAIL_BOX);
+                            apdat_.ExecEvent(31);
                             return true;
                         }
                         this.dialog_ = CreateAddFloor(1);
@@ -705,17 +705,17 @@ namespace form
                         {
                             if(apdat_.map_.facilities_.IsEmpty())
                             {
-                                apdat_.ExecEvent(TYPE_MAIL_BOX);
+                                apdat_.ExecEvent(31);
                                 return true;
                             }
                             itemData.SubStock(1);
-                            int num4 = Lib.Random(itemData.value_);
-                            foreach(Building current2 in apdat_.map_.facilities_)
+                            int rate = Lib.Random(itemData.value_);
+                            foreach(Building building in apdat_.map_.facilities_)
                             {
-                                int stockMax2 = current2.GetStockMax();
-                                if(stockMax2 > 0)
+                                int stockMax = building.GetStockMax();
+                                if(stockMax > 0)
                                 {
-                                    current2.AddStock(stockMax2 * num4 / SHOP_SELECT_MENU_SIZE);
+                                    building.AddStock(stockMax * rate / 100);
                                 }
                             }
                             base.Push(MakeEvent(0, "活动", "全设施的库存恢复了！", false, string.Empty, null, false));
@@ -725,7 +725,7 @@ namespace form
                             if(itemData.type_ == 3)
                             {
                                 apdat_.frmGame_.ChipSelectMode(itemData);
-                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击指示的设施");
+                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击指示的设施");
                                 apdat_.PopAllSubForms();
                                 apdat_.ExecEvent(24);
                                 return true;
@@ -733,23 +733,23 @@ namespace form
                             if(itemData.type_ == 4)
                             {
                                 apdat_.frmGame_.ChipSelectMode(itemData);
-                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击库存的设施票");
+                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击库存的设施票");
                                 apdat_.PopAllSubForms();
-                                apdat_.ExecEvent(TYPE_TRAIN_PLACE);
+                                apdat_.ExecEvent(26);
                                 return true;
                             }
                             if(itemData.type_ == 5)
                             {
                                 apdat_.frmGame_.ChipSelectMode(itemData);
-                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击满足UP的设施");
+                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击满足UP的设施");
                                 apdat_.PopAllSubForms();
-                                apdat_.ExecEvent(TYPE_RESEARCH);
+                                apdat_.ExecEvent(28);
                                 return true;
                             }
                             if(itemData.type_ == 6)
                             {
                                 apdat_.frmGame_.ChipSelectMode(itemData);
-                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击LV提升的设施");
+                                PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击LV提升的设施");
                                 return apdat_.PopAllSubForms();
                             }
                             if(itemData.type_ == 7)
@@ -759,16 +759,16 @@ namespace form
                             }
                             if(itemData.type_ == 8)
                             {
-                                Vector<data.CarModel> vector = new Vector<data.CarModel>();
+                                Vector<data.CarModel> carModels = new Vector<data.CarModel>();
                                 foreach(data.CarModel carModel in apdat_.carModels_)
                                 {
                                     if(carModel.state_ == 1)
                                     {
-                                        vector.Add(carModel);
+                                        carModels.Add(carModel);
                                     }
                                 }
-                                data.CarModel carModel2 = Lib.RandomElement(vector);
-                                if(carModel2 != null)
+                                data.CarModel car = Lib.RandomElement(carModels);
+                                if(car != null)
                                 {
                                     itemData.SubStock(1);
                                     base.Push(MakeEvent(15, itemData.name_, new int[]
@@ -776,24 +776,24 @@ namespace form
                                         3,
                                         itemData.id_
                                     }, false));
-                                    SubForm subForm2 = MakeGetEvent(3, carModel2.id_, 1, false);
-                                    subForm2.winFlag_ = 2;
-                                    subForm2.bool1_ = true;
-                                    base.Push(subForm2);
+                                    SubForm getEvent = MakeGetEvent(3, car.id_, 1, false);
+                                    getEvent.winFlag_ = 2;
+                                    getEvent.bool1_ = true;
+                                    base.Push(getEvent);
                                 }
                             }
                             else if(itemData.type_ == 9)
                             {
-                                Vector<data.ChipModel> vector2 = new Vector<data.ChipModel>();
+                                Vector<data.ChipModel> chipModels = new Vector<data.ChipModel>();
                                 foreach(data.ChipModel chipModel in apdat_.chipModels_)
                                 {
                                     if(chipModel != null && chipModel.state_ != 0 && !chipModel.IsInifinity() && !chipModel.IsStockLimit())
                                     {
-                                        vector2.Add(chipModel);
+                                        chipModels.Add(chipModel);
                                     }
                                 }
-                                data.ChipModel chipModel2 = Lib.RandomElement(vector2);
-                                if(chipModel2 == null)
+                                data.ChipModel chip = Lib.RandomElement(chipModels);
+                                if(chip == null)
                                 {
                                     apdat_.ExecEvent(30);
                                 }
@@ -805,10 +805,10 @@ namespace form
                                         4,
                                         itemData.id_
                                     }, false));
-                                    SubForm subForm3 = MakeGetEvent(4, chipModel2.id_, 1, false);
-                                    subForm3.winFlag_ = 2;
-                                    subForm3.bool1_ = true;
-                                    base.Push(subForm3);
+                                    SubForm getEvent = MakeGetEvent(4, chip.id_, 1, false);
+                                    getEvent.winFlag_ = 2;
+                                    getEvent.bool1_ = true;
+                                    base.Push(getEvent);
                                 }
                             }
                             else if(itemData.type_ == 10)
@@ -819,10 +819,10 @@ namespace form
                                     1,
                                     itemData.id_
                                 }, false));
-                                SubForm subForm4 = MakeGetEvent(1, -1, Lib.Random(itemData.value_), false);
-                                subForm4.winFlag_ = 2;
-                                subForm4.bool1_ = true;
-                                base.Push(subForm4);
+                                SubForm getEvent = MakeGetEvent(1, -1, Lib.Random(itemData.value_), false);
+                                getEvent.winFlag_ = 2;
+                                getEvent.bool1_ = true;
+                                base.Push(getEvent);
                             }
                             else if(itemData.type_ == 11)
                             {
@@ -832,10 +832,10 @@ namespace form
                                     0,
                                     itemData.id_
                                 }, false));
-                                SubForm subForm5 = MakeGetEvent(0, -1, Lib.Random(itemData.value_), false);
-                                subForm5.winFlag_ = 2;
-                                subForm5.bool1_ = true;
-                                base.Push(subForm5);
+                                SubForm getEvent = MakeGetEvent(0, -1, Lib.Random(itemData.value_), false);
+                                getEvent.winFlag_ = 2;
+                                getEvent.bool1_ = true;
+                                base.Push(getEvent);
                             }
                             else if(itemData.type_ == 15)
                             {
@@ -845,21 +845,21 @@ namespace form
                                     2,
                                     itemData.id_
                                 }, false));
-                                SubForm subForm6 = MakeGetEvent(2, -1, Lib.Random(itemData.value_), false);
-                                subForm6.winFlag_ = 2;
-                                subForm6.bool1_ = true;
-                                base.Push(subForm6);
+                                SubForm getEvent = MakeGetEvent(2, -1, Lib.Random(itemData.value_), false);
+                                getEvent.winFlag_ = 2;
+                                getEvent.bool1_ = true;
+                                base.Push(getEvent);
                             }
                         }
                     }
                 }
                 else if(mode_ == 2 || mode_ == 1)
                 {
-                    if(((Vector<object>)ary1_).IsEmpty())
+                    if(ary1_.IsEmpty())
                     {
                         return Pop();
                     }
-                    data.ItemData itemData2 = (((Vector<object>)ary1_).ElementAt(select_) as data.ItemData);
+                    data.ItemData itemData2 = (ary1_.ElementAt(select_) as data.ItemData);
                     if(itemData2.GetStock() <= 0)
                     {
                         apdat_.ExecEvent(12);
