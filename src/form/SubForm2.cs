@@ -155,7 +155,7 @@ namespace form
         {
             if (canvas_.CheckKeyPulse(1048576))
             {
-                base.Push(new SubForm(44));
+                base.Push(new SubForm(TYPE_NATIONAL_RANKING));
                 return Pop();
             }
 

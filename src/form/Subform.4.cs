@@ -27,32 +27,32 @@ namespace form
 			apdat_.resCom_.seb[107].Frame();
 
 			if (dialog_ != null) {
-				SubForm temp = dialog_;
+				SubForm dialog = dialog_;
 				dialog_ = null;
 
-				if (temp.dialogId_ == DLGID_PURCHASE_HIGHSPEED_MODE) {
-					if (temp.result_ == 0) {	// レンタル
+				if (dialog.dialogId_ == DLGID_PURCHASE_HIGHSPEED_MODE) {
+					if (dialog.result_ == 0) {	// レンタル
 						dialog_ = MakeDialog(DIALOG_SIDE_CHARAS, "重启游戏的话\n高速模式就会中断。\n※游戏中断后会被关闭。", MyFormBase.LT("", 20), 0, "确认");
 						dialog_.dialogId_ = DLGID_HIGHSPEED_MODE_RENTAL;
 						dialog_.fontSize_ = 10;
 
 						return Push(dialog_);
-					} else if (temp.result_ == 1) {	// 永続的に使用可能
+					} else if (dialog.result_ == 1) {	// 永続的に使用可能
 						system.billing.MyBilling billing = system.billing.MyBilling.GetInstance();
 						BillingForm billingForm = new BillingForm(3);
 						billingForm.item_ = billing.GetItem(1);
 						return formMan_.Push(billingForm);
 					}
-				} else if (temp.dialogId_ == DLGID_HIGHSPEED_MODE_RENTAL) {
-					if (temp.result_ == 0) {
+				} else if (dialog.dialogId_ == DLGID_HIGHSPEED_MODE_RENTAL) {
+					if (dialog.result_ == 0) {
 						apdat_.PayCost(20, 2, (paid) => {
 							apdat_.RentHighspeedMode();
 						});
 
 						return true;
 					}
-				} else if (temp.dialogId_ == DLGID_EXIT) {
-					if (temp.result_ == 1) {
+				} else if (dialog.dialogId_ == DLGID_EXIT) {
+					if (dialog.result_ == 1) {
 						return formMan_.RemoveAllForms();
 					}
 				}
@@ -585,10 +585,10 @@ namespace form
 		private bool UpdateExpand()
 		{
 			if (dialog_ != null) {
-				SubForm temp = dialog_;
+				SubForm dialog = dialog_;
 				dialog_ = null;
 
-				if (temp.result_ == 0 && select_ == 1) {
+				if (dialog.result_ == 0 && select_ == 1) {
 					Map map = apdat_.maps_[0];
 					int cost = map.GetAddAreaCost();
 
@@ -770,10 +770,10 @@ namespace form
 			frame_ = (frame_ + 1) % int.MaxValue;
 
 			if (dialog_ != null) {
-				SubForm temp = dialog_;
+				SubForm dialog = dialog_;
 				dialog_ = null;
 
-				if (temp.result_ == 0) {
+				if (dialog.result_ == 0) {
 					int floorNo = apdat_.map_.GetFloorsMaxNum() - 1 - select_;
 
 					return Push(CreateExpand(floorNo, 0, true));
