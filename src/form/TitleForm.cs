@@ -326,9 +326,9 @@ namespace form
             )
             {
                 g.SetColor(main.AppData.ColorRed);
-                g.DrawString("DEBUG MODE", view_.GetGameWidth() - 2, 2.0f, JGraphics.RIGHT);
+                g.DrawString("DEBUG MODE", view_.GetGameWidth() - 2, 2.0f, Graphics.RIGHT);
                 g.DrawStringBold("2016/02/12 22:52:12", view_.GetGameWidth() - 2, 19.0f,
-                      Graphics.GetColorOfRGB(255, 255, 255), JGraphics.RIGHT);
+                      Graphics.GetColorOfRGB(255, 255, 255), Graphics.RIGHT);
             }
         }
 
