@@ -197,8 +197,8 @@ namespace form
                 logoTouchBegin_ = -1L;
             }
 
-            this.frame_ = (this.frame_ + 1) % JInteger.MAX_VALUE;
-            loopCounter_ = (loopCounter_ + 1) % JInteger.MAX_VALUE;
+            this.frame_ = (this.frame_ + 1) % int.MaxValue;
+            loopCounter_ = (loopCounter_ + 1) % int.MaxValue;
             return true;
         }
 
@@ -310,7 +310,7 @@ namespace form
             // バージョン表記
             if (ver_ == null)
             {
-                ver_ = "ver [" + 1 + "." + StringUtil.FormatString(JString.ValueOf(MyRMS.VERSION), 2, '0') + "]";
+                ver_ = "ver [" + 1 + "." + StringUtil.FormatString(MyRMS.VERSION.ToString(), 2, '0') + "]";
             }
             g.PushFont(MyGraphics.FONT_SMALL);
             g.SetColor(main.AppData.ColorWhite);

@@ -49,16 +49,12 @@ namespace java.lang
 
 	public static class JString
 	{
-		public static string ValueOf(int i) { return i.ToString(CultureInfo.InvariantCulture); }
-
 		// new String(bytes): the bytes decoded as UTF-8.
 		public static string New(byte[] bytes) { return Encoding.UTF8.GetString(bytes); }
 	}
 
 	public static class JInteger
 	{
-		public const int MAX_VALUE = int.MaxValue;
-
 		public static int ParseInt(string s) { return int.Parse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture); }
 	}
 
