@@ -57,7 +57,7 @@ namespace form
 		public override bool Update()
 		{
 			base.Update();
-			if (!canvas_.CheckKeyPulse(SurfaceMyDevice.KEY_OK))
+			if (!canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 			{
 				return true;
 			}

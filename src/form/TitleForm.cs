@@ -136,7 +136,7 @@ namespace form
             // ステート別の処理
             if (state_ == STATE_FADE_IN)
             {
-                if (frame_ > 40 || canvas_.CheckKeyPulse(SurfaceMyDevice.KEY_OK))
+                if (frame_ > 40 || canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     ChangeState(STATE_MENU);
                 }
@@ -146,7 +146,7 @@ namespace form
                 // 列車の位置
                 trainX_ = Graph.Easing(-50, 180, 100, frame_, 100);
 
-                if (canvas_.CheckKeyPulse(SurfaceMyDevice.KEY_OK))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     int slot = apdat_.sysSave_.ints[SAVE_INTS_SLOT];
                     Log.Print("slot = " + slot);
