@@ -312,7 +312,7 @@ namespace form
             {
                 ver_ = "ver [" + 1 + "." + StringUtil.FormatString(MyRMS.VERSION.ToString(), 2, '0') + "]";
             }
-            g.PushFont(MyGraphics.FONT_SMALL);
+            g.PushFont(Graphics.SIZE_SMALL);
             g.SetColor(main.AppData.ColorWhite);
             g.DrawStringBold(ver_, 2f, 2f, main.AppData.ColorBlack);
             g.PopFont();
