@@ -22,7 +22,7 @@ namespace form
     public class TitleForm : MyFormBase
     {
         /** コンストラクタ */
-        public TitleForm() : base(1)
+        public TitleForm() : base(FORMID_TITLE)
         {
         }
 
@@ -40,7 +40,7 @@ namespace form
         private int state_ = 0;     // ステート
 
         private static readonly int[][] SOFT_LABELS = {
-            new int[] {11, 2},	// フェードイン中
+            new int[] {MyRMS.P1_SOFT_LABEL_SITE, MyRMS.P1_SOFT_LABEL_EXIT},	// フェードイン中
         };
 
         private const int MENU_START = 0;   // スタート
@@ -279,7 +279,7 @@ namespace form
             {
                 if (bgmModeStep_ == 1)
                 {
-                    if (apdat_.resSound_.sound[4].GetState() == 3)
+                    if (apdat_.resSound_.sound[4].GetState() == SoundBase.STOP)
                     {
                         bgmModeStep_ = 2;
                     }
@@ -379,10 +379,10 @@ namespace form
             if (state_ == STATE_MENU)
             {
                 int k1 = h - 125;
-                resTitle_.DrawSebAnchor(g, 120.0f, k1, RESTITLE_SEB_BUTTON, 2);
+                resTitle_.DrawSebAnchor(g, 120.0f, k1, RESTITLE_SEB_BUTTON, Graphics.HCENTER);
                 g.SetColor(99, 76, 55);
                 g.PushFont(MyGraphics.FONT_LARGE);
-                g.DrawStringBold("开始", 120.0f, k1 + 23.0f, Lib.GetColorOfRGB(255, 236, 206), 2 | 32);
+                g.DrawStringBold("开始", 120.0f, k1 + 23.0f, Lib.GetColorOfRGB(255, 236, 206), Graphics.HCENTER | Graphics.VCENTER);
                 g.PopFont();
             }
             if (state_ == STATE_MENU)
