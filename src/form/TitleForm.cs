@@ -348,21 +348,21 @@ namespace form
             {
                 resTitle_.DrawSeb(g, trainX_ - j * 120, h - 80 + 10, RESTITLE_SEB_TRAIN);
             }
-            int j2 = 0;
+            int frontY = 0;
             if (state_ == STATE_FADE_IN)
             {
-                j2 = Graph.Easing(40, 0, 35, frame_, 80);
+                frontY = Graph.Easing(40, 0, 35, frame_, 80);
             }
 
             int OFFSET_LEFT_SEB = 0;
 
-            resTitle_.DrawSeb(g, OFFSET_LEFT_SEB, h + j2, RESTITLE_SEB_FRONT);
+            resTitle_.DrawSeb(g, OFFSET_LEFT_SEB, h + frontY, RESTITLE_SEB_FRONT);
 
             // 能手、明宏、ビビ、和都
-            apdat_.DrawChara(g, 16, h - 59 + j2, 38, frame_, 38, 100);
-            apdat_.DrawChara(g, 32, h - 59 + j2, 38, frame_, 37, 100);
-            apdat_.DrawChara(g, 208, h - 59 + j2, 39, frame_, 34, 100);
-            apdat_.DrawChara(g, 224, h - 59 + j2, 39, frame_, 28, 100);
+            apdat_.DrawChara(g, 16, h - 59 + frontY, 38, frame_, 38, 100);
+            apdat_.DrawChara(g, 32, h - 59 + frontY, 38, frame_, 37, 100);
+            apdat_.DrawChara(g, 208, h - 59 + frontY, 39, frame_, 34, 100);
+            apdat_.DrawChara(g, 224, h - 59 + frontY, 39, frame_, 28, 100);
 
             g.PopOrigin();
 
@@ -378,18 +378,18 @@ namespace form
             }
             if (state_ == STATE_MENU)
             {
-                int k1 = h - 125;
-                resTitle_.DrawSebAnchor(g, 120.0f, k1, RESTITLE_SEB_BUTTON, Graphics.HCENTER);
+                int buttonY = h - 125;
+                resTitle_.DrawSebAnchor(g, 120.0f, buttonY, RESTITLE_SEB_BUTTON, Graphics.HCENTER);
                 g.SetColor(99, 76, 55);
                 g.PushFont(MyGraphics.FONT_LARGE);
-                g.DrawStringBold("开始", 120.0f, k1 + 23.0f, Lib.GetColorOfRGB(255, 236, 206), Graphics.HCENTER | Graphics.VCENTER);
+                g.DrawStringBold("开始", 120.0f, buttonY + 23.0f, Lib.GetColorOfRGB(255, 236, 206), Graphics.HCENTER | Graphics.VCENTER);
                 g.PopFont();
             }
             if (state_ == STATE_MENU)
             {
-                int oy2 = (int)
+                int logoY = (int)
                     (FastMath.Sin(loopCounter_ * 10) * 2);
-                apdat_.DrawSebScale(g, OFFSET_LEFT_SEB, oy2, resTitle_.seb[RESTITLE_SEB_LOG], 0, 240, 155);
+                apdat_.DrawSebScale(g, OFFSET_LEFT_SEB, logoY, resTitle_.seb[RESTITLE_SEB_LOG], 0, 240, 155);
             }
 
             kairo.unity.surface.GameView.AddTouch(2, TouchOption.Create(2));
