@@ -206,7 +206,7 @@ namespace form
         private void ChangeState(int state)
         {
             state_ = state;
-            frame_ = (0);
+            frame_ = 0;
         }
 
         /** ソフトラベル */
@@ -246,7 +246,7 @@ namespace form
             // ゲームの読み込み
             try
             {
-                canvas_.SetSoftLabel(string.Empty, string.Empty, (string)null, (string)null);
+                canvas_.SetSoftLabel(string.Empty, string.Empty, null, null);
                 canvas_.UpdateSoftLabel();
                 if (apdat_.reservedAllInit_)
                 {
