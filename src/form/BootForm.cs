@@ -104,7 +104,7 @@ namespace form {
         private kairo.unity.ad.InterstitialAd interstitial_;
 
         public BootForm()
-            : base(0) {
+            : base(FORMID_BOOT) {
         }
 
         public override bool Init() {
@@ -131,7 +131,7 @@ namespace form {
             kappaX_ = 412;
             kumaxX_ = 473;
             SetupBgOffscreen();
-            ChangeState(0);
+            ChangeState(STATE_BOOT);
             regist_ = null;
             loadElapsedTimeStrs_ = new Vector<string[]>();
             th_ = new JThread(this);
@@ -188,7 +188,7 @@ namespace form {
 
         public override bool Update() {
             base.Update();
-            if (state_ == 3) {
+            if (state_ == STATE_ERROR) {
                 if (dialog_ != null) {
                     if ((canvas_.GetKeypadState() & 2048) != 0) {
                         main.AppData.GetInstance().AddErrorLog("e:" + e_ + "\n");
@@ -224,7 +224,7 @@ namespace form {
                 return formMan_.RemoveAllForms();
             }
 
-            if ((state_ == 4) && (canvas_.CheckKeyPulse(1048576) || (frame_ >= 40))) {
+            if ((state_ == STATE_FINISH) && (canvas_.CheckKeyPulse(1048576) || (frame_ >= 40))) {
                 formMan_.ChangeCurrentForm(apdat_.frmTitle_);
             }
 
@@ -245,11 +245,11 @@ namespace form {
         public bool _update() {
             loop_ = (loop_ + 1) % 0x7FFFFFFF;
             int num = 6;
-            if ((state_ == 0) || (state_ == 1)) {
+            if ((state_ == STATE_BOOT) || (state_ == STATE_LOAD)) {
                 resLoad_.seb[3].Frame();
                 kairoX_ += num;
             }
-            else if (state_ == 4) {
+            else if (state_ == STATE_FINISH) {
                 frame_++;
                 if (frame_ > 100) {
                     frame_ = 100;
@@ -281,7 +281,7 @@ namespace form {
             int height = view_.GetGameHeight();
             g.DrawImage(bgOffscreen_, 0.0f, 0.0f, loop_ % 42, 0, width, height);
             SmartBeginPaint(g);
-            if (state_ == 4) {
+            if (state_ == STATE_FINISH) {
                 g.SetOrigin(g.GetOriginX(), g.GetOriginY() + frame_);
             }
 
@@ -296,7 +296,7 @@ namespace form {
                 resLoad_.DrawSebAnchor(g, trainX_ - (num3 * 120), 99.0f, 5, 68);
             }
 
-            if (state_ == 4) {
+            if (state_ == STATE_FINISH) {
                 resLoad_.DrawSeb(g, kairoX_, 100.0f, 6, AppData.ClampMax(frame_, 5));
             }
             else {
@@ -307,7 +307,7 @@ namespace form {
             g.DrawImage(img, (float)(width - num2), 86.0f, 0, 0, num2, 13);
             resLoad_.DrawSeb(g, kappaX_, 192.0f, 8);
             resLoad_.DrawSeb(g, kumaxX_, 147.0f, 9);
-            if (state_ != 4) {
+            if (state_ != STATE_FINISH) {
                 resLoad_.DrawSebAnchor(g, width / 2, 0.0f, 4, 0, 2);
                 apdat_.DrawHorizontalMeter(g, resLoad_, 2, 73, 171, num);
             }
@@ -315,7 +315,7 @@ namespace form {
             g.SetOrigin(0, 0);
             resLoad_.DrawSebAnchor(g, width / 2, height - 23, 4, 1, 2);
             g.SetSharpnessEnable(false);
-            if (state_ == 4) {
+            if (state_ == STATE_FINISH) {
                 int num4 = Graph.Easing(0, 0xff, 40, frame_, -100);
                 Lib.FillAlpha(g, Lib.WHITE, 0, 0, width, height, num4);
             }
@@ -800,7 +800,7 @@ namespace form {
                     }
                 }
 
-                if (state_ == 1) {
+                if (state_ == STATE_LOAD) {
                     try {
                         if ((apdat_.sysSave_.ints[20] == 0) && (apdat_.sysSave_.ints[34] == 0)) {
                             interstitial_ = new kairo.unity.ad.InterstitialAd();
@@ -827,7 +827,7 @@ namespace form {
                             }
                         }
 
-                        ChangeState(3);
+                        ChangeState(STATE_ERROR);
                         return;
                     }
                 }
@@ -877,7 +877,7 @@ namespace form {
 
                     e_ = exception6;
                     error_ = Http.GetErrorText();
-                    ChangeState(3);
+                    ChangeState(STATE_ERROR);
                     return;
                 }
 
@@ -898,7 +898,7 @@ namespace form {
                     }
                 }
 
-                ChangeState(4);
+                ChangeState(STATE_FINISH);
             }
             finally {
                 th_ = null;
