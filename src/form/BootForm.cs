@@ -153,7 +153,7 @@ namespace form {
             int height = 480;
             bgOffscreen_ = Image.CreateImage(width, height, Image.Format.RGB565, unchecked ((Image.Filter)(-1)));
             Offscreen.Render(bgOffscreen_, new Offscreen.RenderMethod(delegate (Graphics g, Offscreen offscreen) {
-                Lib.DrawRepeatSeb(g, resLoad_.seb[0], 0, 0, width, height);
+                Lib.DrawRepeatSeb(g, resLoad_.seb[RESLOAD_SEB_BG], 0, 0, width, height);
                 return true;
             }));
         }
@@ -246,7 +246,7 @@ namespace form {
             loop_ = (loop_ + 1) % 0x7FFFFFFF;
             int num = 6;
             if ((state_ == STATE_BOOT) || (state_ == STATE_LOAD)) {
-                resLoad_.seb[3].Frame();
+                resLoad_.seb[RESLOAD_SEB_RUNNING_KAIRO_KUN].Frame();
                 kairoX_ += num;
             }
             else if (state_ == STATE_FINISH) {
@@ -287,33 +287,33 @@ namespace form {
 
             g.SetSharpnessEnable(true, 1, 48, 48);
             int num = (loadMax_ != 0) ? (loadCnt_ * 100 / loadMax_) : 0;
-            resLoad_.DrawSeb(g, wairoX_, 131.0f, 7);
+            resLoad_.DrawSeb(g, wairoX_, 131.0f, RESLOAD_SEB_WAIRO_KUN);
             int num2 = scrollFrame_ % width;
-            Image img = resLoad_.img[1];
+            Image img = resLoad_.img[RESLOAD_IMG_BRIDGE];
             g.DrawImage(img, 0.0f, 0.0f, num2, 16, width - num2, 204);
             g.DrawImage(img, (float)(width - num2), 0.0f, 0, 16, num2, 204);
             for (int num3 = 2; num3 >= 0; num3--) {
-                resLoad_.DrawSebAnchor(g, trainX_ - (num3 * 120), 99.0f, 5, 68);
+                resLoad_.DrawSebAnchor(g, trainX_ - (num3 * 120), 99.0f, RESLOAD_SEB_TRAIN, Graphics.BOTTOM | Graphics.RIGHT);
             }
 
             if (state_ == STATE_FINISH) {
-                resLoad_.DrawSeb(g, kairoX_, 100.0f, 6, AppData.ClampMax(frame_, 5));
+                resLoad_.DrawSeb(g, kairoX_, 100.0f, RESLOAD_SEB_FALLING_KAIRO_KUN, AppData.ClampMax(frame_, 5));
             }
             else {
-                resLoad_.DrawSeb(g, kairoX_, 100.0f, 3);
+                resLoad_.DrawSeb(g, kairoX_, 100.0f, RESLOAD_SEB_RUNNING_KAIRO_KUN);
             }
 
             g.DrawImage(img, 0.0f, 86.0f, num2, 0, width - num2, 13);
             g.DrawImage(img, (float)(width - num2), 86.0f, 0, 0, num2, 13);
-            resLoad_.DrawSeb(g, kappaX_, 192.0f, 8);
-            resLoad_.DrawSeb(g, kumaxX_, 147.0f, 9);
+            resLoad_.DrawSeb(g, kappaX_, 192.0f, RESLOAD_SEB_KAPPA);
+            resLoad_.DrawSeb(g, kumaxX_, 147.0f, RESLOAD_SEB_KUMAX);
             if (state_ != STATE_FINISH) {
-                resLoad_.DrawSebAnchor(g, width / 2, 0.0f, 4, 0, 2);
-                apdat_.DrawHorizontalMeter(g, resLoad_, 2, 73, 171, num);
+                resLoad_.DrawSebAnchor(g, width / 2, 0.0f, RESLOAD_SEB_STR, 0, Graphics.HCENTER);
+                apdat_.DrawHorizontalMeter(g, resLoad_, RESLOAD_SEB_GAUGE, 73, 171, num);
             }
 
             g.SetOrigin(0, 0);
-            resLoad_.DrawSebAnchor(g, width / 2, height - 23, 4, 1, 2);
+            resLoad_.DrawSebAnchor(g, width / 2, height - 23, RESLOAD_SEB_STR, 1, Graphics.HCENTER);
             g.SetSharpnessEnable(false);
             if (state_ == STATE_FINISH) {
                 int num4 = Graph.Easing(0, 0xff, 40, frame_, -100);
