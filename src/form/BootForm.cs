@@ -190,7 +190,7 @@ namespace form {
             base.Update();
             if (state_ == STATE_ERROR) {
                 if (dialog_ != null) {
-                    if ((canvas_.GetKeypadState() & 2048) != 0) {
+                    if ((canvas_.GetKeypadState() & Canvas.KEY_POUND) != 0) {
                         main.AppData.GetInstance().AddErrorLog("e:" + e_ + "\n");
                         return SpForm.Show(e_);
                     }
@@ -205,17 +205,17 @@ namespace form {
                 }
 
                 if (Http.GetErrorCode() == -1) {
-                    Dialog dialog3 = new Dialog(3, "错误");
+                    Dialog dialog3 = new Dialog(Dialog.DIALOG_YESNO, "错误");
                     dialog3.SetText(error_);
-                    if (dialog3.Show() == 4) {
+                    if (dialog3.Show() == Dialog.BUTTON_YES) {
                         Canvas.OpenBrowser(Config.URL_SITE);
                     }
                 }
                 else {
-                    Dialog dialog4 = new Dialog(0, "错误");
+                    Dialog dialog4 = new Dialog(Dialog.DIALOG_OK, "错误");
                     dialog4.SetText(error_);
                     dialog4.Show();
-                    if ((canvas_.GetKeypadState() & 2048) != 0) {
+                    if ((canvas_.GetKeypadState() & Canvas.KEY_POUND) != 0) {
                         main.AppData.GetInstance().AddErrorLog("e:" + e_ + "\n");
                         return SpForm.Show(e_);
                     }
@@ -224,7 +224,7 @@ namespace form {
                 return formMan_.RemoveAllForms();
             }
 
-            if ((state_ == STATE_FINISH) && (canvas_.CheckKeyPulse(1048576) || (frame_ >= 40))) {
+            if ((state_ == STATE_FINISH) && (canvas_.CheckKeyPulse(Canvas.KEY_SELECT) || (frame_ >= 40))) {
                 formMan_.ChangeCurrentForm(apdat_.frmTitle_);
             }
 
@@ -243,7 +243,7 @@ namespace form {
         }
 
         public bool _update() {
-            loop_ = (loop_ + 1) % 0x7FFFFFFF;
+            loop_ = (loop_ + 1) % int.MaxValue;
             int num = 6;
             if ((state_ == STATE_BOOT) || (state_ == STATE_LOAD)) {
                 resLoad_.seb[RESLOAD_SEB_RUNNING_KAIRO_KUN].Frame();
@@ -893,7 +893,7 @@ namespace form {
                     }
 
                     bowWait_--;
-                    if (canvas_.CheckKeyPulse(0x100000)) {
+                    if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT)) {
                         bowWait_ = 0;
                     }
                 }
