@@ -109,14 +109,14 @@ namespace form {
 
         public override bool Init() {
             base.Init();
-            bool flag = false;
+            bool firstBoot = false;
             if (!apdat_.LoadSystem()) {
-                flag = true;
+                firstBoot = true;
                 InitApp();
             }
 
-            system.KairoService instance = system.KairoService.GetInstance();
-            instance.Init(113, "game-dev.example", "game-live.example", apdat_.sysSave_.bins[0], 0, cfg.MyConfig.ROOT);
+            system.KairoService service = system.KairoService.GetInstance();
+            service.Init(113, "game-dev.example", "game-live.example", apdat_.sysSave_.bins[0], 0, cfg.MyConfig.ROOT);
             apdat_.FetchServerTime(Config.DEBUG ? "game-dev.example" : "game-live.example");
             canvas_.SetKeyRepeatInterval(10);
             canvas_.SetKeyDoubleInterval(4);
@@ -137,7 +137,7 @@ namespace form {
             th_ = new JThread(this);
             th_.Start();
             oldUpdateTime_ = JSystem.CurrentTimeMillis();
-            if (flag) {
+            if (firstBoot) {
                 Config.ADMOB_ENABLE = false;
             }
 
@@ -205,16 +205,16 @@ namespace form {
                 }
 
                 if (Http.GetErrorCode() == -1) {
-                    Dialog dialog3 = new Dialog(Dialog.DIALOG_YESNO, "错误");
-                    dialog3.SetText(error_);
-                    if (dialog3.Show() == Dialog.BUTTON_YES) {
+                    Dialog dialog = new Dialog(Dialog.DIALOG_YESNO, "错误");
+                    dialog.SetText(error_);
+                    if (dialog.Show() == Dialog.BUTTON_YES) {
                         Canvas.OpenBrowser(Config.URL_SITE);
                     }
                 }
                 else {
-                    Dialog dialog4 = new Dialog(Dialog.DIALOG_OK, "错误");
-                    dialog4.SetText(error_);
-                    dialog4.Show();
+                    Dialog dialog = new Dialog(Dialog.DIALOG_OK, "错误");
+                    dialog.SetText(error_);
+                    dialog.Show();
                     if ((canvas_.GetKeypadState() & Canvas.KEY_POUND) != 0) {
                         main.AppData.GetInstance().AddErrorLog("e:" + e_ + "\n");
                         return SpForm.Show(e_);
@@ -229,13 +229,13 @@ namespace form {
             }
 
             formMan_.SetTargetFps(120);
-            int num = (int)(JSystem.CurrentTimeMillis() - oldUpdateTime_) / 50;
-            oldUpdateTime_ += num * 50;
-            if (num > 20) {
-                num = 20;
+            int steps = (int)(JSystem.CurrentTimeMillis() - oldUpdateTime_) / 50;
+            oldUpdateTime_ += steps * 50;
+            if (steps > 20) {
+                steps = 20;
             }
 
-            for (int i = 0; i < num; i++) {
+            for (int i = 0; i < steps; i++) {
                 this._update();
             }
 
@@ -244,10 +244,10 @@ namespace form {
 
         public bool _update() {
             loop_ = (loop_ + 1) % int.MaxValue;
-            int num = 6;
+            int speed = 6;
             if ((state_ == STATE_BOOT) || (state_ == STATE_LOAD)) {
                 resLoad_.seb[RESLOAD_SEB_RUNNING_KAIRO_KUN].Frame();
-                kairoX_ += num;
+                kairoX_ += speed;
             }
             else if (state_ == STATE_FINISH) {
                 frame_++;
@@ -255,15 +255,15 @@ namespace form {
                     frame_ = 100;
                 }
 
-                num = Graph.Easing(6, 1, 80, frame_, 100);
-                kairoX_ -= num;
+                speed = Graph.Easing(6, 1, 80, frame_, 100);
+                kairoX_ -= speed;
             }
 
-            scrollFrame_ += num;
-            trainX_ += 7 - num;
-            wairoX_ -= num;
-            kappaX_ -= num;
-            kumaxX_ -= num;
+            scrollFrame_ += speed;
+            trainX_ += 7 - speed;
+            wairoX_ -= speed;
+            kappaX_ -= speed;
+            kumaxX_ -= speed;
             return true;
         }
 
@@ -286,14 +286,14 @@ namespace form {
             }
 
             g.SetSharpnessEnable(true, 1, 48, 48);
-            int num = (loadMax_ != 0) ? (loadCnt_ * 100 / loadMax_) : 0;
+            int percent = (loadMax_ != 0) ? (loadCnt_ * 100 / loadMax_) : 0;
             resLoad_.DrawSeb(g, wairoX_, 131.0f, RESLOAD_SEB_WAIRO_KUN);
-            int num2 = scrollFrame_ % width;
+            int scrollX = scrollFrame_ % width;
             Image img = resLoad_.img[RESLOAD_IMG_BRIDGE];
-            g.DrawImage(img, 0.0f, 0.0f, num2, 16, width - num2, 204);
-            g.DrawImage(img, (float)(width - num2), 0.0f, 0, 16, num2, 204);
-            for (int num3 = 2; num3 >= 0; num3--) {
-                resLoad_.DrawSebAnchor(g, trainX_ - (num3 * 120), 99.0f, RESLOAD_SEB_TRAIN, Graphics.BOTTOM | Graphics.RIGHT);
+            g.DrawImage(img, 0.0f, 0.0f, scrollX, 16, width - scrollX, 204);
+            g.DrawImage(img, (float)(width - scrollX), 0.0f, 0, 16, scrollX, 204);
+            for (int i = 2; i >= 0; i--) {
+                resLoad_.DrawSebAnchor(g, trainX_ - (i * 120), 99.0f, RESLOAD_SEB_TRAIN, Graphics.BOTTOM | Graphics.RIGHT);
             }
 
             if (state_ == STATE_FINISH) {
@@ -303,21 +303,21 @@ namespace form {
                 resLoad_.DrawSeb(g, kairoX_, 100.0f, RESLOAD_SEB_RUNNING_KAIRO_KUN);
             }
 
-            g.DrawImage(img, 0.0f, 86.0f, num2, 0, width - num2, 13);
-            g.DrawImage(img, (float)(width - num2), 86.0f, 0, 0, num2, 13);
+            g.DrawImage(img, 0.0f, 86.0f, scrollX, 0, width - scrollX, 13);
+            g.DrawImage(img, (float)(width - scrollX), 86.0f, 0, 0, scrollX, 13);
             resLoad_.DrawSeb(g, kappaX_, 192.0f, RESLOAD_SEB_KAPPA);
             resLoad_.DrawSeb(g, kumaxX_, 147.0f, RESLOAD_SEB_KUMAX);
             if (state_ != STATE_FINISH) {
                 resLoad_.DrawSebAnchor(g, width / 2, 0.0f, RESLOAD_SEB_STR, 0, Graphics.HCENTER);
-                apdat_.DrawHorizontalMeter(g, resLoad_, RESLOAD_SEB_GAUGE, 73, 171, num);
+                apdat_.DrawHorizontalMeter(g, resLoad_, RESLOAD_SEB_GAUGE, 73, 171, percent);
             }
 
             g.SetOrigin(0, 0);
             resLoad_.DrawSebAnchor(g, width / 2, height - 23, RESLOAD_SEB_STR, 1, Graphics.HCENTER);
             g.SetSharpnessEnable(false);
             if (state_ == STATE_FINISH) {
-                int num4 = Graph.Easing(0, 0xff, 40, frame_, -100);
-                Lib.FillAlpha(g, Lib.WHITE, 0, 0, width, height, num4);
+                int alpha = Graph.Easing(0, 0xff, 40, frame_, -100);
+                Lib.FillAlpha(g, Lib.WHITE, 0, 0, width, height, alpha);
             }
 
             DrawLoadTime(g);
@@ -328,7 +328,7 @@ namespace form {
             long startTimeMs;
             loadMax_ = 34;
             loadCnt_ = 0;
-            object[][] dst = {
+            object[][] packs = {
                 new object[] {
                     3,
                     apdat_.resCom_
@@ -358,38 +358,38 @@ namespace form {
                     apdat_.resGadget_
                 }
             };
-            for (int i = 0; i < dst.Length; i++) {
+            for (int i = 0; i < packs.Length; i++) {
                 loadCnt_++;
-                object[] objArray2 = dst[i];
-                int num2 = (int)objArray2[0];
-                ResourceManager manager = objArray2[1] as ResourceManager;
+                object[] pack = packs[i];
+                int record = (int)pack[0];
+                ResourceManager manager = pack[1] as ResourceManager;
                 if (manager != null) {
                     manager.Dispose();
                 }
 
                 startTimeMs = JSystem.CurrentTimeMillis();
                 manager = new ResourceManager();
-                manager.Load(RecordStore.ReadRecord(1, num2), 3);
-                RecordLoadTime(num2, startTimeMs);
-                if (num2 == 3) {
+                manager.Load(RecordStore.ReadRecord(1, record), 3);
+                RecordLoadTime(record, startTimeMs);
+                if (record == 3) {
                     apdat_.resCom_ = manager;
                 }
-                else if (num2 == 5) {
+                else if (record == 5) {
                     apdat_.resBody_ = manager;
                 }
-                else if (num2 == 6) {
+                else if (record == 6) {
                     apdat_.resHead_ = manager;
                 }
-                else if (num2 == 7) {
+                else if (record == 7) {
                     apdat_.resTrain_ = manager;
                 }
-                else if (num2 == 8) {
+                else if (record == 8) {
                     apdat_.resFukidashi_ = manager;
                 }
-                else if (num2 == 9) {
+                else if (record == 9) {
                     apdat_.resGame_ = manager;
                 }
-                else if (num2 == 14) {
+                else if (record == 14) {
                     apdat_.resGadget_ = manager;
                 }
             }
@@ -413,122 +413,122 @@ namespace form {
             }
             JarInflater inflater = null;
             int index = -1;
-            int num4 = -1;
+            int line = -1;
             try {
                 inflater = new JarInflater(src);
                 src = null;
-                string[] strArray = StringUtil.LoadStringArray(inflater, "scr.inf", true);
+                string[] tableFiles = StringUtil.LoadStringArray(inflater, "scr.inf", true);
                 for (int k = 0; k < samples_.Length; k++) {
                     index = k;
                     loadCnt_++;
-                    string[] dataList = StringUtil.LoadStringArray(inflater, strArray[k], true);
-                    BaseData[] dataArray2 = null;
+                    string[] dataList = StringUtil.LoadStringArray(inflater, tableFiles[k], true);
+                    BaseData[] records = null;
                     switch (k) {
                         case 0:
-                            dataArray2 = apdat_.chipModels_ = new ChipModel[dataList.Length];
+                            records = apdat_.chipModels_ = new ChipModel[dataList.Length];
                             break;
 
                         case 1:
-                            dataArray2 = apdat_.mapList_ = new MapData[dataList.Length];
+                            records = apdat_.mapList_ = new MapData[dataList.Length];
                             break;
 
                         case 2:
-                            dataArray2 = apdat_.eventMsgs_ = new EventMessage[dataList.Length];
+                            records = apdat_.eventMsgs_ = new EventMessage[dataList.Length];
                             break;
 
                         case 3:
-                            dataArray2 = apdat_.talks_ = new Talk[dataList.Length];
+                            records = apdat_.talks_ = new Talk[dataList.Length];
                             break;
 
                         case 4:
-                            dataArray2 = apdat_.news_ = new News[dataList.Length];
+                            records = apdat_.news_ = new News[dataList.Length];
                             break;
 
                         case 5:
-                            dataArray2 = apdat_.manuals_ = new Manual[dataList.Length];
+                            records = apdat_.manuals_ = new Manual[dataList.Length];
                             break;
 
                         case 6:
-                            dataArray2 = apdat_.itemData_ = new ItemData[dataList.Length];
+                            records = apdat_.itemData_ = new ItemData[dataList.Length];
                             break;
 
                         case 7:
-                            dataArray2 = apdat_.characters_ = new Character[dataList.Length];
+                            records = apdat_.characters_ = new Character[dataList.Length];
                             break;
 
                         case 8:
-                            dataArray2 = apdat_.charaEventData_ = new CharaEventData[dataList.Length];
+                            records = apdat_.charaEventData_ = new CharaEventData[dataList.Length];
                             break;
 
                         case 9:
-                            dataArray2 = apdat_.mailData_ = new MailData[dataList.Length];
+                            records = apdat_.mailData_ = new MailData[dataList.Length];
                             break;
 
                         case 10:
-                            dataArray2 = apdat_.carModels_ = new CarModel[dataList.Length];
+                            records = apdat_.carModels_ = new CarModel[dataList.Length];
                             break;
 
                         case 11:
-                            dataArray2 = apdat_.eventData_ = new EventData[dataList.Length];
+                            records = apdat_.eventData_ = new EventData[dataList.Length];
                             break;
 
                         case 12:
-                            dataArray2 = apdat_.routeData_ = new RouteData[dataList.Length];
+                            records = apdat_.routeData_ = new RouteData[dataList.Length];
                             break;
 
                         case 13:
-                            dataArray2 = apdat_.researchData_ = new ResearchData[dataList.Length];
+                            records = apdat_.researchData_ = new ResearchData[dataList.Length];
                             break;
 
                         case 14:
-                            dataArray2 = apdat_.affinityData_ = new AffinityData[dataList.Length];
+                            records = apdat_.affinityData_ = new AffinityData[dataList.Length];
                             break;
 
                         case 15:
-                            dataArray2 = apdat_.mapGroup_ = new MapGroup[dataList.Length];
+                            records = apdat_.mapGroup_ = new MapGroup[dataList.Length];
                             break;
 
                         case 16:
-                            dataArray2 = apdat_.traders_ = new TraderData[dataList.Length];
+                            records = apdat_.traders_ = new TraderData[dataList.Length];
                             break;
 
                         case 17:
-                            dataArray2 = apdat_.skillData_ = new SkillData[dataList.Length];
+                            records = apdat_.skillData_ = new SkillData[dataList.Length];
                             break;
 
                         case 18:
-                            dataArray2 = apdat_.rankingData_ = new RankingData[dataList.Length];
+                            records = apdat_.rankingData_ = new RankingData[dataList.Length];
                             break;
 
                         case 19:
-                            dataArray2 = apdat_.popEventData_ = new PopEventData[dataList.Length];
+                            records = apdat_.popEventData_ = new PopEventData[dataList.Length];
                             break;
 
                         case 20:
-                            dataArray2 = apdat_.missionData_ = new MissionData[dataList.Length];
+                            records = apdat_.missionData_ = new MissionData[dataList.Length];
                             break;
 
                         case 21:
-                            dataArray2 = apdat_.seasonBonusData_ = new SeasonBonusData[dataList.Length];
+                            records = apdat_.seasonBonusData_ = new SeasonBonusData[dataList.Length];
                             break;
 
                         case 22:
-                            dataArray2 = apdat_.seasonEventData_ = new SeasonEventData[dataList.Length];
+                            records = apdat_.seasonEventData_ = new SeasonEventData[dataList.Length];
                             break;
 
                         case 23:
-                            dataArray2 = apdat_.mapTextData_ = new MapTextData[dataList.Length];
+                            records = apdat_.mapTextData_ = new MapTextData[dataList.Length];
                             break;
 
                         case 24:
-                            dataArray2 = apdat_.tutorialData_ = new TutorialData[dataList.Length];
+                            records = apdat_.tutorialData_ = new TutorialData[dataList.Length];
                             break;
                     }
 
                     for (int m = 0; m < dataList.Length; m++) {
-                        num4 = m;
-                        dataArray2[m] = CreateInstance(samples_[k]);
-                        dataArray2[m].Load(new StringArrayStream(dataList[m]));
+                        line = m;
+                        records[m] = CreateInstance(samples_[k]);
+                        records[m].Load(new StringArrayStream(dataList[m]));
                         dataList[m] = null;
                     }
 
@@ -598,28 +598,28 @@ namespace form {
                     dataList = null;
                 }
 
-                Vector<int> c = new Vector<int>();
+                Vector<int> affinityIds = new Vector<int>();
                 apdat_.affinityTable_ = new int[apdat_.chipModels_.Length][];
                 for (int n = 0; n < apdat_.affinityTable_.Length; n++) {
-                    ChipModel model2 = apdat_.chipModels_[n];
-                    if (model2 == null) {
+                    ChipModel chipModel = apdat_.chipModels_[n];
+                    if (chipModel == null) {
                         apdat_.affinityTable_[n] = new int[0];
                     }
                     else {
-                        c.RemoveAllElements();
-                        foreach (AffinityData data4 in apdat_.affinityData_) {
-                            if (data4.chipModel1_ == model2.id_) {
-                                c.Add(data4.id_);
+                        affinityIds.RemoveAllElements();
+                        foreach (AffinityData affinity in apdat_.affinityData_) {
+                            if (affinity.chipModel1_ == chipModel.id_) {
+                                affinityIds.Add(affinity.id_);
                             }
                         }
 
-                        apdat_.affinityTable_[n] = c.ToArray();
+                        apdat_.affinityTable_[n] = affinityIds.ToArray();
                     }
                 }
             }
             catch (Exception exception) {
                 if (Config.PRINT) {
-                    Lib.Log("xls load err : " + index + " line = " + num4);
+                    Lib.Log("xls load err : " + index + " line = " + line);
                 }
 
                 throw exception;
@@ -708,15 +708,15 @@ namespace form {
             try {
                 store = RecordStore.OpenRecordStore(0);
                 store.AddRecord(0x1000);
-                int num = store.GetSizeAvailable() - RecordStore.GetRecordInfoSize();
+                int available = store.GetSizeAvailable() - RecordStore.GetRecordInfoSize();
                 if (Config.PRINT) {
                     Log.Info(string.Concat(new object[] {
                         "セーブデータ領域:",
-                        num,
+                        available,
                         "byte (",
-                        num / 0x400,
+                        available / 0x400,
                         ".",
-                        (num % 0x400) * 100 / 0x400,
+                        (available % 0x400) * 100 / 0x400,
                         "kb)"
                     }));
                 }
@@ -864,8 +864,8 @@ namespace form {
                 }
 
                 try {
-                    system.KairoService service2 = system.KairoService.GetInstance();
-                    service2.Start();
+                    system.KairoService service = system.KairoService.GetInstance();
+                    service.Start();
                     if (formMan_.GetFormsNum() == 0) {
                         return;
                     }
@@ -906,11 +906,11 @@ namespace form {
         }
 
         private void RecordLoadTime(int res, long startTimeMs) {
-            string str = AppData.RSFILENAMESS[1][res];
-            long num = JSystem.CurrentTimeMillis() - startTimeMs;
+            string name = AppData.RSFILENAMESS[1][res];
+            long elapsed = JSystem.CurrentTimeMillis() - startTimeMs;
             loadElapsedTimeStrs_.Add(new string[] {
-                str,
-                num + "ms"
+                name,
+                elapsed + "ms"
             });
         }
 
