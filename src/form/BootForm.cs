@@ -291,7 +291,7 @@ namespace form {
             int scrollX = scrollFrame_ % width;
             Image img = resLoad_.img[RESLOAD_IMG_BRIDGE];
             g.DrawImage(img, 0.0f, 0.0f, scrollX, 16, width - scrollX, 204);
-            g.DrawImage(img, (float)(width - scrollX), 0.0f, 0, 16, scrollX, 204);
+            g.DrawImage(img, width - scrollX, 0.0f, 0, 16, scrollX, 204);
             for (int i = 2; i >= 0; i--) {
                 resLoad_.DrawSebAnchor(g, trainX_ - (i * 120), 99.0f, RESLOAD_SEB_TRAIN, Graphics.BOTTOM | Graphics.RIGHT);
             }
@@ -304,7 +304,7 @@ namespace form {
             }
 
             g.DrawImage(img, 0.0f, 86.0f, scrollX, 0, width - scrollX, 13);
-            g.DrawImage(img, (float)(width - scrollX), 86.0f, 0, 0, scrollX, 13);
+            g.DrawImage(img, width - scrollX, 86.0f, 0, 0, scrollX, 13);
             resLoad_.DrawSeb(g, kappaX_, 192.0f, RESLOAD_SEB_KAPPA);
             resLoad_.DrawSeb(g, kumaxX_, 147.0f, RESLOAD_SEB_KUMAX);
             if (state_ != STATE_FINISH) {
