@@ -5,7 +5,6 @@ using kairo.unity.surface;
 using kairo.unity.graph;
 using kairo.unity.io;
 
-using ICanvas = kairo.unity.ui.Canvas;
 using kairo.unity.form;
 using kairo.unity.m3d4.util3d;
 using java.lang;
@@ -125,7 +124,7 @@ namespace form
                 }
                 else if (dialog.dialogId_ == DLGID_SITE && dialog.result_ == 0)
                 {
-                    ICanvas.OpenBrowser(Config.URL_SITE);
+                    Canvas.OpenBrowser(Config.URL_SITE);
                 }
                 else if (dialog.dialogId_ == DLGID_START_NEW_GAME && dialog.result_ == 0)
                 {
