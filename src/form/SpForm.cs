@@ -110,7 +110,7 @@ namespace form
 				g.DrawString(lines[i], 8, y);
 				y += 14;
 			}
-			g.DrawString(state_ == STATE_CONFIRM ? LT("按下决定键发送") : LT("按下决定键结束"), w / 2, h - 24, 2);
+			g.DrawString(state_ == STATE_CONFIRM ? LT("按下决定键发送") : LT("按下决定键结束"), w / 2, h - 24, Graphics.HCENTER);
 			GameView.AddTouch(2);
 		}
 	}
