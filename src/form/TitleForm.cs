@@ -5,7 +5,6 @@ using kairo.unity.surface;
 using kairo.unity.graph;
 using kairo.unity.io;
 
-using ICanvas = kairo.unity.ui.Canvas;
 using kairo.unity.form;
 using kairo.unity.m3d4.util3d;
 using java.lang;
@@ -22,7 +21,7 @@ namespace form
     public class TitleForm : MyFormBase
     {
         /** コンストラクタ */
-        public TitleForm() : base(1)
+        public TitleForm() : base(FORMID_TITLE)
         {
         }
 
@@ -40,7 +39,7 @@ namespace form
         private int state_ = 0;     // ステート
 
         private static readonly int[][] SOFT_LABELS = {
-            new int[] {11, 2},	// フェードイン中
+            new int[] {MyRMS.P1_SOFT_LABEL_SITE, MyRMS.P1_SOFT_LABEL_EXIT},	// フェードイン中
         };
 
         private const int MENU_START = 0;   // スタート
@@ -125,7 +124,7 @@ namespace form
                 }
                 else if (dialog.dialogId_ == DLGID_SITE && dialog.result_ == 0)
                 {
-                    ICanvas.OpenBrowser(Config.URL_SITE);
+                    Canvas.OpenBrowser(Config.URL_SITE);
                 }
                 else if (dialog.dialogId_ == DLGID_START_NEW_GAME && dialog.result_ == 0)
                 {
@@ -136,7 +135,7 @@ namespace form
             // ステート別の処理
             if (state_ == STATE_FADE_IN)
             {
-                if (frame_ > 40 || canvas_.CheckKeyPulse(SurfaceMyDevice.KEY_OK))
+                if (frame_ > 40 || canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     ChangeState(STATE_MENU);
                 }
@@ -146,7 +145,7 @@ namespace form
                 // 列車の位置
                 trainX_ = Graph.Easing(-50, 180, 100, frame_, 100);
 
-                if (canvas_.CheckKeyPulse(SurfaceMyDevice.KEY_OK))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     int slot = apdat_.sysSave_.ints[SAVE_INTS_SLOT];
                     Log.Print("slot = " + slot);
@@ -197,8 +196,8 @@ namespace form
                 logoTouchBegin_ = -1L;
             }
 
-            this.frame_ = (this.frame_ + 1) % JInteger.MAX_VALUE;
-            loopCounter_ = (loopCounter_ + 1) % JInteger.MAX_VALUE;
+            this.frame_ = (this.frame_ + 1) % int.MaxValue;
+            loopCounter_ = (loopCounter_ + 1) % int.MaxValue;
             return true;
         }
 
@@ -206,7 +205,7 @@ namespace form
         private void ChangeState(int state)
         {
             state_ = state;
-            frame_ = (0);
+            frame_ = 0;
         }
 
         /** ソフトラベル */
@@ -246,7 +245,7 @@ namespace form
             // ゲームの読み込み
             try
             {
-                canvas_.SetSoftLabel(string.Empty, string.Empty, (string)null, (string)null);
+                canvas_.SetSoftLabel(string.Empty, string.Empty, null, null);
                 canvas_.UpdateSoftLabel();
                 if (apdat_.reservedAllInit_)
                 {
@@ -279,7 +278,7 @@ namespace form
             {
                 if (bgmModeStep_ == 1)
                 {
-                    if (apdat_.resSound_.sound[4].GetState() == 3)
+                    if (apdat_.resSound_.sound[4].GetState() == SoundBase.STOP)
                     {
                         bgmModeStep_ = 2;
                     }
@@ -310,9 +309,9 @@ namespace form
             // バージョン表記
             if (ver_ == null)
             {
-                ver_ = "ver [" + 1 + "." + StringUtil.FormatString(JString.ValueOf(MyRMS.VERSION), 2, '0') + "]";
+                ver_ = "ver [" + 1 + "." + StringUtil.FormatString(MyRMS.VERSION.ToString(), 2, '0') + "]";
             }
-            g.PushFont(MyGraphics.FONT_SMALL);
+            g.PushFont(Graphics.SIZE_SMALL);
             g.SetColor(main.AppData.ColorWhite);
             g.DrawStringBold(ver_, 2f, 2f, main.AppData.ColorBlack);
             g.PopFont();
@@ -326,9 +325,9 @@ namespace form
             )
             {
                 g.SetColor(main.AppData.ColorRed);
-                g.DrawString("DEBUG MODE", view_.GetGameWidth() - 2, 2.0f, JGraphics.RIGHT);
+                g.DrawString("DEBUG MODE", view_.GetGameWidth() - 2, 2.0f, Graphics.RIGHT);
                 g.DrawStringBold("2016/02/12 22:52:12", view_.GetGameWidth() - 2, 19.0f,
-                      Graphics.GetColorOfRGB(255, 255, 255), JGraphics.RIGHT);
+                      Graphics.GetColorOfRGB(255, 255, 255), Graphics.RIGHT);
             }
         }
 
@@ -348,21 +347,21 @@ namespace form
             {
                 resTitle_.DrawSeb(g, trainX_ - j * 120, h - 80 + 10, RESTITLE_SEB_TRAIN);
             }
-            int j2 = 0;
+            int frontY = 0;
             if (state_ == STATE_FADE_IN)
             {
-                j2 = Graph.Easing(40, 0, 35, frame_, 80);
+                frontY = Graph.Easing(40, 0, 35, frame_, 80);
             }
 
             int OFFSET_LEFT_SEB = 0;
 
-            resTitle_.DrawSeb(g, OFFSET_LEFT_SEB, h + j2, RESTITLE_SEB_FRONT);
+            resTitle_.DrawSeb(g, OFFSET_LEFT_SEB, h + frontY, RESTITLE_SEB_FRONT);
 
             // 能手、明宏、ビビ、和都
-            apdat_.DrawChara(g, 16, h - 59 + j2, 38, frame_, 38, 100);
-            apdat_.DrawChara(g, 32, h - 59 + j2, 38, frame_, 37, 100);
-            apdat_.DrawChara(g, 208, h - 59 + j2, 39, frame_, 34, 100);
-            apdat_.DrawChara(g, 224, h - 59 + j2, 39, frame_, 28, 100);
+            apdat_.DrawChara(g, 16, h - 59 + frontY, 38, frame_, 38, 100);
+            apdat_.DrawChara(g, 32, h - 59 + frontY, 38, frame_, 37, 100);
+            apdat_.DrawChara(g, 208, h - 59 + frontY, 39, frame_, 34, 100);
+            apdat_.DrawChara(g, 224, h - 59 + frontY, 39, frame_, 28, 100);
 
             g.PopOrigin();
 
@@ -378,18 +377,18 @@ namespace form
             }
             if (state_ == STATE_MENU)
             {
-                int k1 = h - 125;
-                resTitle_.DrawSebAnchor(g, 120.0f, k1, RESTITLE_SEB_BUTTON, 2);
+                int buttonY = h - 125;
+                resTitle_.DrawSebAnchor(g, 120.0f, buttonY, RESTITLE_SEB_BUTTON, Graphics.HCENTER);
                 g.SetColor(99, 76, 55);
                 g.PushFont(MyGraphics.FONT_LARGE);
-                g.DrawStringBold("开始", 120.0f, k1 + 23.0f, Lib.GetColorOfRGB(255, 236, 206), 2 | 32);
+                g.DrawStringBold("开始", 120.0f, buttonY + 23.0f, Lib.GetColorOfRGB(255, 236, 206), Graphics.HCENTER | Graphics.VCENTER);
                 g.PopFont();
             }
             if (state_ == STATE_MENU)
             {
-                int oy2 = (int)
+                int logoY = (int)
                     (FastMath.Sin(loopCounter_ * 10) * 2);
-                apdat_.DrawSebScale(g, OFFSET_LEFT_SEB, oy2, resTitle_.seb[RESTITLE_SEB_LOG], 0, 240, 155);
+                apdat_.DrawSebScale(g, OFFSET_LEFT_SEB, logoY, resTitle_.seb[RESTITLE_SEB_LOG], 0, 240, 155);
             }
 
             kairo.unity.surface.GameView.AddTouch(2, TouchOption.Create(2));
