@@ -107,7 +107,7 @@ namespace form{
 		
 		// 地図選択メニュー
 		public static SubForm CreateMapSelectMenu(int mapDataId,int[] menus,bool save,bool firstGame){
-			return new SubForm(22){
+			return new SubForm(TYPE_MAP_SELECT_MENU){
 				value1_=mapDataId,
 				selectMenuList_=menus,
 				bool1_=save,
@@ -120,7 +120,7 @@ namespace form{
 			}
 			// 「シナリオ再開」があれば購入フォーム
 			foreach(int menu in selectMenuList_){
-				if(menu==3){
+				if(menu==MapSelectMenuRenewPay){
 					this.Push(new BillingForm(6));
 					break;
 				}
@@ -166,28 +166,28 @@ namespace form{
 			}
 			if(canvas_.CheckKeyPulse(1048576)){
 				int sc=selectMenuList_[select_];
-				if(sc==0){
+				if(sc==MapSelectMenuNewGame){
 					apdat_.PopAllSubForms();
 					return this.Push(CreateMapLoad(value1_,bool1_,true,bool2_));
 				}
-				else if(sc==1){
+				else if(sc==MapSelectMenuContinue){
 					apdat_.PopAllSubForms();
 					return this.Push(CreateMapLoad(value1_,bool1_,false,bool2_));
 				}
-				else if(sc==2){
+				else if(sc==MapSelectMenuRenew){
 					dialog_=MakeDialog(MyFormBase.LT("<0>从最初开始\n重新创建",apdat_.GetStationName(value1_)),"否\t是",0,"信息");
 					dialog_.dialogId_=DLGID_RENEW;
 					return this.Push(dialog_);
 				}
-				else if(sc==3){
+				else if(sc==MapSelectMenuRenewPay){
 					dialog_=MakeDialog(MyFormBase.LT("<0>从最初开始\n重新创建",apdat_.GetStationName(value1_)),"否\t是",0,"信息");
 					dialog_.dialogId_=DLGID_RENEW_PAY;
 					return this.Push(dialog_);
 				}
-				else if(sc==4){
+				else if(sc==MapSelectMenuNameEdit){
 					apdat_.ShowStationNameInputPanel(value1_);
 				}
-				else if(sc==5){
+				else if(sc==MapSelectMenuNewMap){
 					apdat_.PopAllSubForms();
 					return this.Push(CreateMapLoad(value1_,bool1_,true,bool2_));
 				}
@@ -213,10 +213,10 @@ namespace form{
 				int sc=selectMenuList_[i];
 				apdat_.resCom_.DrawSeb(g,xx,yy,63);
 				string str=MapSelectMenuStrs[sc];
-				if(sc==4||sc==5){
+				if(sc==MapSelectMenuNameEdit||sc==MapSelectMenuNewMap){
 					str=MyFormBase.LT(str,apdat_.GetStationName(value1_));
 				}
-				else if(sc==3){
+				else if(sc==MapSelectMenuRenewPay){
 					str=MyFormBase.LT(str,apdat_.GetMapRestartBillingPrice(value1_));
 				}
 				string[] lines=StringUtil.Split(str,"\n");
@@ -279,7 +279,7 @@ namespace form{
 					}
 				}
 				// 編成を決定してきた
-				else if(dialog.type_==24){
+				else if(dialog.type_==TYPE_TRAIN_SET){
 					// 順番を更新
 					array1_=MakeTrainSetUpperUnderAffinities(TrainSetManager.GetInstance().trainSetSlots_);
 				}
@@ -332,7 +332,7 @@ namespace form{
 		
 		// 編成画面
 		public static SubForm CreateTrainSet(int depotIndex){
-			return new SubForm(24){
+			return new SubForm(TYPE_TRAIN_SET){
 				value1_=depotIndex
 			};
 		}
@@ -429,27 +429,27 @@ namespace form{
 						}
 					}
 				}
-				else if(dialog.dialogId_==DLGID_TRAIN_SET_CONFIRM-1){
+				else if(dialog.dialogId_==DLGID_BACK_NO_CAHNGE_TRAIN_SET){
 					if(dialog.result_==1){
 						for(int i=0;i<ary4_.Size();i++){
-							int[] cost=ary4_.ElementAt(i) as int[];
-							int pid=cost[0];
-							int mid=cost[1];
-							int electricRailwayCos=cost[2];
-							int electricRailwayCurrency=cost[3];
-							CarModel from=(pid!=-1)?apdat_.carModels_[pid]:null;
-							CarModel to=(mid!=-1)?apdat_.carModels_[mid]:null;
+							int[] history=ary4_.ElementAt(i) as int[];
+							int srcModelId=history[HISTORY_SRC_MODEL];
+							int dstModelId=history[HISTORY_DST_MODEL];
+							int price=history[HISTORY_PRICE];
+							int currency=history[HISTORY_CURRENCY];
+							CarModel from=(srcModelId!=-1)?apdat_.carModels_[srcModelId]:null;
+							CarModel to=(dstModelId!=-1)?apdat_.carModels_[dstModelId]:null;
 							if(from!=null){
 								from.AddStock(1);
 							}
 							if(to!=null){
 								to.SubStock(1);
 							}
-							if(electricRailwayCos>0){
-								if(electricRailwayCurrency==1){
-									apdat_.AddMoney(electricRailwayCos,false);
-								}else if(electricRailwayCurrency==2){
-									apdat_.AddCoin(electricRailwayCos);
+							if(price>0){
+								if(currency==1){
+									apdat_.AddMoney(price,false);
+								}else if(currency==2){
+									apdat_.AddCoin(price);
 								}
 								if(from!=null){
 									from.SubStock(1);
@@ -571,7 +571,7 @@ namespace form{
 			}
 			else if(apdat_.IsPushSoftLabel(20)){
 				this.dialog_=MakeDialog("要返回变更以前吗？","否\t是",0,"信息");
-				this.dialog_.dialogId_=DLGID_TRAIN_SET_CONFIRM-1;
+				this.dialog_.dialogId_=DLGID_BACK_NO_CAHNGE_TRAIN_SET;
 				return this.Push(dialog_);
 			}
 			return true;
@@ -695,8 +695,8 @@ namespace form{
 			
 			x=5;
 			y=0+180;
-			int ann=GetSelectCarFrame(carModel);
-			DrawCarBox(g,x,y,carModel,true,ann);
+			int selectFrame=GetSelectCarFrame(carModel);
+			DrawCarBox(g,x,y,carModel,true,selectFrame);
 			
 			x=56;
 			y=0+180;
@@ -713,7 +713,7 @@ namespace form{
 		
 		// 車両編成変更ダイアログ
 		public static SubForm CreateTrainSetConfirm(int beforeCarModelId,int afterCarModelId,int maxCarsNum,Vector cars,int changeIndex,TrainSet trainSet){
-			return new SubForm(25){
+			return new SubForm(TYPE_TRAIN_SET_CONFIRM){
 				value1_=beforeCarModelId,
 				value2_=afterCarModelId,
 				value3_=maxCarsNum,
