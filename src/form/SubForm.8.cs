@@ -128,13 +128,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			else if(select_ == 1)
 			{
 				MailData mailData = mail_.mailData_;
-				if(mailData.category_ == 0)
+				if(mailData.category_ == MailData.CategoryAddFloor)
 				{
 					// 楼層増設
 					apdat_.PopAllSubForms();
 					return Push( CreateAddFloor( 0));
 				}
-				else if(mailData.category_ == 1)
+				else if(mailData.category_ == MailData.CategoryResearchReport)
 				{
 					// 確認研究
 					if(apdat_.CheckCoin( value1_))
@@ -158,16 +158,16 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 						return true;
 					}
 				}
-				else if(mailData.category_ == 2)
+				else if(mailData.category_ == MailData.CategoryResearchComplete)
 				{
 					// 研究開発、
 					OnMailButtonClicked( mail_);
 					apdat_.Push( new SubForm( TYPE_RESEARCH));
 					apdat_.RemoveSubForm( TYPE_MAIL_BOX );
-					apdat_.RemoveSubForm( 2 );
+					apdat_.RemoveSubForm( TYPE_MAIN_MENU );
 					return Pop();
 				}
-				else if(mailData.category_ == 3)
+				else if(mailData.category_ == MailData.CategoryGeneral)
 				{
 					OnMailButtonClicked( mail_);
 					return Pop();
@@ -210,7 +210,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		int textX = drawX + 8;
 		int textY = drawY + 4;
 		apdat_.DrawFukidashi( g, "", AppData.ColorBlack,
-							textX, textY, 202, 116, TYPE_ROUTE_SELECT,
+							textX, textY, 202, 116, 27,
 							34, true, 0);
 		
 		// テキスト
@@ -238,20 +238,20 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 								100, -1);
 		}
 		
-		bool isResearcherMail = true;
-		if( mailData.category_ != 3 &&
-			mailData.category_ != 0) // 警告、フロア増設以外
+		bool isNameOnly = true;
+		if( mailData.category_ != MailData.CategoryGeneral &&
+			mailData.category_ != MailData.CategoryAddFloor) // 警告、フロア増設以外
 		{
 			string[] typeTexts = new string[]{"秘书", "研究员"};
 			g.SetColor( AppData.ColorWhite);
 			g.DrawStringBold( typeTexts[mailData.type_],
 							drawX + 51, drawY + 124,
 							AppData.ColorBlack);
-			isResearcherMail = false;
+			isNameOnly = false;
 		}
 		
 		g.SetColor( AppData.ColorWhite);
-		if( isResearcherMail)
+		if( isNameOnly)
 		{
 			g.DrawStringBold( chara_.name_, drawX + 109, drawY + 124,
 							AppData.ColorBlack, 2);
@@ -275,7 +275,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					drawX, drawY, 94, 3, 131072, null);
 		if( selectTextAry.Length >= 2)
 		{
-			if(mailData.category_ == 1)
+			if(mailData.category_ == MailData.CategoryResearchReport)
 			{
 				DrawCoinButton( g, selectTextAry[1], value1_,
 								drawX + 99, drawY, 3, 131073);
@@ -287,21 +287,21 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			}
 		}
 		
-		if( mailData.category_ == 3 )
+		if( mailData.category_ == MailData.CategoryGeneral )
 		{
-			if( !mailData.Check(1) )
+			if( !mailData.Check(MailData.FLAG_READ_DELETE) )
 				return;		// 社内メール以外
 		}
 		drawX = 2;
 		drawY = 241;
-		string[] feeTexts = new string[]{"这个邮件在增设楼层后会被删除。",
+		string[] deletionNotes = new string[]{"这个邮件在增设楼层后会被删除。",
 											"这个邮件在研究完成时会被删除。",
 											"这个邮件在读取之后会被删除。",
 											"这个邮件在读取之后会被删除。"};
 		apdat_.resGame_.DrawSeb( g, drawX, drawY, 4);
 		g.PushFont( 10);
 		g.SetColor( AppData.ColorDarkGray);
-		g.DrawString( feeTexts[mailData.category_],
+		g.DrawString( deletionNotes[mailData.category_],
 						drawX + 116, drawY + 12 + 1,
 						34);
 		g.PopFont();
@@ -329,7 +329,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 							.SetElementSize( 32, 32)
 							.SetScrollBarOffset( 4);
 		ScrollListElementRender = new ScrollListElementRenderMethod(ResearcherLevelUpItemListBoxRender);
-		processStep_ = 0;
+		processStep_ = ResearcherLevelUpStepMain;
 		UpdateResearcherLevelUpTexts();
 		
 		apdat_.ExecEvent( 60, null, "", -1);
@@ -337,15 +337,15 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	
 	private bool UpdateResearcherLevelUp()
 	{
-		apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+		apdat_.resCom_.seb[65].Frame();
 		
-		if( processStep_ == 0 ) // アイテムボックス選択
+		if( processStep_ == ResearcherLevelUpStepMain ) // アイテムボックス選択
 		{
 			if( canvas_.CheckKeyPulse( 1048576)) // touch
 			{
 				select2_ = 0;
 				scrollList_.ResetScroll();
-				processStep_ = 1;
+				processStep_ = ResearcherLevelUpStepSelectItem;
 			}
 			else if( canvas_.CheckKeyPulse( 33554432)) // touch
 			{
@@ -367,7 +367,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				value5_ = itemNum;
 				frame_ = 0;
 				frame2_ = -1;
-				processStep_ = 2;
+				processStep_ = ResearcherLevelUpStepDownEmptySlots;
 				SetSoftLabel( 0, 0, -1, -1);
 			}
 			else
@@ -385,7 +385,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				return Pop();
 			}
 		}
-		else if( processStep_ == 1 ) // 未使用アイテム、リスト選択
+		else if( processStep_ == ResearcherLevelUpStepSelectItem ) // 未使用アイテム、リスト選択
 		{
 			scrollList_.Update(true);
 			
@@ -414,7 +414,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			}
 			else if(apdat_.IsPushSoftLabel( 3, 33554432))
 			{
-				processStep_ = 0;
+				processStep_ = ResearcherLevelUpStepMain;
 				apdat_.DeleteNew( apdat_.itemData_);
 			}
 			else if(canvas_.CheckKeyPulse( 67108864)) // Allひかえる
@@ -431,7 +431,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				}
 			}
 		}
-		else if( processStep_ == 2 ) // ひかえているアイテムを置くアニメーション
+		else if( processStep_ == ResearcherLevelUpStepDownEmptySlots ) // ひかえているアイテムを置くアニメーション
 		{
 			frame_ ++;
 			for( int i = 0; i < array2_.Length; ++ i )
@@ -446,10 +446,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			if(frame_ > delay * 1 + 5 )
 			{
 				frame_ = 0;
-				processStep_ = 3;
+				processStep_ = ResearcherLevelUpStepLaunchItem;
 			}
 		}
-		else if( processStep_ == 3 ) // ボックスにアイテムを積むアニメーション
+		else if( processStep_ == ResearcherLevelUpStepLaunchItem ) // ボックスにアイテムを積むアニメーション
 		{
 			frame_ ++;
 			for( int i = 0; i < array2_.Length; ++ i )
@@ -463,10 +463,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			if(frame_ > value5_ * 2 + 5 )
 			{
 				frame_ = 0;
-				processStep_ = 4;
+				processStep_ = ResearcherLevelUpStepThrowItem;
 			}
 		}
-		else if( processStep_ == 4 ) // ボックスからアイテムを出し、
+		else if( processStep_ == ResearcherLevelUpStepThrowItem ) // ボックスからアイテムを出し、
 		{
 			frame_ ++;
 			for( int i = 0; i < value5_; ++ i )
@@ -490,10 +490,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			{
 				frame_ = 0;
 				value3_ = value1_;
-				processStep_ = 5;
+				processStep_ = ResearcherLevelUpStepAddExp;
 			}
 		}
-		else if( processStep_ == 5 ) // ゲージカウントアップ
+		else if( processStep_ == ResearcherLevelUpStepAddExp ) // ゲージカウントアップ
 		{
 			if( frame2_ >= 0 )
 			{
@@ -521,17 +521,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				frame_ = 0;
 				if( researcher_.GetLevel() > value4_ )
 				{
-					processStep_ = 6;
+					processStep_ = ResearcherLevelUpStepLevelUp;
 				}
 				else
 				{
 					Lib.InitArray<int>( array1_, -1);
 					Lib.InitArray<int>( array2_, 43);
-					processStep_ = 7;
+					processStep_ = ResearcherLevelUpStepResetItemSlots;
 				}
 			}
 		}
-		else if( processStep_ == 6 ) // レベルアップ結果表示
+		else if( processStep_ == ResearcherLevelUpStepLevelUp ) // レベルアップ結果表示
 		{
 			frame_ ++;
 			if(frame_ >= 10)
@@ -542,11 +542,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					frame_ = 0;
 					Lib.InitArray<int>( array1_, -1);
 					Lib.InitArray<int>( array2_, 43);
-					processStep_ = 7;
+					processStep_ = ResearcherLevelUpStepResetItemSlots;
 				}
 			}
 		}
-		else if( processStep_ == 7 ) // ボックスからアイテムを片付けるアニメーション
+		else if( processStep_ == ResearcherLevelUpStepResetItemSlots ) // ボックスからアイテムを片付けるアニメーション
 		{
 			frame_ ++;
 			for( int i = 0; i < array2_.Length; ++ i )
@@ -556,7 +556,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			}
 			if(frame_ > array2_.Length * 1 + 5)
 			{
-				processStep_ = 0;
+				processStep_ = ResearcherLevelUpStepMain;
 				SetSoftLabel( 0, 3, -1, -1);
 				UpdateResearcherLevelUpTexts();
 			}
@@ -574,7 +574,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		// ウィンドウ
 		DrawWindow( g, "研究员的LV提升", 0);
 		
-		if(processStep_ == 1) // アイテムボックス選択
+		if(processStep_ == ResearcherLevelUpStepSelectItem) // アイテムボックス選択
 		{
 			drawX = 4;
 			drawY = 29;
@@ -616,12 +616,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 							1, loopCounter_, chara_,
 							200, -1);
 		
-		if(processStep_ == 0 ||
-			processStep_ == 6 ) // アイテムボックス選択とレベルアップ結果表示
+		if(processStep_ == ResearcherLevelUpStepMain ||
+			processStep_ == ResearcherLevelUpStepLevelUp ) // アイテムボックス選択とレベルアップ結果表示
 		{
-			string fukiText = textAry_[0];
-			if(processStep_ == 6)
-				fukiText = textAry_[2];
+			string fukiText = textAry_[RESEARCHER_LEVEL_UP_TEXT_MAIN];
+			if(processStep_ == ResearcherLevelUpStepLevelUp)
+				fukiText = textAry_[RESEARCHER_LEVEL_UP_TEXT_LEVEL_UP];
 			g.PushFont( 10);
 			apdat_.DrawFukidashi( g, fukiText, AppData.ColorBlack,
 									innerX - 1, innerY - 9, 216, 34,
@@ -629,7 +629,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			g.PopFont();
 		}
 		
-		if( processStep_ == 6)
+		if( processStep_ == ResearcherLevelUpStepLevelUp)
 		{
 			int sc = Graph.Easing( 0, 100, 10, frame_, -100);
 			int x = 75 * sc / 100;
@@ -665,7 +665,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 										125, frame2_);
 		}
 		
-		if( processStep_ == 6 )
+		if( processStep_ == ResearcherLevelUpStepLevelUp )
 		{
 			g.SetColor( AppData.ColorBlack);
 			
@@ -681,7 +681,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			}
 			
 			string effectName = SkillData.GetEffectText( skill);
-			string oldNewStr = LT( "", (long)oldLevel) + "→" + LT( "", (long)level);
+			string oldNewStr = LT( "", oldLevel) + "→" + LT( "", level);
 			string bonusStr = SkillData.GetEffectChangeText( skill, oldValue, newValue);
 			int w1 = Lib.StringWidth( g, skill.name_ + " " + oldNewStr);
 			int w2 = Lib.StringWidth( g, effectName + " " + bonusStr);
@@ -699,9 +699,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		{
 			int tx = drawX + 19;
 			int ty = drawY + 126;
-			if( processStep_ != 5)
+			if( processStep_ != ResearcherLevelUpStepAddExp)
 			{
-				bool isRest = processStep_ == 0;
+				bool isRest = processStep_ == ResearcherLevelUpStepMain;
 				g.PushFont( 10);
 				g.ClipRect( drawX + 4, drawY + 1, 218, 168, true);
 				for( int i = 0; i < array1_.Length; ++ i )
@@ -710,7 +710,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					int y = ty;
 					int boxY = array2_[i];
 					
-					if( processStep_ == 4) // ひかえているアイテムを置くアニメーションでは描かない
+					if( processStep_ == ResearcherLevelUpStepThrowItem) // ひかえているアイテムを置くアニメーションでは描かない
 					{
 						if( array1_[i] == -1 )
 								continue;
@@ -731,7 +731,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				}
 			}
 			
-			if( processStep_ == 4) // ひかえているアイテムを置くアニメーション
+			if( processStep_ == ResearcherLevelUpStepThrowItem) // ひかえているアイテムを置くアニメーション
 			{
 				// アイコンの表示
 				for( int i = 0; i < value5_; ++ i )
@@ -751,13 +751,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				}
 			}
 			
-			if( processStep_ != 5)
+			if( processStep_ != ResearcherLevelUpStepAddExp)
 			{
 				g.PopClip();
 				g.PopFont();
 			}
 			
-			if( processStep_ == 4 )
+			if( processStep_ == ResearcherLevelUpStepThrowItem )
 			{
 				if( value2_ > 0)
 				{
@@ -776,36 +776,36 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		}
 		} // アイテムタブ以外
 		
-		if( processStep_ == 1) // アイテムボックス選択
+		if( processStep_ == ResearcherLevelUpStepSelectItem) // アイテムボックス選択
 		{
 			int subMargin = winW_ / 2;
-			int okX = (subMargin - 94) / 2 + 5;
-			int backX = subMargin + (subMargin - 94) / 2 - 5;
+			int resetX = (subMargin - 94) / 2 + 5;
+			int decideX = subMargin + (subMargin - 94) / 2 - 5;
 			drawY = 212;
 			DrawButton( g, "重置",
-						okX, drawY, 94, 5,
+						resetX, drawY, 94, 5,
 						65562,
 						kairo.unity.surface.TouchOption.Create().Margin(10, 10, 10, 10));
 			DrawButton( g, "決定",
-						backX, drawY, 94, 5,
+						decideX, drawY, 94, 5,
 						65561,
 						kairo.unity.surface.TouchOption.Create().Margin(10, 10, 10, 10));
 		}
-		else if( processStep_ == 4 ) // ポイントカウントアップ中
+		else if( processStep_ == ResearcherLevelUpStepThrowItem ) // ポイントカウントアップ中
 		{
 			drawX = winW_ / 2;
 			drawY = 217;
 			g.SetColor( AppData.ColorBlack);			
-			g.DrawString( textAry_[1], drawX, drawY, 2);
+			g.DrawString( textAry_[RESEARCHER_LEVEL_UP_TEXT_THROWING], drawX, drawY, 2);
 			
 			kairo.unity.surface.GameView.AddTouch( 5, 65561);
 		}
-		else if( processStep_ != 6 || frame_ >= 10 )
+		else if( processStep_ != ResearcherLevelUpStepLevelUp || frame_ >= 10 )
 		{
 			drawX = 71;
 			drawY = 212;
 			if( researcher_.IsLevelMax() &&
-				processStep_ == 0 ) // LVが最大の時やそれ以外
+				processStep_ == ResearcherLevelUpStepMain ) // LVが最大の時やそれ以外
 			{
 				DrawButton( g, "LV最大",
 							drawX, drawY, 94, 0, 0, null);
@@ -825,7 +825,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 ///****************************///
 	public static SubForm CreateTrainDevelop( int researcherIndex)
 	{
-		return new SubForm( 34){ value1_ = researcherIndex};
+		return new SubForm( TYPE_TRAIN_DEVELOP){ value1_ = researcherIndex};
 	}
 	
 	private void InitTrainDevelop()
@@ -859,7 +859,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			}
 		}
 		
-		apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+		apdat_.resCom_.seb[65].Frame();
 		
 		scrollList_.Update(true);
 		
