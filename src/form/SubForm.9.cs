@@ -16,7 +16,7 @@ namespace form {
             DrawWindow(g, "车辆的开发", 1);
 
             wx = 6;
-            wy = TYPE_MAIL;
+            wy = 32;
             Lib.FillBox(g, wx, wy, 224, 177, new int[] {
                     Color(197, 197, 197, 255), AppData.ColorWhite });
             int x, y;
@@ -33,8 +33,8 @@ namespace form {
             g.DrawString(LT("所要:<0>", LT("<0>时间", research_.periodHour_)), x + 9, y + 23);
 
             // 車両のコスト
-            int cla = apdat_.CheckPoint(research_.cost_) ? TYPE_TRAIN_PLACE : 112;
-            int width = apdat_.DrawNumImage(g, Comma(research_.cost_), cla, x + 206, y + 23, Graphics.RIGHT, false, SHOP_SELECT_MENU_SIZE);
+            int cla = apdat_.CheckPoint(research_.cost_) ? 26 : 112;
+            int width = apdat_.DrawNumImage(g, Comma(research_.cost_), cla, x + 206, y + 23, Graphics.RIGHT, false, 100);
             DrawCurrencyIcon(g, research_.currency_, x + 206 - width - 2, y + 22, Graphics.RIGHT);
 
             // その車両の模型
@@ -42,18 +42,18 @@ namespace form {
 
             x2 = wx + 2;
             y2 = wy + 44;
-            Lib.FillGradationRect2(g, x2, y2, 220, DLGID_24H_AD, Color(161, 180, 213, 255), Color(190, 215, 255, 255), Color(119, 171, 255, 255));
+            Lib.FillGradationRect2(g, x2, y2, 220, 87, Color(161, 180, 213, 255), Color(190, 215, 255, 255), Color(119, 171, 255, 255));
             g.ClipRect(x2 + 1, y2 + 1, 218, 85, true);
             CarModel carModel = apdat_.carModels_[research_.dataId_];
-            apdat_.DrawCar(g, x2 + 140, y2 + 84, carModel.seb_, 2, carModel, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawCar(g, x2 + 140, y2 + 84, carModel.seb_, 2, carModel, 100);
             g.PopClip();
-            apdat_.DrawChara(g, x2 + 18, y2 + 83, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x2 + 203, y2 + 83, TYPE_CAMERA_MOVE, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x2 + 18, y2 + 83, 38, loopCounter_, 34, 100);
+            apdat_.DrawChara(g, x2 + 203, y2 + 83, 39, loopCounter_, 34, 100);
 
             // 製作する車両のパラメータ
-            x3 = wx + TYPE_TARGET_CUSTOMER_SELECT;
+            x3 = wx + 38;
             y3 = wy + 133;
-            Lib.FillBox(g, x3, y3, 147, TYPE_BALANCE_REPORT, new int[] {
+            Lib.FillBox(g, x3, y3, 147, 41, new int[] {
                     Color(189, 189, 189, 255), Color(231, 231, 231, 255) });
             DrawCarParams(g, x3 + 2, y3 + 3, carModel, 0);
 
@@ -84,10 +84,10 @@ namespace form {
             int size = (page_ == 0) ? ary1_.Size() : ary2_.Size();
             int height = (page_ == 0) ? 3 : 5;
             int rh = (page_ == 0) ? 101 : 184;
-            scrollList_ = new ScrollList(1, height, size, size, TYPE_TOWN_DEVELOP, 1, 0x020000, 0, true).SetElementSize(216, TYPE_TOWN_DEVELOP);
+            scrollList_ = new ScrollList(1, height, size, size, 36, 1, 0x020000, 0, true).SetElementSize(216, 36);
             scrollList_.SetListAreaHeightMax(rh);
             this.ScrollListElementRender = TownDevelopListBoxRender;
-            apdat_.ExecEvent(TYPE_SEASON_EVENT, null, string.Empty, -1);
+            apdat_.ExecEvent(59, null, string.Empty, -1);
         }
         private bool UpdateTownDevelop() {
             // ダイアログ画面を閉じて（キャンセル以外の）処理をする
@@ -98,7 +98,7 @@ namespace form {
                     UnlockResearch();
                 }
             }
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
             scrollList_.Update(true);
             if (canvas_.CheckKeyPulse(1048576)) {
                 // 実施可能
@@ -148,14 +148,14 @@ namespace form {
             g.SetColor(AppData.ColorBlack);
             Map map = apdat_.maps_[0];
             MapData mapData = map.GetMapData();
-            g.DrawString(mapData.name_, wx + 10, wy + TYPE_MAIL_BOX);
-            g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), wx + 96, wy + TYPE_MAIL_BOX);
+            g.DrawString(mapData.name_, wx + 10, wy + 31);
+            g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), wx + 96, wy + 31);
             if (page_ == 0) {
                 wx = 8;
-                wy = TYPE_ITEM_EQUIP;
-                apdat_.resCom_.DrawSebImg(g, wx, wy, DLGID_RENEW, mapData.imgId_, 0, -1);
+                wy = 48;
+                apdat_.resCom_.DrawSebImg(g, wx, wy, 90, mapData.imgId_, 0, -1);
                 int x, y;
-                x = wx + TYPE_TRAIN_SET_APPLY;
+                x = wx + 52;
                 y = wy + 1;
                 Lib.FillBox(g, x, y, 165, 67, new int[] { Color(255,255,255,128), Color(128,128,128,128) });
                 string[] labels = new string[]{"人口", string.Empty, "路线", "特产"};
@@ -167,8 +167,8 @@ namespace form {
                     if (i == 0) {
                         g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[18])), tx + 76, ty, Graphics.HCENTER);
                     } else if (i == 1) {
-                        apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, tx - 12, ty, apdat_.GetPopulationRate());
-                        apdat_.resCom_.DrawSeb(g, tx + DLGID_SPEED_UP, ty + 2, 84);
+                        apdat_.DrawHorizontalMeter(g, 88, tx - 12, ty, apdat_.GetPopulationRate());
+                        apdat_.resCom_.DrawSeb(g, tx + 95, ty + 2, 84);
                         g.PushFont(10);
                         g.DrawString(LT("<0>人", apdat_.GetPopulationToTownLevelUp()), tx + 96 + 14, ty + 2);
                         g.PopFont();
@@ -176,8 +176,8 @@ namespace form {
                         g.DrawString(LT("<0>路线", apdat_.map_.GetRoutesNum()), tx + 76, ty, Graphics.HCENTER);
                     } else if (i == 3) {
                         for (int n = 1; n < 7; n++) {
-                            DrawAttributeIcon(g, n, tx + 76 - TYPE_HIGHSCORE + ((n - 1) * 17), ty - 1);
-                            apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(n), 77, tx + 76 - TYPE_ITEM_EQUIP + 15 + ((n - 1) * 17), (ty - 1) + 9, Graphics.RIGHT, false, SHOP_SELECT_MENU_SIZE);
+                            DrawAttributeIcon(g, n, tx + 76 - 49 + ((n - 1) * 17), ty - 1);
+                            apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(n), 77, tx + 76 - 48 + 15 + ((n - 1) * 17), (ty - 1) + 9, Graphics.RIGHT, false, 100);
                         }
                     }
                 }
@@ -188,7 +188,7 @@ namespace form {
                 wx = 8;
                 wy = 135;
                 if (page_ == 1) {
-                    wy = TYPE_HIGHSCORE;
+                    wy = 49;
                 }
                 DrawScrollList(g, wx, wy);
             }
@@ -275,12 +275,12 @@ namespace form {
             int wx = 0, wy = 0;
             DrawWindow(g, "周边的开发", 0);
             g.SetColor(AppData.ColorBlack);
-            g.DrawString(apdat_.map_.GetMapData().name_, wx + 10, wy + TYPE_MAIL_BOX);
-            g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), wx + 96, wy + TYPE_MAIL_BOX);
-            apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, wx + 124, wy + TYPE_MAIL_BOX, apdat_.GetPopulationRate());
+            g.DrawString(apdat_.map_.GetMapData().name_, wx + 10, wy + 31);
+            g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), wx + 96, wy + 31);
+            apdat_.DrawHorizontalMeter(g, 88, wx + 124, wy + 31, apdat_.GetPopulationRate());
 
             wx = 6;
-            wy = TYPE_ITEM_BUY;
+            wy = 46;
             Lib.FillBox(g, wx, wy, 224, 161, new int[] {
                     Color(197, 197, 197, 255), AppData.ColorWhite });
             DrawTownDevelopBox(g, wx + 4, wy + 3, research_, false);
@@ -288,7 +288,7 @@ namespace form {
             // 説明
             int x, y;
             x = wx + 6;
-            y = wy + TYPE_YEARLY_REPORT;
+            y = wy + 43;
             g.SetColor(200, 200, 200);
             g.DrawRect2(x, y, 212, 78);
             g.PushFont(10);
@@ -313,10 +313,10 @@ namespace form {
 
         /** 人物にあったイベント: 初期化 */
         private void InitTargetCustomerSelect() {
-            scrollList_ = new ScrollList(2, 3, 6, 6, TYPE_RANKING_BONUS, 0, 0x020000, 0, true).SetElementSize(109, TYPE_RANKING_BONUS);
+            scrollList_ = new ScrollList(2, 3, 6, 6, 56, 0, 0x020000, 0, true).SetElementSize(109, 56);
             scrollList_.SetDrawsScrollBar(false);
             this.ScrollListElementRender = DrawTargetCustomerSelectListRender;
-            apdat_.ExecEvent(TYPE_ENTRANCE_LOAD, null, string.Empty, -1);
+            apdat_.ExecEvent(64, null, string.Empty, -1);
             for (int i = 0; i < 6; i++) {
                 int customerId = apdat_.GetTargetCustomerId(i);
                 if (customerId != -1) {
@@ -334,7 +334,7 @@ namespace form {
 
         /** 人物にあったイベント: 更新 */
         private bool UpdateTargetCustomerSelect() {
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
             if (dialog_ != null) {
                 SubForm dlg = dialog_;
                 dialog_ = null;
@@ -408,7 +408,7 @@ namespace form {
                 apdat_.DetachTargetCustomer(select_);
                 bool1_ = apdat_.CompareTargetCustomerIds(array1_);
             } else if (apdat_.IsPushSoftLabel(3)) {
-                if (apdat_.sysSave_.ints[TYPE_TOWN_DEVELOP] == 0) {
+                if (apdat_.sysSave_.ints[36] == 0) {
                     apdat_.OnSaveGame(true);
                 }
                 return Pop();
@@ -421,12 +421,12 @@ namespace form {
             int wx = 0, wy = 0;
             DrawWindow(g, "动向调查get", 0);
             wx = 6;
-            wy = TYPE_ROUTE_SELECT;
+            wy = 27;
             g.PushFont(10);
             apdat_.DrawFukidashi(g, "更容易获得设定目标的欢心。\n等级也会提升。",
-                    AppData.ColorBlack, wx, wy, 222, TYPE_MAIL_BOX, 201, 34, false, 0);
+                    AppData.ColorBlack, wx, wy, 222, 31, 201, 34, false, 0);
             g.PopFont();
-            apdat_.DrawChara(g, wx + 209, wy + TYPE_ITEM_BOX, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, wx + 209, wy + 47, 39, loopCounter_, 28, 100);
 
             wx = 9;
             wy = 67;
@@ -503,8 +503,8 @@ namespace form {
             value2_ = TrainManager.GetInstance().CountRunningCarTypes();
 
             int height = aryList_[0].Size();
-            scrollList_ = new ScrollList(1, 3, height, height, TYPE_SEASON_EVENT, 0, 131072, 0, true);
-            scrollList_.SetElementSize(220, TYPE_SEASON_EVENT);
+            scrollList_ = new ScrollList(1, 3, height, height, 59, 0, 131072, 0, true);
+            scrollList_.SetElementSize(220, 59);
             scrollList_.SetScrollBarOffset(2);
             this.ScrollListElementRender = CarPictureBookListRender;
             apdat_.ExecEvent(71, null, string.Empty, -1);
@@ -512,7 +512,7 @@ namespace form {
 
         /** 車両図鑑へ: 更新 */
         private bool UpdateCarPictureBook() {
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
             scrollList_.Update(true);
 
             bool pageChanged = false;
@@ -548,7 +548,7 @@ namespace form {
                 DrawAssistFukidashi(g, "尚未发现…", 40, 113, 164, 24, 34, 0);
             }
             else {
-                DrawScrollList(g, 5, TYPE_ITEM_BUY);
+                DrawScrollList(g, 5, 46);
             }
 
             g.PushFont(10);
@@ -610,9 +610,9 @@ namespace form {
             DrawArrowLR(g, 14, 178, 18, 16, 16, 18, 0);
 
             wx = 8;
-            wy = TYPE_MAIL;
+            wy = 32;
             Lib.FillBox(g, wx, wy, 220, 163, new int[] {
-                    AppData.ColorWhite, Color(DialogBoxWidth, DialogBoxWidth, DialogBoxWidth, 255) });
+                    AppData.ColorWhite, Color(214, 214, 214, 255) });
 
             // 横線
             g.SetColor(182, 185, 193);
@@ -621,12 +621,12 @@ namespace form {
 
             // 縦線
             g.DrawLine(wx + 44, wy + 1, wx + 44, wy + 1 + 163 - 2, 1f);
-            g.DrawLine(wx + EventBgHeight, wy + 1, wx + EventBgHeight, wy + 1 + 142 - 2, 1f);
+            g.DrawLine(wx + 130, wy + 1, wx + 130, wy + 1 + 142 - 2, 1f);
 
             g.SetColor(AppData.ColorWhite);
             g.DrawStringBold(PERIOD_NAMES[page_ + 1], wx + 9, wy + 4, AppData.ColorBlack);
             int x, y;
-            x = wx + DLGID_24H_AD;
+            x = wx + 87;
             y = wy + 4;
             g.SetColor(13, 78, 241);
             g.DrawString("收入", x, y, Graphics.HCENTER);
@@ -643,21 +643,21 @@ namespace form {
             } else {
                 g.SetColor(255, 30, 19);
             }
-            g.DrawString(LT("<0>万", Comma(total)), wx + DialogBoxWidth, wy + 145, Graphics.RIGHT);
+            g.DrawString(LT("<0>万", Comma(total)), wx + 214, wy + 145, Graphics.RIGHT);
 
             // 収支
             wx = 8;
             wy = 197;
-            Lib.FillBox(g, wx, wy, 220, TYPE_CAMERA_MOVE, new int[] {
+            Lib.FillBox(g, wx, wy, 220, 39, new int[] {
                     AppData.ColorWhite, Color(187, 244, 212, 255) });
             g.SetColor(AppData.ColorWhite);
             g.DrawLine(wx + 1, wy + 20, wx + 1 + 220 - 2, wy + 20, 1f);
-            g.DrawLine(wx + 44, wy + 1, wx + 44, wy + 1 + TYPE_CAMERA_MOVE - 2, 1f);
-            g.DrawLine(wx + EventBgHeight, wy + 1, wx + EventBgHeight, wy + 1 + TYPE_CAMERA_MOVE - 2, 1f);
-            apdat_.resCom_.DrawSeb(g, wx + 9 + 6, wy + 2, TYPE_PLATFORM_SELECT);
-            apdat_.resCom_.DrawSeb(g, wx + 9 + 6, wy + 23, TYPE_MAP_LOAD);
+            g.DrawLine(wx + 44, wy + 1, wx + 44, wy + 1 + 39 - 2, 1f);
+            g.DrawLine(wx + 130, wy + 1, wx + 130, wy + 1 + 39 - 2, 1f);
+            apdat_.resCom_.DrawSeb(g, wx + 9 + 6, wy + 2, 55);
+            apdat_.resCom_.DrawSeb(g, wx + 9 + 6, wy + 23, 50);
             g.SetColor(13, 78, 241);
-            DrawValueStrArray(g, new long[] { 100L, 500L }, "<0>", wx + DLGID_RENEW_PAY, wy + 4, 19, Color(13, 78, 241, 255), Color(13, 78, 241, 255), Graphics.HCENTER);
+            DrawValueStrArray(g, new long[] { 100L, 500L }, "<0>", wx + 89, wy + 4, 19, Color(13, 78, 241, 255), Color(13, 78, 241, 255), Graphics.HCENTER);
             g.SetColor(255, 30, 19);
             DrawValueStrArray(g, new long[] { 100L, 500L }, "<0>", wx + 175, wy + 4, 19, Color(255, 30, 19, 255), Color(255, 30, 19, 255), Graphics.HCENTER);
         }
@@ -681,7 +681,7 @@ namespace form {
             if (loopCounter2_++ < 5) {
                 return true;
             }
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
             if (canvas_.CheckKeyPulse(1048576)) {
                 apdat_.AddCoin(5);
                 return Pop();
