@@ -33,8 +33,8 @@ namespace form {
             g.DrawString(LT("所要:<0>", LT("<0>时间", research_.periodHour_)), x + 9, y + 23);
 
             // 車両のコスト
-            int cla = apdat_.CheckPoint(research_.cost_) ? 26 : 112;
-            int width = apdat_.DrawNumImage(g, Comma(research_.cost_), cla, x + 206, y + 23, Graphics.RIGHT, false, 100);
+            int priceSeb = apdat_.CheckPoint(research_.cost_) ? 26 : 112;
+            int width = apdat_.DrawNumImage(g, Comma(research_.cost_), priceSeb, x + 206, y + 23, Graphics.RIGHT, false, 100);
             DrawCurrencyIcon(g, research_.currency_, x + 206 - width - 2, y + 22, Graphics.RIGHT);
 
             // その車両の模型
@@ -218,14 +218,14 @@ namespace form {
 
         private void InitTownDevelopConfirm() {
             textAry_ = new string[] { "财产UP", "新的客人发现", "人口UP", "路线点数UP" };
-            int[] numArray = new int[] {
+            int[] bonusValues = new int[] {
                     research_.bonusValues_[0],
                     research_.bonusValues_[2],
                     research_.bonusValues_[6],
                     research_.bonusValues_[3]
                 };
-            for (int i = 0; i < numArray.Length; i++) {
-                if (numArray[i] <= 0) {
+            for (int i = 0; i < bonusValues.Length; i++) {
+                if (bonusValues[i] <= 0) {
                     textAry_[i] = null;
                 }
             }
@@ -329,7 +329,7 @@ namespace form {
             }
             array1_ = apdat_.MakeRecommendedTargetCustomerIds();
             bool1_ = apdat_.CompareTargetCustomerIds(array1_);
-            processStep_ = 0;
+            processStep_ = TARGET_CUSTOMER_STEP_NORMAL;
         }
 
         /** 人物にあったイベント: 更新 */
@@ -338,12 +338,12 @@ namespace form {
             if (dialog_ != null) {
                 SubForm dlg = dialog_;
                 dialog_ = null;
-                if (dlg.type_ == 19) {
+                if (dlg.type_ == TYPE_CUSTOMER_INFO) {
                     if (dlg.result_ == 0) {
                         dialog_ = CreateCustomerList(1);
                         return base.Push(dialog_);
                     }
-                } else if (dlg.type_ == 20) {
+                } else if (dlg.type_ == TYPE_CUSTOMER_LIST) {
                     if (dlg.result_ != -1) {
                         apdat_.AttachTargetCustomer(dlg.result_, select_);
                         bool1_ = apdat_.CompareTargetCustomerIds(array1_);
@@ -355,7 +355,7 @@ namespace form {
                     }
                 }
             }
-            if (processStep_ == 1) {
+            if (processStep_ == TARGET_CUSTOMER_STEP_AUTO_CHANGE) {
                 int maxLoopCounter2 = 4 * array1_.Length;
                 for (int index = 0; index < array1_.Length; index++) {
                     int frameOffset = frame2_ - (index * 2);
@@ -366,7 +366,7 @@ namespace form {
                 }
                 frame2_++;
                 if (frame2_ > maxLoopCounter2) {
-                    processStep_ = 0;
+                    processStep_ = TARGET_CUSTOMER_STEP_NORMAL;
                     SetSoftLabel(18, 3, -1, -1);
                 }
                 return true;
@@ -400,7 +400,7 @@ namespace form {
                     bool1_ = true;
                     loopCounter_ = 10;
                     frame2_ = 0;
-                    processStep_ = 1;
+                    processStep_ = TARGET_CUSTOMER_STEP_AUTO_CHANGE;
                     SetSoftLabel(0, 0, -1, -1);
                 });
                 return true;
@@ -466,11 +466,10 @@ namespace form {
                 }
                 return Pop();
             }
-            SubForm form = this;
             int curX = apdat_.save_.ints[1];
             int curY = apdat_.save_.ints[2];
-            curX = Graph.Easing(curX, form.value1_, 15, form.frame_, 80);
-            curY = Graph.Easing(curY, form.value2_, 15, form.frame_, 80);
+            curX = Graph.Easing(curX, value1_, 15, frame_, 80);
+            curY = Graph.Easing(curY, value2_, 15, frame_, 80);
             apdat_.frmGame_.SetCursor(curX, curY);
             return true;
         }
@@ -566,27 +565,27 @@ namespace form {
 
         /** 収支報告へ: 初期化 */
         private void InitBalanceReport() {
-            int rc = PERIOD_NAMES.Length - 1;
-            int cc = 2;
-            int cc2 = BALANCE_RECORD_NAMES.Length;
+            int periodsNum = PERIOD_NAMES.Length - 1;
+            int columnsNum = 2;
+            int recordsNum = BALANCE_RECORD_NAMES.Length;
             BalanceRecordManager instance = BalanceRecordManager.GetInstance();
-            longTripleArray_ = Lib.CreateLongTripleArray(rc, cc, cc2, 0L);
-            for (int i = 0; i < rc; i++) {
-                for (int j = 0; j < cc2 - 1; j++) {
+            longTripleArray_ = Lib.CreateLongTripleArray(periodsNum, columnsNum, recordsNum, 0L);
+            for (int i = 0; i < periodsNum; i++) {
+                for (int j = 0; j < recordsNum - 1; j++) {
                     longTripleArray_[i][0][j] = instance.GetIncome((BalanceRecordPeriod)(i + 1), (BalanceRecordType)j);
                     longTripleArray_[i][1][j] = instance.GetExpense((BalanceRecordPeriod)(i + 1), (BalanceRecordType)j);
                 }
             }
-            int index = cc2 - 1;
-            for (int i = 0; i < rc; i++) {
-                longTripleArray_[i][0][index] = instance.ComputeIncomeSubtotal((BalanceRecordPeriod)(i + 1));
-                longTripleArray_[i][1][index] = instance.ComputeExpenseSubtotal((BalanceRecordPeriod)(i + 1));
+            int subtotalIndex = recordsNum - 1;
+            for (int i = 0; i < periodsNum; i++) {
+                longTripleArray_[i][0][subtotalIndex] = instance.ComputeIncomeSubtotal((BalanceRecordPeriod)(i + 1));
+                longTripleArray_[i][1][subtotalIndex] = instance.ComputeExpenseSubtotal((BalanceRecordPeriod)(i + 1));
             }
-            longArray1_ = new long[rc];
-            for (int i = 0; i < rc; i++) {
+            longArray1_ = new long[periodsNum];
+            for (int i = 0; i < periodsNum; i++) {
                 longArray1_[i] = instance.ComputeTotal((BalanceRecordPeriod)(i + 1));
             }
-            pagesNum_ = rc;
+            pagesNum_ = periodsNum;
             apdat_.ExecEvent(73, null, string.Empty, -1);
         }
 
