@@ -23,7 +23,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawItemBox(Graphics g) {
 		DrawWindow(g, LT("道具") + " " + LT("全<0>种", ary1_.Size()));
 		int cursorTop = 12;
-		int y = TYPE_TRAIN_DEVELOP_CONFIRM; 
+		int y = 35; 
 		if (ary1_.IsEmpty()) {
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString("没有道具", 10f, 50f);
@@ -124,7 +124,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// アイテム装備演出の描画
 	void DrawItemEquip(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
 		if (processStep_ == 0) {
@@ -135,10 +135,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP,
-				Color(EventBgHeight, 154, 255, 255),
+		Lib.FillBox(g, 0, y, 225, 48,
+				Color(130, 154, 255, 255),
 				AppData.ColorWhite,
-				Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255));
+				Color(48, 97, 199, 255));
 		g.SetColor(AppData.ColorWhite);
 		g.DrawStringBold(LT("<0> 设置", item_.name_), 112, y + 8, AppData.ColorBlack, 2);
 		int count = ary1_.Size();
@@ -151,7 +151,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			} else {
 				for (int i = 0; i < count; i++) {
 					string[] strAry = ary1_.ElementAt(i) as string[];
-					int x = 112 - (count - 1) * DLGID_RENEW / 2 + i * DLGID_RENEW - i * 10;
+					int x = 112 - (count - 1) * 90 / 2 + i * 90 - i * 10;
 					int textY = y + 25;
 					g.SetColor(AppData.ColorWhite);
 					g.DrawStringBold(strAry[0], x, textY, AppData.ColorBlack, 4);
@@ -173,7 +173,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	bool UpdateHighscore() {
 		if (canvas_.CheckKeyPulse(1048576)) {
 			if (select_ == 0) {
-				apdat_.ExecEvent(DLGID_PURCHASE_HIGHSPEED_MODE);
+				apdat_.ExecEvent(99);
 				Push(new SubForm(6));
 				return Push(CreateLobi(1, MyLobi.RANKING_NUMBER_PLAY_POINT));
 			} else if (select_ == 1) {
@@ -190,24 +190,24 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawHighscore(Graphics g) {
 		DrawWindow(g, "最高分");
 		int x = 3;
-		int y = TYPE_RESEARCH_MENU;
+		int y = 29;
 		apdat_.resCom_.DrawSeb(g, x, y, 103);
 		int boxX = x + 18;
 		int boxY = y + 20;
-		Lib.FillBox(g, boxX, boxY, 194, TYPE_ITEM_EQUIP,
+		Lib.FillBox(g, boxX, boxY, 194, 48,
 				Color(170, 170, 170, 192),
 				Color(255, 255, 255, 192));
 		g.SetColor(AppData.ColorYellow);
-		g.DrawStringBold("年间分数", boxX + DLGID_TRAIN_SET_CONFIRM, boxY + 5, AppData.ColorDarkGray, 2);
+		g.DrawStringBold("年间分数", boxX + 97, boxY + 5, AppData.ColorDarkGray, 2);
 		g.PushFont(16);
 		g.SetColor(AppData.ColorBlack);		
-		g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), boxX + DLGID_TRAIN_SET_CONFIRM, boxY + 25, 2);
+		g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), boxX + 97, boxY + 25, 2);
 		g.PopFont();
-		apdat_.DrawChara(g, x + 24, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + TYPE_ITEM_BUY, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + 182, y + 115, 44, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + 204, y + 115, 44, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-		x = TYPE_BALANCE_REPORT;
+		apdat_.DrawChara(g, x + 24, y + 115, 38, loopCounter_, 34, 100);
+		apdat_.DrawChara(g, x + 46, y + 115, 38, loopCounter_, 34, 100);
+		apdat_.DrawChara(g, x + 182, y + 115, 44, loopCounter_, 37, 100);
+		apdat_.DrawChara(g, x + 204, y + 115, 44, loopCounter_, 38, 100);
+		x = 41;
 		y = 165;
 		DrawHighscoreButton(g, "排名\n查看", x, y, 0);
 		DrawHighscoreButton(g, "关闭", x + 81, y, 1);
@@ -308,10 +308,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		}
 		MakeTraderParamStrs();
 		int size = ary1_.Size();
-		scrollList_ = new ScrollList(1, 3, size, size, TYPE_CAMERA_MOVE, 1, 131072, 0)
-				.SetElementSize(219, TYPE_CAMERA_MOVE).SetScrollBarOffset(1);
+		scrollList_ = new ScrollList(1, 3, size, size, 39, 1, 131072, 0)
+				.SetElementSize(219, 39).SetScrollBarOffset(1);
 		ScrollListElementRender += TraderSelectListRender;
-		apdat_.ExecEvent(TYPE_TARGET_CUSTOMER_SELECT);
+		apdat_.ExecEvent(38);
 	}
 
 	// トレーダー選択の更新
@@ -338,14 +338,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawTraderSelect(Graphics g) {
 		DrawWindow(g, "业者的选择", 1);
 		int x = 3;
-		int y = TYPE_RESEARCH_MENU;		
-		Lib.FillBox(g, x, y, EventBgWidth, 85,
+		int y = 29;		
+		Lib.FillBox(g, x, y, 230, 85,
 				Color(169, 169, 157, 255),
 				Color(235, 234, 215, 255));
 		ChipModel model = building_.model_;
 		g.ClipRect(x + 1, y + 1, 228, 83, true);
-		int size = model.sizeWidth_ == 1 ? SHOP_SELECT_MENU_SIZE : TYPE_MAP_LOAD;
-		DrawScaledChipModel(g, model, x + 100, y + TYPE_SEASON_EVENT_SELECT, size);
+		int size = model.sizeWidth_ == 1 ? 100 : 50;
+		DrawScaledChipModel(g, model, x + 100, y + 58, size);
 		g.PopClip();
 		g.SetColor(AppData.ColorWhite);
 		g.DrawStringBold(model.name_, x + 115, y + 5, AppData.ColorBlack, 2);
@@ -391,7 +391,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// 列車編成設定完了演出の描画
 	void DrawTrainSetApply(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
 		if (processStep_ == 0) {
@@ -402,10 +402,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP,
-				Color(EventBgHeight, 154, 255, 255),
+		Lib.FillBox(g, 0, y, 225, 48,
+				Color(130, 154, 255, 255),
 				AppData.ColorWhite,
-				Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255));
+				Color(48, 97, 199, 255));
 		game.Map map = apdat_.maps_[0];
 		string floorStr = apdat_.MakeFloorStr(map, trainSet_.floor_, "B", "F");
 		string numberStr = "" + (trainSet_.platformNo_ + 1);
@@ -418,7 +418,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					floorStr + "\t" + numberStr),
 					112, y + 8, AppData.ColorBlack, 2);
 			g.DrawStringBold("下一次发车会显示。",
-					112, y + TYPE_TRAIN_PLACE, AppData.ColorBlack, 2);
+					112, y + 26, AppData.ColorBlack, 2);
 		}
 		g.SetRenderMode();
 		GameView.AddTouch(2);
@@ -460,7 +460,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// メッセージボックスの描画
 	void DrawMessageBox(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
 		if (processStep_ == 0) {
@@ -471,10 +471,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP,
-				Color(EventBgHeight, 154, 255, 255),
+		Lib.FillBox(g, 0, y, 225, 48,
+				Color(130, 154, 255, 255),
 				AppData.ColorWhite,
-				Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255));
+				Color(48, 97, 199, 255));
 		g.SetColor(AppData.ColorWhite);
 		int textHeight = textAry_.Length;
 		for (int i = 0; i < textHeight; i++) {
@@ -510,7 +510,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawShopSelect(Graphics g) {
 		DrawWindow(g, "去商店", 1);
 		int x = 13;
-		int y = TYPE_TRAIN_DEVELOP_CONFIRM; 
+		int y = 35; 
 		for (int i = 0; i < 2; i++) {
 			int mx = x + i * 104;
 			int my = y;
@@ -521,16 +521,16 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					SHOP_SELECT_GRADE_COLORS[i][1]);
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold(SHOP_SELECT_MENU_NAMES[i],
-					mx + TYPE_MAP_LOAD, my + 11, AppData.ColorBlack,
+					mx + 50, my + 11, AppData.ColorBlack,
 					2);
 			if (i == 0) {
 				DrawItemIcon(g, apdat_.itemData_[0], 
-						mx + TYPE_TRAIN_DEVELOP_CONFIRM, my + TYPE_TRAIN_DEVELOP_CONFIRM,
+						mx + 35, my + 35,
 						false, false, false, false);
 			} else if (i == 1) {
-				DrawCoinOnStand(g, mx + TYPE_MAP_LOAD, my + TYPE_TRADER_SELECT);
+				DrawCoinOnStand(g, mx + 50, my + 51);
 			}
-			apdat_.DrawHuman(g, mx + 15 + i * 69, my + DLGID_TRAIN_SET_CONFIRM,
+			apdat_.DrawHuman(g, mx + 15 + i * 69, my + 97,
 					1 + i, loopCounter_, SHOP_SELECT_CHARAS[i]);
 			GameView.AddTouch(g, 3,
 					mx, my, SHOP_SELECT_MENU_SIZE, SHOP_SELECT_MENU_SIZE, 131072 | i);
@@ -557,10 +557,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		}
 		array1_ = MakeTrainSetUpperUnderAffinities(trainSets);
 		int size = ary1_.Size();
-		scrollList_ = new ScrollList(1, 3, size, size, TYPE_LOBI, 1, 131072, 0)
-				.SetElementSize(220, TYPE_LOBI).SetScrollBarOffset(2).SetListAreaHeightMax(199);
+		scrollList_ = new ScrollList(1, 3, size, size, 60, 1, 131072, 0)
+				.SetElementSize(220, 60).SetScrollBarOffset(2).SetListAreaHeightMax(199);
 		ScrollListElementRender = DrawTrainPlaceListBoxRender;
-		apdat_.ExecEvent(ItemShopBoxWidth);
+		apdat_.ExecEvent(106);
 	}
 
 	// ホーム選択の更新
@@ -582,14 +582,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		int y = 0;
 		DrawWindow(g, "号线的选择", 0);		
 		x = 5;
-		y = TYPE_RESEARCH_MENU;
+		y = 29;
 		DrawScrollList(g, x, y);
 		x = 18;
 		y = 242;
 		apdat_.DrawFukidashi(g, "要设定哪一条线路",
 				Color(117, 116, 116, 255),
 				x, y, 202, 19, 158, 34, false, 0);
-		apdat_.DrawChara(g, x + 166, y + TYPE_BALANCE_REPORT, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, x + 166, y + 41, 39, loopCounter_, 28, 100);
 	}
 
 	// 利益ランキングボーナスの作成
@@ -606,7 +606,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			Pop();
 			return;
 		}
-		value2_ = TYPE_TOWN_DEVELOP_CONFIRM;
+		value2_ = 37;
 		doubleArray_ = new int[][] {
 			new int[] { 2, ranking_.coin_ },
 			new int[] { 0, ranking_.prize_ },
@@ -624,8 +624,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		frame_++;
 		if (frame_ >= _EXEC_FRAME) {
 			frame_ = _EXEC_FRAME;
-			if (value2_ != TYPE_MAP_LEVEL_UP) {
-				value2_ = TYPE_MAP_LEVEL_UP;
+			if (value2_ != 42) {
+				value2_ = 42;
 				loopCounter_ = 0;
 			}
 			if (canvas_.CheckKeyPulse(1048576)) {
@@ -663,40 +663,40 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		AppData.SetOffsetPosCenter(g, 220, 227);
 		Lib.FillGradationRect3(g, 0, 0, 220, 227,
 				Color(255, 247, 220, 255),
-				Color(DLGID_PURCHASE_HIGHSPEED_MODE, 85, TYPE_RECRUIT_SELECT, 255),
+				Color(99, 85, 45, 255),
 				Color(255, 226, 140, 255),
-				Color(189, 155, TYPE_MESSAGE_BOX, 255));
+				Color(189, 155, 53, 255));
 		int x = 9;
 		int y = -18;
-		Lib.FillBox(g, x, y, 202, TYPE_TRAIN_PLACE,
+		Lib.FillBox(g, x, y, 202, 26,
 				Color(159, 138, 71, 255),
 				AppData.ColorWhite,
 				Color(159, 138, 71, 255));
 		g.SetColor(AppData.ColorWhite);
-		g.DrawString(LT("", value1_), x + TYPE_MAP_LOAD, y + 7, 4);
+		g.DrawString(LT("", value1_), x + 50, y + 7, 4);
 		g.DrawString("排名奖金", x + 116, y + 7, 2);
 		g.PushFont(10);
 		g.ClipRect(2, 11, 216, 202, true);
 		for (int i = 0; i < doubleArray_.Length; i++) {
 			int frame = frame_ - i * 5;
 			int xOffset = Graph.Easing(169, 0, 10, frame, 80);
-			int lx = TYPE_HIGHSCORE + xOffset;
-			int ly = 11 + i * TYPE_MAIL;
+			int lx = 49 + xOffset;
+			int ly = 11 + i * 32;
 			int[] param = doubleArray_[i];
 			int type = param[0];
 			int value = param[1];
 			DrawRankingBonusBox(g, lx, ly, type, value);
 			if (frame > 11) {
-				apdat_.resCom_.DrawSeb(g, lx - TYPE_ITEM_BOX, ly + 5, 124);
+				apdat_.resCom_.DrawSeb(g, lx - 47, ly + 5, 124);
 			}
 		}
 		g.PopClip();
 		g.PopFont();
-		apdat_.DrawChara(g, 14, 223, value2_ + 1, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, TYPE_RESEARCHER_LEVEL_UP, 223, value2_ + 1, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, 186, 223, value2_ + 2, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, 205, 223, value2_ + 2, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-		if (value2_ == TYPE_MAP_LEVEL_UP) {
+		apdat_.DrawChara(g, 14, 223, value2_ + 1, loopCounter_, 37, 100);
+		apdat_.DrawChara(g, 33, 223, value2_ + 1, loopCounter_, 34, 100);
+		apdat_.DrawChara(g, 186, 223, value2_ + 2, loopCounter_, 38, 100);
+		apdat_.DrawChara(g, 205, 223, value2_ + 2, loopCounter_, 28, 100);
+		if (value2_ == 42) {
 			g.SetColor(AppData.ColorWhite);
 			g.DrawString("明年也要好好做", 110, 207, 2);
 			GameView.AddTouch(2);
@@ -733,11 +733,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	// 他路線売上の描画
 	void DrawStationProfits(Graphics g) {
 		DrawWindow(g, "其他站点销售", 1);
-		DrawScrollList(g, 18, TYPE_RESEARCH_MENU);
+		DrawScrollList(g, 18, 29);
 		g.SetColor(AppData.ColorBlack);
 		g.DrawString("其他站点开发销售额UP!", winW_ / 2, 223, 2);
 		g.ClipRect(203, 220, 25, 18, true);
-		apdat_.DrawChara(g, 213, 246, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, 213, 246, 39, loopCounter_, 28, 100);
 		g.PopClip();
 	}
 
