@@ -35,9 +35,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		Lib.FillBox(g, x, y, 217, 40, AppData.ColorWhite);
 		ItemData item = ary1_.ElementAt(select_) as ItemData;
 		DrawItemParamBox(g, x + 2, y + 3, item, textAry_);
-		if (mode_ == 1 || mode_ == 2) {
+		if (mode_ == ITEM_BOX_MODE_EQUIP || mode_ == ITEM_BOX_MODE_LEVEL_UP) {
 			DrawButton(g, "決定", 71, 242, 94, 5, 65561);
-		} else if (mode_ == 0) {
+		} else if (mode_ == ITEM_BOX_MODE_NORMAL) {
 			string str = "使用";
 			if (item.type_ == 0) {
 				str = "装备专用";
@@ -58,7 +58,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// アイテム装備演出の初期化
 	void InitItemEquip() {
-		processStep_ = 0;
+		processStep_ = ITEM_EQUIP_STEP_FADE_IN;
 		int[] paramAry = {		
 			building_.GetQuality(),
 			building_.GetStockMax(),
@@ -103,17 +103,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// アイテム装備演出の更新
 	bool UpdateItemEquip() {
-		if (processStep_ == 0) {
+		if (processStep_ == ITEM_EQUIP_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 3) {
 				frame_ = 0;
-				processStep_ = 1;
+				processStep_ = ITEM_EQUIP_STEP_FADE_WAITING;
 			}
-		} else if (processStep_ == 1) {
+		} else if (processStep_ == ITEM_EQUIP_STEP_FADE_WAITING) {
 			if (canvas_.CheckKeyPulse(1048576)) {
-				processStep_ = 2;
+				processStep_ = ITEM_EQIUP_STEP_FADE_OUT;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == ITEM_EQIUP_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 3) {
 				return Pop();
@@ -127,10 +127,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
-		if (processStep_ == 0) {
+		if (processStep_ == ITEM_EQUIP_STEP_FADE_IN) {
 			y = Graph.Easing(-10, 0, 3, frame_);
 			alpha = Graph.Easing(0, 255, 3, frame_);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == ITEM_EQIUP_STEP_FADE_OUT) {
 			y = Graph.Easing(0, 10, 3, frame_);
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
@@ -174,7 +174,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		if (canvas_.CheckKeyPulse(1048576)) {
 			if (select_ == 0) {
 				apdat_.ExecEvent(99);
-				Push(new SubForm(6));
+				Push(new SubForm(TYPE_SAVE));
 				return Push(CreateLobi(1, MyLobi.RANKING_NUMBER_PLAY_POINT));
 			} else if (select_ == 1) {
 				return Pop();
@@ -225,21 +225,21 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// マップの読み込みの初期化
 	void InitMapLoad() {
-		processStep_ = bool1_ ? 0 : 1;
+		processStep_ = bool1_ ? MAP_LOAD_STEP_SAVE : MAP_LOAD_STEP_FADE_OUT;
 	}
 	
 	// マップの読み込みの更新
 	bool UpdateMapLoad() {
-		if (processStep_ == 0) {
-			processStep_ = 1;
-			return Push(new SubForm(6));
-		} else if (processStep_ == 1) {
+		if (processStep_ == MAP_LOAD_STEP_SAVE) {
+			processStep_ = MAP_LOAD_STEP_FADE_OUT;
+			return Push(new SubForm(TYPE_SAVE));
+		} else if (processStep_ == MAP_LOAD_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 10) {
 				formMan_.RemoveForm(apdat_.frmTitle_);
-				processStep_ = 2;
+				processStep_ = MAP_LOAD_STEP_LOAD;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MAP_LOAD_STEP_LOAD) {
 			formMan_.RemoveForm(apdat_.frmGame_);
 			apdat_.AllInit();
 			Property prop = apdat_.sysSave_.pros[value1_];
@@ -258,9 +258,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				apdat_.OnGameLoaded();
 			}
 			formMan_.Push(this, apdat_.frmGame_, true);
-			processStep_ = 3;
+			processStep_ = MAP_LOAD_STEP_FADE_IN;
 			frame_ = 0;
-		} else if (processStep_ == 3) {
+		} else if (processStep_ == MAP_LOAD_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 10) {
 				Pop();
@@ -271,11 +271,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// マップの読み込みの描画
 	void DrawMapLoad(Graphics g) {
-		if (processStep_ == 1) {
+		if (processStep_ == MAP_LOAD_STEP_FADE_OUT) {
 			g.SetOrigin(0, 0);
 			int alpha = Graph.Easing(0, 255, 10, frame_);
 			Lib.FillAlpha(g, Lib.BLACK, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), alpha);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MAP_LOAD_STEP_LOAD) {
 			g.SetOrigin(0, 0);
 			Lib.FillBox(g, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), 
 					Color(0, 0, 0, 255));
@@ -284,7 +284,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold("正在读取中…",
 					90, 90, AppData.ColorBlack, 2);
-		} else if (processStep_ == 3) {
+		} else if (processStep_ == MAP_LOAD_STEP_FADE_IN) {
 			g.SetOrigin(0, 0);
 			int alpha = Graph.Easing(255, 0, 10, frame_, 80);
 			Lib.FillAlpha(g, Lib.BLACK, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), alpha);
@@ -365,22 +365,22 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// 列車編成設定完了演出の初期化
 	void InitTrainSetApply() {
-		processStep_ = 0;
+		processStep_ = TRAIN_SET_APPLY_STEP_FADE_IN;
 	}
 
 	// 列車編成設定完了演出の更新
 	bool UpdateTrainSetApply() {
-		if (processStep_ == 0) {
+		if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 3) {
 				frame_ = 0;
-				processStep_ = 1;
+				processStep_ = TRAIN_SET_APPLY_STEP_WAITING;
 			}
-		} else if (processStep_ == 1) {
+		} else if (processStep_ == TRAIN_SET_APPLY_STEP_WAITING) {
 			if (canvas_.CheckKeyPulse(1048576)) {
-				processStep_ = 2;
+				processStep_ = TRAIN_SET_APPLY_STEP_FADE_OUT;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 3) {
 				return Pop();
@@ -394,10 +394,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
-		if (processStep_ == 0) {
+		if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_IN) {
 			y = Graph.Easing(-10, 0, 3, frame_);
 			alpha = Graph.Easing(0, 255, 3, frame_);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_OUT) {
 			y = Graph.Easing(0, 10, 3, frame_);
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
@@ -434,22 +434,22 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	// メッセージボックスの初期化
 	void InitMessageBox() {
 		textAry_ = StringUtil.Split(text_, "\n");
-		processStep_ = 0;
+		processStep_ = MESSAGE_BOX_STEP_FADE_IN;
 	}
 
 	// メッセージボックスの更新
 	bool UpdateMessageBox() {
-		if (processStep_ == 0) {
+		if (processStep_ == MESSAGE_BOX_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 3) {
 				frame_ = 0;
-				processStep_ = 1;
+				processStep_ = MESSAGE_BOX_STEP_WAITING;
 			}
-		} else if (processStep_ == 1) {
+		} else if (processStep_ == MESSAGE_BOX_STEP_WAITING) {
 			if (canvas_.CheckKeyPulse(1048576)) {
-				processStep_ = 2;
+				processStep_ = MESSAGE_BOX_STEP_FADE_OUT;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MESSAGE_BOX_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 3) {
 				return Pop();
@@ -463,10 +463,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
-		if (processStep_ == 0) {
+		if (processStep_ == MESSAGE_BOX_STEP_FADE_IN) {
 			y = Graph.Easing(-10, 0, 3, frame_);
 			alpha = Graph.Easing(0, 255, 3, frame_);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MESSAGE_BOX_STEP_FADE_OUT) {
 			y = Graph.Easing(0, 10, 3, frame_);
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
@@ -494,10 +494,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		if (canvas_.CheckKeyPulse(1048576)) {
 			if (select_ == 0) {
 				Pop();
-				return Push(new SubForm(16));
+				return Push(new SubForm(TYPE_ITEM_SHOP));
 			} else if (select_ == 1) {
 				Pop();
-				return Push(new SubForm(17));
+				return Push(new SubForm(TYPE_COIN_SHOP));
 			}
 		}
 		if (apdat_.IsPushSoftLabel(3)) {
