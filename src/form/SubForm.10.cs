@@ -303,7 +303,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		ary1_ = new java.util.Vector();
 		foreach (TraderData data in apdat_.traders_) {
 			if (data.type_ == building_.model_.traderType_) {
-				((java.util.Vector<object>)ary1_).Add(data);
+				ary1_.Add(data);
 			}
 		}
 		MakeTraderParamStrs();
@@ -547,7 +547,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		ary1_ = new java.util.Vector();
 		foreach (Platform platform in apdat_.map_.platforms_) {
 			if (platform.Route != -1) {
-				((java.util.Vector<object>)ary1_).Add(platform);
+				ary1_.Add(platform);
 			}
 		}
 		TrainSet[] trainSets = new TrainSet[ary1_.Size()];
@@ -710,9 +710,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			if (mapData.id_ == apdat_.map_.GetMapData().id_) {
 				continue;
 			}
-			((java.util.Vector<object>)ary1_).Add(mapData.id_);
+			ary1_.Add(mapData.id_);
 		}
-		((java.util.Vector<object>)ary1_).List.Sort((object a, object b) => {
+		ary1_.List.Sort((object a, object b) => {
 			return apdat_.GetMapLastProfits((int)b) - apdat_.GetMapLastProfits((int)a);
 		});
 		int size = ary1_.Size();

@@ -454,7 +454,7 @@ namespace form
 				int deltaValue = newValue - oldValue;
 				if (deltaValue > 0)
 				{
-					((Vector<object>)ary1_).Add(new string[]
+					ary1_.Add(new string[]
 					{
 						ChipModel.PARAM_NAMES[i],
 						MyFormBase.Comma((long)newValue),
@@ -509,9 +509,9 @@ namespace form
 			g.DrawString(MyFormBase.LT("<0>升级到Lv<1>了！", cm.name_ + "\t" + cm.level_), x + 114, y + 8, 2);
 			int softKeyTextPosX = 25;
 			int softKeyTextPosY = y + TYPE_RESEARCH;
-			for (int i = 0; i < ((Vector<object>)ary1_).Size(); i++)
+			for (int i = 0; i < ary1_.Size(); i++)
 			{
-				string[] tmp = ((Vector<object>)ary1_).ElementAt(i) as string[];
+				string[] tmp = ary1_.ElementAt(i) as string[];
 				string n = tmp[0];
 				string c = tmp[1];
 				string u = tmp[2];

@@ -468,7 +468,7 @@ namespace form
 
 		private void DrawBuildBox(Graphics g, int index, int x, int y)
 		{
-			int modelIndex = (int)((java.util.Vector<object>)aryList_[select_]).ElementAt(index);
+			int modelIndex = (int)aryList_[select_].ElementAt(index);
 			ChipModel chipModel = apdat_.chipModels_[modelIndex];
 			apdat_.resCom_.DrawSeb(g, x, y, 18);
 			g.ClipRect(x + 2, y + 2, 98f, 44f);
