@@ -1,9 +1,9 @@
 /*
- * The part of SubForm between SubForm.10.cs and SubForm.11.cs: the season-event select screen
- * (kind 58) after its Init, the screens of kinds 59 to 64 (season event, Lobi, town-develop
- * complete, pay cost, background load, entrance load), the dialog renderers that come before
- * DialogBuildInvestRender, the shop-code thread (ThreadStart and the JRunnable Run), and the
- * get-event types MailManager names.
+ * Part of SubForm: touch handling (the scroll list, the main menu and build tabs, the buttons),
+ * BackTo, the season-event select screen (kind 58) after its Init, the screens of kinds 59 to 64
+ * (season event, Lobi, town-develop complete, pay cost, background load, entrance load), the
+ * text, side-chara, get-coin and train-set dialog renderers, the shop-code thread (ThreadStart
+ * and the JRunnable Run), and the get-event types MailManager names.
  */
 using System;
 using ext.util;
@@ -400,8 +400,8 @@ namespace form
 				g.DrawString(textAry_[i], 120, y + 9, 34);
 				y += 20;
 			}
-			apdat_.DrawChara(g, 22, 106, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, 218, 106, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, 22, 106, 41, loopCounter_, 34, 100);
+			apdat_.DrawChara(g, 218, 106, 41, loopCounter_, 28, 100);
 			g.SetRenderMode();
 			GameView.AddTouch(2);
 		}
@@ -503,7 +503,7 @@ namespace form
 		// ダイアログ: 両脇のキャラクター
 		private void DialogSideCharasRender(Graphics g, int x, int y)
 		{
-			DrawSideCharas(g, x + 107, y + 71, 176, TYPE_TOWN_DEVELOP_CONFIRM, loopCounter_, 34);
+			DrawSideCharas(g, x + 107, y + 71, 176, 37, loopCounter_, 34);
 		}
 
 		// ダイアログ: 硬币の入手
