@@ -21,19 +21,19 @@ namespace form
 	{
 		private void DialogBuildInvestRender(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			apdat_.DrawChara(g, x + 18, y + 71, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 194, y + 71, TYPE_CAMERA_MOVE, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 18, y + 71, 38, loopCounter_, 34, 100);
+			apdat_.DrawChara(g, x + 194, y + 71, 39, loopCounter_, 34, 100);
 		}
 		
 		private void DialogSpeedUpRender(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			apdat_.DrawChara(g, x + 194, y + 71, TYPE_CAMERA_MOVE, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 194, y + 71, 39, loopCounter_, 34, 100);
 		}
 		
 		private void DialogButtonsRender(kairo.unity.ui.Graphics g, int x, int y)
 		{
 			int cnt = selectButtons_.Length;
-			int w = (98 + 22) * cnt - TYPE_TRAIN_PLACE;
+			int w = (98 + 22) * cnt - 26;
 			x = (AppData.WINDOW_SIZES[1][0] - w) / 2;
 			y = 114;
 			for (int i = 0; i < cnt; i++)
@@ -82,20 +82,20 @@ namespace form
 			string[] tmp = StringUtil.Split(text_, "\t");
 			string t = tmp[0];
 			string m = tmp[1];
-			FillBox(g, x + TYPE_MAIL, y + 11, 150, 23, new int[]
+			FillBox(g, x + 32, y + 11, 150, 23, new int[]
 			{
 				MyFormBase.Color(187, 238, 108, 255),
 				MyFormBase.Color(213, 245, 165, 255)
 			});
-			DrawStringBold(g, t, x + TYPE_MAIL, y + 11, 150, 23, AppData.ColorWhite, 34, MyFormBase.Color(TYPE_PAY_COST, DLGID_INVEST_UNLOCK, TYPE_ENTRANCE_LOAD, 255));
-			FillBox(g, x + TYPE_MAIL, y + TYPE_TOWN_DEVELOP, 150, 23, new int[]
+			DrawStringBold(g, t, x + 32, y + 11, 150, 23, AppData.ColorWhite, 34, MyFormBase.Color(62, 92, 64, 255));
+			FillBox(g, x + 32, y + 36, 150, 23, new int[]
 			{
 				MyFormBase.Color(199, 199, 199, 255),
 				MyFormBase.Color(219, 219, 223, 255)
 			});
-			DrawString(g, m, x + TYPE_MAIL, y + TYPE_TOWN_DEVELOP, 150, 23, 34, MyFormBase.Color(80, 80, 80, 255));
-			apdat_.DrawChara(g, x + 15, y + 71, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 197, y + 71, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			DrawString(g, m, x + 32, y + 36, 150, 23, 34, MyFormBase.Color(80, 80, 80, 255));
+			apdat_.DrawChara(g, x + 15, y + 71, 41, loopCounter_, 34, 100);
+			apdat_.DrawChara(g, x + 197, y + 71, 41, loopCounter_, 28, 100);
 		}
 		
 		private void DialogHighSpeedModeRender(kairo.unity.ui.Graphics g, int x, int y)
@@ -110,9 +110,9 @@ namespace form
 			Lib.DrawString2(g, MyFormBase.LT(string.Empty, price), x, y + 12, DialogBoxWidth, DialogBoxHeight, 2, 10);
 			g.PushFont(7);
 			g.SetColor(AppData.ColorGray);
-			g.DrawString("※部分机种无法进入高速模式", x + 107, y + TYPE_RANKING_BONUS, 2);
+			g.DrawString("※部分机种无法进入高速模式", x + 107, y + 56, 2);
 			g.PopFont();
-			DrawSideCharas(g, x + 107, y + 71, 176, TYPE_TOWN_DEVELOP_CONFIRM, frame_, 34);
+			DrawSideCharas(g, x + 107, y + 71, 176, 37, frame_, 34);
 		}
 		
 		private void InitEventNormal()
@@ -121,7 +121,7 @@ namespace form
 		
 		private bool UpdateEventNormal()
 		{
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 			int n = 1;
 			if (canvas_.CheckKeyState(1048576))
 			{
@@ -158,23 +158,23 @@ namespace form
 			}
 			else
 			{
-				apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth, y + 68, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g, x + 214, y + 68, 47);
 				GameView.AddTouch(2);
 			}
 		}
 		
 		private void DrawEventHappy(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			resEvent_.DrawSeb(g, (float)(x + TYPE_MAP_LOAD), (float)(y + EventBgHeight), 0, 0);
-			resEvent_.DrawSeb(g, (float)(x + EventBgWidth - TYPE_MAP_LOAD), (float)(y + EventBgHeight), 0, 1);
+			resEvent_.DrawSeb(g, (float)(x + 50), (float)(y + EventBgHeight), 0, 0);
+			resEvent_.DrawSeb(g, (float)(x + EventBgWidth - 50), (float)(y + EventBgHeight), 0, 1);
 		}
 		
 		private void DrawEventSad(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			apdat_.DrawChara(g, x + TYPE_RECRUIT_SELECT, y + DLGID_HIGHSPEED_MODE_RENTAL, DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + DLGID_RENEW, y + DLGID_HIGHSPEED_MODE_RENTAL, DLGID_CHARA_LEVEL_UNLOCK, 0, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 135, y + DLGID_HIGHSPEED_MODE_RENTAL, DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 180, y + DLGID_HIGHSPEED_MODE_RENTAL, DLGID_CHARA_LEVEL_UNLOCK, 0, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 45, y + 88, 91, 0, 28, 100);
+			apdat_.DrawChara(g, x + 90, y + 88, 91, 0, 34, 100);
+			apdat_.DrawChara(g, x + 135, y + 88, 91, 0, 37, 100);
+			apdat_.DrawChara(g, x + 180, y + 88, 91, 0, 38, 100);
 			Lib.FillAlpha(g, Lib.BLACK, x, y, EventBgWidth, EventBgHeight);
 		}
 		
@@ -186,9 +186,9 @@ namespace form
 		private void DrawEventNewCustomer(kairo.unity.ui.Graphics g, int x, int y)
 		{
 			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
-			apdat_.DrawHuman(g, x + 115, y + 9 + TYPE_MAP_LOAD, 6, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE, -1);
-			apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawHuman(g, x + 115, y + 9 + 50, 6, loopCounter_, chara_, 100, -1);
+			apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 		}
 		
 		private void InitEventPresent()
@@ -198,12 +198,12 @@ namespace form
 		
 		private void DrawEventPresent(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			apdat_.resGame_.DrawSeb(g, (float)(x + 115), (float)(y + TYPE_TRAIN_DEVELOP_CONFIRM), 8);
+			apdat_.resGame_.DrawSeb(g, (float)(x + 115), (float)(y + 35), 8);
 			resEvent_.DrawSeb(g, (float)(x + 115), (float)y, 6);
-			apdat_.DrawChara(g, x + TYPE_RECRUIT_SELECT, y + 116, TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + DLGID_RENEW, y + 116, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawHuman(g, x + 133, y + 116, 2, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE, -1);
-			apdat_.DrawFukidashi(g, "感谢您一如", Lib.GetColorOfRGB(44, 24, 15), x + 71, y + 68, DLGID_HIGHSPEED_MODE_RENTAL, 20, TYPE_PLATFORM_SELECT, 34, false, 0);
+			apdat_.DrawChara(g, x + 45, y + 116, 43, loopCounter_, 28, 100);
+			apdat_.DrawChara(g, x + 90, y + 116, 38, loopCounter_, 37, 100);
+			apdat_.DrawHuman(g, x + 133, y + 116, 2, loopCounter_, chara_, 100, -1);
+			apdat_.DrawFukidashi(g, "感谢您一如", Lib.GetColorOfRGB(44, 24, 15), x + 71, y + 68, 88, 20, 55, 34, false, 0);
 		}
 		
 		private void InitEventRemovalRequest()
@@ -234,16 +234,16 @@ namespace form
 			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
 			if (chipModel_ != null)
 			{
-				g.ClipRect((float)(x + 115 - TYPE_MAIL + 3), (float)(y + 9 + 3), (float)64, (float)64, true);
-				DrawScaledChipModel(g, chipModel_, x + 115 - 15, y + 9 + 3 + TYPE_ENTRANCE_LOAD - 15 - 1, TYPE_MAP_LOAD);
+				g.ClipRect((float)(x + 115 - 32 + 3), (float)(y + 9 + 3), (float)64, (float)64, true);
+				DrawScaledChipModel(g, chipModel_, x + 115 - 15, y + 9 + 3 + 64 - 15 - 1, 50);
 				g.PopClip();
 			}
 			apdat_.resBody_.DrawSeb(g, (float)(x + 199), (float)(y + 117), 6, loopCounter_);
-			apdat_.DrawFukidashi(g, "既往支持", Lib.GetColorOfRGB(44, 24, 15), x + 199 - TYPE_RESEARCH, y + 117 - 30 - 16, TYPE_MAP_LOAD, 20, 20, 34, false, 0);
+			apdat_.DrawFukidashi(g, "既往支持", Lib.GetColorOfRGB(44, 24, 15), x + 199 - 28, y + 117 - 30 - 16, 50, 20, 20, 34, false, 0);
 			int bx = x + 23;
 			int by = y + 159;
-			g.PushClip((float)(bx - 15), (float)(by - TYPE_ROUTE_SELECT), (float)30, (float)17);
-			apdat_.DrawChara(g, bx, by, TYPE_TARGET_CUSTOMER_SELECT, 0, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			g.PushClip((float)(bx - 15), (float)(by - 27), (float)30, (float)17);
+			apdat_.DrawChara(g, bx, by, 38, 0, 28, 100);
 			g.PopClip();
 			string t = "费用";
 			string c = ": ";
@@ -251,24 +251,24 @@ namespace form
 			string s = t + c + m;
 			Font font = g.GetFont();
 			int w = font.StringWidth(s);
-			g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			g.SetColor(45, 45, 45);
 			bx = x + 115;
 			by = y + 134;
 			g.DrawString(s, bx, by, 2);
 			bx = x + 1;
 			by = y + 151;
 			Lib.FillBox(g, bx, by, 228, 57, Lib.GetColorOfRGB(237, 237, 237));
-			g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			g.SetColor(45, 45, 45);
 			g.DrawString("放弃委托", bx + 114, by + 8, 2);
-			int btnX = bx + 114 - TYPE_ITEM_BOX;
-			int btnY = by + TYPE_RESEARCH_MENU;
+			int btnX = bx + 114 - 47;
+			int btnY = by + 29;
 			DrawButton(g, "決定", btnX, btnY, 94, 0, 0, null);
 			GameView.AddTouch(g, 3, btnX, btnY, 94, 24, 131072);
 		}
 		
 		private bool UpdateEventResearchComplete()
 		{
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 			int n = 1;
 			if (canvas_.CheckKeyState(1048576))
 			{
@@ -319,10 +319,10 @@ namespace form
 			if (array1_[0] == 0)
 			{
 				resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
-				apdat_.DrawChara(g, x + 115, y + 9 + TYPE_TRADER_SELECT, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-				apdat_.DrawFukidashi(g, "成功做到了", AppData.ColorBlack, x + 115 - 40, y + 9 + 5 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
-				apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-				apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+				apdat_.DrawChara(g, x + 115, y + 9 + 51, 38, loopCounter_, 34, 100);
+				apdat_.DrawFukidashi(g, "成功做到了", AppData.ColorBlack, x + 115 - 40, y + 9 + 5 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
+				apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+				apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 			}
 			else if (array1_[0] == 1)
 			{
@@ -330,17 +330,17 @@ namespace form
 				{
 					resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
 					chipModel_ = apdat_.chipModels_[172];
-					int n = SHOP_SELECT_MENU_SIZE;
+					int n = 100;
 					if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
 					{
-						n = TYPE_MAP_LOAD;
+						n = 50;
 					}
-					g.ClipRect((float)(x + 115 - TYPE_MAIL), (float)(y + 9 + 3), (float)64, (float)64, true);
-					DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / SHOP_SELECT_MENU_SIZE, y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * n / SHOP_SELECT_MENU_SIZE, n);
+					g.ClipRect((float)(x + 115 - 32), (float)(y + 9 + 3), (float)64, (float)64, true);
+					DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / 100, y + 9 + 3 + 64 - 29 * n / 100, n);
 					g.PopClip();
-					apdat_.DrawFukidashi(g, "新发现", AppData.ColorBlack, x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
-					apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-					apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+					apdat_.DrawFukidashi(g, "新发现", AppData.ColorBlack, x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
+					apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+					apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 				}
 				else
 				{
@@ -348,8 +348,8 @@ namespace form
 					{
 						for (int k = 0; k < 10; k++)
 						{
-							int itemX = x + TYPE_TRAIN_DEVELOP_CONFIRM + k % 5 * TYPE_RESEARCHER_LEVEL_UP;
-							int itemY = y + TYPE_ROUTE_SELECT + k / 5 * TYPE_TRAIN_DEVELOP_CONFIRM;
+							int itemX = x + 35 + k % 5 * 33;
+							int itemY = y + 27 + k / 5 * 35;
 							DrawItemIcon(g, apdat_.itemData_[k], itemX, itemY, false, true, false, true);
 						}
 					}
@@ -406,21 +406,21 @@ namespace form
 			int gh = view_.GetGameHeight();
 			g.SetColor(127, 213, 255);
 			g.FillRect((float)x, (float)y, (float)gw, (float)(gh - 80));
-			resEvent_.DrawSebAnchor(g, (float)x, (float)gh, 11, TYPE_ENTRANCE_LOAD);
+			resEvent_.DrawSebAnchor(g, (float)x, (float)gh, 11, 64);
 			int bx = x + 24;
 			int by = y + 19;
 			resEvent_.DrawSeb(g, (float)bx, (float)by, 10);
 			g.SetColor(117, 82, 115);
-			g.DrawString(eventText_, bx + DLGID_TRAIN_SET_CONFIRM, by + 21, 34);
-			apdat_.DrawChara(g, x + SHOP_SELECT_MENU_SIZE, gh - 67, TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 123, gh - 67, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 146, gh - 67, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+			g.DrawString(eventText_, bx + 97, by + 21, 34);
+			apdat_.DrawChara(g, x + 100, gh - 67, 43, loopCounter_, 28, 100);
+			apdat_.DrawChara(g, x + 123, gh - 67, 38, loopCounter_, 37, 100);
+			apdat_.DrawChara(g, x + 146, gh - 67, 38, loopCounter_, 38, 100);
 			for (int j = 0; j < 4; j++)
 			{
-				apdat_.DrawChara(g, x + 11 + j * 17, gh - TYPE_RANKING_BONUS, TYPE_YEARLY_REPORT, loopCounter_ + j % 2 * 10, 34, SHOP_SELECT_MENU_SIZE);
-				apdat_.DrawChara(g, x + 178 + j * 17, gh - TYPE_RANKING_BONUS, 44, loopCounter_ + j % 2 * 10, 34, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawChara(g, x + 11 + j * 17, gh - 56, 43, loopCounter_ + j % 2 * 10, 34, 100);
+				apdat_.DrawChara(g, x + 178 + j * 17, gh - 56, 44, loopCounter_ + j % 2 * 10, 34, 100);
 			}
-			resEvent_.DrawSeb(g, (float)(x + gw / 2), (float)(gh - CoinShopBoxHeight), 9);
+			resEvent_.DrawSeb(g, (float)(x + gw / 2), (float)(gh - 65), 9);
 			for (int j = 0; j < gameObjects_.Length; j++)
 			{
 				GameObject o = gameObjects_[j];
@@ -470,29 +470,29 @@ namespace form
 			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
 			int id = array1_[0];
 			chipModel_ = apdat_.chipModels_[id];
-			int n = SHOP_SELECT_MENU_SIZE;
+			int n = 100;
 			if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
 			{
-				n = TYPE_MAP_LOAD;
+				n = 50;
 			}
-			g.ClipRect((float)(x + 115 - TYPE_MAIL), (float)(y + 9 + 3), (float)64, (float)64, true);
-			DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / SHOP_SELECT_MENU_SIZE, y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * n / SHOP_SELECT_MENU_SIZE, n);
+			g.ClipRect((float)(x + 115 - 32), (float)(y + 9 + 3), (float)64, (float)64, true);
+			DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / 100, y + 9 + 3 + 64 - 29 * n / 100, n);
 			g.PopClip();
-			apdat_.resCom_.DrawSebAnchor(g, (float)(x + 115), (float)(y - 2), DLGID_24H_AD, 2);
-			int bx = x + DialogBoxHeight;
+			apdat_.resCom_.DrawSebAnchor(g, (float)(x + 115), (float)(y - 2), 87, 2);
+			int bx = x + 75;
 			int by = y + 83;
 			Lib.FillBox(g, bx, by, 80, 20, new int[]
 			{
-				MyFormBase.Color(TYPE_PLATFORM_SELECT, 86, 15, 255),
+				MyFormBase.Color(55, 86, 15, 255),
 				MyFormBase.Color(182, 232, 120, 255),
-				MyFormBase.Color(138, 198, DLGID_HIGHSPEED_MODE_RENTAL, 255)
+				MyFormBase.Color(138, 198, 88, 255)
 			});
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(MyFormBase.LT("Lv<0>", (long)chipModel_.level_), bx + 40, by + 10, 34);
 			int ct = chipModel_.levelTermChara_;
-			apdat_.DrawHuman(g, x + TYPE_ROUTE_SELECT, y + 126, 1, loopCounter_, ct);
-			DrawFukidashi(g, "很好用", x + TYPE_TOWN_DEVELOP, y + SHOP_SELECT_MENU_SIZE + loopCounter_ / 10 % 2, MyFormBase.Color(TYPE_CAMERA_MOVE, 81, 129, 255));
-			apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawHuman(g, x + 27, y + 126, 1, loopCounter_, ct);
+			DrawFukidashi(g, "很好用", x + 36, y + 100 + loopCounter_ / 10 % 2, MyFormBase.Color(39, 81, 129, 255));
+			apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 100);
 		}
 		
 		private void DrawEventBuildingLevelUpText(kairo.unity.ui.Graphics g, int x, int y)
@@ -508,7 +508,7 @@ namespace form
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(MyFormBase.LT("<0>升级到Lv<1>了！", cm.name_ + "\t" + cm.level_), x + 114, y + 8, 2);
 			int softKeyTextPosX = 25;
-			int softKeyTextPosY = y + TYPE_RESEARCH;
+			int softKeyTextPosY = y + 28;
 			for (int i = 0; i < ary1_.Size(); i++)
 			{
 				string[] tmp = ary1_.ElementAt(i) as string[];
@@ -524,7 +524,7 @@ namespace form
 				g.DrawString(c, colX + 66, rowY, 4);
 				g.DrawString(u, colX + 66, rowY);
 				g.SetColor(AppData.ColorYellow);
-				g.DrawStringBold(d, colX + DLGID_RENEW, rowY, AppData.ColorBlack, 2);
+				g.DrawStringBold(d, colX + 90, rowY, AppData.ColorBlack, 2);
 			}
 			g.PopFont();
 			g.PopClip();
@@ -534,7 +534,7 @@ namespace form
 			}
 			else
 			{
-				apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth, y + 68, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g, x + 214, y + 68, 47);
 				GameView.AddTouch(2);
 			}
 		}
@@ -554,17 +554,17 @@ namespace form
 		
 		private void DrawEventRankingAchievement(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			apdat_.DrawHuman(g, x + DLGID_INVEST_UNLOCK, y + BUILD_BUTTON_WIDTH, 1, loopCounter_, 8);
-			apdat_.DrawHuman(g, x + 138, y + BUILD_BUTTON_WIDTH, 2, loopCounter_, 8);
+			apdat_.DrawHuman(g, x + 92, y + 102, 1, loopCounter_, 8);
+			apdat_.DrawHuman(g, x + 138, y + 102, 2, loopCounter_, 8);
 			apdat_.DrawHuman(g, x + 69, y + 107, 1, loopCounter_, 8);
 			apdat_.DrawHuman(g, x + 161, y + 107, 2, loopCounter_, 8);
-			resEvent_.DrawSeb(g, (float)(x + TYPE_MAP_LOAD), (float)(y + EventBgHeight), 0, 0);
-			resEvent_.DrawSeb(g, (float)(x + EventBgWidth - TYPE_MAP_LOAD), (float)(y + EventBgHeight), 0, 1);
+			resEvent_.DrawSeb(g, (float)(x + 50), (float)(y + EventBgHeight), 0, 0);
+			resEvent_.DrawSeb(g, (float)(x + EventBgWidth - 50), (float)(y + EventBgHeight), 0, 1);
 			if (mapData_ != null)
 			{
-				IntExtensions.DrawSebImg(apdat_.resCom_, g, x + 85, y + 12, TYPE_ENTRANCE_LOAD, mapData_.imgId_, 0, -1);
-				apdat_.resCom_.DrawSeb(g, x + 85 + 17, y + 12 + 3, CoinShopBoxHeight);
-				g.SetColor(DLGID_RENEW_PAY, 172, 216);
+				IntExtensions.DrawSebImg(apdat_.resCom_, g, x + 85, y + 12, 64, mapData_.imgId_, 0, -1);
+				apdat_.resCom_.DrawSeb(g, x + 85 + 17, y + 12 + 3, 65);
+				g.SetColor(89, 172, 216);
 				g.DrawLine((float)(x + 85), (float)(y + 12), (float)(x + 85), (float)(y + 12 + 84), (float)1);
 				Lib.FillAlpha(g, Lib.BLACK, x, y + 103, EventBgWidth, 19);
 				g.SetColor(AppData.ColorWhite);
@@ -579,7 +579,7 @@ namespace form
 		
 		private bool UpdateEventNewBuilding()
 		{
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 			int n = 1;
 			if (canvas_.CheckKeyState(1048576))
 			{
@@ -603,18 +603,18 @@ namespace form
 		private void DrawEventNewBuilding(kairo.unity.ui.Graphics g, int x, int y)
 		{
 			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
-			int n = SHOP_SELECT_MENU_SIZE;
+			int n = 100;
 			if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
 			{
-				n = TYPE_MAP_LOAD;
+				n = 50;
 			}
-			g.ClipRect((float)(x + 115 - TYPE_MAIL), (float)(y + 9 + 3), (float)64, (float)64, true);
-			DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / SHOP_SELECT_MENU_SIZE, y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * n / SHOP_SELECT_MENU_SIZE, n);
+			g.ClipRect((float)(x + 115 - 32), (float)(y + 9 + 3), (float)64, (float)64, true);
+			DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / 100, y + 9 + 3 + 64 - 29 * n / 100, n);
 			g.PopClip();
 			string s = array1_[1] == 0 ? "新发现" : "追加!";
-			apdat_.DrawFukidashi(g, s, AppData.ColorBlack, x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
-			apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawFukidashi(g, s, AppData.ColorBlack, x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
+			apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 		}
 		
 		private void InitEventNewTrain()
@@ -624,7 +624,7 @@ namespace form
 		
 		private bool UpdateEventNewTrain()
 		{
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 			int n = 1;
 			if (canvas_.CheckKeyState(1048576))
 			{
