@@ -20,18 +20,18 @@ namespace form
 		private void DrawEventNewTrain(Graphics g, int x, int y)
 		{
 			resEvent_.DrawSeb(g, x + 115, y + 9, 4);
-			apdat_.DrawCar(g, x + 9 + TYPE_HIGHSCORE + 72, y + 3 + TYPE_PAY_COST - 4 + 6, carModel_.seb_, 2, carModel_, TYPE_MAP_LOAD);
+			apdat_.DrawCar(g, x + 9 + 49 + 72, y + 3 + 62 - 4 + 6, carModel_.seb_, 2, carModel_, 50);
 			string text = array1_[1] == 0 ? "新发现" : "追加!";
-			apdat_.DrawFukidashi(g, text, AppData.ColorBlack, x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true);
-			apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawFukidashi(g, text, AppData.ColorBlack, x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true);
+			apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 		}
 
 //----------------------------------------------------------------------
 
 		private bool UpdateEventGet()
 		{
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 			int speed = 1;
 			if (canvas_.CheckKeyState(1048576))
 			{
@@ -94,8 +94,8 @@ namespace form
 			int value = array1_[1];
 			resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 			DrawGetObj(g, type, value, x + 115, y + 9);
-			apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-			apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 			if (bool1_)
 			{
 				int alpha = Graph.Easing(255, 0, 10, frame_, -100);
@@ -107,20 +107,20 @@ namespace form
 		{
 			if (type == 0)
 			{
-				apdat_.resCom_.DrawSebAnchor(g, x, y + TYPE_TRAIN_DEVELOP_CONFIRM, 34, 34);
+				apdat_.resCom_.DrawSebAnchor(g, x, y + 35, 34, 34);
 			}
 			else if (type == 1)
 			{
-				apdat_.resCom_.DrawSebAnchor(g, x, y + TYPE_TRAIN_DEVELOP_CONFIRM, TYPE_PLATFORM_SELECT, 34);
+				apdat_.resCom_.DrawSebAnchor(g, x, y + 35, 55, 34);
 			}
 			else if (type == 2)
 			{
-				apdat_.resCom_.DrawSebAnchor(g, x, y + TYPE_TRAIN_DEVELOP_CONFIRM, TYPE_MAP_LOAD, 34);
+				apdat_.resCom_.DrawSebAnchor(g, x, y + 35, 50, 34);
 			}
 			else if (type == 3)
 			{
 				CarModel carModel = apdat_.carModels_[value];
-				apdat_.DrawCar(g, x + 15, y + 57, carModel.seb_, 2, carModel, TYPE_MAP_LOAD);
+				apdat_.DrawCar(g, x + 15, y + 57, carModel.seb_, 2, carModel, 50);
 			}
 			else if (type == 4)
 			{
@@ -130,19 +130,19 @@ namespace form
 			else if (type == 5)
 			{
 				ItemData item = apdat_.itemData_[value];
-				DrawItemIcon(g, item, x - 16, y + TYPE_TRAIN_DEVELOP_CONFIRM - 16);
+				DrawItemIcon(g, item, x - 16, y + 35 - 16);
 			}
 		}
 
 		private void DrawChipModel(Graphics g, int x, int y, ChipModel model)
 		{
-			int scale = SHOP_SELECT_MENU_SIZE;
+			int scale = 100;
 			if (model.sizeWidth_ > 1 || model.sizeHeight_ > 1)
 			{
-				scale = TYPE_MAP_LOAD;
+				scale = 50;
 			}
-			g.ClipRect(x - TYPE_MAIL, y + 3, 64f, 64f);
-			DrawScaledChipModel(g, model, x - 30 * scale / SHOP_SELECT_MENU_SIZE, y + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE, scale);
+			g.ClipRect(x - 32, y + 3, 64f, 64f);
+			DrawScaledChipModel(g, model, x - 30 * scale / 100, y + 3 + 64 - 29 * scale / 100, scale);
 			g.PopClip();
 		}
 
@@ -156,10 +156,10 @@ namespace form
 		private void DrawEventRecruit(Graphics g, int x, int y)
 		{
 			resEvent_.DrawSeb(g, x + 115, y + 9, 4);
-			apdat_.DrawHuman(g, x + 115 + 25, y + 9 + TYPE_PAY_COST, 2, loopCounter_, chara_, 200);
-			apdat_.DrawFukidashi(g, "雇佣", AppData.ColorBlack, x + 115 - TYPE_MAP_LEVEL_UP, y - 1 + loopCounter_ / 10 % 2, DLGID_HIGHSPEED_MODE_RENTAL, 20, TYPE_ITEM_BOX, 34);
-			apdat_.DrawChara(g, x + TYPE_RECRUIT_SELECT, y + 112, TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 185, y + 112, 44, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawHuman(g, x + 115 + 25, y + 9 + 62, 2, loopCounter_, chara_, 200);
+			apdat_.DrawFukidashi(g, "雇佣", AppData.ColorBlack, x + 115 - 42, y - 1 + loopCounter_ / 10 % 2, 88, 20, 47, 34);
+			apdat_.DrawChara(g, x + 45, y + 112, 43, loopCounter_, 28, 100);
+			apdat_.DrawChara(g, x + 185, y + 112, 44, loopCounter_, 34, 100);
 		}
 
 //----------------------------------------------------------------------
@@ -180,14 +180,14 @@ namespace form
 			Seb seb = apdat_.resCom_.seb[123];
 			for (int i = 0; i < speed; i++)
 			{
-				if (frame_ > TYPE_RECRUIT_SELECT && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
+				if (frame_ > 45 && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
 				{
 					seb.Frame();
 				}
 				frame_++;
-				if (frame_ >= DialogBoxHeight)
+				if (frame_ >= 75)
 				{
-					frame_ = DialogBoxHeight;
+					frame_ = 75;
 					return Pop();
 				}
 			}
@@ -205,20 +205,20 @@ namespace form
 
 		private void DrawEventUseItem(Graphics g, int x, int y)
 		{
-			apdat_.DrawChara(g, x + 67, y + 112, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 85, y + 112, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 144, y + 112, TYPE_CAMERA_MOVE, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 163, y + 112, TYPE_CAMERA_MOVE, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-			int offsetY = Graph.Easing(0, -24, 20, frame_ - 15, SHOP_SELECT_MENU_SIZE);
-			if (frame_ < 30 || (frame_ < TYPE_RECRUIT_SELECT && frame_ % 2 == 0))
+			apdat_.DrawChara(g, x + 67, y + 112, 38, loopCounter_, 28, 100);
+			apdat_.DrawChara(g, x + 85, y + 112, 38, loopCounter_, 34, 100);
+			apdat_.DrawChara(g, x + 144, y + 112, 39, loopCounter_, 37, 100);
+			apdat_.DrawChara(g, x + 163, y + 112, 39, loopCounter_, 38, 100);
+			int offsetY = Graph.Easing(0, -24, 20, frame_ - 15, 100);
+			if (frame_ < 30 || (frame_ < 45 && frame_ % 2 == 0))
 			{
-				DrawItemIcon(g, item_, x + SHOP_SELECT_MENU_SIZE + 1, y + TYPE_BACKGROUND_LOAD + offsetY);
+				DrawItemIcon(g, item_, x + 100 + 1, y + 63 + offsetY);
 			}
-			if (frame_ >= TYPE_RECRUIT_SELECT)
+			if (frame_ >= 45)
 			{
-				apdat_.resCom_.DrawSeb(g, x + 115, y + TYPE_BACKGROUND_LOAD + offsetY, 123);
+				apdat_.resCom_.DrawSeb(g, x + 115, y + 63 + offsetY, 123);
 			}
-			int alpha = Graph.Easing(0, 255, 20, frame_ - TYPE_PLATFORM_SELECT, SHOP_SELECT_MENU_SIZE);
+			int alpha = Graph.Easing(0, 255, 20, frame_ - 55, 100);
 			Lib.FillAlpha(g, AppData.ColorWhite, x, y, EventBgWidth, 131, alpha);
 		}
 
@@ -254,30 +254,30 @@ namespace form
 				{
 					text_ = "您好";
 				}
-				else if (frame_ >= TYPE_TRAIN_DEVELOP_CONFIRM && frame_ <= 40)
+				else if (frame_ >= 35 && frame_ <= 40)
 				{
 					value4_ = 0;
 				}
 				else if (frame_ == 40)
 				{
 					text_ = string.Empty;
-					value3_ = TYPE_CAMERA_MOVE;
+					value3_ = 39;
 				}
-				else if (frame_ == TYPE_RECRUIT_SELECT)
+				else if (frame_ == 45)
 				{
 					value3_ = 127;
 				}
-				else if (frame_ == TYPE_MAP_LOAD)
+				else if (frame_ == 50)
 				{
-					value3_ = TYPE_TARGET_CUSTOMER_SELECT;
+					value3_ = 38;
 				}
-				else if (frame_ == TYPE_LOBI)
+				else if (frame_ == 60)
 				{
 					text_ = "移居了!";
 				}
 				else if (frame_ == 80)
 				{
-					value3_ = TYPE_YEARLY_REPORT;
+					value3_ = 43;
 				}
 				if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -289,13 +289,13 @@ namespace form
 
 		private void DrawEventMove(Graphics g, int x, int y)
 		{
-			apdat_.DrawChara(g, x + TYPE_TRAIN_SET_APPLY, y + DLGID_HIGHSPEED_MODE_RENTAL, value3_, value4_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 72, y + DLGID_HIGHSPEED_MODE_RENTAL, value3_, value4_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + DLGID_LAYOFF, y + DLGID_HIGHSPEED_MODE_RENTAL, value3_, value4_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawHuman(g, x + value1_, y + DLGID_HIGHSPEED_MODE_RENTAL, value2_, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 52, y + 88, value3_, value4_, 28, 100);
+			apdat_.DrawChara(g, x + 72, y + 88, value3_, value4_, 38, 100);
+			apdat_.DrawChara(g, x + 93, y + 88, value3_, value4_, 37, 100);
+			apdat_.DrawHuman(g, x + value1_, y + 88, value2_, loopCounter_, chara_, 100);
 			if (text_.Length > 0)
 			{
-				DrawFukidashi(g, text_, x + value1_, y + TYPE_TOWN_DEVELOP_COMPLETE + loopCounter_ / 10 % 2, AppData.ColorBlue);
+				DrawFukidashi(g, text_, x + value1_, y + 61 + loopCounter_ / 10 % 2, AppData.ColorBlue);
 			}
 		}
 
@@ -314,7 +314,7 @@ namespace form
 				GameView.AddTouch(6);
 				return;
 			}
-			apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth, y + 68, TYPE_ITEM_BOX);
+			apdat_.resCom_.DrawSeb(g, x + 214, y + 68, 47);
 			GameView.AddTouch(2);
 		}
 
@@ -324,16 +324,16 @@ namespace form
 		{
 			int[] boxRights = new int[10] { 0, 0, 0, 0, 0, 0, 24, 212, 104, 10 };
 			int top = y;
-			int left = x + CoinShopBoxHeight;
+			int left = x + 65;
 			int right = boxRights[MyFormBase.WNDRET_BOX_RIGHT] - 15;
-			int highlightWidth = TYPE_TOWN_DEVELOP;
+			int highlightWidth = 36;
 			if (i == 9 || i == 10)
 			{
-				highlightWidth = TYPE_SHOP_SELECT;
+				highlightWidth = 54;
 			}
 			else if (i == 12)
 			{
-				highlightWidth = TYPE_ITEM_EQUIP;
+				highlightWidth = 48;
 			}
 			if (select_ == i)
 			{
@@ -362,7 +362,7 @@ namespace form
 				g.DrawString((long)value, left - 12, top, 4);
 				GameView.AddTouch(g, 23, touchX, top - 6, left + 20 - touchX, 22, 131072 | i, TouchOption.Create().ExtendValues(65552));
 				GameView.AddTouch(g, 22, right - 20, top - 6, 240, 22, 131072 | i, TouchOption.Create().ExtendValues(65554));
-				GameView.AddTouch(g, 21, left + 25, top - 6, right - left - TYPE_MAP_LOAD, 22, CONFIG_VALUES[i], TouchOption.Drag(g.GetOriginX() + left + 25, g.GetOriginY(), right - left - TYPE_MAP_LOAD, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
+				GameView.AddTouch(g, 21, left + 25, top - 6, right - left - 50, 22, CONFIG_VALUES[i], TouchOption.Drag(g.GetOriginX() + left + 25, g.GetOriginY(), right - left - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
 			}
 			else
 			{
@@ -387,7 +387,7 @@ namespace form
 					}
 					if (selected)
 					{
-						int width = TYPE_ITEM_EQUIP;
+						int width = 48;
 						if (CONFIG_VALUE_NAMES[i].Length == 3)
 						{
 							width = 24;
@@ -446,7 +446,7 @@ namespace form
 			g.PushFont(10);
 			for (int i = 0; i < 4; i++)
 			{
-				int tabX = dx + i * TYPE_RECRUIT_SELECT;
+				int tabX = dx + i * 45;
 				int tabY = dy;
 				bool selected = i == select_;
 				apdat_.resCom_.DrawSeb(g, tabX, tabY, 17, selected ? 0 : 1);
@@ -454,7 +454,7 @@ namespace form
 				g.DrawString(ChipModel.CATEGORY_STR[i], tabX + 22, tabY + 9 + 1, 34);
 				if (boolArray_[i])
 				{
-					DrawSeb(g, tabX, tabY - 5, 3, CoinShopBoxHeight);
+					DrawSeb(g, tabX, tabY - 5, 3, 65);
 				}
 				GameView.AddTouch(g, 3, tabX, tabY, 44, 19, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 			}
@@ -472,20 +472,20 @@ namespace form
 			ChipModel chipModel = apdat_.chipModels_[modelIndex];
 			apdat_.resCom_.DrawSeb(g, x, y, 18);
 			g.ClipRect(x + 2, y + 2, 98f, 44f);
-			int scale = TYPE_MAP_LOAD;
+			int scale = 50;
 			if (chipModel.sizeWidth_ == 1 && chipModel.sizeHeight_ == 1)
 			{
-				scale = SHOP_SELECT_MENU_SIZE;
+				scale = 100;
 			}
-			DrawScaledChipModel(g, chipModel, x + TYPE_TRADER_SELECT - 30 * scale / SHOP_SELECT_MENU_SIZE, y + 57 - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE - 3, scale);
+			DrawScaledChipModel(g, chipModel, x + 51 - 30 * scale / 100, y + 57 - 29 * scale / 100 - 3, scale);
 			g.PopClip();
 			if (chipModel.new_)
 			{
-				apdat_.resCom_.DrawSeb(g, x + 1, y + 2, CoinShopBoxHeight);
+				apdat_.resCom_.DrawSeb(g, x + 1, y + 2, 65);
 			}
 			if (!chipModel.IsInifinity())
 			{
-				apdat_.DrawNumImage(g, "×" + chipModel.GetBuildStock(), 78, x + SHOP_SELECT_MENU_SIZE, y + 3, 4, isMinus: false, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage(g, "×" + chipModel.GetBuildStock(), 78, x + 100, y + 3, 4, isMinus: false, 100);
 				if (chipModel.IsStockLimit())
 				{
 					apdat_.resCom_.DrawSebAnchor(g, x + 101, y + 14, 146, 4);
@@ -497,30 +497,30 @@ namespace form
 				g.SetColor(AppData.ColorWhite);
 				if (chipModel.addNumLevelInterval_ > 0)
 				{
-					g.DrawStringBold(MyFormBase.LT("城镇Lv<0>1个", chipModel.addNumLevelInterval_), x + 3, y + 4, MyFormBase.Color(DLGID_24H_AD, DLGID_24H_AD, DLGID_24H_AD));
+					g.DrawStringBold(MyFormBase.LT("城镇Lv<0>1个", chipModel.addNumLevelInterval_), x + 3, y + 4, MyFormBase.Color(87, 87, 87));
 				}
 				if (chipModel.attribute_ != 0)
 				{
-					DrawAttributeIcon(g, chipModel.attribute_, x + 1, y + TYPE_MAIL_BOX);
+					DrawAttributeIcon(g, chipModel.attribute_, x + 1, y + 31);
 					string text = AppData.AttributeStrs[chipModel.attribute_];
-					g.DrawStringBold(MyFormBase.LT("", text), x + 18, y + 34, MyFormBase.Color(DLGID_24H_AD, DLGID_24H_AD, DLGID_24H_AD));
+					g.DrawStringBold(MyFormBase.LT("", text), x + 18, y + 34, MyFormBase.Color(87, 87, 87));
 				}
 				g.PopFont();
 			}
 			if (index == select2_ && GameView.CheckMarker(11, 786432 | index))
 			{
 				g.SetColor(AppData.ColorWhite);
-				g.DrawStringBold(chipModel.name_, x + TYPE_TRADER_SELECT, y + TYPE_MAIL, AppData.ColorBlack, 2);
+				g.DrawStringBold(chipModel.name_, x + 51, y + 32, AppData.ColorBlack, 2);
 			}
 			int price = chipModel.GetPrice();
 			string text2 = MyFormBase.LT("<0>万", MyFormBase.Comma(price));
 			int priceSeb = GetPriceSeb(price, 1);
-			int priceWidth = 19 + apdat_.GetNumImageWidth(text2, priceSeb, SHOP_SELECT_MENU_SIZE);
-			apdat_.resCom_.DrawSeb(g, x + TYPE_TRADER_SELECT - priceWidth / 2, y + TYPE_RECRUIT_SELECT, 34);
-			apdat_.DrawNumImage(g, text2, priceSeb, x + TYPE_TRADER_SELECT + priceWidth / 2, y + TYPE_ITEM_BOX, 4, isMinus: false, SHOP_SELECT_MENU_SIZE);
+			int priceWidth = 19 + apdat_.GetNumImageWidth(text2, priceSeb, 100);
+			apdat_.resCom_.DrawSeb(g, x + 51 - priceWidth / 2, y + 45, 34);
+			apdat_.DrawNumImage(g, text2, priceSeb, x + 51 + priceWidth / 2, y + 47, 4, isMinus: false, 100);
 			if (!apdat_.CheckMoney(price) || (!chipModel.IsInifinity() && chipModel.GetBuildStock() <= 0))
 			{
-				Lib.FillAlpha(g, Lib.BLACK, x, y, BUILD_BUTTON_WIDTH, 57, TYPE_ENTRANCE_LOAD);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, BUILD_BUTTON_WIDTH, 57, 64);
 			}
 		}
 
@@ -534,12 +534,12 @@ namespace form
 			DrawItemIcon(g, item, x + 1, y + 1, true, false, true, true);
 			g.PushFont(10);
 			g.SetColor(66, 66, 66);
-			g.DrawString(item.name_, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 4);
+			g.DrawString(item.name_, x + 35, y + 4);
 			g.PopFont();
-			apdat_.resCom_.DrawSeb(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 18, SHOP_SELECT_MENU_SIZE, item.dayOfWeek_);
-			int priceSeb = apdat_.CheckPoint(item.GetPrice()) ? TYPE_TRAIN_PLACE : 112;
-			int priceWidth = apdat_.DrawNumImage(g, MyFormBase.Comma(item.GetPrice()), priceSeb, x + BUILD_BUTTON_WIDTH, y + 21, 4, isMinus: false, SHOP_SELECT_MENU_SIZE);
-			apdat_.resCom_.DrawSebAnchor(g, x + BUILD_BUTTON_WIDTH - priceWidth - 3, y + 18, TYPE_MAP_LOAD, 4);
+			apdat_.resCom_.DrawSeb(g, x + 35, y + 18, 100, item.dayOfWeek_);
+			int priceSeb = apdat_.CheckPoint(item.GetPrice()) ? 26 : 112;
+			int priceWidth = apdat_.DrawNumImage(g, MyFormBase.Comma(item.GetPrice()), priceSeb, x + 102, y + 21, 4, isMinus: false, 100);
+			apdat_.resCom_.DrawSebAnchor(g, x + 102 - priceWidth - 3, y + 18, 50, 4);
 		}
 
 		private void DrawItemExpainBox(Graphics g, int x, int y, ItemData item)
@@ -550,7 +550,7 @@ namespace form
 				AppData.ColorWhite
 			});
 			g.PushFont(10);
-			g.SetColor(DLGID_RENEW, DLGID_RENEW, DLGID_RENEW);
+			g.SetColor(90, 90, 90);
 			g.DrawString(item.explain_, x + 108, y + 20, 34);
 			g.PopFont();
 		}
@@ -564,19 +564,19 @@ namespace form
 			});
 			if (item.category_ == 1)
 			{
-				DrawCoinOnStand(g, x + TYPE_PLATFORM_SELECT, y + 19);
-				int countWidth = apdat_.GetNumImageWidth((long)item.num_, TYPE_TRAIN_SET_APPLY, SHOP_SELECT_MENU_SIZE) + 1 + 12;
-				apdat_.DrawNumImage(g, (long)item.num_, TYPE_TRAIN_SET_APPLY, x + TYPE_PLATFORM_SELECT - countWidth / 2 + 1, y + 14, 1, isMinus: false, SHOP_SELECT_MENU_SIZE);
-				apdat_.resCom_.DrawSebAnchor(g, x + TYPE_PLATFORM_SELECT + countWidth / 2 + 1, y + 14, TYPE_MESSAGE_BOX, 4);
-				if (loopCounter_ < TYPE_LOBI)
+				DrawCoinOnStand(g, x + 55, y + 19);
+				int countWidth = apdat_.GetNumImageWidth((long)item.num_, 52, 100) + 1 + 12;
+				apdat_.DrawNumImage(g, (long)item.num_, 52, x + 55 - countWidth / 2 + 1, y + 14, 1, isMinus: false, 100);
+				apdat_.resCom_.DrawSebAnchor(g, x + 55 + countWidth / 2 + 1, y + 14, 53, 4);
+				if (loopCounter_ < 60)
 				{
-					apdat_.resCom_.DrawSebAnchor(g, x + TYPE_PLATFORM_SELECT, y + 30 + loopCounter_ / 10 % 2, 144, 0, 2);
+					apdat_.resCom_.DrawSebAnchor(g, x + 55, y + 30 + loopCounter_ / 10 % 2, 144, 0, 2);
 				}
 			}
 			else if (item.category_ == 2)
 			{
 				string text = item.name_;
-				if (item.type_ == 16 && apdat_.sysSave_.ints[TYPE_MAIL_BOX] == 0)
+				if (item.type_ == 16 && apdat_.sysSave_.ints[31] == 0)
 				{
 					text = "自由分享吧";
 				}
@@ -589,12 +589,12 @@ namespace form
 				g.SetColor(255, 255, 255);
 				for (int i = 0; i < lines.Length; i++)
 				{
-					g.DrawStringBold(lines[i], x + TYPE_PLATFORM_SELECT, y + (CoinShopBoxHeight - textHeight) / 2 + i * lineHeight - 2, Lib.GetColorOfRGB(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT), 34);
+					g.DrawStringBold(lines[i], x + 55, y + (CoinShopBoxHeight - textHeight) / 2 + i * lineHeight - 2, Lib.GetColorOfRGB(45, 45, 45), 34);
 				}
 				g.PopFont();
-				if (item.currency_ == 2 && loopCounter_ < TYPE_LOBI)
+				if (item.currency_ == 2 && loopCounter_ < 60)
 				{
-					apdat_.resCom_.DrawSebAnchor(g, x + TYPE_PLATFORM_SELECT, y + 30 + loopCounter_ / 10 % 2, 144, 1, 2);
+					apdat_.resCom_.DrawSebAnchor(g, x + 55, y + 30 + loopCounter_ / 10 % 2, 144, 1, 2);
 				}
 			}
 			Lib.FillBox(g, x + 1, y + 44, 108, 20, Lib.GetColorOfRGB(143, 143, 143));
@@ -603,9 +603,9 @@ namespace form
 				int coinPrice = apdat_.GetCoinPrice(item.num_);
 				string text2 = MyFormBase.LT("<0>万", MyFormBase.Comma(coinPrice));
 				int priceSeb = GetPriceSeb(coinPrice, 1);
-				int priceWidth = 17 + apdat_.GetNumImageWidth(text2, priceSeb, SHOP_SELECT_MENU_SIZE);
-				apdat_.resCom_.DrawSeb(g, x + (CoinShopBoxWidth - priceWidth) / 2, y + TYPE_ITEM_BOX, 34);
-				apdat_.DrawNumImage(g, text2, priceSeb, x + (CoinShopBoxWidth + priceWidth) / 2 + 1, y + TYPE_HIGHSCORE, 4, isMinus: false, SHOP_SELECT_MENU_SIZE);
+				int priceWidth = 17 + apdat_.GetNumImageWidth(text2, priceSeb, 100);
+				apdat_.resCom_.DrawSeb(g, x + (CoinShopBoxWidth - priceWidth) / 2, y + 47, 34);
+				apdat_.DrawNumImage(g, text2, priceSeb, x + (CoinShopBoxWidth + priceWidth) / 2 + 1, y + 49, 4, isMinus: false, 100);
 			}
 			else if (item.currency_ == 2)
 			{
@@ -613,14 +613,14 @@ namespace form
 				string priceText = billingItem.GetPrice();
 				priceText = ((priceText.Length > 0) ? priceText : "￥---");
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString(priceText, x + TYPE_PLATFORM_SELECT, y + TYPE_MESSAGE_BOX, 34);
+				g.DrawString(priceText, x + 55, y + 53, 34);
 			}
 			else if (item.currency_ == 3)
 			{
 				if (!apdat_.IsAdEnabled())
 				{
 					g.SetColor(255, 255, 255);
-					g.DrawString("免费", x + TYPE_PLATFORM_SELECT, y + TYPE_MESSAGE_BOX, 34);
+					g.DrawString("免费", x + 55, y + 53, 34);
 				}
 			}
 			else if (item.currency_ == 4)
@@ -628,19 +628,19 @@ namespace form
 				if (!apdat_.HasReviewedCoinGotten())
 				{
 					g.SetColor(255, 255, 255);
-					g.DrawString("免费", x + TYPE_PLATFORM_SELECT, y + TYPE_MESSAGE_BOX, 34);
+					g.DrawString("免费", x + 55, y + 53, 34);
 				}
 			}
 			else if (item.currency_ == 5)
 			{
 				g.SetColor(255, 255, 255);
-				g.DrawString("免费", x + TYPE_PLATFORM_SELECT, y + TYPE_MESSAGE_BOX, 34);
+				g.DrawString("免费", x + 55, y + 53, 34);
 			}
 			if (item.currency_ == 3)
 			{
 				if (apdat_.IsAdEnabled())
 				{
-					Lib.FillAlpha(g, Lib.BLACK, x + 1, y + 1, 108, TYPE_BACKGROUND_LOAD);
+					Lib.FillAlpha(g, Lib.BLACK, x + 1, y + 1, 108, 63);
 					long remainMillis = AppData.AD_TIME_MILLIS - apdat_.GetAdElapsedTimeMillis();
 					int hours = (int)(remainMillis / 1000 / 60 / 60);
 					int minutes = (int)(remainMillis / 1000 / 60 % 60);
@@ -650,16 +650,16 @@ namespace form
 					string text5 = StringUtil.FormatString(string.Empty + seconds, 2, '0');
 					g.PushFont(10);
 					g.SetColor(255, 255, 255);
-					g.DrawString(MyFormBase.LT("剩余 <0>时间<1>分<2>秒", text3 + "\t" + text4 + "\t" + text5), x + TYPE_PLATFORM_SELECT, y + TYPE_SHOP_SELECT, 34);
+					g.DrawString(MyFormBase.LT("剩余 <0>时间<1>分<2>秒", text3 + "\t" + text4 + "\t" + text5), x + 55, y + 54, 34);
 					g.PopFont();
 				}
 			}
 			else if (item.currency_ == 4 && apdat_.IsReviewed())
 			{
-				Lib.FillAlpha(g, Lib.BLACK, x + 1, y + 1, 108, TYPE_BACKGROUND_LOAD);
+				Lib.FillAlpha(g, Lib.BLACK, x + 1, y + 1, 108, 63);
 				g.PushFont(10);
 				g.SetColor(255, 255, 255);
-				g.DrawString("非常感谢", x + TYPE_PLATFORM_SELECT, y + TYPE_SHOP_SELECT, 34);
+				g.DrawString("非常感谢", x + 55, y + 54, 34);
 				g.PopFont();
 			}
 			if (item.category_ == 1 && apdat_.IsCostSale(3))
@@ -670,8 +670,8 @@ namespace form
 
 		private void DrawCoinOnStand(Graphics g, int x, int y)
 		{
-			apdat_.resCom_.DrawSebAnchor(g, x, y + 25, TYPE_TRADER_SELECT, 66);
-			apdat_.resCom_.DrawSeb(g, x, y, TYPE_ITEM_BUY);
+			apdat_.resCom_.DrawSebAnchor(g, x, y + 25, 51, 66);
+			apdat_.resCom_.DrawSeb(g, x, y, 46);
 		}
 	}
 }
