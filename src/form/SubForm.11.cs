@@ -507,24 +507,24 @@ namespace form
 			g.PushFont(10);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(MyFormBase.LT("<0>升级到Lv<1>了！", cm.name_ + "\t" + cm.level_), x + 114, y + 8, 2);
-			int softKeyTextPosX = 25;
-			int softKeyTextPosY = y + 28;
+			int listX = 25;
+			int listY = y + 28;
 			for (int i = 0; i < ary1_.Size(); i++)
 			{
-				string[] tmp = ary1_.ElementAt(i) as string[];
-				string n = tmp[0];
-				string c = tmp[1];
-				string u = tmp[2];
-				string d = tmp[3];
-				int colX = softKeyTextPosX + i % 2 * 105;
-				int rowY = softKeyTextPosY + i / 2 * 14;
+				string[] param = ary1_.ElementAt(i) as string[];
+				string name = param[0];
+				string value = param[1];
+				string unit = param[2];
+				string delta = param[3];
+				int colX = listX + i % 2 * 105;
+				int rowY = listY + i / 2 * 14;
 				g.SetColor(AppData.ColorBlue);
-				g.DrawString(n, colX, rowY);
+				g.DrawString(name, colX, rowY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString(c, colX + 66, rowY, 4);
-				g.DrawString(u, colX + 66, rowY);
+				g.DrawString(value, colX + 66, rowY, 4);
+				g.DrawString(unit, colX + 66, rowY);
 				g.SetColor(AppData.ColorYellow);
-				g.DrawStringBold(d, colX + 90, rowY, AppData.ColorBlack, 2);
+				g.DrawStringBold(delta, colX + 90, rowY, AppData.ColorBlack, 2);
 			}
 			g.PopFont();
 			g.PopClip();

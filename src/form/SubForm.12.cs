@@ -81,7 +81,7 @@ namespace form
 				}
 				if (save_)
 				{
-					Push(new SubForm(6));
+					Push(new SubForm(TYPE_SAVE));
 				}
 				return Pop();
 			}
@@ -241,7 +241,7 @@ namespace form
 			for (int i = 0; i < speed; i++)
 			{
 				frame_++;
-				value4_ = (value4_ + 1) % 2147483647;
+				value4_ = (value4_ + 1) % int.MaxValue;
 				if (frame_ < 20)
 				{
 					value1_ = Graph.Easing(220, 147, 20, frame_, 80);
@@ -327,11 +327,11 @@ namespace form
 			int left = x + 65;
 			int right = boxRights[MyFormBase.WNDRET_BOX_RIGHT] - 15;
 			int highlightWidth = 36;
-			if (i == 9 || i == 10)
+			if (i == CONFIG_BGM || i == CONFIG_SE)
 			{
 				highlightWidth = 54;
 			}
-			else if (i == 12)
+			else if (i == CONFIG_ORIENTATION)
 			{
 				highlightWidth = 48;
 			}
@@ -356,7 +356,7 @@ namespace form
 			{
 				value = (value + 1) % 2;
 			}
-			if (i == 9 || i == 10)
+			if (i == CONFIG_BGM || i == CONFIG_SE)
 			{
 				g.SetColor(AppData.ColorBlack);
 				g.DrawString((long)value, left - 12, top, 4);
@@ -370,7 +370,7 @@ namespace form
 				{
 					int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(left, right, 2, j, AppData.ClampMin(CONFIG_VALUE_NAMES[i].Length, 2));
 					bool selected = false;
-					if (i == 12)
+					if (i == CONFIG_ORIENTATION)
 					{
 						if (j == 0 && value == -1)
 						{
@@ -396,13 +396,13 @@ namespace form
 						g.FillRect(evenlyDivisionArea[0] + (evenlyDivisionArea[1] - evenlyDivisionArea[0]) / 2 - (width + 4) / 2 - 1, top - 1, width + 4 + 2, 14f);
 					}
 					g.SetColor(30, 30, 30);
-					if (i == 12 && j == 0 && Config.ADMOB_ENABLE)
+					if (i == CONFIG_ORIENTATION && j == 0 && Config.ADMOB_ENABLE)
 					{
 						g.SetColor(128, 128, 128);
 					}
 					g.DrawString(CONFIG_VALUE_NAMES[i][j], evenlyDivisionArea[0] + (evenlyDivisionArea[1] - evenlyDivisionArea[0]) / 2, top, 2);
 					int touchValue;
-					if (i == 12)
+					if (i == CONFIG_ORIENTATION)
 					{
 						if (j == 0)
 						{
@@ -456,7 +456,7 @@ namespace form
 				{
 					DrawSeb(g, tabX, tabY - 5, 3, 65);
 				}
-				GameView.AddTouch(g, 3, tabX, tabY, 44, 19, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+				GameView.AddTouch(g, 3, tabX, tabY, BUILD_TAB_WIDTH, BUILD_TAB_HEIGHT, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 			}
 			g.PopFont();
 		}
@@ -513,20 +513,20 @@ namespace form
 				g.DrawStringBold(chipModel.name_, x + 51, y + 32, AppData.ColorBlack, 2);
 			}
 			int price = chipModel.GetPrice();
-			string text2 = MyFormBase.LT("<0>万", MyFormBase.Comma(price));
+			string priceText = MyFormBase.LT("<0>万", MyFormBase.Comma(price));
 			int priceSeb = GetPriceSeb(price, 1);
-			int priceWidth = 19 + apdat_.GetNumImageWidth(text2, priceSeb, 100);
+			int priceWidth = 19 + apdat_.GetNumImageWidth(priceText, priceSeb, 100);
 			apdat_.resCom_.DrawSeb(g, x + 51 - priceWidth / 2, y + 45, 34);
-			apdat_.DrawNumImage(g, text2, priceSeb, x + 51 + priceWidth / 2, y + 47, 4, isMinus: false, 100);
+			apdat_.DrawNumImage(g, priceText, priceSeb, x + 51 + priceWidth / 2, y + 47, 4, isMinus: false, 100);
 			if (!apdat_.CheckMoney(price) || (!chipModel.IsInifinity() && chipModel.GetBuildStock() <= 0))
 			{
-				Lib.FillAlpha(g, Lib.BLACK, x, y, BUILD_BUTTON_WIDTH, 57, 64);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, BUILD_BUTTON_WIDTH, BUILD_BUTTON_HEIGHT, 64);
 			}
 		}
 
 		private void DrawItemShopBox(Graphics g, ItemData item, int x, int y)
 		{
-			Lib.FillBox(g, x, y, ItemShopBoxWidth, 34, new int[2]
+			Lib.FillBox(g, x, y, ItemShopBoxWidth, ItemShopBoxHeight, new int[2]
 			{
 				Lib.GetColorOfRGB(129, 191, 185),
 				Lib.GetColorOfRGB(193, 245, 241)
@@ -601,11 +601,11 @@ namespace form
 			if (item.currency_ == 1)
 			{
 				int coinPrice = apdat_.GetCoinPrice(item.num_);
-				string text2 = MyFormBase.LT("<0>万", MyFormBase.Comma(coinPrice));
+				string coinPriceText = MyFormBase.LT("<0>万", MyFormBase.Comma(coinPrice));
 				int priceSeb = GetPriceSeb(coinPrice, 1);
-				int priceWidth = 17 + apdat_.GetNumImageWidth(text2, priceSeb, 100);
+				int priceWidth = 17 + apdat_.GetNumImageWidth(coinPriceText, priceSeb, 100);
 				apdat_.resCom_.DrawSeb(g, x + (CoinShopBoxWidth - priceWidth) / 2, y + 47, 34);
-				apdat_.DrawNumImage(g, text2, priceSeb, x + (CoinShopBoxWidth + priceWidth) / 2 + 1, y + 49, 4, isMinus: false, 100);
+				apdat_.DrawNumImage(g, coinPriceText, priceSeb, x + (CoinShopBoxWidth + priceWidth) / 2 + 1, y + 49, 4, isMinus: false, 100);
 			}
 			else if (item.currency_ == 2)
 			{
@@ -645,12 +645,12 @@ namespace form
 					int hours = (int)(remainMillis / 1000 / 60 / 60);
 					int minutes = (int)(remainMillis / 1000 / 60 % 60);
 					int seconds = (int)(remainMillis / 1000 % 60);
-					string text3 = StringUtil.FormatString(string.Empty + hours, 2, '0');
-					string text4 = StringUtil.FormatString(string.Empty + minutes, 2, '0');
-					string text5 = StringUtil.FormatString(string.Empty + seconds, 2, '0');
+					string hoursText = StringUtil.FormatString(string.Empty + hours, 2, '0');
+					string minutesText = StringUtil.FormatString(string.Empty + minutes, 2, '0');
+					string secondsText = StringUtil.FormatString(string.Empty + seconds, 2, '0');
 					g.PushFont(10);
 					g.SetColor(255, 255, 255);
-					g.DrawString(MyFormBase.LT("剩余 <0>时间<1>分<2>秒", text3 + "\t" + text4 + "\t" + text5), x + 55, y + 54, 34);
+					g.DrawString(MyFormBase.LT("剩余 <0>时间<1>分<2>秒", hoursText + "\t" + minutesText + "\t" + secondsText), x + 55, y + 54, 34);
 					g.PopFont();
 				}
 			}
