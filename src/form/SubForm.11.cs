@@ -149,7 +149,7 @@ namespace form
 			g.SetColor(255, 255, 255);
 			Lib.FillBox(g, x, y, 228, 76, -1);
 			int renderHeight = Graph.Easing(0, 76, 40, frame_, 0);
-			g.PushClip((float)x, (float)y, (float)228, (float)renderHeight);
+			g.PushClip(x, y, 228, renderHeight);
 			TextLayout.Draw(g, eventText_, x, y, 228, 76, Lib.GetColorOfRGB(30, 30, 30), 6, 34);
 			g.PopClip();
 			if (frame_ < 40)
@@ -165,8 +165,8 @@ namespace form
 		
 		private void DrawEventHappy(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			resEvent_.DrawSeb(g, (float)(x + 50), (float)(y + EventBgHeight), 0, 0);
-			resEvent_.DrawSeb(g, (float)(x + EventBgWidth - 50), (float)(y + EventBgHeight), 0, 1);
+			resEvent_.DrawSeb(g, x + 50, y + EventBgHeight, 0, 0);
+			resEvent_.DrawSeb(g, x + EventBgWidth - 50, y + EventBgHeight, 0, 1);
 		}
 		
 		private void DrawEventSad(kairo.unity.ui.Graphics g, int x, int y)
@@ -185,7 +185,7 @@ namespace form
 		
 		private void DrawEventNewCustomer(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+			resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 			apdat_.DrawHuman(g, x + 115, y + 9 + 50, 6, loopCounter_, chara_, 100, -1);
 			apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
 			apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
@@ -198,8 +198,8 @@ namespace form
 		
 		private void DrawEventPresent(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			apdat_.resGame_.DrawSeb(g, (float)(x + 115), (float)(y + 35), 8);
-			resEvent_.DrawSeb(g, (float)(x + 115), (float)y, 6);
+			apdat_.resGame_.DrawSeb(g, x + 115, y + 35, 8);
+			resEvent_.DrawSeb(g, x + 115, y, 6);
 			apdat_.DrawChara(g, x + 45, y + 116, 43, loopCounter_, 28, 100);
 			apdat_.DrawChara(g, x + 90, y + 116, 38, loopCounter_, 37, 100);
 			apdat_.DrawHuman(g, x + 133, y + 116, 2, loopCounter_, chara_, 100, -1);
@@ -231,23 +231,23 @@ namespace form
 		
 		private void DrawEventRemovalRequest(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+			resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 			if (chipModel_ != null)
 			{
-				g.ClipRect((float)(x + 115 - 32 + 3), (float)(y + 9 + 3), (float)64, (float)64, true);
+				g.ClipRect(x + 115 - 32 + 3, y + 9 + 3, 64, 64, true);
 				DrawScaledChipModel(g, chipModel_, x + 115 - 15, y + 9 + 3 + 64 - 15 - 1, 50);
 				g.PopClip();
 			}
-			apdat_.resBody_.DrawSeb(g, (float)(x + 199), (float)(y + 117), 6, loopCounter_);
+			apdat_.resBody_.DrawSeb(g, x + 199, y + 117, 6, loopCounter_);
 			apdat_.DrawFukidashi(g, "既往支持", Lib.GetColorOfRGB(44, 24, 15), x + 199 - 28, y + 117 - 30 - 16, 50, 20, 20, 34, false, 0);
 			int bx = x + 23;
 			int by = y + 159;
-			g.PushClip((float)(bx - 15), (float)(by - 27), (float)30, (float)17);
+			g.PushClip(bx - 15, by - 27, 30, 17);
 			apdat_.DrawChara(g, bx, by, 38, 0, 28, 100);
 			g.PopClip();
 			string t = "费用";
 			string c = ": ";
-			string m = MyFormBase.Comma((long)RemovalRequestCost);
+			string m = MyFormBase.Comma(RemovalRequestCost);
 			string s = t + c + m;
 			Font font = g.GetFont();
 			int w = font.StringWidth(s);
@@ -318,7 +318,7 @@ namespace form
 		{
 			if (array1_[0] == 0)
 			{
-				resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+				resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 				apdat_.DrawChara(g, x + 115, y + 9 + 51, 38, loopCounter_, 34, 100);
 				apdat_.DrawFukidashi(g, "成功做到了", AppData.ColorBlack, x + 115 - 40, y + 9 + 5 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
 				apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
@@ -328,14 +328,14 @@ namespace form
 			{
 				if (array1_[1] == 0)
 				{
-					resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+					resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 					chipModel_ = apdat_.chipModels_[172];
 					int n = 100;
 					if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
 					{
 						n = 50;
 					}
-					g.ClipRect((float)(x + 115 - 32), (float)(y + 9 + 3), (float)64, (float)64, true);
+					g.ClipRect(x + 115 - 32, y + 9 + 3, 64, 64, true);
 					DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / 100, y + 9 + 3 + 64 - 29 * n / 100, n);
 					g.PopClip();
 					apdat_.DrawFukidashi(g, "新发现", AppData.ColorBlack, x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
@@ -405,11 +405,11 @@ namespace form
 			int gw = view_.GetGameWidth();
 			int gh = view_.GetGameHeight();
 			g.SetColor(127, 213, 255);
-			g.FillRect((float)x, (float)y, (float)gw, (float)(gh - 80));
-			resEvent_.DrawSebAnchor(g, (float)x, (float)gh, 11, 64);
+			g.FillRect(x, y, gw, gh - 80);
+			resEvent_.DrawSebAnchor(g, x, gh, 11, 64);
 			int bx = x + 24;
 			int by = y + 19;
-			resEvent_.DrawSeb(g, (float)bx, (float)by, 10);
+			resEvent_.DrawSeb(g, bx, by, 10);
 			g.SetColor(117, 82, 115);
 			g.DrawString(eventText_, bx + 97, by + 21, 34);
 			apdat_.DrawChara(g, x + 100, gh - 67, 43, loopCounter_, 28, 100);
@@ -420,7 +420,7 @@ namespace form
 				apdat_.DrawChara(g, x + 11 + j * 17, gh - 56, 43, loopCounter_ + j % 2 * 10, 34, 100);
 				apdat_.DrawChara(g, x + 178 + j * 17, gh - 56, 44, loopCounter_ + j % 2 * 10, 34, 100);
 			}
-			resEvent_.DrawSeb(g, (float)(x + gw / 2), (float)(gh - 65), 9);
+			resEvent_.DrawSeb(g, x + gw / 2, gh - 65, 9);
 			for (int j = 0; j < gameObjects_.Length; j++)
 			{
 				GameObject o = gameObjects_[j];
@@ -431,7 +431,7 @@ namespace form
 				float s = FastMath.Sin((float)(o.sebFrame_ * 8 * 2));
 				float n = FastMath.Cos((float)(o.sebFrame_ * 8 * 2));
 				int x2 = o.x_ / 4096 + (int)(-n * (float)((4 - o.speed_ / 4096 + 1) * 5));
-				int y2 = o.y_ / 4096 + (int)(s * s * (float)5);
+				int y2 = o.y_ / 4096 + (int)(s * s * 5);
 				Lib.DrawSebLine(g, resEvent_, x2, y2, 3, o.sebFrame_, o.sebLine_);
 			}
 			GameView.AddTouch(2);
@@ -457,7 +457,7 @@ namespace form
 					ary1_.Add(new string[]
 					{
 						ChipModel.PARAM_NAMES[i],
-						MyFormBase.Comma((long)newValue),
+						MyFormBase.Comma(newValue),
 						ChipModel.PARAM_UNITS[i],
 						"+" + deltaValue
 					});
@@ -467,7 +467,7 @@ namespace form
 		
 		private void DrawEventBuildingLevelUp(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+			resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 			int id = array1_[0];
 			chipModel_ = apdat_.chipModels_[id];
 			int n = 100;
@@ -475,10 +475,10 @@ namespace form
 			{
 				n = 50;
 			}
-			g.ClipRect((float)(x + 115 - 32), (float)(y + 9 + 3), (float)64, (float)64, true);
+			g.ClipRect(x + 115 - 32, y + 9 + 3, 64, 64, true);
 			DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / 100, y + 9 + 3 + 64 - 29 * n / 100, n);
 			g.PopClip();
-			apdat_.resCom_.DrawSebAnchor(g, (float)(x + 115), (float)(y - 2), 87, 2);
+			apdat_.resCom_.DrawSebAnchor(g, x + 115, y - 2, 87, 2);
 			int bx = x + 75;
 			int by = y + 83;
 			Lib.FillBox(g, bx, by, 80, 20, new int[]
@@ -488,7 +488,7 @@ namespace form
 				MyFormBase.Color(138, 198, 88, 255)
 			});
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(MyFormBase.LT("Lv<0>", (long)chipModel_.level_), bx + 40, by + 10, 34);
+			g.DrawString(MyFormBase.LT("Lv<0>", chipModel_.level_), bx + 40, by + 10, 34);
 			int ct = chipModel_.levelTermChara_;
 			apdat_.DrawHuman(g, x + 27, y + 126, 1, loopCounter_, ct);
 			DrawFukidashi(g, "很好用", x + 36, y + 100 + loopCounter_ / 10 % 2, MyFormBase.Color(39, 81, 129, 255));
@@ -503,7 +503,7 @@ namespace form
 			y += 132;
 			Lib.FillBox(g, x, y, 228, 76, AppData.ColorWhite);
 			int renderHeight = Graph.Easing(0, 76, 40, frame_, 0);
-			g.PushClip((float)x, (float)y, (float)228, (float)renderHeight);
+			g.PushClip(x, y, 228, renderHeight);
 			g.PushFont(10);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(MyFormBase.LT("<0>升级到Lv<1>了！", cm.name_ + "\t" + cm.level_), x + 114, y + 8, 2);
@@ -558,14 +558,14 @@ namespace form
 			apdat_.DrawHuman(g, x + 138, y + 102, 2, loopCounter_, 8);
 			apdat_.DrawHuman(g, x + 69, y + 107, 1, loopCounter_, 8);
 			apdat_.DrawHuman(g, x + 161, y + 107, 2, loopCounter_, 8);
-			resEvent_.DrawSeb(g, (float)(x + 50), (float)(y + EventBgHeight), 0, 0);
-			resEvent_.DrawSeb(g, (float)(x + EventBgWidth - 50), (float)(y + EventBgHeight), 0, 1);
+			resEvent_.DrawSeb(g, x + 50, y + EventBgHeight, 0, 0);
+			resEvent_.DrawSeb(g, x + EventBgWidth - 50, y + EventBgHeight, 0, 1);
 			if (mapData_ != null)
 			{
 				IntExtensions.DrawSebImg(apdat_.resCom_, g, x + 85, y + 12, 64, mapData_.imgId_, 0, -1);
 				apdat_.resCom_.DrawSeb(g, x + 85 + 17, y + 12 + 3, 65);
 				g.SetColor(89, 172, 216);
-				g.DrawLine((float)(x + 85), (float)(y + 12), (float)(x + 85), (float)(y + 12 + 84), (float)1);
+				g.DrawLine(x + 85, y + 12, x + 85, y + 12 + 84, 1);
 				Lib.FillAlpha(g, Lib.BLACK, x, y + 103, EventBgWidth, 19);
 				g.SetColor(AppData.ColorWhite);
 				g.DrawStringBold(MyFormBase.LT("新的地图 <0>", mapData_.name_), x + 115, y + 103 + 3, AppData.ColorBlack, 2);
@@ -602,13 +602,13 @@ namespace form
 		
 		private void DrawEventNewBuilding(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+			resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 			int n = 100;
 			if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
 			{
 				n = 50;
 			}
-			g.ClipRect((float)(x + 115 - 32), (float)(y + 9 + 3), (float)64, (float)64, true);
+			g.ClipRect(x + 115 - 32, y + 9 + 3, 64, 64, true);
 			DrawScaledChipModel(g, chipModel_, x + 115 - 30 * n / 100, y + 9 + 3 + 64 - 29 * n / 100, n);
 			g.PopClip();
 			string s = array1_[1] == 0 ? "新发现" : "追加!";

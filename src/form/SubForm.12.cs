@@ -359,7 +359,7 @@ namespace form
 			if (i == CONFIG_BGM || i == CONFIG_SE)
 			{
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString((long)value, left - 12, top, 4);
+				g.DrawString(value, left - 12, top, 4);
 				GameView.AddTouch(g, 23, touchX, top - 6, left + 20 - touchX, 22, 131072 | i, TouchOption.Create().ExtendValues(65552));
 				GameView.AddTouch(g, 22, right - 20, top - 6, 240, 22, 131072 | i, TouchOption.Create().ExtendValues(65554));
 				GameView.AddTouch(g, 21, left + 25, top - 6, right - left - 50, 22, CONFIG_VALUES[i], TouchOption.Drag(g.GetOriginX() + left + 25, g.GetOriginY(), right - left - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
@@ -565,8 +565,8 @@ namespace form
 			if (item.category_ == 1)
 			{
 				DrawCoinOnStand(g, x + 55, y + 19);
-				int countWidth = apdat_.GetNumImageWidth((long)item.num_, 52, 100) + 1 + 12;
-				apdat_.DrawNumImage(g, (long)item.num_, 52, x + 55 - countWidth / 2 + 1, y + 14, 1, isMinus: false, 100);
+				int countWidth = apdat_.GetNumImageWidth(item.num_, 52, 100) + 1 + 12;
+				apdat_.DrawNumImage(g, item.num_, 52, x + 55 - countWidth / 2 + 1, y + 14, 1, isMinus: false, 100);
 				apdat_.resCom_.DrawSebAnchor(g, x + 55 + countWidth / 2 + 1, y + 14, 53, 4);
 				if (loopCounter_ < 60)
 				{
