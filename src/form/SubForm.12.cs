@@ -542,7 +542,7 @@ namespace form
 			apdat_.resCom_.DrawSebAnchor(g, x + 102 - priceWidth - 3, y + 18, 50, 4);
 		}
 
-		private void DrawItemExpainBox(Graphics g, int x, int y, ItemData item)
+		private void DrawItemExplainBox(Graphics g, int x, int y, ItemData item)
 		{
 			Lib.FillBox(g, x, y, 217, 40, new int[2]
 			{

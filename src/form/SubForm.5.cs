@@ -187,7 +187,7 @@ namespace form {
             }
             scrollList_.PopClip(g);
             if (!itemList_.IsEmpty()) {
-                DrawItemExpainBox(g, 7, 196, itemList_.ElementAt(select_));
+                DrawItemExplainBox(g, 7, 196, itemList_.ElementAt(select_));
             }
             bool flag = apdat_.IsSeason(1);
             if (flag) {
