@@ -314,7 +314,7 @@ namespace form
 			return true;
 		}
 		
-		private void DrawEventResearchCompelte(kairo.unity.ui.Graphics g, int x, int y)
+		private void DrawEventResearchComplete(kairo.unity.ui.Graphics g, int x, int y)
 		{
 			if (array1_[0] == 0)
 			{

@@ -83,7 +83,7 @@ namespace form
         },
         new EventRenderMethod[2]
         {
-          DrawEventResearchCompelte,
+          DrawEventResearchComplete,
           DrawEventText
         },
         new EventRenderMethod[1]
