@@ -212,7 +212,7 @@ namespace form
 			base.SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[3], null, null);
 		}
 		
-		private bool UpdateEventRemovalNormal()
+		private bool UpdateEventRemovalRequest()
 		{
 			if (canvas_.CheckKeyPulse(1048576))
 			{

@@ -42,7 +42,7 @@ namespace form
         UpdateEventNormal,
         UpdateEventNormal,
         UpdateEventNormal,
-        UpdateEventRemovalNormal,
+        UpdateEventRemovalRequest,
         UpdateEventResearchComplete,
         UpdateEventOpening,
         UpdateEventNormal,
