@@ -120,7 +120,7 @@ namespace form{
 			}
 			// 「シナリオ再開」があれば購入フォーム
 			foreach(int menu in selectMenuList_){
-				if(menu==MapSelectMenuRenewPay){
+				if(menu==3){
 					this.Push(new BillingForm(6));
 					break;
 				}
@@ -179,7 +179,7 @@ namespace form{
 					dialog_.dialogId_=DLGID_RENEW;
 					return this.Push(dialog_);
 				}
-				else if(sc==MapSelectMenuRenewPay){
+				else if(sc==3){
 					dialog_=MakeDialog(MyFormBase.LT("<0>从最初开始\n重新创建",apdat_.GetStationName(value1_)),"否\t是",0,"信息");
 					dialog_.dialogId_=DLGID_RENEW_PAY;
 					return this.Push(dialog_);
@@ -216,7 +216,7 @@ namespace form{
 				if(sc==MapSelectMenuNameEdit||sc==MapSelectMenuNewMap){
 					str=MyFormBase.LT(str,apdat_.GetStationName(value1_));
 				}
-				else if(sc==MapSelectMenuRenewPay){
+				else if(sc==3){
 					str=MyFormBase.LT(str,apdat_.GetMapRestartBillingPrice(value1_));
 				}
 				string[] lines=StringUtil.Split(str,"\n");
