@@ -42,7 +42,7 @@ namespace form
         UpdateEventNormal,
         UpdateEventNormal,
         UpdateEventNormal,
-        UpdateEventRemovalNormal,
+        UpdateEventRemovalRequest,
         UpdateEventResearchComplete,
         UpdateEventOpening,
         UpdateEventNormal,
@@ -83,7 +83,7 @@ namespace form
         },
         new EventRenderMethod[2]
         {
-          DrawEventResearchCompelte,
+          DrawEventResearchComplete,
           DrawEventText
         },
         new EventRenderMethod[1]

@@ -23,7 +23,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawItemBox(Graphics g) {
 		DrawWindow(g, LT("道具") + " " + LT("全<0>种", ary1_.Size()));
 		int cursorTop = 12;
-		int y = TYPE_TRAIN_DEVELOP_CONFIRM; 
+		int y = 35; 
 		if (ary1_.IsEmpty()) {
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString("没有道具", 10f, 50f);
@@ -35,9 +35,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		Lib.FillBox(g, x, y, 217, 40, AppData.ColorWhite);
 		ItemData item = ary1_.ElementAt(select_) as ItemData;
 		DrawItemParamBox(g, x + 2, y + 3, item, textAry_);
-		if (mode_ == 1 || mode_ == 2) {
+		if (mode_ == ITEM_BOX_MODE_EQUIP || mode_ == ITEM_BOX_MODE_LEVEL_UP) {
 			DrawButton(g, "決定", 71, 242, 94, 5, 65561);
-		} else if (mode_ == 0) {
+		} else if (mode_ == ITEM_BOX_MODE_NORMAL) {
 			string str = "使用";
 			if (item.type_ == 0) {
 				str = "装备专用";
@@ -58,7 +58,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// アイテム装備演出の初期化
 	void InitItemEquip() {
-		processStep_ = 0;
+		processStep_ = ITEM_EQUIP_STEP_FADE_IN;
 		int[] paramAry = {		
 			building_.GetQuality(),
 			building_.GetStockMax(),
@@ -103,17 +103,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// アイテム装備演出の更新
 	bool UpdateItemEquip() {
-		if (processStep_ == 0) {
+		if (processStep_ == ITEM_EQUIP_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 3) {
 				frame_ = 0;
-				processStep_ = 1;
+				processStep_ = ITEM_EQUIP_STEP_FADE_WAITING;
 			}
-		} else if (processStep_ == 1) {
+		} else if (processStep_ == ITEM_EQUIP_STEP_FADE_WAITING) {
 			if (canvas_.CheckKeyPulse(1048576)) {
-				processStep_ = 2;
+				processStep_ = ITEM_EQIUP_STEP_FADE_OUT;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == ITEM_EQIUP_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 3) {
 				return Pop();
@@ -124,21 +124,21 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// アイテム装備演出の描画
 	void DrawItemEquip(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
-		if (processStep_ == 0) {
+		if (processStep_ == ITEM_EQUIP_STEP_FADE_IN) {
 			y = Graph.Easing(-10, 0, 3, frame_);
 			alpha = Graph.Easing(0, 255, 3, frame_);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == ITEM_EQIUP_STEP_FADE_OUT) {
 			y = Graph.Easing(0, 10, 3, frame_);
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP,
-				Color(EventBgHeight, 154, 255, 255),
+		Lib.FillBox(g, 0, y, 225, 48,
+				Color(130, 154, 255, 255),
 				AppData.ColorWhite,
-				Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255));
+				Color(48, 97, 199, 255));
 		g.SetColor(AppData.ColorWhite);
 		g.DrawStringBold(LT("<0> 设置", item_.name_), 112, y + 8, AppData.ColorBlack, 2);
 		int count = ary1_.Size();
@@ -151,7 +151,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			} else {
 				for (int i = 0; i < count; i++) {
 					string[] strAry = ary1_.ElementAt(i) as string[];
-					int x = 112 - (count - 1) * DLGID_RENEW / 2 + i * DLGID_RENEW - i * 10;
+					int x = 112 - (count - 1) * 90 / 2 + i * 90 - i * 10;
 					int textY = y + 25;
 					g.SetColor(AppData.ColorWhite);
 					g.DrawStringBold(strAry[0], x, textY, AppData.ColorBlack, 4);
@@ -173,8 +173,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	bool UpdateHighscore() {
 		if (canvas_.CheckKeyPulse(1048576)) {
 			if (select_ == 0) {
-				apdat_.ExecEvent(DLGID_PURCHASE_HIGHSPEED_MODE);
-				Push(new SubForm(6));
+				apdat_.ExecEvent(99);
+				Push(new SubForm(TYPE_SAVE));
 				return Push(CreateLobi(1, MyLobi.RANKING_NUMBER_PLAY_POINT));
 			} else if (select_ == 1) {
 				return Pop();
@@ -190,24 +190,24 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawHighscore(Graphics g) {
 		DrawWindow(g, "最高分");
 		int x = 3;
-		int y = TYPE_RESEARCH_MENU;
+		int y = 29;
 		apdat_.resCom_.DrawSeb(g, x, y, 103);
 		int boxX = x + 18;
 		int boxY = y + 20;
-		Lib.FillBox(g, boxX, boxY, 194, TYPE_ITEM_EQUIP,
+		Lib.FillBox(g, boxX, boxY, 194, 48,
 				Color(170, 170, 170, 192),
 				Color(255, 255, 255, 192));
 		g.SetColor(AppData.ColorYellow);
-		g.DrawStringBold("年间分数", boxX + DLGID_TRAIN_SET_CONFIRM, boxY + 5, AppData.ColorDarkGray, 2);
+		g.DrawStringBold("年间分数", boxX + 97, boxY + 5, AppData.ColorDarkGray, 2);
 		g.PushFont(16);
 		g.SetColor(AppData.ColorBlack);		
-		g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), boxX + DLGID_TRAIN_SET_CONFIRM, boxY + 25, 2);
+		g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), boxX + 97, boxY + 25, 2);
 		g.PopFont();
-		apdat_.DrawChara(g, x + 24, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + TYPE_ITEM_BUY, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + 182, y + 115, 44, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + 204, y + 115, 44, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-		x = TYPE_BALANCE_REPORT;
+		apdat_.DrawChara(g, x + 24, y + 115, 38, loopCounter_, 34, 100);
+		apdat_.DrawChara(g, x + 46, y + 115, 38, loopCounter_, 34, 100);
+		apdat_.DrawChara(g, x + 182, y + 115, 44, loopCounter_, 37, 100);
+		apdat_.DrawChara(g, x + 204, y + 115, 44, loopCounter_, 38, 100);
+		x = 41;
 		y = 165;
 		DrawHighscoreButton(g, "排名\n查看", x, y, 0);
 		DrawHighscoreButton(g, "关闭", x + 81, y, 1);
@@ -225,21 +225,21 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// マップの読み込みの初期化
 	void InitMapLoad() {
-		processStep_ = bool1_ ? 0 : 1;
+		processStep_ = bool1_ ? MAP_LOAD_STEP_SAVE : MAP_LOAD_STEP_FADE_OUT;
 	}
 	
 	// マップの読み込みの更新
 	bool UpdateMapLoad() {
-		if (processStep_ == 0) {
-			processStep_ = 1;
-			return Push(new SubForm(6));
-		} else if (processStep_ == 1) {
+		if (processStep_ == MAP_LOAD_STEP_SAVE) {
+			processStep_ = MAP_LOAD_STEP_FADE_OUT;
+			return Push(new SubForm(TYPE_SAVE));
+		} else if (processStep_ == MAP_LOAD_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 10) {
 				formMan_.RemoveForm(apdat_.frmTitle_);
-				processStep_ = 2;
+				processStep_ = MAP_LOAD_STEP_LOAD;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MAP_LOAD_STEP_LOAD) {
 			formMan_.RemoveForm(apdat_.frmGame_);
 			apdat_.AllInit();
 			Property prop = apdat_.sysSave_.pros[value1_];
@@ -258,9 +258,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				apdat_.OnGameLoaded();
 			}
 			formMan_.Push(this, apdat_.frmGame_, true);
-			processStep_ = 3;
+			processStep_ = MAP_LOAD_STEP_FADE_IN;
 			frame_ = 0;
-		} else if (processStep_ == 3) {
+		} else if (processStep_ == MAP_LOAD_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 10) {
 				Pop();
@@ -271,11 +271,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// マップの読み込みの描画
 	void DrawMapLoad(Graphics g) {
-		if (processStep_ == 1) {
+		if (processStep_ == MAP_LOAD_STEP_FADE_OUT) {
 			g.SetOrigin(0, 0);
 			int alpha = Graph.Easing(0, 255, 10, frame_);
 			Lib.FillAlpha(g, Lib.BLACK, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), alpha);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MAP_LOAD_STEP_LOAD) {
 			g.SetOrigin(0, 0);
 			Lib.FillBox(g, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), 
 					Color(0, 0, 0, 255));
@@ -284,7 +284,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold("正在读取中…",
 					90, 90, AppData.ColorBlack, 2);
-		} else if (processStep_ == 3) {
+		} else if (processStep_ == MAP_LOAD_STEP_FADE_IN) {
 			g.SetOrigin(0, 0);
 			int alpha = Graph.Easing(255, 0, 10, frame_, 80);
 			Lib.FillAlpha(g, Lib.BLACK, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), alpha);
@@ -303,15 +303,15 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		ary1_ = new java.util.Vector();
 		foreach (TraderData data in apdat_.traders_) {
 			if (data.type_ == building_.model_.traderType_) {
-				((java.util.Vector<object>)ary1_).Add(data);
+				ary1_.Add(data);
 			}
 		}
 		MakeTraderParamStrs();
 		int size = ary1_.Size();
-		scrollList_ = new ScrollList(1, 3, size, size, TYPE_CAMERA_MOVE, 1, 131072, 0)
-				.SetElementSize(219, TYPE_CAMERA_MOVE).SetScrollBarOffset(1);
+		scrollList_ = new ScrollList(1, 3, size, size, 39, 1, 131072, 0)
+				.SetElementSize(219, 39).SetScrollBarOffset(1);
 		ScrollListElementRender += TraderSelectListRender;
-		apdat_.ExecEvent(TYPE_TARGET_CUSTOMER_SELECT);
+		apdat_.ExecEvent(38);
 	}
 
 	// トレーダー選択の更新
@@ -338,14 +338,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawTraderSelect(Graphics g) {
 		DrawWindow(g, "业者的选择", 1);
 		int x = 3;
-		int y = TYPE_RESEARCH_MENU;		
-		Lib.FillBox(g, x, y, EventBgWidth, 85,
+		int y = 29;		
+		Lib.FillBox(g, x, y, 230, 85,
 				Color(169, 169, 157, 255),
 				Color(235, 234, 215, 255));
 		ChipModel model = building_.model_;
 		g.ClipRect(x + 1, y + 1, 228, 83, true);
-		int size = model.sizeWidth_ == 1 ? SHOP_SELECT_MENU_SIZE : TYPE_MAP_LOAD;
-		DrawScaledChipModel(g, model, x + 100, y + TYPE_SEASON_EVENT_SELECT, size);
+		int size = model.sizeWidth_ == 1 ? 100 : 50;
+		DrawScaledChipModel(g, model, x + 100, y + 58, size);
 		g.PopClip();
 		g.SetColor(AppData.ColorWhite);
 		g.DrawStringBold(model.name_, x + 115, y + 5, AppData.ColorBlack, 2);
@@ -365,22 +365,22 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// 列車編成設定完了演出の初期化
 	void InitTrainSetApply() {
-		processStep_ = 0;
+		processStep_ = TRAIN_SET_APPLY_STEP_FADE_IN;
 	}
 
 	// 列車編成設定完了演出の更新
 	bool UpdateTrainSetApply() {
-		if (processStep_ == 0) {
+		if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 3) {
 				frame_ = 0;
-				processStep_ = 1;
+				processStep_ = TRAIN_SET_APPLY_STEP_WAITING;
 			}
-		} else if (processStep_ == 1) {
+		} else if (processStep_ == TRAIN_SET_APPLY_STEP_WAITING) {
 			if (canvas_.CheckKeyPulse(1048576)) {
-				processStep_ = 2;
+				processStep_ = TRAIN_SET_APPLY_STEP_FADE_OUT;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 3) {
 				return Pop();
@@ -391,21 +391,21 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// 列車編成設定完了演出の描画
 	void DrawTrainSetApply(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
-		if (processStep_ == 0) {
+		if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_IN) {
 			y = Graph.Easing(-10, 0, 3, frame_);
 			alpha = Graph.Easing(0, 255, 3, frame_);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == TRAIN_SET_APPLY_STEP_FADE_OUT) {
 			y = Graph.Easing(0, 10, 3, frame_);
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP,
-				Color(EventBgHeight, 154, 255, 255),
+		Lib.FillBox(g, 0, y, 225, 48,
+				Color(130, 154, 255, 255),
 				AppData.ColorWhite,
-				Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255));
+				Color(48, 97, 199, 255));
 		game.Map map = apdat_.maps_[0];
 		string floorStr = apdat_.MakeFloorStr(map, trainSet_.floor_, "B", "F");
 		string numberStr = "" + (trainSet_.platformNo_ + 1);
@@ -418,7 +418,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					floorStr + "\t" + numberStr),
 					112, y + 8, AppData.ColorBlack, 2);
 			g.DrawStringBold("下一次发车会显示。",
-					112, y + TYPE_TRAIN_PLACE, AppData.ColorBlack, 2);
+					112, y + 26, AppData.ColorBlack, 2);
 		}
 		g.SetRenderMode();
 		GameView.AddTouch(2);
@@ -434,22 +434,22 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	// メッセージボックスの初期化
 	void InitMessageBox() {
 		textAry_ = StringUtil.Split(text_, "\n");
-		processStep_ = 0;
+		processStep_ = MESSAGE_BOX_STEP_FADE_IN;
 	}
 
 	// メッセージボックスの更新
 	bool UpdateMessageBox() {
-		if (processStep_ == 0) {
+		if (processStep_ == MESSAGE_BOX_STEP_FADE_IN) {
 			frame_++;
 			if (frame_ > 3) {
 				frame_ = 0;
-				processStep_ = 1;
+				processStep_ = MESSAGE_BOX_STEP_WAITING;
 			}
-		} else if (processStep_ == 1) {
+		} else if (processStep_ == MESSAGE_BOX_STEP_WAITING) {
 			if (canvas_.CheckKeyPulse(1048576)) {
-				processStep_ = 2;
+				processStep_ = MESSAGE_BOX_STEP_FADE_OUT;
 			}
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MESSAGE_BOX_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 3) {
 				return Pop();
@@ -460,21 +460,21 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	// メッセージボックスの描画
 	void DrawMessageBox(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 		int y = 0;
 		int alpha = 0xff;
-		if (processStep_ == 0) {
+		if (processStep_ == MESSAGE_BOX_STEP_FADE_IN) {
 			y = Graph.Easing(-10, 0, 3, frame_);
 			alpha = Graph.Easing(0, 255, 3, frame_);
-		} else if (processStep_ == 2) {
+		} else if (processStep_ == MESSAGE_BOX_STEP_FADE_OUT) {
 			y = Graph.Easing(0, 10, 3, frame_);
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP,
-				Color(EventBgHeight, 154, 255, 255),
+		Lib.FillBox(g, 0, y, 225, 48,
+				Color(130, 154, 255, 255),
 				AppData.ColorWhite,
-				Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255));
+				Color(48, 97, 199, 255));
 		g.SetColor(AppData.ColorWhite);
 		int textHeight = textAry_.Length;
 		for (int i = 0; i < textHeight; i++) {
@@ -494,10 +494,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		if (canvas_.CheckKeyPulse(1048576)) {
 			if (select_ == 0) {
 				Pop();
-				return Push(new SubForm(16));
+				return Push(new SubForm(TYPE_ITEM_SHOP));
 			} else if (select_ == 1) {
 				Pop();
-				return Push(new SubForm(17));
+				return Push(new SubForm(TYPE_COIN_SHOP));
 			}
 		}
 		if (apdat_.IsPushSoftLabel(3)) {
@@ -510,7 +510,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	void DrawShopSelect(Graphics g) {
 		DrawWindow(g, "去商店", 1);
 		int x = 13;
-		int y = TYPE_TRAIN_DEVELOP_CONFIRM; 
+		int y = 35; 
 		for (int i = 0; i < 2; i++) {
 			int mx = x + i * 104;
 			int my = y;
@@ -521,16 +521,16 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					SHOP_SELECT_GRADE_COLORS[i][1]);
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold(SHOP_SELECT_MENU_NAMES[i],
-					mx + TYPE_MAP_LOAD, my + 11, AppData.ColorBlack,
+					mx + 50, my + 11, AppData.ColorBlack,
 					2);
 			if (i == 0) {
 				DrawItemIcon(g, apdat_.itemData_[0], 
-						mx + TYPE_TRAIN_DEVELOP_CONFIRM, my + TYPE_TRAIN_DEVELOP_CONFIRM,
+						mx + 35, my + 35,
 						false, false, false, false);
 			} else if (i == 1) {
-				DrawCoinOnStand(g, mx + TYPE_MAP_LOAD, my + TYPE_TRADER_SELECT);
+				DrawCoinOnStand(g, mx + 50, my + 51);
 			}
-			apdat_.DrawHuman(g, mx + 15 + i * 69, my + DLGID_TRAIN_SET_CONFIRM,
+			apdat_.DrawHuman(g, mx + 15 + i * 69, my + 97,
 					1 + i, loopCounter_, SHOP_SELECT_CHARAS[i]);
 			GameView.AddTouch(g, 3,
 					mx, my, SHOP_SELECT_MENU_SIZE, SHOP_SELECT_MENU_SIZE, 131072 | i);
@@ -547,7 +547,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		ary1_ = new java.util.Vector();
 		foreach (Platform platform in apdat_.map_.platforms_) {
 			if (platform.Route != -1) {
-				((java.util.Vector<object>)ary1_).Add(platform);
+				ary1_.Add(platform);
 			}
 		}
 		TrainSet[] trainSets = new TrainSet[ary1_.Size()];
@@ -557,10 +557,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		}
 		array1_ = MakeTrainSetUpperUnderAffinities(trainSets);
 		int size = ary1_.Size();
-		scrollList_ = new ScrollList(1, 3, size, size, TYPE_LOBI, 1, 131072, 0)
-				.SetElementSize(220, TYPE_LOBI).SetScrollBarOffset(2).SetListAreaHeightMax(199);
+		scrollList_ = new ScrollList(1, 3, size, size, 60, 1, 131072, 0)
+				.SetElementSize(220, 60).SetScrollBarOffset(2).SetListAreaHeightMax(199);
 		ScrollListElementRender = DrawTrainPlaceListBoxRender;
-		apdat_.ExecEvent(ItemShopBoxWidth);
+		apdat_.ExecEvent(106);
 	}
 
 	// ホーム選択の更新
@@ -582,14 +582,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		int y = 0;
 		DrawWindow(g, "号线的选择", 0);		
 		x = 5;
-		y = TYPE_RESEARCH_MENU;
+		y = 29;
 		DrawScrollList(g, x, y);
 		x = 18;
 		y = 242;
 		apdat_.DrawFukidashi(g, "要设定哪一条线路",
 				Color(117, 116, 116, 255),
 				x, y, 202, 19, 158, 34, false, 0);
-		apdat_.DrawChara(g, x + 166, y + TYPE_BALANCE_REPORT, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, x + 166, y + 41, 39, loopCounter_, 28, 100);
 	}
 
 	// 利益ランキングボーナスの作成
@@ -606,7 +606,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			Pop();
 			return;
 		}
-		value2_ = TYPE_TOWN_DEVELOP_CONFIRM;
+		value2_ = 37;
 		doubleArray_ = new int[][] {
 			new int[] { 2, ranking_.coin_ },
 			new int[] { 0, ranking_.prize_ },
@@ -624,8 +624,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		frame_++;
 		if (frame_ >= _EXEC_FRAME) {
 			frame_ = _EXEC_FRAME;
-			if (value2_ != TYPE_MAP_LEVEL_UP) {
-				value2_ = TYPE_MAP_LEVEL_UP;
+			if (value2_ != 42) {
+				value2_ = 42;
 				loopCounter_ = 0;
 			}
 			if (canvas_.CheckKeyPulse(1048576)) {
@@ -663,40 +663,40 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		AppData.SetOffsetPosCenter(g, 220, 227);
 		Lib.FillGradationRect3(g, 0, 0, 220, 227,
 				Color(255, 247, 220, 255),
-				Color(DLGID_PURCHASE_HIGHSPEED_MODE, 85, TYPE_RECRUIT_SELECT, 255),
+				Color(99, 85, 45, 255),
 				Color(255, 226, 140, 255),
-				Color(189, 155, TYPE_MESSAGE_BOX, 255));
+				Color(189, 155, 53, 255));
 		int x = 9;
 		int y = -18;
-		Lib.FillBox(g, x, y, 202, TYPE_TRAIN_PLACE,
+		Lib.FillBox(g, x, y, 202, 26,
 				Color(159, 138, 71, 255),
 				AppData.ColorWhite,
 				Color(159, 138, 71, 255));
 		g.SetColor(AppData.ColorWhite);
-		g.DrawString(LT("", value1_), x + TYPE_MAP_LOAD, y + 7, 4);
+		g.DrawString(LT("", value1_), x + 50, y + 7, 4);
 		g.DrawString("排名奖金", x + 116, y + 7, 2);
 		g.PushFont(10);
 		g.ClipRect(2, 11, 216, 202, true);
 		for (int i = 0; i < doubleArray_.Length; i++) {
 			int frame = frame_ - i * 5;
 			int xOffset = Graph.Easing(169, 0, 10, frame, 80);
-			int lx = TYPE_HIGHSCORE + xOffset;
-			int ly = 11 + i * TYPE_MAIL;
+			int lx = 49 + xOffset;
+			int ly = 11 + i * 32;
 			int[] param = doubleArray_[i];
 			int type = param[0];
 			int value = param[1];
 			DrawRankingBonusBox(g, lx, ly, type, value);
 			if (frame > 11) {
-				apdat_.resCom_.DrawSeb(g, lx - TYPE_ITEM_BOX, ly + 5, 124);
+				apdat_.resCom_.DrawSeb(g, lx - 47, ly + 5, 124);
 			}
 		}
 		g.PopClip();
 		g.PopFont();
-		apdat_.DrawChara(g, 14, 223, value2_ + 1, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, TYPE_RESEARCHER_LEVEL_UP, 223, value2_ + 1, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, 186, 223, value2_ + 2, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, 205, 223, value2_ + 2, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-		if (value2_ == TYPE_MAP_LEVEL_UP) {
+		apdat_.DrawChara(g, 14, 223, value2_ + 1, loopCounter_, 37, 100);
+		apdat_.DrawChara(g, 33, 223, value2_ + 1, loopCounter_, 34, 100);
+		apdat_.DrawChara(g, 186, 223, value2_ + 2, loopCounter_, 38, 100);
+		apdat_.DrawChara(g, 205, 223, value2_ + 2, loopCounter_, 28, 100);
+		if (value2_ == 42) {
 			g.SetColor(AppData.ColorWhite);
 			g.DrawString("明年也要好好做", 110, 207, 2);
 			GameView.AddTouch(2);
@@ -710,9 +710,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			if (mapData.id_ == apdat_.map_.GetMapData().id_) {
 				continue;
 			}
-			((java.util.Vector<object>)ary1_).Add(mapData.id_);
+			ary1_.Add(mapData.id_);
 		}
-		((java.util.Vector<object>)ary1_).List.Sort((object a, object b) => {
+		ary1_.List.Sort((object a, object b) => {
 			return apdat_.GetMapLastProfits((int)b) - apdat_.GetMapLastProfits((int)a);
 		});
 		int size = ary1_.Size();
@@ -733,11 +733,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	// 他路線売上の描画
 	void DrawStationProfits(Graphics g) {
 		DrawWindow(g, "其他站点销售", 1);
-		DrawScrollList(g, 18, TYPE_RESEARCH_MENU);
+		DrawScrollList(g, 18, 29);
 		g.SetColor(AppData.ColorBlack);
 		g.DrawString("其他站点开发销售额UP!", winW_ / 2, 223, 2);
 		g.ClipRect(203, 220, 25, 18, true);
-		apdat_.DrawChara(g, 213, 246, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, 213, 246, 39, loopCounter_, 28, 100);
 		g.PopClip();
 	}
 
