@@ -429,7 +429,7 @@ namespace form{
 						}
 					}
 				}
-				else if(dialog.dialogId_==DLGID_BACK_NO_CAHNGE_TRAIN_SET){
+				else if(dialog.dialogId_==DLGID_BACK_NO_CHANGE_TRAIN_SET){
 					if(dialog.result_==1){
 						for(int i=0;i<ary4_.Size();i++){
 							int[] history=ary4_.ElementAt(i) as int[];
@@ -571,7 +571,7 @@ namespace form{
 			}
 			else if(apdat_.IsPushSoftLabel(20)){
 				this.dialog_=MakeDialog("要返回变更以前吗？","否\t是",0,"信息");
-				this.dialog_.dialogId_=DLGID_BACK_NO_CAHNGE_TRAIN_SET;
+				this.dialog_.dialogId_=DLGID_BACK_NO_CHANGE_TRAIN_SET;
 				return this.Push(dialog_);
 			}
 			return true;

@@ -111,9 +111,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			}
 		} else if (processStep_ == ITEM_EQUIP_STEP_FADE_WAITING) {
 			if (canvas_.CheckKeyPulse(1048576)) {
-				processStep_ = ITEM_EQIUP_STEP_FADE_OUT;
+				processStep_ = ITEM_EQUIP_STEP_FADE_OUT;
 			}
-		} else if (processStep_ == ITEM_EQIUP_STEP_FADE_OUT) {
+		} else if (processStep_ == ITEM_EQUIP_STEP_FADE_OUT) {
 			frame_++;
 			if (frame_ > 3) {
 				return Pop();
@@ -130,7 +130,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		if (processStep_ == ITEM_EQUIP_STEP_FADE_IN) {
 			y = Graph.Easing(-10, 0, 3, frame_);
 			alpha = Graph.Easing(0, 255, 3, frame_);
-		} else if (processStep_ == ITEM_EQIUP_STEP_FADE_OUT) {
+		} else if (processStep_ == ITEM_EQUIP_STEP_FADE_OUT) {
 			y = Graph.Easing(0, 10, 3, frame_);
 			alpha = Graph.Easing(255, 0, 3, frame_);
 		}
