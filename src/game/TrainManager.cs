@@ -12,7 +12,6 @@ using ext.util;
 using main;
 using form;
 using data;
-using StringEx = java.lang.StringEx;
 
 namespace game {
 public class TrainManager {

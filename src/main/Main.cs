@@ -21,7 +21,6 @@ using Font = kairo.unity.ui.Font;
 using FormBase = kairo.unity.form.FormBase;
 using FormManagerBase = kairo.unity.form.FormManagerBase;
 using IApplication = kairo.unity.ui.IApplication;
-using StringEx = java.lang.StringEx;
 
 namespace main {
 public class Main : IApplication {
@@ -138,8 +137,8 @@ public class Main : IApplication {
 					formList += formMgr.GetForm(i) + "\n";
 				}
 				apdat.sysSave_.strs[2] += "ver" + 113 + ", " + e.ToString() + ":" + formList;
-				if ((StringEx.Length(apdat.sysSave_.strs[2])) > 10240) {
-		       		apdat.sysSave_.strs[2] = StringEx.SubstringJ(apdat.sysSave_.strs[2], (StringEx.Length(apdat.sysSave_.strs[2])) - 10240);
+				if (apdat.sysSave_.strs[2].Length > 10240) {
+		       		apdat.sysSave_.strs[2] = apdat.sysSave_.strs[2].Substring(apdat.sysSave_.strs[2].Length - 10240);
 		       	}
 				try {
 					apdat.SaveSystem();

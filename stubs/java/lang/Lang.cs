@@ -59,12 +59,4 @@ namespace java.lang
 
 		public static float Abs(float a) { return System.Math.Abs(a); }
 	}
-
-	// Java string operations over C# strings.
-	public static class StringEx
-	{
-		public static int Length(string s) { return s.Length; }
-
-		public static string SubstringJ(string s, int begin) { return s.Substring(begin); }
-	}
 }
