@@ -28,11 +28,11 @@ public partial class AppData : SaveRecorder {
 			return values;
 		}
 		var route = apdat_.routeData_[platform.Route];
-		var isCircle = route.Check(2);
-		var isFloor = platform.floor_ < map_.GetGroundFloorIndex();
+		var isMetroRoute = route.Check(RouteData.FLAG_METRO);
+		var isUnderFloor = platform.floor_ < map_.GetGroundFloorIndex();
 		for (var i = 0; i < carModelIds.Length; ++i)
 		{
-			values[i] = GetGroundUnderAffinity(carModelIds[i], isCircle, isFloor, checkRoute, checkFloor);
+			values[i] = GetGroundUnderAffinity(carModelIds[i], isMetroRoute, isUnderFloor, checkRoute, checkFloor);
 		}
 		return values;
 	}
