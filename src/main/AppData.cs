@@ -142,13 +142,13 @@ public partial class AppData : SaveRecorder {
 		if (neighborChip == null)	{ return true; }
 		
 		//チップ上物の背後の壁と成約した場合、その家を消す
-		var neighborLyer0Type = neighborChip.GetModelType(false);
-		if (neighborLyer0Type == 7)	{ return false; }
+		var neighborLayer0Type = neighborChip.GetModelType(false);
+		if (neighborLayer0Type == 7)	{ return false; }
 		
 		//家がチップに跨っている場合で、重複する位置に居る場合、壁と見なさない
-		if (neighborLyer0Type == 2)	{ return false; }
-		var neighborLyer1Type = neighborChip.GetModelType(true);
-		if (neighborLyer1Type == 6)
+		if (neighborLayer0Type == 2)	{ return false; }
+		var neighborLayer1Type = neighborChip.GetModelType(true);
+		if (neighborLayer1Type == 6)
 		{
 			var neighborFrame = neighborChip.GetFrame();
 			var neighborDir = (neighborFrame / 2);
@@ -159,9 +159,9 @@ public partial class AppData : SaveRecorder {
 	    //マンションの前に家建てた場合、家が消えてしまうバグフィックス
 		if (chip.GetModelType(false) == 2)
 		{
-			if ((chip.GetFrame(false) == 1) && (neighborLyer0Type == 1))	{ return false; }
-			if ((chip.GetFrame(false) == 2) && (neighborLyer0Type == 1))	{ return false; }
-			if (neighborChip.xi_ != chip.xi_ && neighborLyer1Type != 6)
+			if ((chip.GetFrame(false) == 1) && (neighborLayer0Type == 1))	{ return false; }
+			if ((chip.GetFrame(false) == 2) && (neighborLayer0Type == 1))	{ return false; }
+			if (neighborChip.xi_ != chip.xi_ && neighborLayer1Type != 6)
 			{
 				return false;
 			}
