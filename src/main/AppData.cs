@@ -214,11 +214,11 @@ public partial class AppData : SaveRecorder {
 		{
 			if (Lib.Hits(val))
 			{
-				human.BitOff(32768);
+				human.BitOff(Human.BIT_DRAW_CUT);
 			}
 			else
 			{
-				human.BitOn(32768);
+				human.BitOn(Human.BIT_DRAW_CUT);
 			}
 		}
 	}
