@@ -63,9 +63,9 @@ public partial class AppData : SaveRecorder {
 				if (menu == subMenu)	{ return i; }
 			}
 		}
-		if (subMenu == 24)
+		if (subMenu == SubForm.MENU_MISSION)
 		{
-			return 2;
+			return SubForm.MENU_ACTION;
 		}
 		return -1;
 	}
