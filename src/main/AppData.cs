@@ -72,8 +72,8 @@ public partial class AppData : SaveRecorder {
 	
 	public Vector MakeItemList(bool equipmentOnly)
 	{
-		var list0 = new Vector<ItemData>();
-		var list1 = new Vector<ItemData>();
+		var inStockItems = new Vector<ItemData>();
+		var outOfStockItems = new Vector<ItemData>();
 		foreach (var itemData in itemData_)
 		{
 			if (itemData.state_ == 0)	{ continue; }
@@ -87,19 +87,19 @@ public partial class AppData : SaveRecorder {
 			}
 			if (itemData.GetStock() > 0)
 			{
-				list0.Add(itemData);
+				inStockItems.Add(itemData);
 			}
 			else
 			{
-				list1.Add(itemData);
+				outOfStockItems.Add(itemData);
 			}
 		}
 		var list = new Vector();
-		foreach (var itemData in list0)
+		foreach (var itemData in inStockItems)
 		{
 			list.Add(itemData);
 		}
-		foreach (var itemData in list1)
+		foreach (var itemData in outOfStockItems)
 		{
 			list.Add(itemData);
 		}
