@@ -197,22 +197,22 @@ public partial class AppData : SaveRecorder {
 	public void ChangeHumanDrawCut()
 	{
 		var lv = sysSave_.ints[33];
-		int val;
+		int drawPercent;
 		if (lv == 0)
 		{
-			val = 100;
+			drawPercent = 100;
 		}
 		else if (lv == 1)
 		{
-			val = 50;
+			drawPercent = 50;
 		}
 		else
 		{
-			val = 30;
+			drawPercent = 30;
 		}
 		foreach (var human in map_.allHumans_)
 		{
-			if (Lib.Hits(val))
+			if (Lib.Hits(drawPercent))
 			{
 				human.BitOff(Human.BIT_DRAW_CUT);
 			}
