@@ -314,7 +314,7 @@ public partial class AppData {
 		}
 		else if (type == 21)
 		{
-			if (sysSave_.ints[SubForm.TYPE_RESEARCH] == 0)	{ n = 1; }
+			if (sysSave_.ints[28] == 0)	{ n = 1; }
 		}
 		else if (type == 15)
 		{

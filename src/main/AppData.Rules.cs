@@ -192,13 +192,13 @@ public partial class AppData {
 	/// <summary> 路線ポイント (save_.ints[29])。届いた路線が見つかる </summary>
 	public void AddRoutePoint(int n)
 	{
-		save_.ints[SubForm.TYPE_RESEARCH_MENU] += n;
+		save_.ints[29] += n;
 		var id = map_.GetMapData().id_;
 		foreach (var route in routeData_)
 		{
 			if (route.state_ != RouteData.STATE_UNFINDED || !Lib.CheckLength(route.foundRoutePoints_, id))	{ continue; }
 			var need = route.foundRoutePoints_[id];
-			if (need >= 0 && save_.ints[SubForm.TYPE_RESEARCH_MENU] >= need)
+			if (need >= 0 && save_.ints[29] >= need)
 			{
 				route.ChangeState(RouteData.STATE_FINDED);
 				PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, LT("发现了<0>", route.name_), false, string.Empty);
