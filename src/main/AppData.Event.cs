@@ -127,7 +127,7 @@ public partial class AppData {
 				ShowEventForm(SubForm.MakeGetEvent(5, a1, a2));
 				break;
 			case Script.Type.FindChip:
-				chipModels_[a1].ChangeState(1);
+				chipModels_[a1].ChangeState(ChipModel.STATE_FINDED);
 				break;
 			case Script.Type.FindCar:
 				carModels_[a1].ChangeState(CarModel.STATE_FINDED);
@@ -179,8 +179,8 @@ public partial class AppData {
 			{
 				var research = researchData_[a1];
 				var chip = chipModels_[research.dataId_];
-				var found = chip.state_ == 1;
-				chip.ChangeState(1);
+				var found = chip.state_ == ChipModel.STATE_FINDED;
+				chip.ChangeState(ChipModel.STATE_FINDED);
 				chip.AddBuildStock(research.num_);
 				ShowEventForm(SubForm.MakeEvent(SubForm.EVENT_NEW_BUILDING, LT("设施投资"), LT("<0>可以建造了！"), false, chip.name_, new int[] { chip.id_, found ? 1 : 0 }));
 				if (a2 != -1 && script.Length > 2)	{ ShowEventForm(SubForm.MakeGetEvent(5, a2, 1)); }
@@ -305,29 +305,29 @@ public partial class AppData {
 	private int GetSubMenuNum(int type)
 	{
 		var n = 0;
-		if (type == 11)
+		if (type == SubForm.MENU_ITEM_BOX)
 		{
 			foreach (var item in itemData_)
 			{
-				if (item.category_ == 0 && item.type_ != 0 && item.state_ == 1 && item.GetStock() > 0)	{ n++; }
+				if (item.category_ == 0 && item.type_ != 0 && item.state_ == ItemData.STATE_FINDED && item.GetStock() > 0)	{ n++; }
 			}
 		}
-		else if (type == 21)
+		else if (type == SubForm.MENU_HIGHSCORE)
 		{
 			if (sysSave_.ints[28] == 0)	{ n = 1; }
 		}
-		else if (type == 15)
+		else if (type == SubForm.MENU_CUSTOMER_LIST)
 		{
 			foreach (var chara in characters_)
 			{
-				if (chara.state_ == 1 && chara.type_ == 1 && chara.new_)	{ n++; }
+				if (chara.state_ == Character.STATE_FINDED && chara.type_ == Character.TYPE_CUSTOMER && chara.new_)	{ n++; }
 			}
 		}
-		else if (type == 16)
+		else if (type == SubForm.MENU_CAR_PICTURE_BOOK)
 		{
 			foreach (var car in carModels_)
 			{
-				if (car.state_ == 1 && car.new_)	{ n++; }
+				if (car.state_ == CarModel.STATE_FINDED && car.new_)	{ n++; }
 			}
 		}
 		return n;
@@ -346,9 +346,9 @@ public partial class AppData {
 	/// <summary> セール中のメニュー (建築、車両編成、店) </summary>
 	public bool IsSubMenuSale(int type)
 	{
-		if (type == 4)	{ return IsCostSale(Game.COST_BUILD); }
-		if (type == 8)	{ return IsCostSale(Game.COST_TRAIN); }
-		if (type == 12)	{ return IsCostSale(Game.COST_ITEM) || IsCostSale(Game.COST_COIN); }
+		if (type == SubForm.MENU_BUILD)	{ return IsCostSale(Game.COST_BUILD); }
+		if (type == SubForm.MENU_TRAIN_SET)	{ return IsCostSale(Game.COST_TRAIN); }
+		if (type == SubForm.MENU_SHOP_SELECT)	{ return IsCostSale(Game.COST_ITEM) || IsCostSale(Game.COST_COIN); }
 		return false;
 	}
 	
