@@ -102,8 +102,7 @@ namespace main
 
 		private void Init()
 		{
-			// The literals match FEVER_GAUGE_INITIAL_MAX and FEVER_GAUGE_MAX_ADD_VALUE.
-			this.feverGauge_ = new Gauge(200, 50);
+			this.feverGauge_ = new Gauge(FEVER_GAUGE_INITIAL_MAX, FEVER_GAUGE_MAX_ADD_VALUE);
 			this.feverGaugeFrame_ = -1;
 			this.feverGaugeStep_ = 0;
 			this.feverFrame_ = -1;
@@ -113,8 +112,7 @@ namespace main
 
 		public void InitCostRates()
 		{
-			// COST_END is 7, so this makes one entry per cost type.
-			this.costRates_ = Lib.CreateArray<int>(7, 100);
+			this.costRates_ = Lib.CreateArray<int>(COST_END, 100);
 		}
 
 		public void Update()
@@ -160,7 +158,7 @@ namespace main
 			if (this.feverGaugeStep_ == 0)
 			{
 				this.feverGaugeFrame_++;
-				if (this.feverGaugeFrame_ > 10)
+				if (this.feverGaugeFrame_ > FEVER_GAUGE_SLIDE_FRAME_LENGTH)
 				{
 					this.feverGaugeFrame_ = 0;
 					this.feverGaugeStep_ = 1;
@@ -180,7 +178,7 @@ namespace main
 			else if (this.feverGaugeStep_ == 2)
 			{
 				this.feverGaugeFrame_++;
-				if (this.feverGaugeFrame_ > 10)
+				if (this.feverGaugeFrame_ > FEVER_GAUGE_SLIDE_FRAME_LENGTH)
 				{
 					this.feverGaugeFrame_ = -1;
 				}
@@ -248,7 +246,7 @@ namespace main
 			}
 			this.feverFrame_++;
 			// Frames 0 through 1000 run, so the bonus lasts 1001 updates before returning to -1.
-			if (this.feverFrame_ > 1000)
+			if (this.feverFrame_ > FEVER_FRAME_LENGTH)
 			{
 				this.feverFrame_ = -1;
 			}
@@ -280,7 +278,7 @@ namespace main
 			{
 				// Slide-in eases the offset from 0 to -58 over the 10 slide frames, and slide-out
 				// eases it back.
-				dx = Graph.Easing(0, -58, 10, this.feverGaugeFrame_, 80);
+				dx = Graph.Easing(0, -58, FEVER_GAUGE_SLIDE_FRAME_LENGTH, this.feverGaugeFrame_, 80);
 			}
 			else if (this.feverGaugeStep_ == 1)
 			{
@@ -288,7 +286,7 @@ namespace main
 			}
 			else if (this.feverGaugeStep_ == 2)
 			{
-				dx = Graph.Easing(-58, 0, 10, this.feverGaugeFrame_, -80);
+				dx = Graph.Easing(-58, 0, FEVER_GAUGE_SLIDE_FRAME_LENGTH, this.feverGaugeFrame_, -80);
 			}
 			int gaugeX = x + dx;
 			int gaugeY = y;
@@ -335,7 +333,7 @@ namespace main
 				return;
 			}
 			// Drains linearly over 1000 frames, so frame 250 gives 100 - 25 = 75.
-			int rate = 100 - this.feverFrame_ * 100 / 1000;
+			int rate = 100 - this.feverFrame_ * 100 / FEVER_FRAME_LENGTH;
 			Game.apdat_.DrawHorizontalMeter(g, Game.apdat_.resGame_, 62, x, y, rate);
 		}
 
