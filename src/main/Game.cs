@@ -104,7 +104,7 @@ namespace main
 		{
 			this.feverGauge_ = new Gauge(FEVER_GAUGE_INITIAL_MAX, FEVER_GAUGE_MAX_ADD_VALUE);
 			this.feverGaugeFrame_ = -1;
-			this.feverGaugeStep_ = 0;
+			this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_IN;
 			this.feverFrame_ = -1;
 			this.loopCounter_ = 0;
 			this.InitCostRates();
@@ -133,7 +133,7 @@ namespace main
 			// A finished sequence starts again from the slide-in.
 			if (this.feverGaugeFrame_ == -1)
 			{
-				this.feverGaugeStep_ = 0;
+				this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_IN;
 			}
 			this.feverGaugeFrame_ = 0;
 		}
@@ -153,29 +153,29 @@ namespace main
 			if (this.feverGaugeFrame_ == -1)
 			{
 				this.feverGaugeFrame_ = 0;
-				this.feverGaugeStep_ = 0;
+				this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_IN;
 			}
-			if (this.feverGaugeStep_ == 0)
+			if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_IN)
 			{
 				this.feverGaugeFrame_++;
 				if (this.feverGaugeFrame_ > FEVER_GAUGE_SLIDE_FRAME_LENGTH)
 				{
 					this.feverGaugeFrame_ = 0;
-					this.feverGaugeStep_ = 1;
+					this.feverGaugeStep_ = FEVER_GAUGE_STEP_ADD_VALUE;
 				}
 			}
-			else if (this.feverGaugeStep_ == 1)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_ADD_VALUE)
 			{
 				if (this.feverGauge_.Update())
 				{
-					this.feverGaugeStep_ = 2;
+					this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_OUT;
 					if (this.feverGauge_.IsFull())
 					{
 						Game.apdat_.ExecEvent(95, null, string.Empty, -1);
 					}
 				}
 			}
-			else if (this.feverGaugeStep_ == 2)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_OUT)
 			{
 				this.feverGaugeFrame_++;
 				if (this.feverGaugeFrame_ > FEVER_GAUGE_SLIDE_FRAME_LENGTH)
@@ -274,17 +274,17 @@ namespace main
 			{
 				dx = -58;
 			}
-			else if (this.feverGaugeStep_ == 0)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_IN)
 			{
 				// Slide-in eases the offset from 0 to -58 over the 10 slide frames, and slide-out
 				// eases it back.
 				dx = Graph.Easing(0, -58, FEVER_GAUGE_SLIDE_FRAME_LENGTH, this.feverGaugeFrame_, 80);
 			}
-			else if (this.feverGaugeStep_ == 1)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_ADD_VALUE)
 			{
 				dx = -58;
 			}
-			else if (this.feverGaugeStep_ == 2)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_OUT)
 			{
 				dx = Graph.Easing(-58, 0, FEVER_GAUGE_SLIDE_FRAME_LENGTH, this.feverGaugeFrame_, -80);
 			}
