@@ -118,7 +118,7 @@ namespace main
 		public void Update()
 		{
 			// Wraps back to 0 before int.MaxValue, so the counter never goes negative.
-			this.loopCounter_ = (this.loopCounter_ + 1) % 2147483647;
+			this.loopCounter_ = (this.loopCounter_ + 1) % int.MaxValue;
 		}
 
 		public void AddFeverGauge(int value)
