@@ -289,16 +289,15 @@ namespace main
 				dx = Graph.Easing(-58, 0, FEVER_GAUGE_SLIDE_FRAME_LENGTH, this.feverGaugeFrame_, -80);
 			}
 			int gaugeX = x + dx;
-			int gaugeY = y;
-			Game.apdat_.DrawHorizontalMeter(g, Game.apdat_.resGame_, 60, gaugeX, gaugeY, this.GetFeverGaugeRate());
+			Game.apdat_.DrawHorizontalMeter(g, Game.apdat_.resGame_, 60, gaugeX, y, this.GetFeverGaugeRate());
 			if (this.GetFeverGaugeCurrentAddValue() > 0)
 			{
-				Game.apdat_.DrawNumImage(g, "+" + this.GetFeverGaugeCurrentAddValue(), 26, gaugeX + 6, gaugeY + 13, 1, false, 100);
+				Game.apdat_.DrawNumImage(g, "+" + this.GetFeverGaugeCurrentAddValue(), 26, gaugeX + 6, y + 13, Graphics.LEFT, false, 100);
 			}
-			TutorialManager tutorManager = TutorialManager.GetInstance();
-			if (tutorManager.IsTutoring() && tutorManager.GetTargetType() == 2)
+			TutorialManager tutorialManager = TutorialManager.GetInstance();
+			if (tutorialManager.IsTutoring() && tutorialManager.GetTargetType() == 2)
 			{
-				Game.apdat_.resCom_.DrawSeb(g, (float)(gaugeX - 8), (float)(gaugeY + 18), 4, Game.apdat_.frmGame_.loopCounter_);
+				Game.apdat_.resCom_.DrawSeb(g, gaugeX - 8, y + 18, 4, Game.apdat_.frmGame_.loopCounter_);
 			}
 		}
 
@@ -318,7 +317,7 @@ namespace main
 				// restored, but its touch region is still added.
 				g.SetRenderMode(0, 128);
 			}
-			Game.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 61);
+			Game.apdat_.resGame_.DrawSeb(g, x, y, 61);
 			if (!Game.apdat_.game_.IsFeverTimeZone())
 			{
 				g.SetRenderMode();
