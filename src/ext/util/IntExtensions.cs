@@ -53,7 +53,7 @@ namespace ext.util
 		/// <summary> Draws one line (layer; -1 all) of the sprite at scale percent. </summary>
 		public static void DrawSebScaleLine(this ResourceManager res, Graphics g, int x, int y, int seb, int frame, int line, int scale)
 		{
-			res.DrawSeb(g, (float)x, (float)y, seb, frame, line, scale);
+			res.DrawSeb(g, x, y, seb, frame, line, scale);
 		}
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace ext.util
 		public static void DrawSebImg(this ResourceManager res, Graphics g, int x, int y, int seb, int imgId, int frame, int line)
 		{
 			int[] sprite = res.seb[seb].GetSprite(frame, line < 0 ? 0 : line);
-			g.DrawImage(res.img[imgId], (float)x, (float)y, 0, 0, sprite[4], sprite[5]);
+			g.DrawImage(res.img[imgId], x, y, 0, 0, sprite[4], sprite[5]);
 		}
 	}
 }

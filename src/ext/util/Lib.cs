@@ -313,14 +313,14 @@ namespace ext.util
 			}
 			for (int ty = 0; ty < h; ty += sh) {
 				for (int tx = 0; tx < w; tx += sw) {
-					g.DrawImage(img, (float)(x + tx), (float)(y + ty), 0, 0, Math.Min(sw, w - tx), Math.Min(sh, h - ty));
+					g.DrawImage(img, x + tx, y + ty, 0, 0, Math.Min(sw, w - tx), Math.Min(sh, h - ty));
 				}
 			}
 		}
 
 		public static void DrawSebLine(Graphics g, ResourceManager res, int x, int y, int seb, int frame, int line)
 		{
-			res.DrawSeb(g, (float)x, (float)y, seb, frame, line);
+			res.DrawSeb(g, x, y, seb, frame, line);
 		}
 
 		/// <summary> Width of a number drawn with AppData.DrawNumImage at 100 %. </summary>
