@@ -103,11 +103,11 @@ namespace main
 		/** 押している間はボタンを押した絵にする */
 		public static void OnTouchEvent(TouchEvent e)
 		{
-			if (e.type == 0 || e.type == 2)
+			if (e.type == TouchEvent.DOWN || e.type == TouchEvent.CLICK)
 			{
 				pressedValue_ = e.component.value;
 			}
-			else if (e.type == 1 || e.type == 5)
+			else if (e.type == TouchEvent.UP || e.type == TouchEvent.TAP)
 			{
 				pressedValue_ = -1;
 			}

@@ -307,15 +307,15 @@ namespace ext.util
 		/// </summary>
 		public bool OnTouchEvent(TouchEvent e)
 		{
-			if (e.type == 0) {
+			if (e.type == TouchEvent.DOWN) {
 				dragX_ = 0;
 				dragY_ = 0;
 				return false;
 			}
-			dragX_ += (int)e.dx;
-			dragY_ += (int)e.dy;
+			dragX_ += e.dx;
+			dragY_ += e.dy;
 			if (touchScroll_) {
-				scroll_ += (int)(Orientation == 0 ? e.dy : e.dx);
+				scroll_ += Orientation == 0 ? e.dy : e.dx;
 				ClampScroll();
 			}
 			if (Orientation == 0 && System.Math.Abs(dragX_) >= FLICK_LENGTH && System.Math.Abs(dragX_) > System.Math.Abs(dragY_) * 2) {
