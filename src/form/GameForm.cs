@@ -377,7 +377,7 @@ namespace form
 
             base.Update();
 
-            Shortcut.removeAllShortcuts();
+            Shortcut.RemoveAllShortcuts();
 
             if (wait_ > 0)
             {

@@ -36,7 +36,7 @@ namespace main
 		private TouchOption option_;
 
 		/** 全てのショートカットを消す (毎フレームの初め) */
-		public static void removeAllShortcuts()
+		public static void RemoveAllShortcuts()
 		{
 			shortcuts_.RemoveAllElements();
 		}
