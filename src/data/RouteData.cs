@@ -43,7 +43,7 @@ namespace data {
     override public void Load( ext.util.StringArrayStream sa ) {
       id_ = sa.GetInt();
       name_ = sa.GetString();
-      sa.skip(); // appearanceOrder_
+      sa.Skip(); // appearanceOrder_
       cost_ = sa.GetLong();
       population_ = sa.GetInt();
       perfectBuildNum_ = sa.GetInt();

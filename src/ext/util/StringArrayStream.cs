@@ -24,7 +24,7 @@ namespace ext.util {
       return columns_[index_++];
       }
 
-    public void skip() {
+    public void Skip() {
       Next();
       }
 
