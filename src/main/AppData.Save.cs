@@ -299,7 +299,7 @@ public partial class AppData {
 				sysSave_.bins[1] = new byte[0];
 			}
 			currentSaveSlot_ = mapId;
-			sysSave_.ints[6] = mapId;
+			sysSave_.ints[form.MyFormBase.SAVE_INTS_SLOT] = mapId;
 			InitGameData();
 			if (sysSave_.bins[1].Length > 0)
 			{
@@ -366,7 +366,7 @@ public partial class AppData {
 		sys.ints[1] = ClampMin(sys.ints[1], 0) + 1;
 		sys.ints[2] = GetYear();
 		sys.ints[11] = save_.ints[18];
-		sysSave_.ints[6] = slot;
+		sysSave_.ints[form.MyFormBase.SAVE_INTS_SLOT] = slot;
 		saveLine_ = 7;
 		SaveSystem();
 		saveLine_ = 8;
@@ -414,7 +414,7 @@ public partial class AppData {
 	/// <summary> 始めた、または読み込んだゲームの準備 </summary>
 	public void OnGameLoaded()
 	{
-		sysSave_.ints[6] = currentSaveSlot_;
+		sysSave_.ints[form.MyFormBase.SAVE_INTS_SLOT] = currentSaveSlot_;
 		ChangeSeasonChip(GetSeason());
 		ChangeResolution();
 		ChangeHumanDrawCut();

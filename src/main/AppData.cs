@@ -178,7 +178,7 @@ public partial class AppData : SaveRecorder {
 	/// </summary>
 	public void ChangeResolution()
 	{
-		int resolution = save_.ints[51];
+		int resolution = save_.ints[MyFormBase.DATA_RESOLUTION];
 		var app = IApplication.GetCurrentApp();
 		if (resolution == 0)
 		{
@@ -196,7 +196,7 @@ public partial class AppData : SaveRecorder {
 	
 	public void ChangeHumanDrawCut()
 	{
-		var lv = sysSave_.ints[33];
+		var lv = sysSave_.ints[MyFormBase.SAVE_INTS_HUMAN_DRAW_CUT];
 		int drawPercent;
 		if (lv == 0)
 		{
