@@ -28,11 +28,11 @@ public partial class AppData : SaveRecorder {
 			return values;
 		}
 		var route = apdat_.routeData_[platform.Route];
-		var isCircle = route.Check(2);
-		var isFloor = platform.floor_ < map_.GetGroundFloorIndex();
+		var isMetroRoute = route.Check(RouteData.FLAG_METRO);
+		var isUnderFloor = platform.floor_ < map_.GetGroundFloorIndex();
 		for (var i = 0; i < carModelIds.Length; ++i)
 		{
-			values[i] = GetGroundUnderAffinity(carModelIds[i], isCircle, isFloor, checkRoute, checkFloor);
+			values[i] = GetGroundUnderAffinity(carModelIds[i], isMetroRoute, isUnderFloor, checkRoute, checkFloor);
 		}
 		return values;
 	}
@@ -63,17 +63,17 @@ public partial class AppData : SaveRecorder {
 				if (menu == subMenu)	{ return i; }
 			}
 		}
-		if (subMenu == 24)
+		if (subMenu == SubForm.MENU_MISSION)
 		{
-			return 2;
+			return SubForm.MENU_ACTION;
 		}
 		return -1;
 	}
 	
 	public Vector MakeItemList(bool equipmentOnly)
 	{
-		var list0 = new Vector<ItemData>();
-		var list1 = new Vector<ItemData>();
+		var inStockItems = new Vector<ItemData>();
+		var outOfStockItems = new Vector<ItemData>();
 		foreach (var itemData in itemData_)
 		{
 			if (itemData.state_ == 0)	{ continue; }
@@ -87,19 +87,19 @@ public partial class AppData : SaveRecorder {
 			}
 			if (itemData.GetStock() > 0)
 			{
-				list0.Add(itemData);
+				inStockItems.Add(itemData);
 			}
 			else
 			{
-				list1.Add(itemData);
+				outOfStockItems.Add(itemData);
 			}
 		}
 		var list = new Vector();
-		foreach (var itemData in list0)
+		foreach (var itemData in inStockItems)
 		{
 			list.Add(itemData);
 		}
-		foreach (var itemData in list1)
+		foreach (var itemData in outOfStockItems)
 		{
 			list.Add(itemData);
 		}
@@ -142,13 +142,13 @@ public partial class AppData : SaveRecorder {
 		if (neighborChip == null)	{ return true; }
 		
 		//チップ上物の背後の壁と成約した場合、その家を消す
-		var neighborLyer0Type = neighborChip.GetModelType(false);
-		if (neighborLyer0Type == 7)	{ return false; }
+		var neighborLayer0Type = neighborChip.GetModelType(false);
+		if (neighborLayer0Type == 7)	{ return false; }
 		
 		//家がチップに跨っている場合で、重複する位置に居る場合、壁と見なさない
-		if (neighborLyer0Type == 2)	{ return false; }
-		var neighborLyer1Type = neighborChip.GetModelType(true);
-		if (neighborLyer1Type == 6)
+		if (neighborLayer0Type == 2)	{ return false; }
+		var neighborLayer1Type = neighborChip.GetModelType(true);
+		if (neighborLayer1Type == 6)
 		{
 			var neighborFrame = neighborChip.GetFrame();
 			var neighborDir = (neighborFrame / 2);
@@ -159,9 +159,9 @@ public partial class AppData : SaveRecorder {
 	    //マンションの前に家建てた場合、家が消えてしまうバグフィックス
 		if (chip.GetModelType(false) == 2)
 		{
-			if ((chip.GetFrame(false) == 1) && (neighborLyer0Type == 1))	{ return false; }
-			if ((chip.GetFrame(false) == 2) && (neighborLyer0Type == 1))	{ return false; }
-			if (neighborChip.xi_ != chip.xi_ && neighborLyer1Type != 6)
+			if ((chip.GetFrame(false) == 1) && (neighborLayer0Type == 1))	{ return false; }
+			if ((chip.GetFrame(false) == 2) && (neighborLayer0Type == 1))	{ return false; }
+			if (neighborChip.xi_ != chip.xi_ && neighborLayer1Type != 6)
 			{
 				return false;
 			}
@@ -178,7 +178,7 @@ public partial class AppData : SaveRecorder {
 	/// </summary>
 	public void ChangeResolution()
 	{
-		int resolution = save_.ints[51];
+		int resolution = save_.ints[MyFormBase.DATA_RESOLUTION];
 		var app = IApplication.GetCurrentApp();
 		if (resolution == 0)
 		{
@@ -196,29 +196,29 @@ public partial class AppData : SaveRecorder {
 	
 	public void ChangeHumanDrawCut()
 	{
-		var lv = sysSave_.ints[33];
-		int val;
+		var lv = sysSave_.ints[MyFormBase.SAVE_INTS_HUMAN_DRAW_CUT];
+		int drawPercent;
 		if (lv == 0)
 		{
-			val = 100;
+			drawPercent = 100;
 		}
 		else if (lv == 1)
 		{
-			val = 50;
+			drawPercent = 50;
 		}
 		else
 		{
-			val = 30;
+			drawPercent = 30;
 		}
 		foreach (var human in map_.allHumans_)
 		{
-			if (Lib.Hits(val))
+			if (Lib.Hits(drawPercent))
 			{
-				human.BitOff(32768);
+				human.BitOff(Human.BIT_DRAW_CUT);
 			}
 			else
 			{
-				human.BitOn(32768);
+				human.BitOn(Human.BIT_DRAW_CUT);
 			}
 		}
 	}

@@ -102,10 +102,9 @@ namespace main
 
 		private void Init()
 		{
-			// The literals match FEVER_GAUGE_INITIAL_MAX and FEVER_GAUGE_MAX_ADD_VALUE.
-			this.feverGauge_ = new Gauge(200, 50);
+			this.feverGauge_ = new Gauge(FEVER_GAUGE_INITIAL_MAX, FEVER_GAUGE_MAX_ADD_VALUE);
 			this.feverGaugeFrame_ = -1;
-			this.feverGaugeStep_ = 0;
+			this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_IN;
 			this.feverFrame_ = -1;
 			this.loopCounter_ = 0;
 			this.InitCostRates();
@@ -113,14 +112,13 @@ namespace main
 
 		public void InitCostRates()
 		{
-			// COST_END is 7, so this makes one entry per cost type.
-			this.costRates_ = Lib.CreateArray<int>(7, 100);
+			this.costRates_ = Lib.CreateArray<int>(COST_END, 100);
 		}
 
 		public void Update()
 		{
 			// Wraps back to 0 before int.MaxValue, so the counter never goes negative.
-			this.loopCounter_ = (this.loopCounter_ + 1) % 2147483647;
+			this.loopCounter_ = (this.loopCounter_ + 1) % int.MaxValue;
 		}
 
 		public void AddFeverGauge(int value)
@@ -135,7 +133,7 @@ namespace main
 			// A finished sequence starts again from the slide-in.
 			if (this.feverGaugeFrame_ == -1)
 			{
-				this.feverGaugeStep_ = 0;
+				this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_IN;
 			}
 			this.feverGaugeFrame_ = 0;
 		}
@@ -155,32 +153,32 @@ namespace main
 			if (this.feverGaugeFrame_ == -1)
 			{
 				this.feverGaugeFrame_ = 0;
-				this.feverGaugeStep_ = 0;
+				this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_IN;
 			}
-			if (this.feverGaugeStep_ == 0)
+			if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_IN)
 			{
 				this.feverGaugeFrame_++;
-				if (this.feverGaugeFrame_ > 10)
+				if (this.feverGaugeFrame_ > FEVER_GAUGE_SLIDE_FRAME_LENGTH)
 				{
 					this.feverGaugeFrame_ = 0;
-					this.feverGaugeStep_ = 1;
+					this.feverGaugeStep_ = FEVER_GAUGE_STEP_ADD_VALUE;
 				}
 			}
-			else if (this.feverGaugeStep_ == 1)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_ADD_VALUE)
 			{
 				if (this.feverGauge_.Update())
 				{
-					this.feverGaugeStep_ = 2;
+					this.feverGaugeStep_ = FEVER_GAUGE_STEP_SLIDE_OUT;
 					if (this.feverGauge_.IsFull())
 					{
 						Game.apdat_.ExecEvent(95, null, string.Empty, -1);
 					}
 				}
 			}
-			else if (this.feverGaugeStep_ == 2)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_OUT)
 			{
 				this.feverGaugeFrame_++;
-				if (this.feverGaugeFrame_ > 10)
+				if (this.feverGaugeFrame_ > FEVER_GAUGE_SLIDE_FRAME_LENGTH)
 				{
 					this.feverGaugeFrame_ = -1;
 				}
@@ -248,7 +246,7 @@ namespace main
 			}
 			this.feverFrame_++;
 			// Frames 0 through 1000 run, so the bonus lasts 1001 updates before returning to -1.
-			if (this.feverFrame_ > 1000)
+			if (this.feverFrame_ > FEVER_FRAME_LENGTH)
 			{
 				this.feverFrame_ = -1;
 			}
@@ -276,31 +274,30 @@ namespace main
 			{
 				dx = -58;
 			}
-			else if (this.feverGaugeStep_ == 0)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_IN)
 			{
 				// Slide-in eases the offset from 0 to -58 over the 10 slide frames, and slide-out
 				// eases it back.
-				dx = Graph.Easing(0, -58, 10, this.feverGaugeFrame_, 80);
+				dx = Graph.Easing(0, -58, FEVER_GAUGE_SLIDE_FRAME_LENGTH, this.feverGaugeFrame_, 80);
 			}
-			else if (this.feverGaugeStep_ == 1)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_ADD_VALUE)
 			{
 				dx = -58;
 			}
-			else if (this.feverGaugeStep_ == 2)
+			else if (this.feverGaugeStep_ == FEVER_GAUGE_STEP_SLIDE_OUT)
 			{
-				dx = Graph.Easing(-58, 0, 10, this.feverGaugeFrame_, -80);
+				dx = Graph.Easing(-58, 0, FEVER_GAUGE_SLIDE_FRAME_LENGTH, this.feverGaugeFrame_, -80);
 			}
 			int gaugeX = x + dx;
-			int gaugeY = y;
-			Game.apdat_.DrawHorizontalMeter(g, Game.apdat_.resGame_, 60, gaugeX, gaugeY, this.GetFeverGaugeRate());
+			Game.apdat_.DrawHorizontalMeter(g, Game.apdat_.resGame_, 60, gaugeX, y, this.GetFeverGaugeRate());
 			if (this.GetFeverGaugeCurrentAddValue() > 0)
 			{
-				Game.apdat_.DrawNumImage(g, "+" + this.GetFeverGaugeCurrentAddValue(), 26, gaugeX + 6, gaugeY + 13, 1, false, 100);
+				Game.apdat_.DrawNumImage(g, "+" + this.GetFeverGaugeCurrentAddValue(), 26, gaugeX + 6, y + 13, Graphics.LEFT, false, 100);
 			}
-			TutorialManager tutorManager = TutorialManager.GetInstance();
-			if (tutorManager.IsTutoring() && tutorManager.GetTargetType() == 2)
+			TutorialManager tutorialManager = TutorialManager.GetInstance();
+			if (tutorialManager.IsTutoring() && tutorialManager.GetTargetType() == 2)
 			{
-				Game.apdat_.resCom_.DrawSeb(g, (float)(gaugeX - 8), (float)(gaugeY + 18), 4, Game.apdat_.frmGame_.loopCounter_);
+				Game.apdat_.resCom_.DrawSeb(g, gaugeX - 8, y + 18, 4, Game.apdat_.frmGame_.loopCounter_);
 			}
 		}
 
@@ -320,7 +317,7 @@ namespace main
 				// restored, but its touch region is still added.
 				g.SetRenderMode(0, 128);
 			}
-			Game.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 61);
+			Game.apdat_.resGame_.DrawSeb(g, x, y, 61);
 			if (!Game.apdat_.game_.IsFeverTimeZone())
 			{
 				g.SetRenderMode();
@@ -335,7 +332,7 @@ namespace main
 				return;
 			}
 			// Drains linearly over 1000 frames, so frame 250 gives 100 - 25 = 75.
-			int rate = 100 - this.feverFrame_ * 100 / 1000;
+			int rate = 100 - this.feverFrame_ * 100 / FEVER_FRAME_LENGTH;
 			Game.apdat_.DrawHorizontalMeter(g, Game.apdat_.resGame_, 62, x, y, rate);
 		}
 
