@@ -696,7 +696,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         if (addsRouteAffinity && trainSet != null && trainSet.platformNo_ != -1)
         {
             // 本線追加分の相性をトータルに加える
-            routeAffs = apdat_.map_.GetRouteAffiniies(trainSet.platformNo_);
+            routeAffs = apdat_.map_.GetRouteAffinities(trainSet.platformNo_);
             if (routeAffs != null)
             {
                 for (int i = 0; i < affinities.Length; i++)
@@ -741,7 +741,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
         if (addsRouteAffinity && trainSet != null && trainSet.platformNo_ != -1)
         {
-            routeAffs = apdat_.map_.GetRouteAffiniies(trainSet.platformNo_);
+            routeAffs = apdat_.map_.GetRouteAffinities(trainSet.platformNo_);
             if (routeAffs != null)
             {
                 for (int i = 0; i < affinities.Length; i++)

@@ -84,7 +84,7 @@ namespace form
 						// are added.
 						int[][] sumCustomerAffinities = Lib.CreateDoubleArray<int> (3, 2, 0);
 						if (trainSet_ != null && trainSet_.platformNo_ != -1) {
-								int[][] routeAffinities = apdat_.map_.GetRouteAffiniies (trainSet_.platformNo_);
+								int[][] routeAffinities = apdat_.map_.GetRouteAffinities (trainSet_.platformNo_);
 								// A null route grid is skipped. A non-null one must fit within 3
 								// by 2, or the indexing throws.
 								if (routeAffinities != null) {

@@ -463,7 +463,7 @@ namespace game
 		}
 
 		/// <summary> the customer rates the route of a platform adds (null when it has no route) </summary>
-		public int[][] GetRouteAffiniies(int platformNo)
+		public int[][] GetRouteAffinities(int platformNo)
 		{
 			Platform p = GetPlatform(platformNo);
 			if (p == null || p.Route == -1)
