@@ -38,7 +38,7 @@ namespace tests {
 			"id_ type_ name_ seb_ imgBody_ imgLight_ intervalFrame_ speedMin_ speedMax_ capacityMin_ capacityMax_ levelMin_ levelMax_ farePointMin_ farePointMax_ customerAffinity_ price_ firstStock_ overwriteImg_ doorOffsets_ iconU_ iconV_ flag_ share_",
 			"id_ talks_ eventMsg_ script_ se_ flag_ share_",
 			"id_ name_ - cost_ population_ perfectBuildNum_ perfectQualityAve_ rank_ intervalFrame_ initialFare_ fareMax_ firstTrainHour_ lastTrainHour_ customerRates_ attributes_ foundRoutePoints_ flag_ share_",
-			"id_ name_ type_ dataId_ num_ text_ charaImg_ chara_ currency_ cost_ periodHour_ termScript_ unlockId_ unlockCost_ delaydMail_ bigSuccessMail_ successMail_ bigSuccessRatio_ delayRatio_ delayPeriodHour_ bonusValues_ reinforcesEntrance_ results_ flag_ share_",
+			"id_ name_ type_ dataId_ num_ text_ charaImg_ chara_ currency_ cost_ periodHour_ termScript_ unlockId_ unlockCost_ delayedMail_ bigSuccessMail_ successMail_ bigSuccessRatio_ delayRatio_ delayPeriodHour_ bonusValues_ reinforcesEntrance_ results_ flag_ share_",
 			"id_ chipModel1_ chipModel2_ effectType_ values_",
 			"id_ name_ maps_",
 			"id_ name_ rank_ type_ chara_ params_ townLevel_ chipQuality_ explain_ share_",
@@ -186,7 +186,7 @@ namespace tests {
 			foreach (ResearchData r in a.researchData_) {
 				if (r.type_ == ResearchData.TYPE_CAR) Has(a.carModels_, r.dataId_, "research " + r.id_);
 				if (r.type_ == ResearchData.TYPE_BUILDING) Has(a.chipModels_, r.dataId_, "research " + r.id_);
-				foreach (int m in new[] { r.delaydMail_, r.bigSuccessMail_, r.successMail_ }) Has(a.mailData_, m, "research " + r.id_);
+				foreach (int m in new[] { r.delayedMail_, r.bigSuccessMail_, r.successMail_ }) Has(a.mailData_, m, "research " + r.id_);
 			}
 			foreach (MapData m in a.mapList_) {
 				foreach (int t in m.mapTexts_) Has(a.mapTextData_, t, "map " + m.id_);

@@ -55,7 +55,7 @@ namespace data {
     public int[][] termScript_;
     public string unlockId_;
     public int unlockCost_;
-    public int delaydMail_;
+    public int delayedMail_;
     public int bigSuccessMail_;
     public int successMail_;
     public int bigSuccessRatio_;
@@ -83,7 +83,7 @@ namespace data {
       termScript_ = sa.GetIntDoubleArray();
       unlockId_ = sa.GetString();
       unlockCost_ = sa.GetInt();
-      delaydMail_ = sa.GetInt();
+      delayedMail_ = sa.GetInt();
       bigSuccessMail_ = sa.GetInt();
       successMail_ = sa.GetInt();
       bigSuccessRatio_ = sa.GetInt();

@@ -156,7 +156,7 @@ namespace game
 			int delayRatio = research.delayRatio_ * (100 - GetSkillValue(r, SkillData.TYPE_DELAY_RATE_DOWN)) / 100;
 			if (Lib.Hits(delayRatio)) {
 				r.Delay(research.delayPeriodHour_ * 3600);
-				MailManager.AddMail(research.delaydMail_, r.GetCharacter().id_, research.id_);
+				MailManager.AddMail(research.delayedMail_, r.GetCharacter().id_, research.id_);
 			}
 		}
 
