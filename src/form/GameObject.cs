@@ -1,5 +1,5 @@
 /*
- * One falling piece of the paper storm in the opening event (SubForm.11): position and speed in
+ * One falling piece of the paper storm in the opening event (SubForm.InitEventOpening): position and speed in
  * 1/4096 pixels, and the sprite line and frame it shows.
  */
 namespace form

@@ -217,7 +217,7 @@ namespace game
 		/// <summary>
 		/// The model's param at its level; affinities, around boosts, trader, skills and items change
 		/// it in % (stock and equipment slots: in pieces); a narrow or badly placed facility loses
-		/// NARROW_RATE / BAD_LOCATION_RATE % (not of the params SubForm.13 leaves out).
+		/// NARROW_RATE / BAD_LOCATION_RATE % (not of the params SubForm.UpdateBuildInfoCombinationStrs leaves out).
 		/// </summary>
 		public int GetParam(int type)
 		{
