@@ -44,7 +44,7 @@ namespace java.util
 		IEnumerator IEnumerable.GetEnumerator() { return List.GetEnumerator(); }
 	}
 
-	// The untyped Vector: elements are objects; callers cast it to Vector<object>.
+	// The untyped Vector: elements are objects; callers cast each element they read.
 	public class Vector : Vector<object>
 	{
 		// Counts the elements of type E that match the test.
