@@ -92,7 +92,7 @@ namespace tests {
 			Assert.True(Harness.Shows(train.CountPassengers() + "人"));
 			Assert.True(Harness.Shows(train.ComputePassengerRate() + "%"));
 			// it leaves, and the next one comes
-			Play(() => tm.SearchTrainStoppingAt(p.platformNo_) == null && train.state_ == Train.S_LEAVED, 400);
+			Play(() => tm.SearchTrainStoppingAt(p.platformNo_) == null && train.state_ == Train.S_GONE, 400);
 			Play(() => tm.SearchTrainStoppingAt(p.platformNo_) != null);
 		}
 
@@ -408,7 +408,7 @@ namespace tests {
 			Assert.Equal(new[] { 2, 2 }, tm.GetTrainSet(1).carModelIds_);
 			Assert.Equal("新车辆03号", tm.GetTrainSet(1).name_);
 			Assert.Equal(p.platformNo_, tm.GetTrainSet(0).platformNo_);
-			Play(() => loaded.state_ == Train.S_LEAVED, 400);
+			Play(() => loaded.state_ == Train.S_GONE, 400);
 		}
 	}
 }

@@ -20,7 +20,7 @@ public class Train {
 	public const int S_STOP = 4;	// 扉が開いて乗り降りしている
 	public const int S_DEPART = 5;	// 扉が閉まっていく
 	public const int S_LEAVE = 6;	// 発車して走り去る
-	public const int S_LEAVED = 7;	// 走り去った
+	public const int S_GONE = 7;	// 走り去った
 
 	public const int DIR_LEFT = 0;	// マス目の x が増える向きに走る
 	public const int DIR_RIGHT = 1;	// マス目の x が減る向きに走る
@@ -114,7 +114,7 @@ public class Train {
 	}
 
 	/** 登場時の乗客（定員と、乗っている人、この駅で降りる人） */
-	public void PreapreAppearance() {
+	public void PrepareAppearance() {
 		foreach (Car car in cars_) {
 			car.UpdateCapacity(platformNo_);
 			car.passengers_ = Lib.Random(car.capacity_ / 2 + 1);
@@ -217,7 +217,7 @@ public class Train {
 			break;
 		}
 		UpdateCarPositions();
-		return state_ != S_LEAVED && state_ != S_NONE;
+		return state_ != S_GONE && state_ != S_NONE;
 	}
 
 	private void ChangeState(int state) {
@@ -252,7 +252,7 @@ public class Train {
 		leaveDist_ += v;
 		float leaveMax = (map_.GetWidthNum(floor_) + (cars_.Size() + 1) * WIDTH) * stepLen;
 		if (leaveDist_ >= leaveMax) {
-			ChangeState(S_LEAVED);
+			ChangeState(S_GONE);
 		}
 	}
 

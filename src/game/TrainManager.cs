@@ -59,7 +59,7 @@ public class TrainManager {
 			isTiming_[index] = true;
 		}
 		foreach (Train train in trains_) {
-			if (train.platformNo_ == trainSet.platformNo_ && train.state_ != Train.S_NONE && train.state_ != Train.S_LEAVED) {
+			if (train.platformNo_ == trainSet.platformNo_ && train.state_ != Train.S_NONE && train.state_ != Train.S_GONE) {
 				return;
 			}
 		}
@@ -79,12 +79,12 @@ public class TrainManager {
 				return;
 			}
 		}
-		Train train_ = CreateTrain(trainSet);
+		Train newTrain = CreateTrain(trainSet);
 		int[] center = chip.GetCenter();
 		int dir = SelectTrainDir(platform.dir_);
-		train_.SetPosition(center[0], center[1], dir);
+		newTrain.SetPosition(center[0], center[1], dir);
 		int targetX;
-		if (train_.dir_ == Train.DIR_LEFT) {
+		if (newTrain.dir_ == Train.DIR_LEFT) {
 			targetX = platform.GetXi();
 		}
 		else {
@@ -97,11 +97,11 @@ public class TrainManager {
 		else {
 			targetY = platform.yi_ + 1;
 		}
-		train_.SetTargetChip(targetX, targetY);
-		train_.state_ = Train.S_APPEAR;
-		train_.Reset();
-		train_.PreapreAppearance();
-		SeasonEventManager.GetInstance().OnTrainAppeared(train_);
+		newTrain.SetTargetChip(targetX, targetY);
+		newTrain.state_ = Train.S_APPEAR;
+		newTrain.Reset();
+		newTrain.PrepareAppearance();
+		SeasonEventManager.GetInstance().OnTrainAppeared(newTrain);
 	}
 	
 	private int SelectTrainDir(int platformDir) {
