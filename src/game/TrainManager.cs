@@ -30,7 +30,7 @@ public class TrainManager {
 	public void Init() {
 		frame_ = 0;
 		trains_ = new Vector<Train>();
-		isTiming_ = new bool[30];
+		isTiming_ = new bool[TrainSetManager.SLOT_NUM];
 	}
 	
 	public static TrainManager GetInstance() {
@@ -150,7 +150,7 @@ public class TrainManager {
 		* 電車を更新
 		*/
 	public void Update() {
-		for (int i = 0; i < 30; ++i) {
+		for (int i = 0; i < TrainSetManager.SLOT_NUM; ++i) {
 			AppearTrain(i);
 		}
 		for (int i = 0; i < trains_.Size(); ++i) {
