@@ -24,7 +24,7 @@ namespace data
 		public const int TYPE_ELEVATOR = 8;
 		public const int TYPE_CARPET = 9;
 		public const int TYPE_WICKET = 10;
-		public const int TYPE_EXTENTION = 11;
+		public const int TYPE_EXTENSION = 11;
 		public const int TYPE_SIDEWALK = 12;
 		public const int TYPE_TICKET_MACHINE = 13;
 		public const int TYPE_BACK_BUILDING = 14;
@@ -104,7 +104,7 @@ namespace data
 		public const long FLAG_NOT_BUILD_ON_FLOATING_FLOOR = 1L << 32;
 		public const int STATE_UNFINDED = 0;
 		public const int STATE_FINDED = 1;
-		public static int PLATFORM_HEIGHT = TYPE_SIDEWALK;
+		public static int PLATFORM_HEIGHT = 12;
 		public string name_;
 		public int type_;
 		public int category_;
@@ -210,9 +210,9 @@ namespace data
 			this.visitPoint_ = anis;
 			anis = new int[maxFrame][][];
 			this.nodePoint_ = anis;
-			for (int num = 0; num < maxFrame; num++)
+			for (int frame = 0; frame < maxFrame; frame++)
 			{
-				int[][] sprites = seb.GetSprites(num);
+				int[][] sprites = seb.GetSprites(frame);
 				ChipModel.visits_tmp.RemoveAllElements();
 				ChipModel.nodes_tmp.RemoveAllElements();
 				for (int i = 0; i < sprites.Length; i++)
@@ -240,8 +240,8 @@ namespace data
 						}
 					}
 				}
-				this.visitPoint_[num] = ChipModel.visits_tmp.ToArray();
-				this.nodePoint_[num] = ChipModel.nodes_tmp.ToArray();
+				this.visitPoint_[frame] = ChipModel.visits_tmp.ToArray();
+				this.nodePoint_[frame] = ChipModel.nodes_tmp.ToArray();
 			}
 			for (int j = 0; j < maxFrame; j++)
 			{
@@ -280,24 +280,24 @@ namespace data
 
 		public override void NewGame()
 		{
-			this.state_ = 0;
+			this.state_ = ChipModel.STATE_UNFINDED;
 			this.level_ = 1;
 			this.remainingUseCountToLevelUp_ = ChipModel.GetLevelUpTermCount(this.level_, this.levelTermRate_);
 			this.buildCount_ = 0;
 			this.buildStock_ = this.firstStock_;
 			this.buildNum_ = 0;
-			this.skillParams_ = Lib.CreateArray<int>(6, 0);
+			this.skillParams_ = Lib.CreateArray<int>(ChipModel.PARAM_END, 0);
 			this.skillTurnover_ = 100;
 			this.animSpeedRate_ = 100;
-			if (this.Check(1))
+			if (this.Check(ChipModel.FLAG_INIT_FIND))
 			{
-				this.ChangeState(1);
+				this.ChangeState(ChipModel.STATE_FINDED);
 			}
 		}
 
 		public override void Share()
 		{
-			if (this.state_ == 1)
+			if (this.state_ == ChipModel.STATE_FINDED)
 			{
 				this.buildStock_ = 1;
 			}
@@ -305,13 +305,13 @@ namespace data
 
 		public void ChangeState(int state)
 		{
-			if (this.state_ == 0 && state == 1)
+			if (this.state_ == ChipModel.STATE_UNFINDED && state == ChipModel.STATE_FINDED)
 			{
 				if (this.buildStock_ > 0)
 				{
 					this.new_ = true;
 				}
-				if (!this.Check(1))
+				if (!this.Check(ChipModel.FLAG_INIT_FIND))
 				{
 					BaseData.apdat_.sysSave_.ints[25]++;
 				}
@@ -356,7 +356,7 @@ namespace data
 
 		public int[] GetVisitPoint(int index, int frame)
 		{
-			if (this.Check(1024))
+			if (this.Check(ChipModel.FLAG_ANIME))
 			{
 				return this.visitPoint_[2][0];
 			}
@@ -369,7 +369,7 @@ namespace data
 
 		public int GetVisitPointDir(int index, int frame)
 		{
-			if (this.Check(1024))
+			if (this.Check(ChipModel.FLAG_ANIME))
 			{
 				return this.visitPoint_[2][0][2];
 			}
@@ -387,7 +387,7 @@ namespace data
 
 		public int[] GetNodePoint(int index, int frame)
 		{
-			if (this.Check(1024))
+			if (this.Check(ChipModel.FLAG_ANIME))
 			{
 				return this.nodePoint_[2][0];
 			}
@@ -400,7 +400,7 @@ namespace data
 
 		public int GetNodePointDir(int index, int frame)
 		{
-			if (this.Check(1024))
+			if (this.Check(ChipModel.FLAG_ANIME))
 			{
 				return this.nodePoint_[2][0][2];
 			}
@@ -418,8 +418,8 @@ namespace data
 
 		public static int GetLevelUpTermCount(int level, int rate)
 		{
-			int num = level + 1;
-			return num * num * rate / 100;
+			int next = level + 1;
+			return next * next * rate / 100;
 		}
 
 		public int GetParam(int type)
@@ -429,33 +429,33 @@ namespace data
 
 		public int GetParam(int type, int level)
 		{
-			int num = this.params_[type][0];
-			int num2 = this.params_[type][1];
-			if (type == 0 && num2 - num < this.levelMax_)
+			int min = this.params_[type][0];
+			int max = this.params_[type][1];
+			if (type == ChipModel.PARAM_QUALITY && max - min < this.levelMax_)
 			{
-				num2 = num + this.levelMax_;
+				max = min + this.levelMax_;
 			}
-			return Graph.Easing(num, num2, this.levelMax_ - 1, level - 1, 0);
+			return Graph.Easing(min, max, this.levelMax_ - 1, level - 1, 0);
 		}
 
 		public int GetQuality()
 		{
-			return this.GetParam(0);
+			return this.GetParam(ChipModel.PARAM_QUALITY);
 		}
 
 		public int GetStockMax()
 		{
-			return this.GetParam(1);
+			return this.GetParam(ChipModel.PARAM_STOCK_MAX);
 		}
 
 		public int GetCharge()
 		{
-			return this.GetParam(2);
+			return this.GetParam(ChipModel.PARAM_CHARGE);
 		}
 
 		public int GetFare()
 		{
-			return this.GetParam(3);
+			return this.GetParam(ChipModel.PARAM_FARE);
 		}
 
 		public int GetFarePoint()
@@ -465,12 +465,12 @@ namespace data
 
 		public int GetEquipmentMax()
 		{
-			return this.GetParam(4);
+			return this.GetParam(ChipModel.PARAM_EQUIP_MAX);
 		}
 
 		public int GetRent()
 		{
-			return this.GetParam(5);
+			return this.GetParam(ChipModel.PARAM_RENT);
 		}
 
 		public void InitSkillParams()
@@ -496,10 +496,10 @@ namespace data
 					this.LevelUp();
 				}
 			}
-			MissionManager instance = MissionManager.GetInstance();
-			if (instance.IsChallenging() && instance.IsTarget(this))
+			MissionManager missionMan = MissionManager.GetInstance();
+			if (missionMan.IsChallenging() && missionMan.IsTarget(this))
 			{
-				instance.AddValue(1);
+				missionMan.AddValue(1);
 			}
 		}
 
@@ -575,26 +575,26 @@ namespace data
 
 		public int GetPrice()
 		{
-			int num = this.price_[0] + this.buildNum_ * this.price_[1];
-			int a = BaseData.apdat_.game_.costRates_[0];
+			int price = this.price_[0] + this.buildNum_ * this.price_[1];
+			int rate = BaseData.apdat_.game_.costRates_[0];
 			if (BaseData.apdat_.IsSeason(0))
 			{
-				a = a * 50 / 100;
+				rate = rate * 50 / 100;
 			}
-			a = AppData.ClampMin(a, 1);
-			return num * a / 100;
+			rate = AppData.ClampMin(rate, 1);
+			return price * rate / 100;
 		}
 
 		public int GetSeasonBonus()
 		{
-			int num = BaseData.apdat_.save_.ints[9];
-			return this.seasonBonus_[num];
+			int season = BaseData.apdat_.save_.ints[9];
+			return this.seasonBonus_[season];
 		}
 
 		public int GetStayWait()
 		{
-			int num = Graph.Easing(this.minStayWait_, this.maxStayWait_, this.levelMax_ - 1, this.level_ - 1, 0);
-			return num * this.skillTurnover_ / 100;
+			int wait = Graph.Easing(this.minStayWait_, this.maxStayWait_, this.levelMax_ - 1, this.level_ - 1, 0);
+			return wait * this.skillTurnover_ / 100;
 		}
 
 		public bool IsAroundParamUp()
