@@ -216,18 +216,18 @@ namespace tests {
 			Apdat.ExecuteScript(new[] { 11, 1 });	// FindResearch
 			Apdat.ExecuteScript(new[] { 13, 150 });	// Population
 			Apdat.ExecuteScript(new[] { 14, Apdat.routeData_[1].foundRoutePoints_[0] });	// RoutePoint: route 1 is reached
-			Assert.Equal(CarModel.STATE_FINDED, Apdat.carModels_[3].state_);
-			Assert.Equal(Character.STATE_FINDED, Apdat.characters_[4].state_);
-			Assert.Equal(ResearchData.STATE_FINDED, Apdat.researchData_[1].state_);
+			Assert.Equal(CarModel.STATE_FOUND, Apdat.carModels_[3].state_);
+			Assert.Equal(Character.STATE_FOUND, Apdat.characters_[4].state_);
+			Assert.Equal(ResearchData.STATE_FOUND, Apdat.researchData_[1].state_);
 			Assert.Equal(population + 150, Apdat.save_.ints[18]);
-			Assert.Equal(RouteData.STATE_FINDED, Apdat.routeData_[1].state_);
+			Assert.Equal(RouteData.STATE_FOUND, Apdat.routeData_[1].state_);
 
 			// the car research result: the car is found and stocked, the new-train event shows
 			ResearchData research = Apdat.researchData_[2];
 			CarModel car = Apdat.carModels_[research.dataId_];
 			int stock = car.GetStock();
 			Apdat.ExecuteScript(new[] { 28, research.id_, -1 });
-			Assert.Equal(CarModel.STATE_FINDED, car.state_);
+			Assert.Equal(CarModel.STATE_FOUND, car.state_);
 			Assert.Equal(stock + research.num_, car.GetStock());
 			Harness.RunUntil(() => Harness.Shows("开发成功"), 40);
 			Harness.CloseOverlays();

@@ -483,7 +483,7 @@ namespace tests {
 			Key(25);	// 使用
 			Talks();
 			Assert.Equal(SubForm.TYPE_CUSTOMER_LIST, Kind);
-			data.Character guest = A.characters_.First(c => c.type_ == data.Character.TYPE_CUSTOMER && c.state_ == data.Character.STATE_FINDED);
+			data.Character guest = A.characters_.First(c => c.type_ == data.Character.TYPE_CUSTOMER && c.state_ == data.Character.STATE_FOUND);
 			int level = guest.level_;
 			Press(TouchOption.TYPE_MENU | 0);
 			Assert.Equal(level + 1, guest.level_);
@@ -534,7 +534,7 @@ namespace tests {
 			Ok();
 			Assert.Equal(SubForm.TYPE_BUILD_INVEST, Kind);
 			Back();
-			bakery.ChangeState(data.ResearchData.STATE_FINDED);
+			bakery.ChangeState(data.ResearchData.STATE_FOUND);
 			Step(TouchOption.TYPE_MENU | 1);
 			Assert.Equal(SubForm.TYPE_BUILD_INVEST, Kind);
 			Press(TouchOption.TYPE_MENU | rm.GetUnlockedResearchList(1).IndexOf(bakery));
@@ -560,7 +560,7 @@ namespace tests {
 				Ok();
 				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, Kind);
 				Back();
-				plaza.ChangeState(data.ResearchData.STATE_FINDED);
+				plaza.ChangeState(data.ResearchData.STATE_FOUND);
 				Step(TouchOption.TYPE_MENU | 2);
 				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, Kind);
 				Step(TouchOption.TYPE_MENU | rm.GetUnlockedResearchList(2).IndexOf(plaza));

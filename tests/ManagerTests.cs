@@ -385,7 +385,7 @@ namespace tests {
 			Assert.InRange(frames, delayed ? 1190 : 710, delayed ? 1200 : 720);
 			Assert.Empty(Mails(MailData.CategoryResearchReport));
 			Assert.Contains(Assert.Single(Mails(MailData.CategoryResearchComplete)), new[] { 3, 4 });	// done, or a big success
-			Assert.Equal(ResearchData.STATE_FINDED, research.state_);	// a car can be developed again
+			Assert.Equal(ResearchData.STATE_FOUND, research.state_);	// a car can be developed again
 		}
 
 		[Fact]
@@ -441,8 +441,8 @@ namespace tests {
 			Apdat.save_.ints[22] = 5;
 			Apdat.itemData_[0].AddStock(1);
 			Assert.Equal(5, rm.UpdateResearchList(true));
-			Assert.Equal(ResearchData.STATE_FINDED, Apdat.researchData_[9].state_);
-			Assert.Equal(ResearchData.STATE_UNFINDED, Apdat.researchData_[15].state_);	// level 6
+			Assert.Equal(ResearchData.STATE_FOUND, Apdat.researchData_[9].state_);
+			Assert.Equal(ResearchData.STATE_UNFOUND, Apdat.researchData_[15].state_);	// level 6
 
 			// dismissed mid-research, the research goes back to the list
 			ResearchData town = Apdat.researchData_[10];
@@ -451,7 +451,7 @@ namespace tests {
 			Assert.Equal(ResearchData.STATE_RUNNING, town.state_);
 			rm.RemoveResearcher(0);
 			Assert.Null(rm.GetResearcher(0));
-			Assert.Equal(ResearchData.STATE_FINDED, town.state_);
+			Assert.Equal(ResearchData.STATE_FOUND, town.state_);
 			Assert.Empty(Mails(MailData.CategoryResearchReport));
 			// completed at once (the 5-coin button), a town research is done for good
 			rm.AddResearcher(0, 9);
@@ -469,7 +469,7 @@ namespace tests {
 			ResearchManager rm = ResearchManager.GetInstance();
 			rm.AddSlot();
 			rm.AddResearcher(1, 9);
-			Apdat.researchData_[0].ChangeState(ResearchData.STATE_FINDED);
+			Apdat.researchData_[0].ChangeState(ResearchData.STATE_FOUND);
 			rm.StartResearch(1, 0);
 			Harness.Frames(10);
 			TutorialManager.GetInstance().Start(4);

@@ -392,7 +392,7 @@ namespace tests {
 		[Fact]
 		public void AddAPlatformInAnAreaSlot() {
 			Harness.NewGame(0);
-			A.routeData_[1].ChangeState(RouteData.STATE_FINDED);	// a second route: a second platform may be added
+			A.routeData_[1].ChangeState(RouteData.STATE_FOUND);	// a second route: a second platform may be added
 			int cost = M.GetAddAreaCost();
 			G.ExpandMode(1);						// as the menu 站点增设 does
 			long money = A.GetMoney();
@@ -417,7 +417,7 @@ namespace tests {
 			Assert.Equal(0, M.GetAddablePlatformNum());
 			Assert.Equal(1, M.GetAddableAreaNum(1));	// the last slot may be opened now
 			// on a floor that opens with it, the dialog shows the floor's cost too, as it charges
-			A.routeData_[2].ChangeState(RouteData.STATE_FINDED);
+			A.routeData_[2].ChangeState(RouteData.STATE_FOUND);
 			cost = M.GetAddAreaCost() + M.GetAddFloorCost();
 			G.PlatformMode(0, 2, true);				// as 新規設置 does after the add-floor screen chose 2F
 			money = A.GetMoney();
@@ -529,7 +529,7 @@ namespace tests {
 			Assert.Equal(2, M.GetYoungestAddableArea().floor_);				// the smallest id first: 2F's first slot
 			// a platform a found route: one route, one platform, none to add until a route is found
 			Assert.Equal(0, M.GetAddablePlatformNum());
-			A.routeData_[1].ChangeState(RouteData.STATE_FINDED);
+			A.routeData_[1].ChangeState(RouteData.STATE_FOUND);
 			Assert.Equal(1, M.GetAddablePlatformNum());
 			M.AddPlatform(3, 1, 13, 10, 14, 2, 2);
 			Assert.Equal(0, M.GetAddablePlatformNum());

@@ -244,7 +244,7 @@ namespace tests {
 			Map map = A.map_;
 			Play(() => map.TotalCustomers() >= 2);
 			int staying = map.TotalCustomers();
-			int found = A.characters_.Count(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FINDED);
+			int found = A.characters_.Count(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FOUND);
 			Push(SubForm.CreateCustomerList(0));
 			Assert.True(Harness.Shows(found + "名"));
 			Assert.True(Harness.Shows(staying + "名"));
@@ -253,7 +253,7 @@ namespace tests {
 			Assert.True(Harness.Shows("客人 2/4"));
 			Harness.Tap(40, 53);
 			Assert.True(Harness.Shows("客人 1/4"));
-			Character first = A.characters_.First(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FINDED && c.generation_ == 0);
+			Character first = A.characters_.First(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FOUND && c.generation_ == 0);
 			Ok();
 			Talks();
 			Assert.True(Harness.Shows("客人情报"));

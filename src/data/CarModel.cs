@@ -19,8 +19,8 @@ namespace data {
     public const int FLAG_INIT_FIND = 1 << 1;
     public const int FLAG_PULL = 1 << 2;
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
 
     public const int AFFINITY_GOOD = 0;
     public const int AFFINITY_GROUND_BAD = 1;
@@ -91,14 +91,14 @@ namespace data {
       }
 
     override public void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       level_ = levelMin_;
       stock_ = firstStock_;
       speedRate_ = 100;
       capacityRate_ = 100;
 
       if( Check( FLAG_INIT_FIND ) )
-        ChangeState( STATE_FINDED );
+        ChangeState( STATE_FOUND );
 
       customerAffinityMinus1_ = ext.util.Lib.CreateIntDoubleArray( 3, 2, 0 );
       for( int i = 0; i < 3; i++ ) {
@@ -108,12 +108,12 @@ namespace data {
       }
 
     override public void Share() {
-      if( state_ == STATE_FINDED )
+      if( state_ == STATE_FOUND )
         stock_ = 1;
       }
 
     public void ChangeState( int state ) {
-      if( ( state_ == STATE_UNFINDED ) && ( state == STATE_FINDED ) ) {
+      if( ( state_ == STATE_UNFOUND ) && ( state == STATE_FOUND ) ) {
         new_ = true;
 
         if( !Check( FLAG_INIT_FIND ) )

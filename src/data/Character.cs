@@ -16,8 +16,8 @@ namespace data {
 
     public const int FLAG_INIT_FIND = 1;
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
     /// <summary> 研究員を辞めた (もう雇えない) </summary>
     public const int STATE_LEAVED = 2;
 
@@ -84,7 +84,7 @@ namespace data {
       }
 
     override public void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       level_ = 1;
       exp_ = 0;
       levelLimit_ = LEVEL_LOCK_STEP;
@@ -95,11 +95,11 @@ namespace data {
       enterNumYearly_ = 0;
 
       if( Check( FLAG_INIT_FIND ) )
-        ChangeState( STATE_FINDED );
+        ChangeState( STATE_FOUND );
       }
 
     public void ChangeState( int state ) {
-      if( ( state_ == STATE_UNFINDED ) && ( state == STATE_FINDED ) )
+      if( ( state_ == STATE_UNFOUND ) && ( state == STATE_FOUND ) )
         new_ = true;
 
       state_ = state;
@@ -172,7 +172,7 @@ namespace data {
 
     /// <summary> 研究員として雇える客 </summary>
     public bool IsRecruit() {
-      return ( researcherCharaId_ != -1 ) && ( state_ == STATE_FINDED );
+      return ( researcherCharaId_ != -1 ) && ( state_ == STATE_FOUND );
       }
 
     public int GetSalaryMin() { return salary_[0]; }

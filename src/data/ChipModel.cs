@@ -102,8 +102,8 @@ namespace data
 		public const long FLAG_NO_STOCK = 1L << 30;
 		public const long FLAG_MANSION = 1L << 31;
 		public const long FLAG_NOT_BUILD_ON_FLOATING_FLOOR = 1L << 32;
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND = 1;
 		public static int PLATFORM_HEIGHT = 12;
 		public string name_;
 		public int type_;
@@ -280,7 +280,7 @@ namespace data
 
 		public override void NewGame()
 		{
-			this.state_ = ChipModel.STATE_UNFINDED;
+			this.state_ = ChipModel.STATE_UNFOUND;
 			this.level_ = 1;
 			this.remainingUseCountToLevelUp_ = ChipModel.GetLevelUpTermCount(this.level_, this.levelTermRate_);
 			this.buildCount_ = 0;
@@ -291,13 +291,13 @@ namespace data
 			this.animSpeedRate_ = 100;
 			if (this.Check(ChipModel.FLAG_INIT_FIND))
 			{
-				this.ChangeState(ChipModel.STATE_FINDED);
+				this.ChangeState(ChipModel.STATE_FOUND);
 			}
 		}
 
 		public override void Share()
 		{
-			if (this.state_ == ChipModel.STATE_FINDED)
+			if (this.state_ == ChipModel.STATE_FOUND)
 			{
 				this.buildStock_ = 1;
 			}
@@ -305,7 +305,7 @@ namespace data
 
 		public void ChangeState(int state)
 		{
-			if (this.state_ == ChipModel.STATE_UNFINDED && state == ChipModel.STATE_FINDED)
+			if (this.state_ == ChipModel.STATE_UNFOUND && state == ChipModel.STATE_FOUND)
 			{
 				if (this.buildStock_ > 0)
 				{

@@ -9,8 +9,8 @@ namespace data {
   /// </summary>
   public class ItemData : BaseData {
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
 
     public string name_;
     public int category_;
@@ -62,13 +62,13 @@ namespace data {
       }
 
     override public void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       stock_ = 0;
       AddStock( firstStock_ );
       }
 
     public void ChangeState( int state ) {
-      if( ( state_ == STATE_UNFINDED ) && ( state == STATE_FINDED ) )
+      if( ( state_ == STATE_UNFOUND ) && ( state == STATE_FOUND ) )
         new_ = true;
 
       state_ = state;
@@ -96,7 +96,7 @@ namespace data {
       stock_ = main.AppData.ClampMin( stock_ + num, 0 );
 
       if( stock_ > 0 )
-        ChangeState( STATE_FINDED );
+        ChangeState( STATE_FOUND );
       }
 
     public void SubStock( int num ) {

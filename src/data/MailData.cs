@@ -23,8 +23,8 @@ namespace data {
 
     public const int FLAG_READ_DELETE = 1;
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
 
     static public readonly string[] MailStrs = new string[] { "报告", "研究", "新闻" };
 
@@ -52,7 +52,7 @@ namespace data {
       }
 
     override public void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       }
     }
 

@@ -35,8 +35,8 @@ namespace data {
 
     public const int FLAG_NO_ENTRY = 1;
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
     public const int STATE_RUNNING = 2;
     public const int STATE_DONE = 3;
 
@@ -97,11 +97,11 @@ namespace data {
       }
 
     override public void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       }
 
     public void ChangeState( int state ) {
-      if( ( state_ == STATE_UNFINDED ) && ( state == STATE_FINDED ) )
+      if( ( state_ == STATE_UNFOUND ) && ( state == STATE_FOUND ) )
         new_ = true;
 
       state_ = state;

@@ -5,8 +5,8 @@ namespace data {
     public const int FLAG_INIT_FIND = 1;
     public const int FLAG_METRO = 1 << 1;
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
 
     public const int ADD_ATTRIBUTE_YEARS = 5;
     public const int ADD_ATTRIBUTE_MONTH = 12 * ADD_ATTRIBUTE_YEARS;
@@ -62,14 +62,14 @@ namespace data {
     }
 
     override public void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       new_ = false;
       trainSetCount_ = 0;
       periodMonth_ = 0;
       totalPeriodMonth_ = 0;
 
       if( Check( FLAG_INIT_FIND ) )
-        ChangeState( STATE_FINDED );
+        ChangeState( STATE_FOUND );
 
       customerRatesHalf_ = ext.util.Lib.CreateIntDoubleArray( 3, 2, 0 );
       for( int i = 0; i < 3; i++ ) {
@@ -79,7 +79,7 @@ namespace data {
     }
 
     public void ChangeState( int state ) {
-      if( ( state_ == STATE_UNFINDED ) && ( state == STATE_FINDED ) ) {
+      if( ( state_ == STATE_UNFOUND ) && ( state == STATE_FOUND ) ) {
         new_ = true;
 
         if( !Check( FLAG_INIT_FIND ) )

@@ -6,8 +6,8 @@ namespace data {
 
     public const int FLAG_INIT_FIND = 1;
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
 
     public string name_;
     public int type_;
@@ -49,15 +49,15 @@ namespace data {
       }
 
     public override void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       execNum_ = 0;
 
       if( Check( FLAG_INIT_FIND ) )
-        ChangeState( STATE_FINDED );
+        ChangeState( STATE_FOUND );
       }
 
     public void ChangeState( int state ) {
-      if( ( state_ == STATE_UNFINDED ) && ( state == STATE_FINDED ) )
+      if( ( state_ == STATE_UNFOUND ) && ( state == STATE_FOUND ) )
         new_ = true;
 
       state_ = state;

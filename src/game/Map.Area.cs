@@ -369,7 +369,7 @@ namespace game
 			int n = 0;
 			foreach (RouteData r in apdat_.routeData_)
 			{
-				if (r != null && r.state_ == RouteData.STATE_FINDED)
+				if (r != null && r.state_ == RouteData.STATE_FOUND)
 				{
 					n++;
 				}

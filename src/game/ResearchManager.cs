@@ -109,7 +109,7 @@ namespace game
 			if (r == null || !r.IsRunning()) {
 				return;
 			}
-			r.GetResearch().ChangeState(ResearchData.STATE_FINDED);
+			r.GetResearch().ChangeState(ResearchData.STATE_FOUND);
 			MailManager.RemoveResearchMail(MailData.CategoryResearchReport, r);
 			r.Finish();
 		}
@@ -181,7 +181,7 @@ namespace game
 			MailManager.RemoveResearchMail(MailData.CategoryResearchReport, r);
 			int mail = Lib.Hits(research.bigSuccessRatio_) ? research.bigSuccessMail_ : research.successMail_;
 			MailManager.AddMail(mail, r.GetCharacter().id_, research.id_);
-			research.ChangeState(research.type_ == ResearchData.TYPE_TOWN ? ResearchData.STATE_DONE : ResearchData.STATE_FINDED);
+			research.ChangeState(research.type_ == ResearchData.TYPE_TOWN ? ResearchData.STATE_DONE : ResearchData.STATE_FOUND);
 			r.Finish();
 		}
 
@@ -202,7 +202,7 @@ namespace game
 		{
 			Vector list = new Vector();
 			foreach (ResearchData r in apdat_.researchData_) {
-				if (r.type_ == type && r.state_ == ResearchData.STATE_FINDED) {
+				if (r.type_ == type && r.state_ == ResearchData.STATE_FOUND) {
 					list.Add(r);
 				}
 			}
@@ -214,7 +214,7 @@ namespace game
 		{
 			Vector list = new Vector();
 			foreach (ResearchData r in apdat_.researchData_) {
-				if (r.type_ == type && r.state_ == ResearchData.STATE_UNFINDED && !r.Check(ResearchData.FLAG_NO_ENTRY)) {
+				if (r.type_ == type && r.state_ == ResearchData.STATE_UNFOUND && !r.Check(ResearchData.FLAG_NO_ENTRY)) {
 					list.Add(r);
 				}
 			}
@@ -228,7 +228,7 @@ namespace game
 
 		public void UnlockResearch(ResearchData research)
 		{
-			research.ChangeState(ResearchData.STATE_FINDED);
+			research.ChangeState(ResearchData.STATE_FOUND);
 		}
 
 		/// <summary>
@@ -241,8 +241,8 @@ namespace game
 			int[] numbers = new int[ResearchData.TYPE_END];
 			foreach (ResearchData r in apdat_.researchData_) {
 				r.number_ = ++numbers[r.type_];
-				if (check && r.state_ == ResearchData.STATE_UNFINDED && !r.Check(ResearchData.FLAG_NO_ENTRY) && IsTermCleared(r)) {
-					r.ChangeState(ResearchData.STATE_FINDED);
+				if (check && r.state_ == ResearchData.STATE_UNFOUND && !r.Check(ResearchData.FLAG_NO_ENTRY) && IsTermCleared(r)) {
+					r.ChangeState(ResearchData.STATE_FOUND);
 					found++;
 				}
 			}
@@ -258,7 +258,7 @@ namespace game
 			case Script.Type.ItemTypeNum:
 				int kinds = 0;
 				foreach (ItemData item in apdat_.itemData_) {
-					if (item.state_ == ItemData.STATE_FINDED) {
+					if (item.state_ == ItemData.STATE_FOUND) {
 						kinds++;
 					}
 				}

@@ -130,16 +130,16 @@ public partial class AppData {
 				chipModels_[a1].ChangeState(1);
 				break;
 			case Script.Type.FindCar:
-				carModels_[a1].ChangeState(CarModel.STATE_FINDED);
+				carModels_[a1].ChangeState(CarModel.STATE_FOUND);
 				break;
 			case Script.Type.FindRoute:
-				routeData_[a1].ChangeState(RouteData.STATE_FINDED);
+				routeData_[a1].ChangeState(RouteData.STATE_FOUND);
 				break;
 			case Script.Type.FindResearch:
-				researchData_[a1].ChangeState(ResearchData.STATE_FINDED);
+				researchData_[a1].ChangeState(ResearchData.STATE_FOUND);
 				break;
 			case Script.Type.FindCharacter:
-				characters_[a1].ChangeState(Character.STATE_FINDED);
+				characters_[a1].ChangeState(Character.STATE_FOUND);
 				break;
 			case Script.Type.Population:
 				AddPopulation(a1);
@@ -159,7 +159,7 @@ public partial class AppData {
 			case Script.Type.NewResident:
 			{
 				var c = characters_[a1];
-				c.ChangeState(Character.STATE_FINDED);
+				c.ChangeState(Character.STATE_FOUND);
 				c.isResidents_ = true;
 				ShowEventForm(SubForm.MakeEvent(SubForm.EVENT_MOVE, LT("搬家"), LT("<0>搬来了。"), false, c.name_, new int[] { a1 }));
 				break;
@@ -168,8 +168,8 @@ public partial class AppData {
 			{
 				var research = researchData_[a1];
 				var car = carModels_[research.dataId_];
-				var found = car.state_ == CarModel.STATE_FINDED;
-				car.ChangeState(CarModel.STATE_FINDED);
+				var found = car.state_ == CarModel.STATE_FOUND;
+				car.ChangeState(CarModel.STATE_FOUND);
 				car.AddStock(research.num_);
 				ShowEventForm(SubForm.MakeEvent(SubForm.EVENT_NEW_TRAIN, LT("车辆开发"), LT("<0>开发成功！"), false, car.name_, new int[] { car.id_, found ? 1 : 0 }));
 				if (a2 != -1 && script.Length > 2)	{ ShowEventForm(SubForm.MakeGetEvent(5, a2, 1)); }

@@ -196,11 +196,11 @@ public partial class AppData {
 		var id = map_.GetMapData().id_;
 		foreach (var route in routeData_)
 		{
-			if (route.state_ != RouteData.STATE_UNFINDED || !Lib.CheckLength(route.foundRoutePoints_, id))	{ continue; }
+			if (route.state_ != RouteData.STATE_UNFOUND || !Lib.CheckLength(route.foundRoutePoints_, id))	{ continue; }
 			var need = route.foundRoutePoints_[id];
 			if (need >= 0 && save_.ints[SubForm.TYPE_RESEARCH_MENU] >= need)
 			{
-				route.ChangeState(RouteData.STATE_FINDED);
+				route.ChangeState(RouteData.STATE_FOUND);
 				PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, LT("发现了<0>", route.name_), false, string.Empty);
 			}
 		}
@@ -276,7 +276,7 @@ public partial class AppData {
 		var list = new System.Collections.Generic.List<Character>();
 		foreach (var c in characters_)
 		{
-			if (c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FINDED && !c.IsLevelLocked())	{ list.Add(c); }
+			if (c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FOUND && !c.IsLevelLocked())	{ list.Add(c); }
 		}
 		list.Sort((a, b) => b.enterNumYearly_ != a.enterNumYearly_ ? b.enterNumYearly_ - a.enterNumYearly_ : a.id_ - b.id_);
 		var ids = Lib.CreateArray<int>(TARGET_CUSTOMER_NUM, -1);
@@ -300,7 +300,7 @@ public partial class AppData {
 		var targets = new Vector<int>();
 		foreach (var c in characters_)
 		{
-			if (c.type_ != Character.TYPE_CUSTOMER || c.state_ != Character.STATE_FINDED)	{ continue; }
+			if (c.type_ != Character.TYPE_CUSTOMER || c.state_ != Character.STATE_FOUND)	{ continue; }
 			candidates.Add(c.id_);
 			if (IsTargetCustomer(c.id_))	{ targets.Add(c.id_); }
 		}
@@ -317,7 +317,7 @@ public partial class AppData {
 		var candidates = new Vector<Character>();
 		foreach (var c in characters_)
 		{
-			if (c.type_ != Character.TYPE_CUSTOMER || c.state_ != Character.STATE_UNFINDED)	{ continue; }
+			if (c.type_ != Character.TYPE_CUSTOMER || c.state_ != Character.STATE_UNFOUND)	{ continue; }
 			if (c.attribute_ == 0)	{ candidates.Add(c); continue; }
 			foreach (var b in map_.facilities_)
 			{
@@ -326,7 +326,7 @@ public partial class AppData {
 		}
 		if (candidates.IsEmpty())	{ return; }
 		var chara = candidates.ElementAt(Lib.Random(candidates.Size()));
-		chara.ChangeState(Character.STATE_FINDED);
+		chara.ChangeState(Character.STATE_FOUND);
 		ShowEventForm(SubForm.MakeEvent(SubForm.EVENT_NEW_CUSTOMER, LT("新客人"), LT("<0>来了！"), false, chara.name_, new int[] { chara.id_ }));
 		ExecEvent(2, null, chara.name_);
 	}
