@@ -19,7 +19,7 @@ namespace data {
     public const int STATE_UNFOUND = 0;
     public const int STATE_FOUND = 1;
     /// <summary> 研究員を辞めた (もう雇えない) </summary>
-    public const int STATE_LEAVED = 2;
+    public const int STATE_LEFT = 2;
 
     public const int LEVEL_LOCK_STEP = 10;
 

@@ -13,7 +13,7 @@ namespace data {
     public const int BONUS_VALUE_PROPERTY = 0;
 
     /// <summary> 町評価 </summary>
-    public const int BONUS_VALUE_POPULER = 1;
+    public const int BONUS_VALUE_POPULAR = 1;
 
     /// <summary> 人数 </summary>
     public const int BONUS_VALUE_CHARA = 2;
@@ -90,7 +90,7 @@ namespace data {
       delayRatio_ = sa.GetInt();
       delayPeriodHour_ = sa.GetInt();
       bonusValues_ = sa.GetIntArray();
-      reinforcesEntrance_ = (byte)sa.GetByte();
+      reinforcesEntrance_ = sa.GetByte();
       results_ = sa.GetStringArray();
       flag_ = sa.GetInt();
       share_ = sa.GetBool();
