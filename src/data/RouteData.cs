@@ -115,17 +115,17 @@ namespace data {
 
       // 票价提高施設
       foreach( game.Building facility in map.facilities_ ) {
-        if( facility.model_.Check( 1 << 26 ) )
+        if( facility.model_.Check( ChipModel.FLAG_FARE_ALL_UP ) )
           totalFacilityFare += facility.GetFare();
         }
 
-      int facilityFare = 0;
+      int trainFarePoint = 0;
       game.TrainSet trainSet = game.TrainManager.GetInstance().SearchTrainSet( platform.platformNo_ );
 
       if( trainSet != null )
-        facilityFare = trainSet.TotalFarePoint();
+        trainFarePoint = trainSet.TotalFarePoint();
 
-      fareRange_[1] = fareRange_[0] + 100 + totalFare + totalFacilityFare + GetFare( facilityFare );
+      fareRange_[1] = fareRange_[0] + 100 + totalFare + totalFacilityFare + GetFare( trainFarePoint );
       fareRange_[1] = main.AppData.Clamp( fareRange_[1] / 10 * 10, fareRange_[0] + 100, fareMax_ );
 
       int diff = fareRange_[1] - oldFareMax;
