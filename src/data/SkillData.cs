@@ -148,23 +148,23 @@ namespace data {
       }
 
     static private string GetGenerationAndGenderStr( SkillData skill ) {
-      int genertion = skill.targets_[0];
+      int generation = skill.targets_[0];
       int gender = skill.targets_[1];
 
       if( gender == -1 )
-        return Character.GENERATION_STRS[genertion];
+        return Character.GENERATION_STRS[generation];
 
-      if( genertion == -1 )
+      if( generation == -1 )
         return Character.GENDER_STRS[gender];
 
-      return main.AppData.LT( Character.GENERATION_STRS[genertion] ) + "/" + main.AppData.LT( Character.GENDER_STRS[gender] );
+      return main.AppData.LT( Character.GENERATION_STRS[generation] ) + "/" + main.AppData.LT( Character.GENDER_STRS[gender] );
       }
 
     static public string GetEffectChangeText( SkillData skill, int oldValue, int newValue ) {
       int type = skill.type_;
       int baseRate = BASE_RATES[type];
 
-      if( ( type == TYPE_CHIP_MODEL_PARAM_UP ) && ( skill.targets_[1] == 6 ) )
+      if( ( type == TYPE_CHIP_MODEL_PARAM_UP ) && ( skill.targets_[1] == ChipModel.PARAM_TURNOVER ) )
         baseRate = 100;
 
       oldValue = System.Math.Abs( oldValue - baseRate );
