@@ -539,11 +539,11 @@ public class Human {
 
 	/** 利用位置・通過点のあるフレーム（なければ -1） */
 	private static int ClampFrame(ChipModel model, int frame) {
-		int num = model.nodePoint_.Length;
-		if (num == 0) {
+		int frames = model.nodePoint_.Length;
+		if (frames == 0) {
 			return -1;
 		}
-		return AppData.Clamp(frame, 0, num - 1);
+		return AppData.Clamp(frame, 0, frames - 1);
 	}
 
 	/** 建物の利用位置（ドット） */
@@ -584,19 +584,19 @@ public class Human {
 		ChipModel model = chip.building_.model_;
 		int frame = ClampFrame(model, chip.GetFrame());
 		scripts_.Add(new int[] { CMD_VISIT });
-		int num = (frame != -1) ? model.GetNodePointNum(frame) : 0;
-		for (int i = 0; i < num; ++i) {
-			int[] point = model.GetNodePoint(enter ? i : num - 1 - i, frame);
+		int points = (frame != -1) ? model.GetNodePointNum(frame) : 0;
+		for (int i = 0; i < points; ++i) {
+			int[] point = model.GetNodePoint(enter ? i : points - 1 - i, frame);
 			if (point == null) {
 				continue;
 			}
 			int[] pos = GetPointPos(chip, point);
 			scripts_.Add(new int[] { CMD_MOVE, pos[0], pos[1], chip.floor_ });
-			if (i == num / 2) {
+			if (i == points / 2) {
 				AddWicketAction(model, enter);
 			}
 		}
-		if (num == 0) {
+		if (points == 0) {
 			AddWicketAction(model, enter);
 		}
 		scripts_.Add(new int[] { CMD_MOTION, -1 });
