@@ -48,11 +48,11 @@ namespace data
 		public const int VISIT_SCR_WAIT = 3;
 		public const int VISIT_SCR_END = 4;
 		public const int VISIT_SCR_GOTO = 5;
-		private const int VISIT_ACTION_SIT = 0;
-		private const int VISIT_ACTION_WICKET_ENTER = 1;
-		private const int VISIT_ACTION_WICKET_EXIT = 2;
-		private const int VISIT_ACTION_BUY_TICKET = 3;
-		private const int VISIT_ACTION_BUY = 4;
+		public const int VISIT_ACTION_SIT = 0;
+		public const int VISIT_ACTION_WICKET_ENTER = 1;
+		public const int VISIT_ACTION_WICKET_EXIT = 2;
+		public const int VISIT_ACTION_BUY_TICKET = 3;
+		public const int VISIT_ACTION_BUY = 4;
 		public const int PARAM_QUALITY = 0;
 		public const int PARAM_STOCK_MAX = 1;
 		public const int PARAM_CHARGE = 2;
@@ -326,23 +326,23 @@ namespace data
 
 		public static int GetVisitMotionSeb(int motionId, int dir)
 		{
-			if (motionId == 0)
+			if (motionId == ChipModel.VISIT_ACTION_SIT)
 			{
 				return 8 + dir;
 			}
-			if (motionId == 1)
+			if (motionId == ChipModel.VISIT_ACTION_WICKET_ENTER)
 			{
 				return 36 + dir;
 			}
-			if (motionId == 2)
+			if (motionId == ChipModel.VISIT_ACTION_WICKET_EXIT)
 			{
 				return 32 + dir;
 			}
-			if (motionId == 3)
+			if (motionId == ChipModel.VISIT_ACTION_BUY_TICKET)
 			{
 				return 32 + dir;
 			}
-			if (motionId == 4)
+			if (motionId == ChipModel.VISIT_ACTION_BUY)
 			{
 				return 40 + dir;
 			}

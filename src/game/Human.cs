@@ -569,7 +569,7 @@ public class Human {
 			dir = model.GetVisitPointDir(index, frame);
 			scripts_.Add(new int[] { CMD_MOVE, pos[0], pos[1], chip.floor_ });
 		}
-		int defaultAction = (model.type_ == ChipModel.TYPE_TICKET_MACHINE) ? 3 : (model.category_ == ChipModel.CATEGORY_SHOP ? 4 : 0);
+		int defaultAction = (model.type_ == ChipModel.TYPE_TICKET_MACHINE) ? ChipModel.VISIT_ACTION_BUY_TICKET : (model.category_ == ChipModel.CATEGORY_SHOP ? ChipModel.VISIT_ACTION_BUY : ChipModel.VISIT_ACTION_SIT);
 		AddVisitScript(model, dir, defaultAction);
 		scripts_.Add(new int[] { CMD_MOTION, -1 });
 		if (stand != null) {
@@ -604,7 +604,7 @@ public class Human {
 	}
 
 	private void AddWicketAction(ChipModel model, bool enter) {
-		scripts_.Add(new int[] { CMD_MOTION, ChipModel.GetVisitMotionSeb(enter ? 1 : 2, dir_) });
+		scripts_.Add(new int[] { CMD_MOTION, ChipModel.GetVisitMotionSeb(enter ? ChipModel.VISIT_ACTION_WICKET_ENTER : ChipModel.VISIT_ACTION_WICKET_EXIT, dir_) });
 		scripts_.Add(new int[] { CMD_WAIT, model.GetStayWait() });
 	}
 
