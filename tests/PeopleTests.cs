@@ -102,9 +102,9 @@ namespace tests {
 			Map map = A.map_;
 			Building bench = map.Build(22, 1, 9, 1, true, 0, false, true);
 			Human user = null;
-			Play(() => (user = map.allHumans_.List.FirstOrDefault(h => h.Check(Human.CONFIG_NOT_LOITER) && bench.CountVisitingHumans() > 0)) != null);
+			Play(() => (user = map.allHumans_.List.FirstOrDefault(h => h.Check(Human.BIT_VISITING) && bench.CountVisitingHumans() > 0)) != null);
 			Assert.Equal(Human.ST_FACILITY, user.state_);
-			Play(() => !user.Check(Human.CONFIG_NOT_LOITER), 500);
+			Play(() => !user.Check(Human.BIT_VISITING), 500);
 			Assert.True(bench.GetVisitorCount() > 0);
 			Play(() => user.satisfactionAddBuffer_.IsEmpty(), 100);	// it takes effect bit by bit
 			Assert.True(user.GetSatisfactionRate() > 0);

@@ -733,7 +733,7 @@ namespace form{
 						break;
 					}
 				}
-        		if(human == null || !human.Check(Human.CONFIG_NOT_LOITER))
+        		if(human == null || !human.Check(Human.BIT_VISITING))
         			continue;
         		++n;
 				var offX2 = (x + offsetX + (n % 6) * 14);

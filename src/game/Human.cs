@@ -18,7 +18,7 @@ public class Human {
 	private static int nextId_ = 0;
 
 	// フラグ
-	public const int CONFIG_NOT_LOITER = 4;	// 施設を利用中
+	public const int BIT_VISITING = 4;	// 施設を利用中
 	public const int BIT_HIDE = 8;	// 見えない（屋内の施設を利用中）
 	// 16: 入口から来た（GameForm.AppearPassenger が立てる）
 	public const int BIT_ALIGHTED = 64;	// 列車から降りた
@@ -823,7 +823,7 @@ public class Human {
 		if (!isFacility) {
 			return;
 		}
-		BitOn(CONFIG_NOT_LOITER);
+		BitOn(BIT_VISITING);
 		if (building.model_.Check(ChipModel.FLAG_INDOOR)) {
 			BitOn(BIT_HIDE);
 		}
@@ -851,7 +851,7 @@ public class Human {
 			visiting_.RemoveVisitor(this);
 			visiting_ = null;
 		}
-		BitOff(CONFIG_NOT_LOITER);
+		BitOff(BIT_VISITING);
 		BitOff(BIT_HIDE);
 		overwriteSeb_ = -1;
 	}
