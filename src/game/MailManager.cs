@@ -45,7 +45,7 @@ public class MailManager {
 	
 	/**
 		* メールボックスに新しい項目を与える
-		* @pram	mail	メール
+		* @param	mail	メール
 		*/
 	private static void AddMail(Mail mail) {
 		if (instance_.mailList_.IsEmpty()) {
@@ -191,7 +191,6 @@ public class MailManager {
 		}
 		int[] script;
 		ItemData item;
-		FormManager fmtmp = FormManager.GetInstance();
 		for (int s = 0; s < md.script_.Length; s++) {
 			script = md.script_[s];
 			int scriptType = script[0];
