@@ -511,7 +511,7 @@ namespace data
 			}
 			this.level_++;
 			this.remainingUseCountToLevelUp_ = ChipModel.GetLevelUpTermCount(this.level_, this.levelTermRate_);
-			SubForm levelUpEvent = SubForm.MakeEvent(6, (string)null, new int[]
+			SubForm levelUpEvent = SubForm.MakeEvent(6, null, new int[]
 			{
 				this.id_
 			}, false);

@@ -200,7 +200,7 @@ namespace game
 			case MissionData.TYPE_FACILITY_VISIT:
 				return AppData.LT(text, apdat_.chipModels_[m.target_].name_ + "\t" + m.GetValue());
 			default:
-				return AppData.LT(text, (long)m.GetValue());
+				return AppData.LT(text, m.GetValue());
 			}
 		}
 

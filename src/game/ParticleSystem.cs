@@ -73,7 +73,7 @@ namespace game
 			foreach (Particle p in particles_) {
 				m.SetRotate(p.angle_, 0, 0);
 				g.PushMatrix(m);
-				apdat.GetResourceManager(p.type_).DrawSeb(g, (float)p.x_, (float)p.y_, p.seb_);
+				apdat.GetResourceManager(p.type_).DrawSeb(g, p.x_, p.y_, p.seb_);
 				g.PopMatrix();
 			}
 		}

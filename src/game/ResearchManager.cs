@@ -296,10 +296,10 @@ namespace game
 					string text;
 					switch ((Script.Type)term[0]) {
 					case Script.Type.TownLevel:
-						text = AppData.LT("城镇LV<0>以上", (long)term[1]);
+						text = AppData.LT("城镇LV<0>以上", term[1]);
 						break;
 					case Script.Type.ItemTypeNum:
-						text = AppData.LT("道具收集了<0>种", (long)term[1]);
+						text = AppData.LT("道具收集了<0>种", term[1]);
 						break;
 					case Script.Type.ItemNum:
 						text = AppData.LT("道具:<0><1>个", apdat_.itemData_[term[1]].name_ + "\t" + term[2]);

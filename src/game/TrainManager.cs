@@ -314,8 +314,8 @@ public class TrainManager {
 				return;
 			}
 			apdat_.resGame_.DrawSeb(g, x, y, Game.SEB_OICON_RUNNING);
-			apdat_.DrawNumImage(g, AppData.LT("<0>%", (long)train.ComputePassengerRate()), 77, x + 75, y + 2, 4, false, 100);
-			apdat_.DrawNumImage(g, AppData.LT("<0>人", (long)train.CountPassengers()), 26, x + 40, y + 13, 2, false, 100);
+			apdat_.DrawNumImage(g, AppData.LT("<0>%", train.ComputePassengerRate()), 77, x + 75, y + 2, 4, false, 100);
+			apdat_.DrawNumImage(g, AppData.LT("<0>人", train.CountPassengers()), 26, x + 40, y + 13, 2, false, 100);
 		}
 		
 		public TrainSet GetTrainSet(int index) {
