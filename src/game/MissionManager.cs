@@ -23,7 +23,7 @@ namespace game
 		private const int GAUGE_HEIGHT = 6;
 
 		/// <summary> SubForm.MakeGetEvent type of each reward type (lamp point, money, coin). </summary>
-		private static readonly int[] REWARD_GET_TYPES = { 2, 0, 1 };
+		private static readonly int[] REWARD_GET_TYPES = { SubForm.GET_FP, SubForm.GET_MONEY, SubForm.GET_CREDIT };
 
 		private static readonly int COLOR_GAUGE = Lib.GetColorOfRGB(255, 200, 40);
 

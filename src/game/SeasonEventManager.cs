@@ -84,7 +84,7 @@ namespace game
 			}
 			Vector<int> targets = new Vector<int>();
 			foreach (Character c in apdat_.characters_) {
-				if (c.type_ == 1 && (data.targetGeneration_ == -1 || c.generation_ == data.targetGeneration_) && (data.targetGender_ == -1 || c.gender_ == data.targetGender_)) {
+				if (c.type_ == Character.TYPE_CUSTOMER && (data.targetGeneration_ == -1 || c.generation_ == data.targetGeneration_) && (data.targetGender_ == -1 || c.gender_ == data.targetGender_)) {
 					targets.Add(c.id_);
 				}
 			}
