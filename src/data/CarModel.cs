@@ -124,7 +124,7 @@ namespace data {
       }
 
     public int GetPrice() {
-      int costRate = apdat_.game_.costRates_[2];
+      int costRate = apdat_.game_.costRates_[main.Game.COST_TRAIN];
 
       if( apdat_.IsSeason( 2 ) )
         costRate = costRate * 50 / 100;

@@ -576,7 +576,7 @@ namespace data
 		public int GetPrice()
 		{
 			int price = this.price_[0] + this.buildNum_ * this.price_[1];
-			int rate = BaseData.apdat_.game_.costRates_[0];
+			int rate = BaseData.apdat_.game_.costRates_[Game.COST_BUILD];
 			if (BaseData.apdat_.IsSeason(0))
 			{
 				rate = rate * 50 / 100;

@@ -79,7 +79,7 @@ namespace data {
       if( currency_ != 0 )
         return price_;
 
-      int costRate = apdat_.game_.costRates_[1];
+      int costRate = apdat_.game_.costRates_[main.Game.COST_ITEM];
 
       if( apdat_.IsSeason( 1 ) )
         costRate = costRate * 50 / 100;
