@@ -206,10 +206,8 @@ namespace data
 			this.share_ = sa.GetBool();
 			Seb seb = BaseData.apdat_.resChip_.seb[this.seb_];
 			int maxFrame = seb.GetMaxFrame();
-			int[][][] anis = new int[maxFrame][][];
-			this.visitPoint_ = anis;
-			anis = new int[maxFrame][][];
-			this.nodePoint_ = anis;
+			this.visitPoint_ = new int[maxFrame][][];
+			this.nodePoint_ = new int[maxFrame][][];
 			for (int frame = 0; frame < maxFrame; frame++)
 			{
 				int[][] sprites = seb.GetSprites(frame);
@@ -599,10 +597,9 @@ namespace data
 
 		public bool IsAroundParamUp()
 		{
-			int[] array = this.aroundParams_;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < this.aroundParams_.Length; i++)
 			{
-				if (array[i] > 0)
+				if (this.aroundParams_[i] > 0)
 				{
 					return true;
 				}
