@@ -523,7 +523,7 @@ namespace data
 
 		public bool IsInfinity()
 		{
-			return this.firstStock_ == -1;
+			return this.firstStock_ == ChipModel.BUILD_STOCK_INFINITY;
 		}
 
 		public int AddBuildStock(int num)
