@@ -92,7 +92,7 @@ namespace tests {
 			Assert.True(Harness.Shows(train.CountPassengers() + "人"));
 			Assert.True(Harness.Shows(train.ComputePassengerRate() + "%"));
 			// it leaves, and the next one comes
-			Play(() => tm.SearchTrainStoppingAt(p.platformNo_) == null && train.state_ == Train.S_LEAVED, 400);
+			Play(() => tm.SearchTrainStoppingAt(p.platformNo_) == null && train.state_ == Train.S_GONE, 400);
 			Play(() => tm.SearchTrainStoppingAt(p.platformNo_) != null);
 		}
 
@@ -102,9 +102,9 @@ namespace tests {
 			Map map = A.map_;
 			Building bench = map.Build(22, 1, 9, 1, true, 0, false, true);
 			Human user = null;
-			Play(() => (user = map.allHumans_.List.FirstOrDefault(h => h.Check(Human.CONFIG_NOT_LOITER) && bench.CountVisitingHumans() > 0)) != null);
+			Play(() => (user = map.allHumans_.List.FirstOrDefault(h => h.Check(Human.BIT_VISITING) && bench.CountVisitingHumans() > 0)) != null);
 			Assert.Equal(Human.ST_FACILITY, user.state_);
-			Play(() => !user.Check(Human.CONFIG_NOT_LOITER), 500);
+			Play(() => !user.Check(Human.BIT_VISITING), 500);
 			Assert.True(bench.GetVisitorCount() > 0);
 			Play(() => user.satisfactionAddBuffer_.IsEmpty(), 100);	// it takes effect bit by bit
 			Assert.True(user.GetSatisfactionRate() > 0);
@@ -244,7 +244,7 @@ namespace tests {
 			Map map = A.map_;
 			Play(() => map.TotalCustomers() >= 2);
 			int staying = map.TotalCustomers();
-			int found = A.characters_.Count(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FINDED);
+			int found = A.characters_.Count(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FOUND);
 			Push(SubForm.CreateCustomerList(0));
 			Assert.True(Harness.Shows(found + "名"));
 			Assert.True(Harness.Shows(staying + "名"));
@@ -253,7 +253,7 @@ namespace tests {
 			Assert.True(Harness.Shows("客人 2/4"));
 			Harness.Tap(40, 53);
 			Assert.True(Harness.Shows("客人 1/4"));
-			Character first = A.characters_.First(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FINDED && c.generation_ == 0);
+			Character first = A.characters_.First(c => c.type_ == Character.TYPE_CUSTOMER && c.state_ == Character.STATE_FOUND && c.generation_ == 0);
 			Ok();
 			Talks();
 			Assert.True(Harness.Shows("客人情报"));
@@ -408,7 +408,7 @@ namespace tests {
 			Assert.Equal(new[] { 2, 2 }, tm.GetTrainSet(1).carModelIds_);
 			Assert.Equal("新车辆03号", tm.GetTrainSet(1).name_);
 			Assert.Equal(p.platformNo_, tm.GetTrainSet(0).platformNo_);
-			Play(() => loaded.state_ == Train.S_LEAVED, 400);
+			Play(() => loaded.state_ == Train.S_GONE, 400);
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace data {
     public const int BONUS_VALUE_PROPERTY = 0;
 
     /// <summary> 町評価 </summary>
-    public const int BONUS_VALUE_POPULER = 1;
+    public const int BONUS_VALUE_POPULAR = 1;
 
     /// <summary> 人数 </summary>
     public const int BONUS_VALUE_CHARA = 2;
@@ -35,8 +35,8 @@ namespace data {
 
     public const int FLAG_NO_ENTRY = 1;
 
-    public const int STATE_UNFINDED = 0;
-    public const int STATE_FINDED = 1;
+    public const int STATE_UNFOUND = 0;
+    public const int STATE_FOUND = 1;
     public const int STATE_RUNNING = 2;
     public const int STATE_DONE = 3;
 
@@ -55,7 +55,7 @@ namespace data {
     public int[][] termScript_;
     public string unlockId_;
     public int unlockCost_;
-    public int delaydMail_;
+    public int delayedMail_;
     public int bigSuccessMail_;
     public int successMail_;
     public int bigSuccessRatio_;
@@ -83,25 +83,25 @@ namespace data {
       termScript_ = sa.GetIntDoubleArray();
       unlockId_ = sa.GetString();
       unlockCost_ = sa.GetInt();
-      delaydMail_ = sa.GetInt();
+      delayedMail_ = sa.GetInt();
       bigSuccessMail_ = sa.GetInt();
       successMail_ = sa.GetInt();
       bigSuccessRatio_ = sa.GetInt();
       delayRatio_ = sa.GetInt();
       delayPeriodHour_ = sa.GetInt();
       bonusValues_ = sa.GetIntArray();
-      reinforcesEntrance_ = (byte)sa.GetByte();
+      reinforcesEntrance_ = sa.GetByte();
       results_ = sa.GetStringArray();
       flag_ = sa.GetInt();
       share_ = sa.GetBool();
       }
 
     override public void NewGame() {
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       }
 
     public void ChangeState( int state ) {
-      if( ( state_ == STATE_UNFINDED ) && ( state == STATE_FINDED ) )
+      if( ( state_ == STATE_UNFOUND ) && ( state == STATE_FOUND ) )
         new_ = true;
 
       state_ = state;

@@ -18,7 +18,7 @@ public class Human {
 	private static int nextId_ = 0;
 
 	// フラグ
-	public const int CONFIG_NOT_LOITER = 4;	// 施設を利用中
+	public const int BIT_VISITING = 4;	// 施設を利用中
 	public const int BIT_HIDE = 8;	// 見えない（屋内の施設を利用中）
 	// 16: 入口から来た（GameForm.AppearPassenger が立てる）
 	public const int BIT_ALIGHTED = 64;	// 列車から降りた
@@ -539,11 +539,11 @@ public class Human {
 
 	/** 利用位置・通過点のあるフレーム（なければ -1） */
 	private static int ClampFrame(ChipModel model, int frame) {
-		int num = model.nodePoint_.Length;
-		if (num == 0) {
+		int frames = model.nodePoint_.Length;
+		if (frames == 0) {
 			return -1;
 		}
-		return AppData.Clamp(frame, 0, num - 1);
+		return AppData.Clamp(frame, 0, frames - 1);
 	}
 
 	/** 建物の利用位置（ドット） */
@@ -569,7 +569,7 @@ public class Human {
 			dir = model.GetVisitPointDir(index, frame);
 			scripts_.Add(new int[] { CMD_MOVE, pos[0], pos[1], chip.floor_ });
 		}
-		int defaultAction = (model.type_ == ChipModel.TYPE_TICKET_MACHINE) ? 3 : (model.category_ == ChipModel.CATEGORY_SHOP ? 4 : 0);
+		int defaultAction = (model.type_ == ChipModel.TYPE_TICKET_MACHINE) ? ChipModel.VISIT_ACTION_BUY_TICKET : (model.category_ == ChipModel.CATEGORY_SHOP ? ChipModel.VISIT_ACTION_BUY : ChipModel.VISIT_ACTION_SIT);
 		AddVisitScript(model, dir, defaultAction);
 		scripts_.Add(new int[] { CMD_MOTION, -1 });
 		if (stand != null) {
@@ -584,19 +584,19 @@ public class Human {
 		ChipModel model = chip.building_.model_;
 		int frame = ClampFrame(model, chip.GetFrame());
 		scripts_.Add(new int[] { CMD_VISIT });
-		int num = (frame != -1) ? model.GetNodePointNum(frame) : 0;
-		for (int i = 0; i < num; ++i) {
-			int[] point = model.GetNodePoint(enter ? i : num - 1 - i, frame);
+		int points = (frame != -1) ? model.GetNodePointNum(frame) : 0;
+		for (int i = 0; i < points; ++i) {
+			int[] point = model.GetNodePoint(enter ? i : points - 1 - i, frame);
 			if (point == null) {
 				continue;
 			}
 			int[] pos = GetPointPos(chip, point);
 			scripts_.Add(new int[] { CMD_MOVE, pos[0], pos[1], chip.floor_ });
-			if (i == num / 2) {
+			if (i == points / 2) {
 				AddWicketAction(model, enter);
 			}
 		}
-		if (num == 0) {
+		if (points == 0) {
 			AddWicketAction(model, enter);
 		}
 		scripts_.Add(new int[] { CMD_MOTION, -1 });
@@ -604,7 +604,7 @@ public class Human {
 	}
 
 	private void AddWicketAction(ChipModel model, bool enter) {
-		scripts_.Add(new int[] { CMD_MOTION, ChipModel.GetVisitMotionSeb(enter ? 1 : 2, dir_) });
+		scripts_.Add(new int[] { CMD_MOTION, ChipModel.GetVisitMotionSeb(enter ? ChipModel.VISIT_ACTION_WICKET_ENTER : ChipModel.VISIT_ACTION_WICKET_EXIT, dir_) });
 		scripts_.Add(new int[] { CMD_WAIT, model.GetStayWait() });
 	}
 
@@ -823,7 +823,7 @@ public class Human {
 		if (!isFacility) {
 			return;
 		}
-		BitOn(CONFIG_NOT_LOITER);
+		BitOn(BIT_VISITING);
 		if (building.model_.Check(ChipModel.FLAG_INDOOR)) {
 			BitOn(BIT_HIDE);
 		}
@@ -851,7 +851,7 @@ public class Human {
 			visiting_.RemoveVisitor(this);
 			visiting_ = null;
 		}
-		BitOff(CONFIG_NOT_LOITER);
+		BitOff(BIT_VISITING);
 		BitOff(BIT_HIDE);
 		overwriteSeb_ = -1;
 	}

@@ -109,7 +109,7 @@ namespace game
 			if (r == null || !r.IsRunning()) {
 				return;
 			}
-			r.GetResearch().ChangeState(ResearchData.STATE_FINDED);
+			r.GetResearch().ChangeState(ResearchData.STATE_FOUND);
 			MailManager.RemoveResearchMail(MailData.CategoryResearchReport, r);
 			r.Finish();
 		}
@@ -156,7 +156,7 @@ namespace game
 			int delayRatio = research.delayRatio_ * (100 - GetSkillValue(r, SkillData.TYPE_DELAY_RATE_DOWN)) / 100;
 			if (Lib.Hits(delayRatio)) {
 				r.Delay(research.delayPeriodHour_ * 3600);
-				MailManager.AddMail(research.delaydMail_, r.GetCharacter().id_, research.id_);
+				MailManager.AddMail(research.delayedMail_, r.GetCharacter().id_, research.id_);
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace game
 			MailManager.RemoveResearchMail(MailData.CategoryResearchReport, r);
 			int mail = Lib.Hits(research.bigSuccessRatio_) ? research.bigSuccessMail_ : research.successMail_;
 			MailManager.AddMail(mail, r.GetCharacter().id_, research.id_);
-			research.ChangeState(research.type_ == ResearchData.TYPE_TOWN ? ResearchData.STATE_DONE : ResearchData.STATE_FINDED);
+			research.ChangeState(research.type_ == ResearchData.TYPE_TOWN ? ResearchData.STATE_DONE : ResearchData.STATE_FOUND);
 			r.Finish();
 		}
 
@@ -202,7 +202,7 @@ namespace game
 		{
 			Vector list = new Vector();
 			foreach (ResearchData r in apdat_.researchData_) {
-				if (r.type_ == type && r.state_ == ResearchData.STATE_FINDED) {
+				if (r.type_ == type && r.state_ == ResearchData.STATE_FOUND) {
 					list.Add(r);
 				}
 			}
@@ -214,7 +214,7 @@ namespace game
 		{
 			Vector list = new Vector();
 			foreach (ResearchData r in apdat_.researchData_) {
-				if (r.type_ == type && r.state_ == ResearchData.STATE_UNFINDED && !r.Check(ResearchData.FLAG_NO_ENTRY)) {
+				if (r.type_ == type && r.state_ == ResearchData.STATE_UNFOUND && !r.Check(ResearchData.FLAG_NO_ENTRY)) {
 					list.Add(r);
 				}
 			}
@@ -228,7 +228,7 @@ namespace game
 
 		public void UnlockResearch(ResearchData research)
 		{
-			research.ChangeState(ResearchData.STATE_FINDED);
+			research.ChangeState(ResearchData.STATE_FOUND);
 		}
 
 		/// <summary>
@@ -241,8 +241,8 @@ namespace game
 			int[] numbers = new int[ResearchData.TYPE_END];
 			foreach (ResearchData r in apdat_.researchData_) {
 				r.number_ = ++numbers[r.type_];
-				if (check && r.state_ == ResearchData.STATE_UNFINDED && !r.Check(ResearchData.FLAG_NO_ENTRY) && IsTermCleared(r)) {
-					r.ChangeState(ResearchData.STATE_FINDED);
+				if (check && r.state_ == ResearchData.STATE_UNFOUND && !r.Check(ResearchData.FLAG_NO_ENTRY) && IsTermCleared(r)) {
+					r.ChangeState(ResearchData.STATE_FOUND);
 					found++;
 				}
 			}
@@ -258,7 +258,7 @@ namespace game
 			case Script.Type.ItemTypeNum:
 				int kinds = 0;
 				foreach (ItemData item in apdat_.itemData_) {
-					if (item.state_ == ItemData.STATE_FINDED) {
+					if (item.state_ == ItemData.STATE_FOUND) {
 						kinds++;
 					}
 				}
@@ -296,10 +296,10 @@ namespace game
 					string text;
 					switch ((Script.Type)term[0]) {
 					case Script.Type.TownLevel:
-						text = AppData.LT("城镇LV<0>以上", (long)term[1]);
+						text = AppData.LT("城镇LV<0>以上", term[1]);
 						break;
 					case Script.Type.ItemTypeNum:
-						text = AppData.LT("道具收集了<0>种", (long)term[1]);
+						text = AppData.LT("道具收集了<0>种", term[1]);
 						break;
 					case Script.Type.ItemNum:
 						text = AppData.LT("道具:<0><1>个", apdat_.itemData_[term[1]].name_ + "\t" + term[2]);

@@ -29,7 +29,7 @@ public class TrainManager {
 	public void Init() {
 		frame_ = 0;
 		trains_ = new Vector<Train>();
-		isTiming_ = new bool[30];
+		isTiming_ = new bool[TrainSetManager.SLOT_NUM];
 	}
 	
 	public static TrainManager GetInstance() {
@@ -58,7 +58,7 @@ public class TrainManager {
 			isTiming_[index] = true;
 		}
 		foreach (Train train in trains_) {
-			if (train.platformNo_ == trainSet.platformNo_ && train.state_ != Train.S_NONE && train.state_ != Train.S_LEAVED) {
+			if (train.platformNo_ == trainSet.platformNo_ && train.state_ != Train.S_NONE && train.state_ != Train.S_GONE) {
 				return;
 			}
 		}
@@ -78,12 +78,12 @@ public class TrainManager {
 				return;
 			}
 		}
-		Train train_ = CreateTrain(trainSet);
+		Train newTrain = CreateTrain(trainSet);
 		int[] center = chip.GetCenter();
 		int dir = SelectTrainDir(platform.dir_);
-		train_.SetPosition(center[0], center[1], dir);
+		newTrain.SetPosition(center[0], center[1], dir);
 		int targetX;
-		if (train_.dir_ == Train.DIR_LEFT) {
+		if (newTrain.dir_ == Train.DIR_LEFT) {
 			targetX = platform.GetXi();
 		}
 		else {
@@ -96,11 +96,11 @@ public class TrainManager {
 		else {
 			targetY = platform.yi_ + 1;
 		}
-		train_.SetTargetChip(targetX, targetY);
-		train_.state_ = Train.S_APPEAR;
-		train_.Reset();
-		train_.PreapreAppearance();
-		SeasonEventManager.GetInstance().OnTrainAppeared(train_);
+		newTrain.SetTargetChip(targetX, targetY);
+		newTrain.state_ = Train.S_APPEAR;
+		newTrain.Reset();
+		newTrain.PrepareAppearance();
+		SeasonEventManager.GetInstance().OnTrainAppeared(newTrain);
 	}
 	
 	private int SelectTrainDir(int platformDir) {
@@ -149,7 +149,7 @@ public class TrainManager {
 		* 電車を更新
 		*/
 	public void Update() {
-		for (int i = 0; i < 30; ++i) {
+		for (int i = 0; i < TrainSetManager.SLOT_NUM; ++i) {
 			AppearTrain(i);
 		}
 		for (int i = 0; i < trains_.Size(); ++i) {
@@ -313,8 +313,8 @@ public class TrainManager {
 				return;
 			}
 			apdat_.resGame_.DrawSeb(g, x, y, Game.SEB_OICON_RUNNING);
-			apdat_.DrawNumImage(g, AppData.LT("<0>%", (long)train.ComputePassengerRate()), 77, x + 75, y + 2, 4, false, 100);
-			apdat_.DrawNumImage(g, AppData.LT("<0>人", (long)train.CountPassengers()), 26, x + 40, y + 13, 2, false, 100);
+			apdat_.DrawNumImage(g, AppData.LT("<0>%", train.ComputePassengerRate()), 77, x + 75, y + 2, 4, false, 100);
+			apdat_.DrawNumImage(g, AppData.LT("<0>人", train.CountPassengers()), 26, x + 40, y + 13, 2, false, 100);
 		}
 		
 		public TrainSet GetTrainSet(int index) {
