@@ -127,7 +127,7 @@ public partial class AppData {
 				ShowEventForm(SubForm.MakeGetEvent(5, a1, a2));
 				break;
 			case Script.Type.FindChip:
-				chipModels_[a1].ChangeState(ChipModel.STATE_FINDED);
+				chipModels_[a1].ChangeState(ChipModel.STATE_FOUND);
 				break;
 			case Script.Type.FindCar:
 				carModels_[a1].ChangeState(CarModel.STATE_FOUND);
@@ -179,8 +179,8 @@ public partial class AppData {
 			{
 				var research = researchData_[a1];
 				var chip = chipModels_[research.dataId_];
-				var found = chip.state_ == ChipModel.STATE_FINDED;
-				chip.ChangeState(ChipModel.STATE_FINDED);
+				var found = chip.state_ == ChipModel.STATE_FOUND;
+				chip.ChangeState(ChipModel.STATE_FOUND);
 				chip.AddBuildStock(research.num_);
 				ShowEventForm(SubForm.MakeEvent(SubForm.EVENT_NEW_BUILDING, LT("设施投资"), LT("<0>可以建造了！"), false, chip.name_, new int[] { chip.id_, found ? 1 : 0 }));
 				if (a2 != -1 && script.Length > 2)	{ ShowEventForm(SubForm.MakeGetEvent(5, a2, 1)); }
@@ -309,7 +309,7 @@ public partial class AppData {
 		{
 			foreach (var item in itemData_)
 			{
-				if (item.category_ == 0 && item.type_ != 0 && item.state_ == ItemData.STATE_FINDED && item.GetStock() > 0)	{ n++; }
+				if (item.category_ == 0 && item.type_ != 0 && item.state_ == ItemData.STATE_FOUND && item.GetStock() > 0)	{ n++; }
 			}
 		}
 		else if (type == SubForm.MENU_HIGHSCORE)
@@ -320,14 +320,14 @@ public partial class AppData {
 		{
 			foreach (var chara in characters_)
 			{
-				if (chara.state_ == Character.STATE_FINDED && chara.type_ == Character.TYPE_CUSTOMER && chara.new_)	{ n++; }
+				if (chara.state_ == Character.STATE_FOUND && chara.type_ == Character.TYPE_CUSTOMER && chara.new_)	{ n++; }
 			}
 		}
 		else if (type == SubForm.MENU_CAR_PICTURE_BOOK)
 		{
 			foreach (var car in carModels_)
 			{
-				if (car.state_ == CarModel.STATE_FINDED && car.new_)	{ n++; }
+				if (car.state_ == CarModel.STATE_FOUND && car.new_)	{ n++; }
 			}
 		}
 		return n;
