@@ -837,11 +837,11 @@ namespace form
                 {
                     this.touchCameraDecimal_.Add(this.touchCameraSpeed_);
                     this.touchCameraSpeed_.Set(this.touchCameraSpeed_.GetX() / 1.75f, this.touchCameraSpeed_.GetY() / 1.75f, this.touchCameraSpeed_.GetZ() / 1.75f);
-                    if (JMath.Abs(this.touchCameraSpeed_.GetX()) < 0.5f)
+                    if (Math.Abs(this.touchCameraSpeed_.GetX()) < 0.5f)
                     {
                         this.touchCameraSpeed_.SetX(0f);
                     }
-                    if (JMath.Abs(this.touchCameraSpeed_.GetZ()) < 0.5f)
+                    if (Math.Abs(this.touchCameraSpeed_.GetZ()) < 0.5f)
                     {
                         this.touchCameraSpeed_.SetZ(0f);
                     }

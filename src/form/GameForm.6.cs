@@ -10,6 +10,7 @@
  */
 namespace form
 {
+	using System;
 	using java.lang;
 	using java.util;
 
@@ -893,7 +894,7 @@ namespace form
 				}
 				// While locked, moves under 4 screen pixels on both axes are ignored; the first
 				// larger move unlocks for the rest of the touch.
-				if (buildLock_ && JMath.Abs(buildDownX_ - e.x) < 4 && JMath.Abs(buildDownY_ - e.y) < 4)
+				if (buildLock_ && Math.Abs(buildDownX_ - e.x) < 4 && Math.Abs(buildDownY_ - e.y) < 4)
 				{
 					break;
 				}

@@ -1,4 +1,4 @@
-// Stand-in for the Java-style library layer (java.lang): system time, threads, Runnable, String/Integer/Math helpers.
+// Stand-in for the Java-style library layer (java.lang): system time, threads, Runnable, String/Integer helpers.
 using System;
 using System.Globalization;
 using System.Text;
@@ -51,13 +51,6 @@ namespace java.lang
 	public static class JInteger
 	{
 		public static int ParseInt(string s) { return int.Parse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture); }
-	}
-
-	public static class JMath
-	{
-		public static int Abs(int a) { return System.Math.Abs(a); }
-
-		public static float Abs(float a) { return System.Math.Abs(a); }
 	}
 
 	// Java string operations over C# strings.
