@@ -1,5 +1,5 @@
 /*
- * Drawing modes that GameForm.5 tests besides its own states (GameForm.STATE_*). GameForm never
+ * Drawing modes that GameForm.MakeZMapChips tests besides its own states (GameForm.STATE_*). GameForm never
  * enters them, so the values lie outside its states.
  */
 namespace form

@@ -16,7 +16,7 @@ namespace game
 	{
 		// 地面レイヤのモデルがアニメするチップ / 建物のフレームを回すチップ
 		public const int FLAG_ROTATE = ChipModel.FLAG_ANIME;
-		// 建物に隠れるチップ (GameForm.5 の描画で使わない状態にだけ効く)
+		// 建物に隠れるチップ (GameForm.MakeZMapChips で使わない状態にだけ効く)
 		public const int FLAG_HIDDEN_IN_BUILDING = ChipModel.FLAG_INDOOR;
 		// 建てられる床: 地面のモデルが FLAG_BUILD_FLOOR を持ち、上に建物がない
 		public const int CHIP_UNSETTLE_AREA = ChipModel.FLAG_BUILD_FLOOR;
