@@ -127,13 +127,13 @@ namespace form
 			{
 				// Reward type 3 always shows 0 instead of the building's count.
 				int n = (type == 3) ? 0 : building.GetRewardNum();
-				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, KEYID_BUILDING_INFO_BUTTON, offX + 44, offY + 4, string.Empty + n, 4);
+				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, 26, offX + 44, offY + 4, string.Empty + n, 4);
 			}
 			// A second "+value" line, 10 pixels below the count, appears only when the reward
 			// value is positive.
 			if (building.GetRewardValue() > 0)
 			{
-				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, DLGID_GET_TIME_FAILED, offX + 44, offY + 14, "+" + building.GetRewardValue(), 4);
+				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, 99, offX + 44, offY + 14, "+" + building.GetRewardValue(), 4);
 			}
 		}
 		//==============================================================
@@ -969,7 +969,7 @@ namespace form
 								// above the focused human's head, sends the key click.
 								int x = camX_ + ((e.x * 100) / scale_);
 								int y = camY_ + (((e.y - VIEW_Y) * 100) / scale_);
-								int bw = (int)KEYID_BUILDING_INFO_BUTTON;
+								int bw = 26;
 								int bh = 38;
 								if (KairoMath.CheckHitPointRect(x, y, (int)focus_.x_ - bw / 2, (int)(focus_.y_ - bh - focus_.GetHeight()), bw, bh))
 								{

@@ -184,7 +184,7 @@ namespace form
 				g,
 				VIEW_W, 0,
 				apdat_.resCom_.seb[5], 0,
-				128, MINI_MENU_W
+				128, 50
 			);
 
 			//  時間
@@ -197,7 +197,7 @@ namespace form
 			apdat_.DrawSebScale(g,
 				VIEW_W - 114, 10,
 				apdat_.resCom_.seb[57], 0,
-				MINI_MENU_W
+				50
 			);
 			g.PopMatrix();
 			m.SetRotate((min * 60 + hour) * 6 / 12, 1.5f, 9);
@@ -205,32 +205,32 @@ namespace form
 			apdat_.DrawSebScale(g,
 				VIEW_W - 114, 10,
 				apdat_.resCom_.seb[57], 1,
-				MINI_MENU_W
+				50
 			);
 			g.PopMatrix();
 			apdat_.DrawNumImage(g,
 			min.ToString() + ":" +
-			(hour).ToString().PadLeft(2, '0'), 23, VIEW_W - 76, 1, 4, false, MINI_MENU_W);
+			(hour).ToString().PadLeft(2, '0'), 23, VIEW_W - 76, 1, 4, false, 50);
 
 
 			// 客数
-			apdat_.DrawNumImage(g, LT("<0>人", apdat_.map_.TotalCustomers()), 143, VIEW_W - 74,  11,  4, false, MINI_MENU_W) ;  
+			apdat_.DrawNumImage(g, LT("<0>人", apdat_.map_.TotalCustomers()), 143, VIEW_W - 74,  11,  4, false, 50) ;  
 
 			//  西暦
-			apdat_.DrawNumImage(g, apdat_.GetYear() + 1, 22, VIEW_W - MINI_MENU_W, 4, 4, false, MINI_MENU_W);
+			apdat_.DrawNumImage(g, apdat_.GetYear() + 1, 22, VIEW_W - 50, 4, 4, false, 50);
 			//  月
-			apdat_.DrawNumImage(g, apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, MINI_MENU_W);
+			apdat_.DrawNumImage(g, apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, 50);
 
 			//  お金
 			apdat_.DrawSebScale(g,
 				VIEW_W - 1 - 15, 2,
 				apdat_.resCom_.seb[120], apdat_.save_.ints[9],
-				MINI_MENU_W
+				50
 			);
 			long money = apdat_.GetMoney();
 			//  （通常状態の金額はアイコンのオフセットが 6 で、マイナスの場合は 121 になるので気を付けて）
 			int iconX = (money >= 0) ? 6 : 121;
-			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), iconX, VIEW_W - 1, 22, 4, true, MINI_MENU_W);
+			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), iconX, VIEW_W - 1, 22, 4, true, 50);
 			apdat_.DrawSebScale(g,
 				VIEW_W - 2 - width - 11 - 1, 22,
 				apdat_.resCom_.seb[21], 0,
@@ -238,10 +238,10 @@ namespace form
 			);
 
 			//  手持ちポイント
-			apdat_.DrawNumImage(g, Comma(apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, MINI_MENU_W);
+			apdat_.DrawNumImage(g, Comma(apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, 50);
 
 			//  ホテル評価
-			apdat_.DrawNumImage(g, Comma(apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, MINI_MENU_W);
+			apdat_.DrawNumImage(g, Comma(apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, 50);
 
 			if (!isTop) g.PopOrigin();
 		}
@@ -302,8 +302,8 @@ namespace form
 			//フロアを「取り消す」ボタン
 			GameView.AddButton(
 				g, 2,
-				VIEW_W - KEYID_BUILDING_MOVE_BUTTON, floorButtonY,
-				KEYID_BUILDING_MOVE_BUTTON, VISIBLE_FLOOR_BUTTON_STEP,
+				VIEW_W - 25, floorButtonY,
+				25, VISIBLE_FLOOR_BUTTON_STEP,
 				9, 12, 7, 0, -1, new int[] { 20, 0, 0, 10 }
 			);
 
@@ -338,7 +338,7 @@ namespace form
 			{
 				//  フロアを広げるときの描画用
 
-				int baseX = visibleFloor_[floor] ? KEYID_BUILDING_MOVE_BUTTON : 18;
+				int baseX = visibleFloor_[floor] ? 25 : 18;
 				baseX = baseX * visFloorStep / 100;
 				int fh = 28 * visFloorStep / 100;
 
@@ -422,7 +422,7 @@ namespace form
 			}
 
 			int drawX = (VIEW_W - width) / 2;
-			int drawY = VIEW_H - heightArr[0] - KEYID_BUILDING_MOVE_BUTTON;
+			int drawY = VIEW_H - heightArr[0] - 25;
 
 			int[][] hotelButtons = new int[][] { 
 				new int[] { 0, 21 }, 
@@ -589,7 +589,7 @@ namespace form
 
 			//常時描画
 			int x = view_.GetGameWidth();
-			int y = MINI_MENU_W;
+			int y = 50;
 			apdat_.game_.DrawFeverGauge(g, x, y);
 		}
 
@@ -641,12 +641,12 @@ namespace form
 			int x;
 			int y;
 
-			x = (view_.GetGameWidth() - DLGID_EXPAND_FLOOR_AREA) / 2;
+			x = (view_.GetGameWidth() - 94) / 2;
 			y = view_.GetGameHeight() - 24 - 2; // 下から２px上げて描画
 
 			// タッチ範囲に余白をつける
 			TouchOption tOpt = TouchOption.Create().Margin(10, 10, 10, 10);
-			SubForm.DrawButton(g, "撮影", x, y, DLGID_EXPAND_FLOOR_AREA, 5, 0x10014, tOpt);
+			SubForm.DrawButton(g, "撮影", x, y, 94, 5, 0x10014, tOpt);
 
 		}
 
@@ -683,7 +683,7 @@ namespace form
 			g.PopClip();
 
 			//  VIPを移動する
-			GameView.AddButton(g, 3, x - 40, y, 40, KEYID_BUILDING_INFO_BUTTON, 9,
+			GameView.AddButton(g, 3, x - 40, y, 40, 26, 9,
 				68, 0, 0, -1, new int[] { 10, 0, 0, 10 }
 			);
 		}

@@ -300,7 +300,7 @@ namespace form{
 						}
 						if(model.Check (4))
 						{	if(model.Check(ChipModel.FLAG_WOODEN_DEVICE))
-							{	int sebInd = KEYID_BUILDING_MOVE_BUTTON;
+							{	int sebInd = 25;
 								if(frame == 1)
 								{	sebInd = 306;
 								}
@@ -472,7 +472,7 @@ namespace form{
             DrawWantedGauge(chip, x, y);
             DrawEventCornerChara(chip, x, y, frame, depth);
             DrawItemLabel(chip, x, y);
-            if(apdat_.save_.ints[MINI_MENU_W] == 0){
+            if(apdat_.save_.ints[50] == 0){
                 if(chip.building_.GetRewardValue() > 0 || chip.building_.GetRewardFrame() < 15){
                     DrawRewardGauge(chip, x, y);
                 }
@@ -545,7 +545,7 @@ namespace form{
 
 		private void DrawBadLocationMark(MapChip chip, int x, int y)
 		{	var b = chip.building_;
-			if(!b.Check(Building.FLAG_BAD_LOCATION) || apdat_.save_.ints[MINI_MENU_W] == 1)
+			if(!b.Check(Building.FLAG_BAD_LOCATION) || apdat_.save_.ints[50] == 1)
 				return;
 			var model = b.model_;
 			var exPosX = x + (30);
@@ -555,7 +555,7 @@ namespace form{
 
 		private void DrawNarrowMark(MapChip chip, int x, int y)
 		{	var b = chip.building_;
-			if(!b.Check(Building.FLAG_NARROW) || apdat_.save_.ints[MINI_MENU_W] == 1)
+			if(!b.Check(Building.FLAG_NARROW) || apdat_.save_.ints[50] == 1)
 				return;
 			var model = b.model_;
 			var narrowX = x + (30);

@@ -517,8 +517,8 @@ public partial class GameForm : MyFormBase
 		originX = g.GetOriginX();
 		originY = g.GetOriginY();
 		barPos = AppData.SetOffsetPos(g, 0, 204, 12, this.view_.GetGameHeight(), Lib.ANCHOR_HEIGHT_CENTER);
-		if(barPos[1] < MINI_MENU_W){
-			g.SetOrigin(barPos[0], MINI_MENU_W);
+		if(barPos[1] < 50){
+			g.SetOrigin(barPos[0], 50);
 		}
 		spritePos = seb.GetSprite(0, 0);
 		spriteWidth = spritePos[4];
@@ -533,7 +533,7 @@ public partial class GameForm : MyFormBase
 			
 		}
 		if(flag){
-			GameView.AddTouch(g, 5, x, y + 12, 8, 28, 1572864 | (this.hideMiniMenu_?1:0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
+			GameView.AddTouch(g, 5, x, y + 12, 8, 28, 1572864 | (this.hideMiniMenu_?1:0), TouchOption.Create(8).Margin(0, 25, 10, 10));
 		}
 		if(this.hideMiniMenu_ && this.miniMenuFrame_ >= 5){
 			g.SetOrigin(originX, originY);
@@ -560,7 +560,7 @@ public partial class GameForm : MyFormBase
 					this.apdat_.resCom_.DrawSeb(g, (float)(menuX + 18 + this.loopCounter_ / 10 % 2), (float)(menuY + 6), 139);
 				}
 				if(flag && !this.hideMiniMenu_){
-					GameView.AddTouch(g, 5, menuX, menuY - 10, KEYID_BUILDING_MOVE_BUTTON, 48, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
+					GameView.AddTouch(g, 5, menuX, menuY - 10, 25, 48, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
 				}
 				i += 1;
 			}
@@ -641,7 +641,7 @@ public partial class GameForm : MyFormBase
 					this.barGraph_.Flush();
 				}
 			}
-			if(this.monthlyReportFrame_ > MINI_MENU_W){
+			if(this.monthlyReportFrame_ > 50){
 				this.barGraph_.Update();
 			}
 			this.monthlyReportFrame_ += 1;
@@ -702,7 +702,7 @@ public partial class GameForm : MyFormBase
 			g.SetColor(AppData.ColorWhite);
 			lastMonth = this.apdat_.save_.ints[10];
 			lastMonth = lastMonth == 0?12:lastMonth;
-			g.DrawString(LT("<0>月改变了模式,", (long)lastMonth), (float)(x + DLGID_EXPAND_PLATFORM), (float)(y - 9), 2);
+			g.DrawString(LT("<0>月改变了模式,", (long)lastMonth), (float)(x + 95), (float)(y - 9), 2);
 			sales = this.monthlyReports_[0];
 			salary = this.monthlyReports_[1];
 			population = this.monthlyReports_[2];
@@ -722,9 +722,9 @@ public partial class GameForm : MyFormBase
 			value = Graph.Easing(0, salary, 10, frame - 5, 80);
 			g.SetRenderMode(1, alpha);
 			g.SetColor(AppData.ColorBlue);
-			g.DrawString("研究员工资", (float)(x + 11), (float)(y + KEYID_BUILDING_MOVE_BUTTON + offsetY));
+			g.DrawString("研究员工资", (float)(x + 11), (float)(y + 25 + offsetY));
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(LT("<0>万", Comma(value)), (float)(x + 181), (float)(y + KEYID_BUILDING_MOVE_BUTTON + offsetY), 4);
+			g.DrawString(LT("<0>万", Comma(value)), (float)(x + 181), (float)(y + 25 + offsetY), 4);
 			g.SetRenderMode();
 			frame = this.monthlyReportFrame_ - 30;
 			offsetY = Graph.Easing(-5, 0, 5, frame, 80);
@@ -733,9 +733,9 @@ public partial class GameForm : MyFormBase
 			g.SetRenderMode(1, alpha);
 			g.SetColor(AppData.ColorBlue);
 			g.DrawString("城镇人口", (float)(x + 11), (float)(y + 41));
-			this.apdat_.DrawHorizontalMeter(g, this.apdat_.resGame_, MINI_MENU_W, x + 74, y + 43 + offsetY, this.apdat_.GetPopulationRate());
-			numWidth = this.apdat_.DrawNumImage(g, LT("<0>人", Comma(this.apdat_.save_.ints[18])), KEYID_BUILDING_INFO_BUTTON, x + 76, y + 41, 1, false, 100);
-			this.apdat_.DrawNumImage(g, "+" + value, DLGID_GET_TIME_FAILED, x + 76 + numWidth + 3, y + 44, 1, false, 100);
+			this.apdat_.DrawHorizontalMeter(g, this.apdat_.resGame_, 50, x + 74, y + 43 + offsetY, this.apdat_.GetPopulationRate());
+			numWidth = this.apdat_.DrawNumImage(g, LT("<0>人", Comma(this.apdat_.save_.ints[18])), 26, x + 76, y + 41, 1, false, 100);
+			this.apdat_.DrawNumImage(g, "+" + value, 99, x + 76 + numWidth + 3, y + 44, 1, false, 100);
 			g.SetRenderMode();
 			this.DrawBalanceGraph(g, x + 3, y + 55);
 			profit = sales - salary >= 0;
@@ -744,10 +744,10 @@ public partial class GameForm : MyFormBase
 				if(profit){
 					charaId = 43;
 				}else{
-					charaId = DLGID_MISSION_SUSPEND;
+					charaId = 91;
 				}
 			}
-			g.PushClip((float)(x + 39), (float)(y + DLGID_STOCK_DOWN), 17f, 17f);
+			g.PushClip((float)(x + 39), (float)(y + 98), 17f, 17f);
 			this.apdat_.DrawChara(g, x + 47, y + 123, charaId, 0, 28, 100);
 			g.PopClip();
 			g.PushFont(10);
@@ -768,7 +768,7 @@ public partial class GameForm : MyFormBase
 			int saleY;
 			int costType;
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString("季节", (float)(x + DLGID_EXPAND_PLATFORM), (float)(y - 9), 2);
+			g.DrawString("季节", (float)(x + 95), (float)(y - 9), 2);
 			boxX = x + 4;
 			boxY = y + 7;
 			Lib.FillBox(g, boxX, boxY, 182, 107, new int[]{
@@ -823,7 +823,7 @@ public partial class GameForm : MyFormBase
 		Lib.FillBox(g, x, y, 191, 45, new int[]{
 			Color(152, 168, 239, 255),
 			main.AppData.ColorWhite,
-			Color(48, DLGID_SITE_BANNER, 199, 255)
+			Color(48, 97, 199, 255)
 		});
 		g.PushFont(10);
 		g.SetColor(AppData.ColorWhite);
@@ -835,9 +835,9 @@ public partial class GameForm : MyFormBase
 		GameView.AddTouch(g, GameView.ID_BUTTON, x + 160, y + 3, 28, 18, 1);
 		g.PopFont();
 		text = LT("<0>万", Comma(profits));
-		width = 16 + this.apdat_.GetNumImageWidth(text, KEYID_BUILDING_INFO_BUTTON, 100);
-		this.apdat_.DrawNumImage(g, text, KEYID_BUILDING_INFO_BUTTON, x + DLGID_EXPAND_PLATFORM + width / 2, y + KEYID_BUILDING_INFO_BUTTON, 2, false, 100);
-		this.apdat_.resCom_.DrawSeb(g, (float)(x + DLGID_EXPAND_PLATFORM - width / 2), (float)(y + KEYID_BUILDING_MOVE_BUTTON), 34);
+		width = 16 + this.apdat_.GetNumImageWidth(text, 26, 100);
+		this.apdat_.DrawNumImage(g, text, 26, x + 95 + width / 2, y + 26, 2, false, 100);
+		this.apdat_.resCom_.DrawSeb(g, (float)(x + 95 - width / 2), (float)(y + 25), 34);
 	}
 
 	private void ShowBuildingInfo(MapChip chip){
@@ -893,17 +893,17 @@ public partial class GameForm : MyFormBase
 		int i;
 		x = 0;
 		y = this.view_.GetGameHeight() + this.GetBuildingInfoOffsetY();
-		Lib.FillBox(g, x, y, GameForm.BUILDING_INFO_FRAME_LENGTH, 29, new int[]{
+		Lib.FillBox(g, x, y, 240, 29, new int[]{
 			Color(103, 119, 134, 192),
 			Color(200, 200, 200, 192)
 		});
 		if(!this.selectedMapChip_.Check(MapChip.CHIP_UNDER_CONSTRUCTION)){
 			this.apdat_.resGame_.DrawSeb(g, (float)(x + 3), (float)(y + 2), 18, 0);
-			GameView.AddTouch(g, 5, x + 3, y + 2, 29, VISIBLE_FLOOR_BUTTON_STEP, 65564, TouchOption.Create().Margin(120, 30, 10, 10));
+			GameView.AddTouch(g, 5, x + 3, y + 2, 29, 14, 65564, TouchOption.Create().Margin(120, 30, 10, 10));
 		}
 		if(this.selectedMapChip_.Check(MapChip.CHIP_TOWN_FACILITIES)){
 			this.apdat_.resGame_.DrawSeb(g, (float)(x + 206), (float)(y + 2), 18, 1);
-			GameView.AddTouch(g, 5, x + 206, y + 2, 29, VISIBLE_FLOOR_BUTTON_STEP, 65562, TouchOption.Create().Margin(131, 120, 10, 10));
+			GameView.AddTouch(g, 5, x + 206, y + 2, 29, 14, 65562, TouchOption.Create().Margin(131, 120, 10, 10));
 		}
 		g.SetColor(AppData.ColorBlack);
 		g.PushFont(10);

@@ -269,9 +269,9 @@ namespace form {
         apdat_.resGame_.DrawSebAnchor(g, x + 1, y - 24 + loopCounter_ / 10 % 2, 6, 1, 66);
         DrawFloorLabel(g, floor.floorNo_, x, y - 56 + loopCounter_ / 10 % 2);
         string cost = LT("<0>万", Comma(map.GetAddAreaCost()));
-        // The price uses number style KEYID_BUILDING_INFO_BUTTON when the money check passes and
+        // The price uses number style 26 when the money check passes and
         // 112 when it fails.
-        int n = apdat_.CheckMoney(map.GetAddAreaCost()) ? GameForm.KEYID_BUILDING_INFO_BUTTON : 112;
+        int n = apdat_.CheckMoney(map.GetAddAreaCost()) ? 26 : 112;
         // The price width plus 16 for the sprite drawn before it. The pair spans from x -
         // costWidth/2 to x + costWidth/2 around the spot's center.
         int costWidth = 16 + apdat_.GetNumImageWidth(cost, n, 100);
@@ -305,7 +305,7 @@ namespace form {
           apdat_.resGame_.DrawSebAnchor(g, x + 1, y - 24 + loopCounter_ / 10 % 2, 6, 0, 66);
           DrawFloorLabel(g, platform.floor_, x, y - 56 + loopCounter_ / 10 % 2);
           string cost = LT("<0>万", Comma(map.GetExpandCost()));
-          int numId = apdat_.CheckMoney(map.GetExpandCost()) ? GameForm.KEYID_BUILDING_INFO_BUTTON : 112;
+          int numId = apdat_.CheckMoney(map.GetExpandCost()) ? 26 : 112;
           int costWidth = 16 + apdat_.GetNumImageWidth(cost, numId, 100);
           apdat_.resCom_.DrawSeb(g, x - costWidth / 2, y + 3, 34);
           apdat_.DrawNumImage(g, cost, numId, x + costWidth / 2, y + 5, 4, false, 100);
@@ -335,7 +335,7 @@ namespace form {
           apdat_.resGame_.DrawSebAnchor(g, x + 1, y - 24 + loopCounter_ / 10 % 2, 6, 0, 66);
           DrawFloorLabel(g, expandableArea.floor_, x, y - 56 + loopCounter_ / 10 % 2);
           string cost = LT("<0>万", Comma(map.GetExpandCost()));
-          int numId = (apdat_.CheckMoney(map.GetExpandCost()) ? GameForm.KEYID_BUILDING_INFO_BUTTON : 112);
+          int numId = (apdat_.CheckMoney(map.GetExpandCost()) ? 26 : 112);
           int costWidth = 16 + apdat_.GetNumImageWidth(cost, numId, 100);
           apdat_.resCom_.DrawSeb(g, x - costWidth / 2, y + 3, 34);
           apdat_.DrawNumImage(g, cost, numId, x + costWidth / 2, y + 5, 4, false, 100);
@@ -568,7 +568,7 @@ namespace form {
             }
           } else {
             apdat_.InsertZSortGauge(0, 3, human.depth_ + 10, 50, x - 6, y - 13 * 3, human.GetSatisfactionRate(), false);
-            apdat_.InsertZSortNum(0, 3, human.depth_ + 12, GameForm.DLGID_GET_TIME_FAILED, x - 6, y - 14 * 3, ("" + human.GetSatisfactionRate()), 2);
+            apdat_.InsertZSortNum(0, 3, human.depth_ + 12, 99, x - 6, y - 14 * 3, ("" + human.GetSatisfactionRate()), 2);
           }
         }
 
@@ -582,7 +582,7 @@ namespace form {
         /* cost of a debugging character. */
         if (kairo.common.cfg.Config.DEBUG && apdat_.showHpCost_) {
           /* drawn in front so that it is not hidden. */
-          apdat_.InsertZSortNum(0, 3, human.depth_ + 999, GameForm.DLGID_GET_TIME_FAILED, x, y, ("" + human.hpCost_), 2);
+          apdat_.InsertZSortNum(0, 3, human.depth_ + 999, 99, x, y, ("" + human.hpCost_), 2);
         }
       }
     }
@@ -671,9 +671,9 @@ namespace form {
           if (building != null && building.GetRewardValue() <= 0 && building.GetRewardFrame() >= 15 && building.GetRewardType() != 0) {
             data.ChipModel selChipModel = selChip.GetModel();
             int fdBaseX = offX + selChip.drawX_;
-            // Raised by KEYID_BUILDING_MOVE_BUTTON plus 16 per cell of sizeHeight_ beyond the
+            // Raised by 25 plus 16 per cell of sizeHeight_ beyond the
             // first, so sizeHeight_ 3 adds 32.
-            int fdBaseY = offY + selChip.drawY_ - GameForm.KEYID_BUILDING_MOVE_BUTTON - (selChipModel.sizeHeight_ - 1) * 16;
+            int fdBaseY = offY + selChip.drawY_ - 25 - (selChipModel.sizeHeight_ - 1) * 16;
             DrawRewardGauge(selChip, fdBaseX, fdBaseY);
           }
         }

@@ -312,7 +312,7 @@ namespace form
 						return true;
 					}
 					this.item_.SubStock(1);
-					this.apdat_.ExecEvent(GameForm.KEYID_BUILDING_MOVE_BUTTON, null, string.Empty, -1);
+					this.apdat_.ExecEvent(25, null, string.Empty, -1);
 					this.ChangeState(0);
 				}
 				else if (this.item_.type_ == 4)
@@ -322,7 +322,7 @@ namespace form
 						return true;
 					}
 					this.item_.SubStock(1);
-					this.apdat_.ExecEvent(GameForm.KEYID_GAME_SPEED_BUTTON, null, string.Empty, -1);
+					this.apdat_.ExecEvent(27, null, string.Empty, -1);
 					this.ChangeState(0);
 				}
 				else if (this.item_.type_ == 5)
@@ -1016,7 +1016,7 @@ namespace form
 					}
 					else
 					{
-						this.apdat_.ExecEvent(GameForm.DLGID_EXPAND_SPEED_UP, null, string.Empty, -1);
+						this.apdat_.ExecEvent(92, null, string.Empty, -1);
 					}
 					base.Push(SubForm.CreateMapSelect(true, false));
 					// The current map keeps its yearly total in sys-game ints[6] before the yearly
