@@ -274,7 +274,7 @@ namespace form
 
 			int visFloorStep = GetFloorButtonScale();	//フロアボタンの拡大率
 
-			int floorButtonY = 93;
+			int floorButtonY = VISIBLE_FLOOR_BUTTON_Y;
 
 			int step = VISIBLE_FLOOR_BUTTON_STEP * visFloorStep / 100;
 
@@ -671,7 +671,7 @@ namespace form
 			int step = VISIBLE_FLOOR_BUTTON_STEP * visFloorStep / 100;
 
 			int x = VIEW_W;
-			int y = 93 + step * (floorNum + 1) + 5;
+			int y = VISIBLE_FLOOR_BUTTON_Y + step * (floorNum + 1) + 5;
 
 			apdat_.resGame_.DrawSebAnchor(
 				g,
