@@ -42,19 +42,19 @@ namespace form
 			// Each registered callback returns true once it is finished. Finished callbacks are
 			// collected here and removed after the loop, so updateMethods_ is never changed while
 			// it is being enumerated.
-			Vector<GameForm.UpdateMethod> vector = new Vector<GameForm.UpdateMethod>();
-			foreach (GameForm.UpdateMethod current in this.updateMethods_)
+			Vector<GameForm.UpdateMethod> finishedMethods = new Vector<GameForm.UpdateMethod>();
+			foreach (GameForm.UpdateMethod method in this.updateMethods_)
 			{
-				if (current())
+				if (method())
 				{
-					vector.Add(current);
+					finishedMethods.Add(method);
 				}
 			}
-			foreach (GameForm.UpdateMethod current2 in vector)
+			foreach (GameForm.UpdateMethod finished in finishedMethods)
 			{
-				this.updateMethods_.Remove(current2);
+				this.updateMethods_.Remove(finished);
 			}
-			vector.RemoveAllElements();
+			finishedMethods.RemoveAllElements();
             if (this.canvas_.CheckKeyPulse(GameForm.KEY_BUILDING_MOVE_BUTTON))
             {
                 // Chips flagged 8388608 cannot be moved. Otherwise the parent chip, which is the
@@ -86,12 +86,12 @@ namespace form
                 return base.Push(f);
             }
             // Counts each delayed event down by one per frame and runs its script when the count
-            // reaches zero. After RemoveElementAt, i and num both step back, so the element that
+            // reaches zero. After RemoveElementAt, i and delayEventNum both step back, so the element that
             // shifts into slot i is still visited this frame. For example, with three events where
             // the first expires, the old second and third are still decremented.
-            int num = this.apdat_.delayEvents_.Size();
+            int delayEventNum = this.apdat_.delayEvents_.Size();
             int i = 0;
-            while (i < num)
+            while (i < delayEventNum)
             {
                 DelayEvent delayEvent = this.apdat_.delayEvents_.ElementAt(i);
                 delayEvent.wait_--;
@@ -99,7 +99,7 @@ namespace form
                 {
                     this.apdat_.delayEvents_.RemoveElementAt(i);
                     i--;
-                    num--;
+                    delayEventNum--;
                     this.apdat_.ExecuteScript(delayEvent.script_, delayEvent.argi_, delayEvent.line_, string.Empty, -1);
                 }
                 i++;
@@ -160,23 +160,23 @@ namespace form
             }
             // Spawn rate and cap depend on rush. Normally a passenger appears every 40th frame
             // while fewer than 2048 humans exist. During rush one appears every frame up to 9999.
-            int num2 = (!this.apdat_.game_.rush_) ? 40 : 1;
-            int num3 = (!this.apdat_.game_.rush_) ? 2048 : 9999;
-            if (this.frame2_ % num2 == 0 && map.allHumans_.Size() < num3)
+            int appearInterval = (!this.apdat_.game_.rush_) ? 40 : 1;
+            int maxHumans = (!this.apdat_.game_.rush_) ? 2048 : 9999;
+            if (this.frame2_ % appearInterval == 0 && map.allHumans_.Size() < maxHumans)
             {
                 this.AppearPassenger();
             }
-            int num4 = -1;
+            int humanIndex = -1;
             try
             {
                 // Humans are walked from the last index down. On an exception, the id of the human
-                // at num4 is logged when Config.PRINT is set, and the exception is rethrown.
-                num4 = map.allHumans_.Size() - 1;
-                while (num4 >= 0)
+                // at humanIndex is logged when Config.PRINT is set, and the exception is rethrown.
+                humanIndex = map.allHumans_.Size() - 1;
+                while (humanIndex >= 0)
                 {
-					Human human = map.allHumans_.ElementAt(num4);
+					Human human = map.allHumans_.ElementAt(humanIndex);
 					human.Control();
-                    num4--;
+                    humanIndex--;
                 }
             }
             catch (Exception t)
@@ -184,24 +184,24 @@ namespace form
 				if (Config.PRINT)
                 {
 					kairo.unity.util.Log.Info(t);
-					kairo.unity.util.Log.Info("human.control [" + map.allHumans_.ElementAt(num4).id_ + "] 发生未知错误。", null);
+					kairo.unity.util.Log.Info("human.control [" + map.allHumans_.ElementAt(humanIndex).id_ + "] 发生未知错误。", null);
                 }
                 throw t;
             }
 			// Human.Update returning false marks that human for removal. Removal waits until after
 			// this pass so indices stay valid during the backward loop.
-			Vector<Human> vector2 = new Vector<Human>();
+			Vector<Human> removedHumans = new Vector<Human>();
             try
             {
-                num4 = map.allHumans_.Size() - 1;
-                while (num4 >= 0)
+                humanIndex = map.allHumans_.Size() - 1;
+                while (humanIndex >= 0)
                 {
-					Human human = map.allHumans_.ElementAt(num4);
+					Human human = map.allHumans_.ElementAt(humanIndex);
 					if (!human.Update())
                     {
-                        vector2.Add(human);
+                        removedHumans.Add(human);
                     }
-                    num4--;
+                    humanIndex--;
                 }
             }
             catch (Exception t2)
@@ -209,27 +209,27 @@ namespace form
 				if (Config.PRINT)
                 {
 					kairo.unity.util.Log.Info(t2);
-					kairo.unity.util.Log.Info("human.update [" + map.allHumans_.ElementAt(num4).id_ + "] 发生未知错误。", null);
+					kairo.unity.util.Log.Info("human.update [" + map.allHumans_.ElementAt(humanIndex).id_ + "] 发生未知错误。", null);
                 }
                 throw t2;
             }
-			foreach (Human current3 in vector2)
+			foreach (Human removedHuman in removedHumans)
 			{
 				try
 				{
 					// Before a removed human leaves the list, any camera focus or catch referring
 					// to it is dropped. Dropping a caught human also returns the form to state 0.
-					if (current3 == this.focus_)
+					if (removedHuman == this.focus_)
 					{
 						this.focus_ = null;
 						this.trackingFocus_ = false;
 					}
-					if (current3 == this.catchHuman_)
+					if (removedHuman == this.catchHuman_)
 					{
 						this.catchHuman_ = null;
 						this.ChangeState(0);
 					}
-					map.allHumans_.Remove(current3);
+					map.allHumans_.Remove(removedHuman);
 				}
 				catch (Exception)
 				{
@@ -238,25 +238,25 @@ namespace form
 			// Trains update before buildings, and elevators and expansion construction update
 			// after buildings, all within the same frame.
 			TrainManager.GetInstance().Update();
-			foreach (Building current4 in map.buildings_)
+			foreach (Building building in map.buildings_)
 			{
-				current4.Update();
+				building.Update();
 			}
 			map.UpdateElevators();
 			map.UpdateExpandConstruct();
 			// Buildings queued as invalid have their surrounding bonus parameters recomputed if
 			// flagged, and the queue is emptied every frame so each entry is processed once.
-			Vector<Building> vector3 = map.invalidBuildings_;
-			foreach (Building current5 in vector3)
+			Vector<Building> invalidBuildings = map.invalidBuildings_;
+			foreach (Building invalidBuilding in invalidBuildings)
 			{
-				if (current5.isInvalidAroundParams_)
+				if (invalidBuilding.isInvalidAroundParams_)
 				{
-					current5.UpdateBonusParams(true, true, 30);
+					invalidBuilding.UpdateBonusParams(true, true, 30);
 				}
 			}
-			if (!vector3.IsEmpty())
+			if (!invalidBuildings.IsEmpty())
 			{
-				vector3.RemoveAllElements();
+				invalidBuildings.RemoveAllElements();
 			}
 			if (!map.updatesFareRangeBuildings_.IsEmpty())
 			{
@@ -434,8 +434,8 @@ namespace form
 		{
             if (model.type_ == 8)
             {
-                bool[] array = this.IsBuildElevatorPossible(sel.floor_, area);
-                if (!array[0] || !array[1])
+                bool[] possible = this.IsBuildElevatorPossible(sel.floor_, area);
+                if (!possible[0] || !possible[1])
                 {
                     PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "无法建在那里", false, string.Empty, new object[0]);
                     return false;
@@ -470,17 +470,17 @@ namespace form
 		private void Build(MapChip sel, ChipModel model, bool skip)
 		{
 			Map map = sel.map_;
-			int num = model.sizeWidth_;
-			int num2 = model.sizeHeight_;
+			int width = model.sizeWidth_;
+			int height = model.sizeHeight_;
 			if (this.buildDir_ == 1 || this.buildDir_ == 3)
 			{
-				num = model.sizeHeight_;
-				num2 = model.sizeWidth_;
+				width = model.sizeHeight_;
+				height = model.sizeWidth_;
 			}
 
-            for (int j = 0; j < num2; j++)
+            for (int j = 0; j < height; j++)
 			{
-				for (int k = 0; k < num; k++)
+				for (int k = 0; k < width; k++)
 				{
 					int xi = sel.xi_ - k;
 					int yi = sel.yi_ - j;
@@ -497,12 +497,12 @@ namespace form
 					}
 				}
 			}
-			int num3 = this.buildDir_;
+			int frame = this.buildDir_;
 			// Type 7 models take their frame from the floor's chip frame instead of from the build
 			// direction.
 			if (model.type_ == 7)
 			{
-                num3 = map.GetFloorChipFrame(sel.floor_);
+                frame = map.GetFloorChipFrame(sel.floor_);
 			}
 			if (model.type_ == 6)
 			{
@@ -511,94 +511,94 @@ namespace form
 				// offset by -2 times Map.DIRECT for the direction. If the upper model has flag
 				// 262144, a fixed per-direction offset replaces this; for example, direction 1
 				// gives (-2, 0). The upper part is built first.
-				num3 *= 2;
-				ChipModel chipModel = this.apdat_.chipModels_[model.id_ + 1];
-				int num4 = chipModel.sizeWidth_;
-				int num5 = chipModel.sizeHeight_;
+				frame *= 2;
+				ChipModel upperModel = this.apdat_.chipModels_[model.id_ + 1];
+				int upperWidth = upperModel.sizeWidth_;
+				int upperHeight = upperModel.sizeHeight_;
 				if (this.buildDir_ == 1 || this.buildDir_ == 3)
 				{
-					num4 = chipModel.sizeHeight_;
-					num5 = chipModel.sizeWidth_;
+					upperWidth = upperModel.sizeHeight_;
+					upperHeight = upperModel.sizeWidth_;
 				}
-				int num6 = Map.DIRECT[this.buildDir_][0] * -2;
-				int num7 = Map.DIRECT[this.buildDir_][1] * -2;
-				if (chipModel.Check(262144))
+				int upperOffsetX = Map.DIRECT[this.buildDir_][0] * -2;
+				int upperOffsetY = Map.DIRECT[this.buildDir_][1] * -2;
+				if (upperModel.Check(262144))
 				{
 					if (this.buildDir_ == 0)
 					{
-						num6 = 0;
-						num7 = 1;
+						upperOffsetX = 0;
+						upperOffsetY = 1;
 					}
 					else if (this.buildDir_ == 1)
 					{
-						num6 = -2;
-						num7 = 0;
+						upperOffsetX = -2;
+						upperOffsetY = 0;
 					}
 					else if (this.buildDir_ == 2)
 					{
-						num6 = 0;
-						num7 = -2;
+						upperOffsetX = 0;
+						upperOffsetY = -2;
 					}
 					else if (this.buildDir_ == 3)
 					{
-						num6 = 1;
-						num7 = 0;
+						upperOffsetX = 1;
+						upperOffsetY = 0;
 					}
 				}
-                map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + num6, sel.yi_ + num7, false, num3 + 1, this.state_ == 7, true);
-                map.Build(model.id_, (int)sel.floor_, (int)sel.xi_, (int)sel.yi_, false, num3, this.state_ == 7, true);
+                map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + upperOffsetX, sel.yi_ + upperOffsetY, false, frame + 1, this.state_ == 7, true);
+                map.Build(model.id_, (int)sel.floor_, (int)sel.xi_, (int)sel.yi_, false, frame, this.state_ == 7, true);
 			}
 			else if (model.type_ == 8)
 			{
 				// If an elevator already occupies this cell on this floor or the floor above, its
 				// parent coordinates are reused. The new section then lines up with the existing
 				// shaft instead of starting a new one.
-				int num8 = sel.xi_;
-				int num9 = sel.yi_;
-				MapChip mapChip2 = map.floor_[(int)sel.floor_].mapchips_[num9][num8];
-				if (mapChip2.GetModelType() == 8)
+				int elevatorXi = sel.xi_;
+				int elevatorYi = sel.yi_;
+				MapChip chipHere = map.floor_[(int)sel.floor_].mapchips_[elevatorYi][elevatorXi];
+				if (chipHere.GetModelType() == 8)
 				{
-					num8 = mapChip2.GetParent().xi_;
-					num9 = mapChip2.GetParent().yi_;
+					elevatorXi = chipHere.GetParent().xi_;
+					elevatorYi = chipHere.GetParent().yi_;
 				}
 				else
 				{
 					int floor = sel.floor_ + 1;
-					MapChip mapChip3 = map.floor_[floor].mapchips_[num9][num8];
-					if (mapChip3.GetModelType() == 8)
+					MapChip chipAbove = map.floor_[floor].mapchips_[elevatorYi][elevatorXi];
+					if (chipAbove.GetModelType() == 8)
 					{
-						num8 = mapChip3.GetParent().xi_;
-						num9 = mapChip3.GetParent().yi_;
+						elevatorXi = chipAbove.GetParent().xi_;
+						elevatorYi = chipAbove.GetParent().yi_;
 					}
 				}
 				// The elevator spans sel.floor_ and the floor above. Each floor is built only if
 				// it is not already type 8, and the stair registration uses the building on the
 				// lower floor.
-				for (int floor2 = (int)sel.floor_; floor2 < sel.floor_ + 2; floor2++)
+				for (int elevatorFloor = (int)sel.floor_; elevatorFloor < sel.floor_ + 2; elevatorFloor++)
 				{
-					MapChip mapChipAt = map.GetMapChipAt(floor2, num8, num9);
+					MapChip mapChipAt = map.GetMapChipAt(elevatorFloor, elevatorXi, elevatorYi);
 					if (mapChipAt.GetModelType() != 8)
 					{
-						map.Build(model.id_, floor2, num8, num9, false, num3, this.state_ == 7, true);
+						map.Build(model.id_, elevatorFloor, elevatorXi, elevatorYi, false, frame, this.state_ == 7, true);
 					}
-					if (floor2 == sel.floor_)
+					if (elevatorFloor == sel.floor_)
 					{
 						map.RegisterStair(mapChipAt.building_);
 					}
 				}
-                // An elevator is registered only when none already exists at (num8, num9), so
+                // An elevator is registered only when none already exists at (elevatorXi, elevatorYi), so
                 // extending a shaft does not create a duplicate.
                 if (ext.util.IntExtensions.IndexOf<Elevator>(map.elevators_, delegate(Elevator e)
 				{
-					return e.GetXi() == num8 && e.GetYi() == num9;
+					return e.GetXi() == elevatorXi && e.GetYi() == elevatorYi;
 				}) == -1)
 				{
-					map.RegisterElevator(sel.floor_, num8, num9);
+					map.RegisterElevator(sel.floor_, elevatorXi, elevatorYi);
 				}
 			}
 			else
 			{
-                map.Build(model.id_, (int)sel.floor_, (int)sel.xi_, (int)sel.yi_, skip, num3, this.state_ == 7, true);
+                map.Build(model.id_, (int)sel.floor_, (int)sel.xi_, (int)sel.yi_, skip, frame, this.state_ == 7, true);
 			}
 			// The build effect is drawn at sel for 40 frames.
 			this.buildEffectX_ = sel.xi_;
@@ -654,21 +654,21 @@ namespace form
             this.buildEffectX_ = (int)parent.xi_;
             this.buildEffectY_ = (int)parent.yi_;
 			this.buildEffectWait_ = 40;
-			// In state 7 the removal is passed to the map with that flag set. In that state,
+			// In state 7 the removal is passed to the map with that isReplace set. In that state,
 			// ordinary facilities also do not return to build stock.
-			bool flag = this.state_ == 7;
+			bool isReplace = this.state_ == 7;
 			if (model.type_ == 6)
 			{
-				map.DestructStair(parent, flag);
+				map.DestructStair(parent, isReplace);
 			}
 			else if (model.type_ == 8)
 			{
-				map.DestructElevator(parent, flag);
+				map.DestructElevator(parent, isReplace);
 			}
 			else
 			{
-				map.Destruct(parent, true, flag);
-				if (!flag)
+				map.Destruct(parent, true, isReplace);
+				if (!isReplace)
 				{
 					model.AddBuildStock(1);
 					model.SubBuildNum(1);
@@ -722,115 +722,115 @@ namespace form
         /// </summary>
         public bool MoveCursor(bool key)
         {
-            int num = 0;
-            int num2 = 0;
-            int num3;
-            int num4;
+            int dx = 0;
+            int dy = 0;
+            int step;
+            int diagonalStep;
             // Speed grows the longer a direction is held. At a press count of 3 or less, the
             // straight step is 3 and the diagonal step is 4. Up to 20 they are 6 and 8; beyond 20
             // they are 12 and 10.
             if (this.cursorPressCnt_ <= 3)
             {
-                num3 = 3;
-                num4 = 4;
+                step = 3;
+                diagonalStep = 4;
             }
             else if (this.cursorPressCnt_ <= 20)
             {
-                num3 = 6;
-                num4 = 8;
+                step = 6;
+                diagonalStep = 8;
             }
             else
             {
-                num3 = 12;
-                num4 = 10;
+                step = 12;
+                diagonalStep = 10;
             }
-            bool flag = key && this.canvas_.CheckKeyState(131072);
-            bool flag2 = key && this.canvas_.CheckKeyState(524288);
-            bool flag3 = key && this.canvas_.CheckKeyState(65536);
-            bool flag4 = key && this.canvas_.CheckKeyState(262144);
-            bool flag5 = false;
-            if (!flag && !flag2 && !flag3 && !flag4)
+            bool up = key && this.canvas_.CheckKeyState(131072);
+            bool down = key && this.canvas_.CheckKeyState(524288);
+            bool left = key && this.canvas_.CheckKeyState(65536);
+            bool right = key && this.canvas_.CheckKeyState(262144);
+            bool edgeScroll = false;
+            if (!up && !down && !left && !right)
             {
                 // In the cursor-driven states 1, 2, 3, 5, 7 and 8, dragging a build within 24
                 // pixels of a view edge acts like pressing that direction. The bottom edge is
-                // measured from VIEW_H - 22. Only this touch-edge case sets flag5.
+                // measured from VIEW_H - 22. Only this touch-edge case sets edgeScroll.
                 if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
                 {
                     if (this.view_.CheckFirstTouch(19))
                     {
                         if (!this.isBuildTrack_ && this.touchBuildDrag_)
                         {
-                            int num5 = (int)this.view_.lastTouchX;
-                            int num6 = (int)this.view_.lastTouchY;
-                            int num7 = VIEW_W;
-                            int num8 = VIEW_H - 22;
-                            if (num6 < VIEW_Y + 24)
+                            int touchX = (int)this.view_.lastTouchX;
+                            int touchY = (int)this.view_.lastTouchY;
+                            int edgeW = VIEW_W;
+                            int edgeH = VIEW_H - 22;
+                            if (touchY < VIEW_Y + 24)
                             {
-                                flag = true;
+                                up = true;
                             }
-                            if (num5 > VIEW_X + num7 - 24)
+                            if (touchX > VIEW_X + edgeW - 24)
                             {
-                                flag4 = true;
+                                right = true;
                             }
-                            if (num6 > VIEW_Y + num8 - 24)
+                            if (touchY > VIEW_Y + edgeH - 24)
                             {
-                                flag2 = true;
+                                down = true;
                             }
-                            if (num5 < VIEW_X + 24)
+                            if (touchX < VIEW_X + 24)
                             {
-                                flag3 = true;
+                                left = true;
                             }
-                            flag5 = (flag || flag4 || flag2 || flag3);
+                            edgeScroll = (up || right || down || left);
                         }
                     }
                 }
             }
             // A diagonal moves the full diagonal step along x and half of it along y. For example,
-            // holding right and up past 20 presses gives num = 10 and num2 = -5.
-            if (flag4 && flag)
+            // holding right and up past 20 presses gives dx = 10 and dy = -5.
+            if (right && up)
             {
-                num = num4 / 1;
-                num2 = -num4 / 2;
+                dx = diagonalStep / 1;
+                dy = -diagonalStep / 2;
             }
-            else if (flag4 && flag2)
+            else if (right && down)
             {
-                num = num4 / 1;
-                num2 = num4 / 2;
+                dx = diagonalStep / 1;
+                dy = diagonalStep / 2;
             }
-            else if (flag3 && flag)
+            else if (left && up)
             {
-                num = -num4 / 1;
-                num2 = -num4 / 2;
+                dx = -diagonalStep / 1;
+                dy = -diagonalStep / 2;
             }
-            else if (flag3 && flag2)
+            else if (left && down)
             {
-                num = -num4 / 1;
-                num2 = num4 / 2;
+                dx = -diagonalStep / 1;
+                dy = diagonalStep / 2;
             }
-            else if (flag)
+            else if (up)
             {
-                num2 = -num3;
+                dy = -step;
             }
-            else if (flag2)
+            else if (down)
             {
-                num2 = num3;
+                dy = step;
             }
-            else if (flag4)
+            else if (right)
             {
-                num = num3;
+                dx = step;
             }
-            else if (flag3)
+            else if (left)
             {
-                num = -num3;
+                dx = -step;
             }
-            int num9 = this.apdat_.save_.ints[1];
-            int num10 = this.apdat_.save_.ints[2];
+            int oldCursorX = this.apdat_.save_.ints[1];
+            int oldCursorY = this.apdat_.save_.ints[2];
             // With no direction input, the press count resets and touch momentum is applied
             // instead. Each frame the speed is added to the fractional accumulator, and then the
             // speed is divided by 1.75 and snapped to zero below 0.5. For example, a speed of 7 in
             // x moves 7, 4, 2, then 1 and 0 as whole units, and the remainder carries in
             // touchCameraDecimal_.
-            if (num == 0 && num2 == 0)
+            if (dx == 0 && dy == 0)
             {
                 this.cursorPressCnt_ = 0;
                 if (this.touchCameraSpeed_.GetX() != 0f || this.touchCameraSpeed_.GetZ() != 0f)
@@ -845,18 +845,18 @@ namespace form
                     {
                         this.touchCameraSpeed_.SetZ(0f);
                     }
-                    num = (int)this.touchCameraDecimal_.GetX();
-                    num2 = (int)this.touchCameraDecimal_.GetZ();
-                    this.touchCameraDecimal_.Add((float)(-(float)num), 0f, (float)(-(float)num2));
+                    dx = (int)this.touchCameraDecimal_.GetX();
+                    dy = (int)this.touchCameraDecimal_.GetZ();
+                    this.touchCameraDecimal_.Add((float)(-(float)dx), 0f, (float)(-(float)dy));
                     // In the cursor states momentum moves the cursor; in other states it pans the
                     // camera.
                     if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
                     {
-                        this.SetCursor(this.apdat_.save_.ints[1] + num, this.apdat_.save_.ints[2] + num2);
+                        this.SetCursor(this.apdat_.save_.ints[1] + dx, this.apdat_.save_.ints[2] + dy);
                     }
                     else
                     {
-                        this.SetCameraPosition(this.camX_ + num, this.camY_ + num2);
+                        this.SetCameraPosition(this.camX_ + dx, this.camY_ + dy);
                     }
                     // When the momentum has fully stopped, the cursor is shown for 40 frames.
                     // While a pan is still coasting in states 0 and 4, the cursor stays hidden.
@@ -875,19 +875,19 @@ namespace form
             else
             {
                 this.cursorPressCnt_++;
-                if (flag5)
+                if (edgeScroll)
                 {
                     // Edge scrolling moves the cursor and camera together. The cursor is clamped
                     // inside the map view with a 6-unit margin at the far edges. The camera is
                     // clamped so the game area stays inside the view.
                     Map map = this.apdat_.maps_[0];
-                    int num11 = map.viewX_ + map.viewW_;
-                    int num12 = map.viewY_ + map.viewH_;
-                    this.apdat_.save_.ints[1] = AppData.Clamp(this.apdat_.save_.ints[1] + num, map.viewX_, num11 - 6);
-                    this.apdat_.save_.ints[2] = AppData.Clamp(this.apdat_.save_.ints[2] + num2, map.viewY_, num12 - 6);
-                    this.camX_ = AppData.Clamp(this.camX_ + num, map.viewX_, num11 - this.GetGameWidth());
-                    this.camY_ = AppData.ClampMin(this.camY_ + num2, map.viewY_);
-                    this.camY_ = AppData.ClampMax(this.camY_, num12 - this.GetGameHeight());
+                    int viewRight = map.viewX_ + map.viewW_;
+                    int viewBottom = map.viewY_ + map.viewH_;
+                    this.apdat_.save_.ints[1] = AppData.Clamp(this.apdat_.save_.ints[1] + dx, map.viewX_, viewRight - 6);
+                    this.apdat_.save_.ints[2] = AppData.Clamp(this.apdat_.save_.ints[2] + dy, map.viewY_, viewBottom - 6);
+                    this.camX_ = AppData.Clamp(this.camX_ + dx, map.viewX_, viewRight - this.GetGameWidth());
+                    this.camY_ = AppData.ClampMin(this.camY_ + dy, map.viewY_);
+                    this.camY_ = AppData.ClampMax(this.camY_, viewBottom - this.GetGameHeight());
                 }
                 else
                 {
@@ -899,15 +899,15 @@ namespace form
                         this.apdat_.save_.ints[2] = this.camY_ + this.GetGameHeight() / 2;
                         this.touchCursorRevision_ = false;
                     }
-                    this.SetCursor(this.apdat_.save_.ints[1] + num, this.apdat_.save_.ints[2] + num2);
+                    this.SetCursor(this.apdat_.save_.ints[1] + dx, this.apdat_.save_.ints[2] + dy);
                 }
                 this.touchCameraSpeed_.Set(0f, 0f, 0f);
                 this.UpdateStaticRender();
             }
             // Compares against the cursor coordinates saved at entry. Movement keeps the cursor
             // visible for 40 frames; otherwise the hide counter counts down to zero.
-            bool flag6 = num9 != this.apdat_.save_.ints[1] || num10 != this.apdat_.save_.ints[2];
-            if (flag6)
+            bool moved = oldCursorX != this.apdat_.save_.ints[1] || oldCursorY != this.apdat_.save_.ints[2];
+            if (moved)
             {
                 this.cursorHideWait_ = 40;
             }
@@ -915,7 +915,7 @@ namespace form
             {
                 this.cursorHideWait_ = AppData.ClampMin(this.cursorHideWait_ - 1, 0);
             }
-            return flag6;
+            return moved;
         }
 
 		/// <summary>
@@ -927,61 +927,59 @@ namespace form
 		public void ProgressTime(int add, int frameCount)
 		{
 			this.errLine_ = 1000;
-			// The starting time, season and month are captured before the update. They are used to
+			// The starting time and month are captured before the update. They are used to
 			// detect which boundaries this call crosses.
-			int num = this.apdat_.save_.ints[13];
-			int year = this.apdat_.GetYear();
-			int num2 = this.apdat_.save_.ints[9];
-			int num3 = this.apdat_.save_.ints[10];
+			int startSec = this.apdat_.save_.ints[13];
+			int startMonth = this.apdat_.save_.ints[10];
 			this.errLine_ = 1010;
 			this.apdat_.save_.ints[13] += add;
-			BalanceRecordManager instance = BalanceRecordManager.GetInstance();
+			BalanceRecordManager balance = BalanceRecordManager.GetInstance();
 			while (this.apdat_.save_.ints[13] >= 86400)
 			{
 				this.apdat_.save_.ints[13] -= 86400;
-				instance.ResetIncome(BalanceRecordPeriod.Daily);
-				instance.ResetExpense(BalanceRecordPeriod.Daily);
+				balance.ResetIncome(BalanceRecordPeriod.Daily);
+				balance.ResetExpense(BalanceRecordPeriod.Daily);
 				TrainManager.GetInstance().ResetFrame();
 				ResearchManager.GetInstance().PaySalary();
-				if (num3 == 0)
+				if (startMonth == 0)
 				{
-					instance.ResetProfits();
+					balance.ResetProfits();
 				}
-				instance.RecordProfit(num3);
+				balance.RecordProfit(startMonth);
 				// The month figures for the report are read before the monthly records are reset a
 				// few lines later. save_.ints[20] is added into ints[21] and ints[26] into
 				// ints[27], and both sources are cleared.
-				this.monthlyReports_[0] = (int)instance.ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly);
-				this.monthlyReports_[1] = (int)instance.GetExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Staff);
+				this.monthlyReports_[0] = (int)balance.ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly);
+				this.monthlyReports_[1] = (int)balance.GetExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Staff);
 				this.monthlyReports_[2] = this.apdat_.save_.ints[20];
 				this.apdat_.save_.ints[27] += this.apdat_.save_.ints[26];
 				this.apdat_.save_.ints[21] += this.apdat_.save_.ints[20];
 				this.apdat_.save_.ints[20] = 0;
 				this.apdat_.save_.ints[26] = 0;
 				this.apdat_.save_.ints[10]++;
-				instance.ResetIncome(BalanceRecordPeriod.Monthly);
-				instance.ResetExpense(BalanceRecordPeriod.Monthly);
+				balance.ResetIncome(BalanceRecordPeriod.Monthly);
+				balance.ResetExpense(BalanceRecordPeriod.Monthly);
 				this.apdat_.AddTargetCustomersMonth(1);
-				foreach (RouteData current in this.apdat_.routeData_)
+				foreach (RouteData route in this.apdat_.routeData_)
 				{
-					if (this.apdat_.map_.GetPlatformByRoute(current.id_) != null)
+					if (this.apdat_.map_.GetPlatformByRoute(route.id_) != null)
 					{
-						current.AddPeriodMonth(1);
+						route.AddPeriodMonth(1);
 					}
 				}
 				// Every map's sys-game ints[7] is rerolled between 75 and 110 on each rollover.
-				foreach (MapData current2 in this.apdat_.mapList_)
+				foreach (MapData mapData in this.apdat_.mapList_)
 				{
-					this.apdat_.GetSysGame(current2.id_).ints[7] = Lib.Random(75, 110);
+					this.apdat_.GetSysGame(mapData.id_).ints[7] = Lib.Random(75, 110);
 				}
 				// Profits from other maps are added to money here. They also count toward the
 				// day's mission when a type 2 mission is in progress.
-				int num4 = this.apdat_.TotalOtherMapLastProfits(40);
-				this.apdat_.AddMoney(num4, false);
-				MissionManager instance2 = MissionManager.GetInstance();
-				if (instance2.IsChallenging() && instance2.GetTodayMission().type_ == 2)
+				int otherMapProfits = this.apdat_.TotalOtherMapLastProfits(40);
+				this.apdat_.AddMoney(otherMapProfits, false);
+				MissionManager mission = MissionManager.GetInstance();
+				if (mission.IsChallenging() && mission.GetTodayMission().type_ == 2)
 				{
-					instance2.AddValue(num4);
+					mission.AddValue(otherMapProfits);
 				}
 				// Checked after the month has incremented, so the season counter save_.ints[9]
 				// advances when the new month is 2, 5, 8 or 11. It wraps from 3 back to 0.
@@ -1002,9 +1000,9 @@ namespace form
 				{
 					base.Push(SubForm.CreateYearlyReport(new int[]
 					{
-						(int)instance.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly),
-						(int)instance.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly),
-						(int)instance.ComputeTotal(BalanceRecordPeriod.Yearly),
+						(int)balance.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly),
+						(int)balance.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly),
+						(int)balance.ComputeTotal(BalanceRecordPeriod.Yearly),
 						this.apdat_.save_.ints[27],
 						this.apdat_.save_.ints[21],
 						this.apdat_.save_.ints[28],
@@ -1019,82 +1017,81 @@ namespace form
 						this.apdat_.ExecEvent(92, null, string.Empty, -1);
 					}
 					base.Push(SubForm.CreateMapSelect(true, false));
-					// The current map keeps its yearly total in sys-game ints[6] before the yearly
+					// The route map keeps its yearly total in sys-game ints[6] before the yearly
 					// records are cleared.
-					this.apdat_.GetSysGame(this.apdat_.map_.GetMapData().id_).ints[6] = (int)instance.ComputeTotal(BalanceRecordPeriod.Yearly);
-					instance.ResetIncome(BalanceRecordPeriod.Yearly);
-					instance.ResetExpense(BalanceRecordPeriod.Yearly);
+					this.apdat_.GetSysGame(this.apdat_.map_.GetMapData().id_).ints[6] = (int)balance.ComputeTotal(BalanceRecordPeriod.Yearly);
+					balance.ResetIncome(BalanceRecordPeriod.Yearly);
+					balance.ResetExpense(BalanceRecordPeriod.Yearly);
 					this.apdat_.save_.ints[27] = 0;
 					this.apdat_.save_.ints[21] = 0;
 					this.apdat_.save_.ints[28] = 0;
-					foreach (Character current3 in this.apdat_.characters_)
+					foreach (Character character in this.apdat_.characters_)
 					{
-						current3.getDownNumYearly_ = 0;
-						current3.enterNumYearly_ = 0;
+						character.getDownNumYearly_ = 0;
+						character.enterNumYearly_ = 0;
 					}
 					this.apdat_.AddYear(1);
 					this.apdat_.save_.ints[10] = 0;
 				}
 			}
-			// The monthly report starts once per call, for the month that was current on entry,
+			// The monthly report starts once per call, for the month that was route on entry,
 			// even if several rollovers happened.
-			if (this.apdat_.save_.ints[10] != num3)
+			if (this.apdat_.save_.ints[10] != startMonth)
 			{
-				this.StartMonthlyReport(num3);
+				this.StartMonthlyReport(startMonth);
 			}
-			int num5 = this.apdat_.save_.ints[13];
-			int num6 = num;
+			int nowSec = this.apdat_.save_.ints[13];
 			// Hour triggers fire only when the hour index goes up. A step that wraps past midnight
 			// lowers it, so nothing fires. A step spanning several hours fires only for the final
 			// hour; for example, moving from 10790 to 14500 seconds checks hour 4 only, skipping
 			// the hour 3 restock.
-			int num7 = num5 / 3600;
-			int num8 = num6 / 3600;
-			if (num7 > num8)
+			int hour = nowSec / 3600;
+			int startHour = startSec / 3600;
+			if (hour > startHour)
 			{
-				if (num7 == 23)
+				if (hour == 23)
 				{
 					this.apdat_.CollectRent();
 				}
-				else if (num7 == 15 || num7 == 22)
+				else if (hour == 15 || hour == 22)
 				{
 					this.apdat_.CollectReward(1, false);
 				}
-				else if (num7 == 5)
+				else if (hour == 5)
 				{
 					this.apdat_.CollectReward(2, false);
 				}
-				else if (num7 == 3)
+				else if (hour == 3)
 				{
-					foreach (Building current4 in this.apdat_.map_.facilities_)
+					foreach (Building facility in this.apdat_.map_.facilities_)
 					{
-						current4.FillStock();
+						facility.FillStock();
 					}
 					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "设施库存进行补充", false, string.Empty, new object[0]);
 				}
-				if (num7 == 7)
+				if (hour == 7)
 				{
 					this.apdat_.UpdateCharacterDebut();
 				}
-				if (num7 == 12 && (this.apdat_.GetMonth() + 1) % 3 == 0)
+				if (hour == 12 && (this.apdat_.GetMonth() + 1) % 3 == 0)
 				{
 					this.apdat_.ExecEvent(101, null, string.Empty, -1);
 					base.Push(new SubForm(58));
 				}
 				// Hour 15 runs both the reward collection above and this research refresh when
 				// menu 7 is open. The popup shows how many research items the refresh returned.
-				if (num7 == 15 && this.apdat_.IsMenuOpen(7))
+				if (hour == 15 && this.apdat_.IsMenuOpen(7))
 				{
-					int num9 = ResearchManager.GetInstance().UpdateResearchList(true);
-					if (num9 > 0)
+					int newResearchNum = ResearchManager.GetInstance().UpdateResearchList(true);
+					if (newResearchNum > 0)
 					{
 						PopupSystem.GetInstance().CreatePopup(Popup.Type.NewFindResearch, 0, string.Empty, false, string.Empty, new object[]
 						{
-							num9
+							newResearchNum
 						});
 					}
 				}
-				if (num7 == 1)
+				if (hour == 1)
 				{
 					this.autoSave_ = true;
 				}
@@ -1102,9 +1099,9 @@ namespace form
 			}
 			// At 23:55, when the minute value increases into 55 within hour 23, reward type 4 is
 			// collected.
-			int num10 = num5 / 60 % 60;
-			int num11 = num6 / 60 % 60;
-			if (num10 > num11 && num7 == 23 && num10 == 55)
+			int minute = nowSec / 60 % 60;
+			int startMinute = startSec / 60 % 60;
+			if (minute > startMinute && hour == 23 && minute == 55)
 			{
 				this.apdat_.CollectReward(4, false);
 			}
@@ -1127,58 +1124,58 @@ namespace form
             int timeZone = this.apdat_.GetTimeZone();
             for (int i = 0; i < this.timeZoneColors_.Length; i++)
             {
-                int[][] array = this.TIME_ZONE_COLORS[i];
+                int[][] keyframes = this.TIME_ZONE_COLORS[i];
                 if (timeZone == 0)
                 {
-                    int num = this.apdat_.save_.ints[13];
-                    num -= 21600;
-                    int num2 = Graph.Easing(array[3][0], array[0][0], 3600, num, 0);
-                    int num3 = Graph.Easing(array[3][1], array[0][1], 3600, num, 0);
-                    int num4 = Graph.Easing(array[3][2], array[0][2], 3600, num, 0);
-                    this.timeZoneColors_[i] = MyFormBase.Color(num2, num3, num4, 255);
+                    int fadeSec = this.apdat_.save_.ints[13];
+                    fadeSec -= 21600;
+                    int r = Graph.Easing(keyframes[3][0], keyframes[0][0], 3600, fadeSec, 0);
+                    int g = Graph.Easing(keyframes[3][1], keyframes[0][1], 3600, fadeSec, 0);
+                    int b = Graph.Easing(keyframes[3][2], keyframes[0][2], 3600, fadeSec, 0);
+                    this.timeZoneColors_[i] = MyFormBase.Color(r, g, b, 255);
                     // The light fades out during zone 0 and back in during zone 4. It is 0 in
                     // zones 1 to 3 and stays at 255 in zone 5, where only the night keyframe is
                     // applied.
-                    this.lightAlpha_ = Graph.Easing(255, 0, 3600, num, 0);
+                    this.lightAlpha_ = Graph.Easing(255, 0, 3600, fadeSec, 0);
                 }
                 else if (timeZone == 1)
                 {
-                    int num5 = this.apdat_.save_.ints[13];
-                    num5 -= 25200;
-                    int num6 = Graph.Easing(array[0][0], array[1][0], 3600, num5, 0);
-                    int num7 = Graph.Easing(array[0][1], array[1][1], 3600, num5, 0);
-                    int num8 = Graph.Easing(array[0][2], array[1][2], 3600, num5, 0);
-                    this.timeZoneColors_[i] = MyFormBase.Color(num6, num7, num8, 255);
+                    int fadeSec = this.apdat_.save_.ints[13];
+                    fadeSec -= 25200;
+                    int r = Graph.Easing(keyframes[0][0], keyframes[1][0], 3600, fadeSec, 0);
+                    int g = Graph.Easing(keyframes[0][1], keyframes[1][1], 3600, fadeSec, 0);
+                    int b = Graph.Easing(keyframes[0][2], keyframes[1][2], 3600, fadeSec, 0);
+                    this.timeZoneColors_[i] = MyFormBase.Color(r, g, b, 255);
                     this.lightAlpha_ = 0;
                 }
                 else if (timeZone == 2)
                 {
-                    this.timeZoneColors_[i] = MyFormBase.Color(array[1][0], array[1][1], array[1][2], 255);
+                    this.timeZoneColors_[i] = MyFormBase.Color(keyframes[1][0], keyframes[1][1], keyframes[1][2], 255);
                     this.lightAlpha_ = 0;
                 }
                 else if (timeZone == 3)
                 {
-                    int num9 = this.apdat_.save_.ints[13];
-                    num9 -= 57600;
-                    int num10 = Graph.Easing(array[1][0], array[2][0], 3600, num9, 0);
-                    int num11 = Graph.Easing(array[1][1], array[2][1], 3600, num9, 0);
-                    int num12 = Graph.Easing(array[1][2], array[2][2], 3600, num9, 0);
-                    this.timeZoneColors_[i] = MyFormBase.Color(num10, num11, num12, 255);
+                    int fadeSec = this.apdat_.save_.ints[13];
+                    fadeSec -= 57600;
+                    int r = Graph.Easing(keyframes[1][0], keyframes[2][0], 3600, fadeSec, 0);
+                    int g = Graph.Easing(keyframes[1][1], keyframes[2][1], 3600, fadeSec, 0);
+                    int b = Graph.Easing(keyframes[1][2], keyframes[2][2], 3600, fadeSec, 0);
+                    this.timeZoneColors_[i] = MyFormBase.Color(r, g, b, 255);
                     this.lightAlpha_ = 0;
                 }
                 else if (timeZone == 4)
                 {
-                    int num13 = this.apdat_.save_.ints[13];
-                    num13 -= 68400;
-                    int num14 = Graph.Easing(array[2][0], array[3][0], 3600, num13, 0);
-                    int num15 = Graph.Easing(array[2][1], array[3][1], 3600, num13, 0);
-                    int num16 = Graph.Easing(array[2][2], array[3][2], 3600, num13, 0);
-                    this.timeZoneColors_[i] = MyFormBase.Color(num14, num15, num16, 255);
-                    this.lightAlpha_ = Graph.Easing(0, 255, 3600, num13, 0);
+                    int fadeSec = this.apdat_.save_.ints[13];
+                    fadeSec -= 68400;
+                    int r = Graph.Easing(keyframes[2][0], keyframes[3][0], 3600, fadeSec, 0);
+                    int g = Graph.Easing(keyframes[2][1], keyframes[3][1], 3600, fadeSec, 0);
+                    int b = Graph.Easing(keyframes[2][2], keyframes[3][2], 3600, fadeSec, 0);
+                    this.timeZoneColors_[i] = MyFormBase.Color(r, g, b, 255);
+                    this.lightAlpha_ = Graph.Easing(0, 255, 3600, fadeSec, 0);
                 }
                 else if (timeZone == 5)
                 {
-                    this.timeZoneColors_[i] = MyFormBase.Color(array[3][0], array[3][1], array[3][2], 255);
+                    this.timeZoneColors_[i] = MyFormBase.Color(keyframes[3][0], keyframes[3][1], keyframes[3][2], 255);
                 }
             }
         }
