@@ -803,7 +803,7 @@ namespace form
 				touchCameraSpeed_.Set(0f, 0f, 0f);
 				touchDragCamera_ = true;
 				touchBuildDrag_ = false;
-				cursorHideWait_ = 40;
+				cursorHideWait_ = CURSOR_HIDE_WAIT;
 				buildDownX_ = e.x;
 				buildDownY_ = e.y;
 
@@ -936,7 +936,7 @@ namespace form
 				}
 				if (state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
 				{
-					cursorHideWait_ = 40;
+					cursorHideWait_ = CURSOR_HIDE_WAIT;
 				}
 				cameraPoint = null;
 				// touchCameraPoint_ keeps the last five deltas with the newest at index 0; once

@@ -728,7 +728,7 @@ namespace form
 				return;
 			}
 
-			if (!isPinch_ && pinchScaleFrame_ >= 40)
+			if (!isPinch_ && pinchScaleFrame_ >= PinchScaleHideFrame)
 			{
 				return;
 			}

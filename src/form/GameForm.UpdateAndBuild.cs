@@ -862,7 +862,7 @@ namespace form
                     // While a pan is still coasting in states 0 and 4, the cursor stays hidden.
                     if (this.touchCameraSpeed_.GetX() == 0f && this.touchCameraSpeed_.GetZ() == 0f)
                     {
-                        this.cursorHideWait_ = 40;
+                        this.cursorHideWait_ = CURSOR_HIDE_WAIT;
                     }
                     else if (this.state_ == 0 || this.state_ == 4)
                     {
@@ -909,7 +909,7 @@ namespace form
             bool moved = oldCursorX != this.apdat_.save_.ints[1] || oldCursorY != this.apdat_.save_.ints[2];
             if (moved)
             {
-                this.cursorHideWait_ = 40;
+                this.cursorHideWait_ = CURSOR_HIDE_WAIT;
             }
             else
             {

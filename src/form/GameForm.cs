@@ -73,7 +73,7 @@ namespace form
             }
         };
 
-        public const int PINCH_SACLE_PADDING = 40;
+        public const int PINCH_SCALE_PADDING = 40;
         private const int PinchScaleHideFrame = 40;
 
         public const int CURSOR_HIDE_WAIT = 40;
