@@ -51,10 +51,10 @@ namespace form
 			errLine_ = 0;
 
 			//  スケールを許容範囲に収める
-			int smax = 0; 
-			smax = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()) ; 
-			if( smax != scale_ ){
-				SetScale(smax);
+			int clampedScale = 0; 
+			clampedScale = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()) ; 
+			if( clampedScale != scale_ ){
+				SetScale(clampedScale);
 			}
 
 			try
@@ -71,12 +71,12 @@ namespace form
 			}
 
 			//  touchMan描画
-			foreach (object[] q in touchQueue_)
+			foreach (object[] touch in touchQueue_)
 			{
 				GameView.AddTouch(
-					(q[0] == null) ? g : (Graphics)q[0], (int)q[1],
-					(int)q[2], (int)q[3], (int)q[4], (int)q[5], (int)q[6],
-					(TouchOption)q[7]
+					(touch[0] == null) ? g : (Graphics)touch[0], (int)touch[1],
+					(int)touch[2], (int)touch[3], (int)touch[4], (int)touch[5], (int)touch[6],
+					(TouchOption)touch[7]
 				);
 			}
 			touchQueue_.Clear();
@@ -189,10 +189,10 @@ namespace form
 
 			//  時間
 			int sec = apdat_.save_.ints[13];
-			int min = sec / 60 / 60;
-			int hour = (sec / 60) % 60;
+			int hour = sec / 60 / 60;
+			int minute = (sec / 60) % 60;
 			Matrix m = new Matrix();
-			m.SetRotate(hour * 6, 1.5f, 9);
+			m.SetRotate(minute * 6, 1.5f, 9);
 			g.PushMatrix(m);
 			apdat_.DrawSebScale(g,
 				VIEW_W - 114, 10,
@@ -200,7 +200,7 @@ namespace form
 				50
 			);
 			g.PopMatrix();
-			m.SetRotate((min * 60 + hour) * 6 / 12, 1.5f, 9);
+			m.SetRotate((hour * 60 + minute) * 6 / 12, 1.5f, 9);
 			g.PushMatrix(m);
 			apdat_.DrawSebScale(g,
 				VIEW_W - 114, 10,
@@ -209,8 +209,8 @@ namespace form
 			);
 			g.PopMatrix();
 			apdat_.DrawNumImage(g,
-			min.ToString() + ":" +
-			(hour).ToString().PadLeft(2, '0'), 23, VIEW_W - 76, 1, 4, false, 50);
+			hour.ToString() + ":" +
+			(minute).ToString().PadLeft(2, '0'), 23, VIEW_W - 76, 1, 4, false, 50);
 
 
 			// 客数
@@ -424,7 +424,7 @@ namespace form
 			int drawX = (VIEW_W - width) / 2;
 			int drawY = VIEW_H - heightArr[0] - 25;
 
-			int[][] hotelButtons = new int[][] { 
+			int[][] buildModeButtons = new int[][] { 
 				new int[] { 0, 21 }, 
 				new int[] { 1, 1 },
 				new int[] { 2, 20 }
@@ -435,16 +435,16 @@ namespace form
 			{
 				int w = widthArr[i];
 				int h = heightArr[i];
-				Shortcut.Type type = (Shortcut.Type)hotelButtons[i][0];
+				Shortcut.Type type = (Shortcut.Type)buildModeButtons[i][0];
 
 				//  先頭は空き
-				if (hotelButtons[i][0] == 0)
+				if (buildModeButtons[i][0] == 0)
 				{
 					drawX += w;
 				}
 				else
                 {
-					Shortcut.AddShortcut(g, type, drawX, drawY, hotelButtons[i][1], false, null);
+					Shortcut.AddShortcut(g, type, drawX, drawY, buildModeButtons[i][1], false, null);
 					drawX += w;
 				}
 			}
@@ -485,8 +485,8 @@ namespace form
 				return;
 			}
 
-			MissionManager mm = MissionManager.GetInstance();
-			if(!mm.IsChallenging())
+			MissionManager mission = MissionManager.GetInstance();
+			if(!mission.IsChallenging())
             {
 				return;
             }
@@ -506,7 +506,7 @@ namespace form
 
 			//  ミッションゲージ
 			g.PushFont(10);
-			mm.DrawProgressGauge(g, x + 15, y + 4);
+			mission.DrawProgressGauge(g, x + 15, y + 4);
 
 			int nextDayTimeWidth = apdat_.DrawNumImage(g,
 				apdat_.GetRealMonth() + "/" + apdat_.GetRealDay(),
@@ -525,7 +525,7 @@ namespace form
 			);
 
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(mm.MakeTodayMissionTermText(), x + 113, y + 18, 2);
+			g.DrawString(mission.MakeTodayMissionTermText(), x + 113, y + 18, 2);
 			g.PopFont();
 
 			//  ボタン
@@ -865,8 +865,8 @@ namespace form
 				apdat_.DrawZSortObjects(g);
 
 				//ベースレイヤの深度を超えたレイヤに描画する
-				MeshManager mm = g.GetMeshManager();
-				mm.SetDepthLayer(apdat_.depthLayerMax_ + 1);
+				MeshManager meshManager = g.GetMeshManager();
+				meshManager.SetDepthLayer(apdat_.depthLayerMax_ + 1);
 
 				if (apdat_.GetPriority() == 0)
 				{
