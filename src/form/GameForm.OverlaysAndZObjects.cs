@@ -530,8 +530,8 @@ namespace form {
         int seb = human.seb_;
         int frame = human.frame_;
         if (human.overwriteSeb_ != -1) seb = human.overwriteSeb_;
-        kairo.unity.ui.Seb hseb = apdat_.resBody_.seb[seb];
-        int[] brect = apdat_.GetBRectSeb(hseb, x, y, frame);
+        kairo.unity.ui.Seb humanSeb = apdat_.resBody_.seb[seb];
+        int[] brect = apdat_.GetBRectSeb(humanSeb, x, y, frame);
         // Skips people whose sprite bounds miss the view; only these people get UpdatePaintInfo.
         if (!KairoMath.CheckHitRect(brect[0], brect[1], brect[2], brect[3], VIEW_X, VIEW_Y, VIEW_W, VIEW_H)) continue;
 
@@ -549,7 +549,7 @@ namespace form {
 
         // Each sprite layer is queued at depth_ + i + 1, so layers keep their order above the
         // person's own depth. Alpha is passed offset by 1000.
-        for (int i = 0, layersNum = hseb.GetLayersNum(); i < layersNum; ++i) {
+        for (int i = 0, layersNum = humanSeb.GetLayersNum(); i < layersNum; ++i) {
           apdat_.InsertZSortObject(human.characterIndex_, 5, human.depth_ + i + 1, seb, frame, x, y, i, alpha + 1000, bodyColor);
         }
 
@@ -573,8 +573,8 @@ namespace form {
         }
 
         if (human.Check(512)) {
-          data.Character charac = human.GetCharacter();
-          if (charac.generation_ == 3) {
+          data.Character character = human.GetCharacter();
+          if (character.generation_ == 3) {
             apdat_.InsertZSortObject(0, 9, human.depth_ + 1, 67, 0, x, y - 37);
           }
         }
@@ -640,8 +640,8 @@ namespace form {
     /// </summary>
     public void MakeZObjects(Graphics g, game.Map map) {
       /* back up the view size temporarily. */
-      int bak_view_w = VIEW_W;
-      int bak_view_h = VIEW_H;
+      int savedViewW = VIEW_W;
+      int savedViewH = VIEW_H;
 
       try {
         VIEW_W = GetGameWidth();
@@ -679,8 +679,8 @@ namespace form {
         }
       } finally {
         /* restore the view size. */
-        VIEW_W = bak_view_w;
-        VIEW_H = bak_view_h;
+        VIEW_W = savedViewW;
+        VIEW_H = savedViewH;
       }
     }
   }
