@@ -81,8 +81,8 @@ namespace form{
                 if(stairModel.Check(ChipModel.FLAG_ESCALATOR) && !dynamic){
                     continue;
                 }
-                var mc = map.GetMapChipAt(stair.floor_, stair.xi_, stair.yi_);
-                if(mc == null){
+                var stairChip = map.GetMapChipAt(stair.floor_, stair.xi_, stair.yi_);
+                if(stairChip == null){
                     continue;
                 }
                 MapChip target;
@@ -114,11 +114,11 @@ namespace form{
                 if(target == null){
                     continue;
                 }
-                var flo0 = mc.floor_;
-                var flo1 = target.floor_;
-                if(visibleFloor_[flo0] || visibleFloor_[flo1]){
-                    if(!viewMapChips_.Contains (mc)){
-                        viewMapChips_.Add(mc);
+                var stairFloor = stairChip.floor_;
+                var targetFloor = target.floor_;
+                if(visibleFloor_[stairFloor] || visibleFloor_[targetFloor]){
+                    if(!viewMapChips_.Contains (stairChip)){
+                        viewMapChips_.Add(stairChip);
                     }
                     if(!viewMapChips_.Contains(target)){
                         viewMapChips_.Add(target);
@@ -139,26 +139,26 @@ namespace form{
                 var chip = viewMapChips_.ElementAt(w);
                 var x = drawOffsetX + chip.drawX_;
                 var y = drawOffsetY + chip.drawY_;
-                var static_flags = 0xff;
+                var alpha = 0xff;
                 var model = chip.GetModel(false);
                 var isUnderGround = map.IsUnderground(chip.floor_);
-                int add_flag = -1;
+                int addColor = -1;
                 if(((state_ == STATE_BUILD || state_ == STATE_REPLACE)
                   && !IsBuildPossibleOn(chip, buildNo_, null, -1))
                   || (state_ == FormMain.PT_DECO && chip.CheckView(MapChip.DVIEW_CURSOR))){
-                    static_flags = 128;
+                    alpha = 128;
                 }
                 if(state_ == STATE_BUILD || state_ == STATE_REPLACE){
                     if(!IsVisible(chip.floor_)){
-                        add_flag = ext.util.Lib.GetColorOfRGB (160, 160, 160);
+                        addColor = ext.util.Lib.GetColorOfRGB (160, 160, 160);
                     }
                 }
                 if(apdat_.GetPriority() == 0 && state_ == FormMain.PT_DECO
                   && model.Check(ChipModel.FLAG_TIME_ZONE_COLOR) && !isUnderGround){
-                    add_flag = timeZoneColors_[0];
+                    addColor = timeZoneColors_[0];
                 }
                 if(chip.color_ != 0){
-                    add_flag = chip.color_;
+                    addColor = chip.color_;
                 }
                 var enable = !model.IsEmptyChip();
                 if(!IsVisible(chip.floor_) && chip.GetModelType() == ChipModel.TYPE_STAIR){
@@ -173,28 +173,28 @@ namespace form{
                     if(state_ == STATE_EXPAND && chip.CheckView(MapChip.DVIEW_CURSOR_2)){
                         if((expandMode_ == 1 && model.id_ == apdat_.expandableChip_)
                           || (expandMode_ == 0 && (model.id_ == apdat_.hideChip_ || model.id_ == 54 || model.id_ == 59))){
-                            var spModel = apdat_.chipModels_[apdat_.hideChip_];
-                            seb = spModel.seb_;
+                            var hideModel = apdat_.chipModels_[apdat_.hideChip_];
+                            seb = hideModel.seb_;
                             frame = 0;
                             hiddenByCursor = true;
 						}
 					}
                     if(!hiddenByCursor && (model.id_ == apdat_.hideChip_ || model.id_ == apdat_.expandableChip_)){
 						if(floor == map.GetGroundFloorIndex())
-						{	var wpModel = apdat_.chipModels_[apdat_.wildChip_];
-							seb = wpModel.seb_;
+						{	var wildModel = apdat_.chipModels_[apdat_.wildChip_];
+							seb = wildModel.seb_;
 							frame = (chip.xi_ + chip.yi_) % 3;
 						 }
 						else if(floor < map.GetGroundFloorIndex())
-						{	var wpModel = apdat_.chipModels_[10];
-							seb = wpModel.seb_;
+						{	var undergroundModel = apdat_.chipModels_[10];
+							seb = undergroundModel.seb_;
 						 }
 						else
 							continue;
 					}
 					else if(!hiddenByCursor && model.id_ == 54 && !map.IsExpandedArea(chip.expandableAreaId_, floor))
-					{	var wpModel = apdat_.chipModels_[apdat_.wildChip_];
-						seb = wpModel.seb_;
+					{	var wildModel = apdat_.chipModels_[apdat_.wildChip_];
+						seb = wildModel.seb_;
 						frame = (chip.xi_ + chip.yi_) % 3;
 						enableLight = false;
 					}
@@ -203,12 +203,12 @@ namespace form{
                         frame = loopCounter_ % apdat_.resChip_.seb[seb].GetMaxFrame();
                     }
                     if(Config.DEBUG && MyConfig.DEBUG_GAME_FORM){
-                        apdat_.InsertZSortObject(chip.landId_, 3, chip.depth_ + 1, 77, chip.landId_, x + 30, y - 15, 0, static_flags, add_flag);
+                        apdat_.InsertZSortObject(chip.landId_, 3, chip.depth_ + 1, 77, chip.landId_, x + 30, y - 15, 0, alpha, addColor);
                         if(kairo.unity.util.BitUtil.Check(chip.flag_, MapChip.FLAG_SPECIAL)){
-                            add_flag = MyFormBase.Color(255, 0, 0, 255);
+                            addColor = MyFormBase.Color(255, 0, 0, 255);
                         }
                     }
-                    apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_, seb, frame, x, y, 0, static_flags, add_flag);
+                    apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_, seb, frame, x, y, 0, alpha, addColor);
 					if(apdat_.GetPriority() == 0 && enableLight && model.sebLight_ != -1 && lightAlpha_ > 0)
 					{	apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, model.sebLight_, frame, x, y, 0, lightAlpha_ + 1000);
 					}
@@ -219,15 +219,15 @@ namespace form{
 						{	var wallSeb = isUnderGround ? 301 : 300;
 							var neighbor = map.GetMapChipAt(floor, chip.xi_, chip.yi_ - 1);
 							if(apdat_.CheckWall(chip, neighbor, 0))
-								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 0, x, y, 0, 255, add_flag);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 0, x, y, 0, 255, addColor);
 							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
 								if(neighbor.GetParent().xi_ - 1 == chip.xi_)
-									apdat_.InsertZSortObject(chip.landId_, 4, prior + 1, wallSeb, 8, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, prior + 1, wallSeb, 8, x, y, 0, 255, addColor);
 								else
-									apdat_.InsertZSortObject(chip.landId_, 4, prior + 1, wallSeb, 9, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, prior + 1, wallSeb, 9, x, y, 0, 255, addColor);
 							 }
 							neighbor = map.GetMapChipAt(floor, chip.xi_ - 1, chip.yi_);
 							if(apdat_.CheckWall(chip, neighbor, 3))
@@ -235,32 +235,32 @@ namespace form{
 								if(neighbor.GetModelType() == ChipModel.TYPE_FOREST)
 								{	index = 16;
 								}
-								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, index, x, y, 0, 255, add_flag);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, index, x, y, 0, 255, addColor);
 							}
 							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
 								if(neighbor.GetParent().yi_ == chip.yi_)
-									apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 10, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 10, x, y, 0, 255, addColor);
 								else
-									apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 11, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 11, x, y, 0, 255, addColor);
 							}
 							neighbor = map.GetMapChipAt(floor, chip.xi_, chip.yi_ + 1);
 							if(apdat_.CheckWall(chip, neighbor, 2))
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
-								apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 2, x, y, 0, 255, add_flag);
+								apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 2, x, y, 0, 255, addColor);
 							}
 							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
 								if(neighbor.GetParent().xi_ - 1 == chip.xi_)
-									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 12, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 12, x, y, 0, 255, addColor);
 								else
-									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 13, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 13, x, y, 0, 255, addColor);
 							}
 							neighbor = map.GetMapChipAt(floor, chip.xi_ + 1, chip.yi_);
 							if(apdat_.CheckWall(chip, neighbor, 1))
@@ -271,16 +271,16 @@ namespace form{
 								if(neighbor.GetModelType() == ChipModel.TYPE_FOREST)
 								{	index = 16;
 								}
-								apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, index, x, y, 0, 255, add_flag);
+								apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, index, x, y, 0, 255, addColor);
 							}
 							else if(neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == ChipModel.TYPE_STAIR)
 							{	var prior = chip.depth_;
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
 								if(neighbor.GetParent().yi_ == chip.yi_)
-									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 14, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 14, x, y, 0, 255, addColor);
 								else
-									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 15, x, y, 0, 255, add_flag);
+									apdat_.InsertZSortObject(chip.landId_, 4, prior + 999, wallSeb, 15, x, y, 0, 255, addColor);
 							}
 						}
 						if(model.type_ == ChipModel.TYPE_FENCE)
@@ -290,12 +290,12 @@ namespace form{
 								if(chip.CheckChild())
 									prior = chip.GetParent().depth_;
 								int sebInd = isUnderGround ? 304 : 302;
-								apdat_.InsertZSortObject(chip.landId_, 4, prior + 998, sebInd, 1, x, y, 0, 255, add_flag);
+								apdat_.InsertZSortObject(chip.landId_, 4, prior + 998, sebInd, 1, x, y, 0, 255, addColor);
 							 }
 							neighbor = map.GetMapChipAt(floor, chip.xi_ - 1, chip.yi_);
 							if(CheckPlatformFence(neighbor))
 							{	int sebInd = isUnderGround ? 304 : 302;
-								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, sebInd, 3, x, y, 0, 255, add_flag);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, sebInd, 3, x, y, 0, 255, addColor);
 							}
 						}
 						if(model.Check (4))
@@ -344,25 +344,25 @@ namespace form{
 				var tm = chip.GetModel();
 				if(isFrontCut_)
 				{	if(state_ == STATE_BUILD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT)
-					{	var c2 = GetCursorChip(true);
-						if(c2 != null){
-							var topLeft2 = chip.building_.mapchips_[0][0];
-							if(c2.floor_ == chip.floor_ && (topLeft2.xi_ > c2.xi_ || topLeft2.yi_ > c2.yi_)){
+					{	var cursorChip = GetCursorChip(true);
+						if(cursorChip != null){
+							var topLeft = chip.building_.mapchips_[0][0];
+							if(cursorChip.floor_ == chip.floor_ && (topLeft.xi_ > cursorChip.xi_ || topLeft.yi_ > cursorChip.yi_)){
 								continue;
 							}
 						}
 					}
 				}
 				if (chip.IsConstructing ()) {
-					int bfModelNo = chip.GetBuildFrame();
+					int buildFrame = chip.GetBuildFrame();
 					for(int i = 0; i < tm.sizeHeight_; ++i){
 						for(int j = 0; j < tm.sizeWidth_; ++j){
-							var mcc = chip.map_.floor_[chip.floor_].mapchips_[chip.yi_ - (tm.sizeHeight_ - 1) + i][chip.xi_ - (tm.sizeWidth_ - 1) + j];
-							x = mcc.drawX_ + drawOffsetX;
-							y = mcc.drawY_ + drawOffsetY - model.height_;
-							apdat_.InsertZSortObject (chip.landId_, 4, chip.depth_ + i * 10 + j + 2 - 1, 400, bfModelNo, x, y, 0);
-							apdat_.InsertZSortObject (chip.landId_, 4, chip.depth_ + i * 10 + j + 2, 400, bfModelNo, x, y, 1);
-							apdat_.InsertZSortObject (chip.landId_, 4, chip.depth_ + i * 10 + j + 2 + 1, 400, bfModelNo, x, y, 2);
+							var buildChip = chip.map_.floor_[chip.floor_].mapchips_[chip.yi_ - (tm.sizeHeight_ - 1) + i][chip.xi_ - (tm.sizeWidth_ - 1) + j];
+							x = buildChip.drawX_ + drawOffsetX;
+							y = buildChip.drawY_ + drawOffsetY - model.height_;
+							apdat_.InsertZSortObject (chip.landId_, 4, chip.depth_ + i * 10 + j + 2 - 1, 400, buildFrame, x, y, 0);
+							apdat_.InsertZSortObject (chip.landId_, 4, chip.depth_ + i * 10 + j + 2, 400, buildFrame, x, y, 1);
+							apdat_.InsertZSortObject (chip.landId_, 4, chip.depth_ + i * 10 + j + 2 + 1, 400, buildFrame, x, y, 2);
 						}
 					}
 				} else if(chip.IsWanted()){
@@ -374,7 +374,7 @@ namespace form{
 						continue;
 					}
 					apdat_.InsertZSortObject(
-						chip.landId_, 4, chip.depth_ + 1, tm.seb_, 0, x, y, 0, static_flags, add_flag
+						chip.landId_, 4, chip.depth_ + 1, tm.seb_, 0, x, y, 0, alpha, addColor
 					);
 				} else{
 					y -= model.height_;
@@ -383,13 +383,13 @@ namespace form{
 					int frame = chip.GetFrame ();
 					var enableLight = true;
 					if (state_ == STATE_EXPAND && expandMode_ == 0 && chip.CheckView(MapChip.DVIEW_CURSOR_2)) {
-						var spModel = apdat_.chipModels_[apdat_.hideChip_];
-						seb = spModel.seb_;
+						var hideModel = apdat_.chipModels_[apdat_.hideChip_];
+						seb = hideModel.seb_;
 						frame = 0;
 						enableLight = false;
 					} else if(tm.id_ == 59 && !map.IsExpandedArea(chip.expandableAreaId_, chip.floor_))
-					{	var wpModel = apdat_.chipModels_[apdat_.wildChip_];
-						seb = wpModel.seb_;
+					{	var wildModel = apdat_.chipModels_[apdat_.wildChip_];
+						seb = wildModel.seb_;
 						frame = (chip.xi_ + chip.yi_) % 3;
 						enableLight = false;
 					 }
@@ -407,11 +407,11 @@ namespace form{
 					if(b.sebFrame_ != -1)
 						frame = b.sebFrame_;
 					if(tm.Check(ChipModel.FLAG_NO_STOCK) && b.GetStockMax () > 0 && b.GetStock() <= 0)
-						add_flag = MyFormBase.Color(128, 128, 128, 255);
+						addColor = MyFormBase.Color(128, 128, 128, 255);
 					if(state_ == STATE_BUILD || state_ == STATE_DESTRUCT
 					  || state_ == STATE_REPLACE){
 						if(tm.type_ == ChipModel.TYPE_STAIR){
-							static_flags = 1064;
+							alpha = 1064;
 						}
 					}	
 					int layer = 0;
@@ -421,11 +421,11 @@ namespace form{
 							layer = 3 - frame_ / 2 % 4;
 						else
 							layer = frame_ / 2 % 4;
-						apdat_.InsertZSortObject(chip.landId_, 4, prior + 500, seb, frame, x, y, 4, static_flags, add_flag);
-						apdat_.InsertZSortObject(chip.landId_, 4, prior + 996, seb, frame, x, y, 5, static_flags, add_flag);
+						apdat_.InsertZSortObject(chip.landId_, 4, prior + 500, seb, frame, x, y, 4, alpha, addColor);
+						apdat_.InsertZSortObject(chip.landId_, 4, prior + 996, seb, frame, x, y, 5, alpha, addColor);
 					}
 					if(tm.type_ == ChipModel.TYPE_ELEVATOR)
-					{	apdat_.InsertZSortObject(chip.landId_, 4, prior++, seb, frame, x, y, 0, static_flags, add_flag);
+					{	apdat_.InsertZSortObject(chip.landId_, 4, prior++, seb, frame, x, y, 0, alpha, addColor);
 						prior++;
 						int id = frame;
 						int sebStair = 0;
@@ -441,22 +441,22 @@ namespace form{
 								npc = 353 + (id * 2);
 						}
 						if(npc != -1)
-							apdat_.InsertZSortObject(chip.landId_, 4, prior++, npc, sebStair, x, y, layer, static_flags, add_flag);
-						apdat_.InsertZSortObject(chip.landId_, 4, prior++, seb, frame, x, y, 2, static_flags, add_flag);
-						apdat_.InsertZSortObject(chip.landId_, 4, prior, seb, frame, x, y, 3, static_flags, add_flag);
+							apdat_.InsertZSortObject(chip.landId_, 4, prior++, npc, sebStair, x, y, layer, alpha, addColor);
+						apdat_.InsertZSortObject(chip.landId_, 4, prior++, seb, frame, x, y, 2, alpha, addColor);
+						apdat_.InsertZSortObject(chip.landId_, 4, prior, seb, frame, x, y, 3, alpha, addColor);
 					}
 					else
-					{	apdat_.InsertZSortObject(chip.landId_, 4, prior, seb, frame, x, y, layer, static_flags, add_flag);
+					{	apdat_.InsertZSortObject(chip.landId_, 4, prior, seb, frame, x, y, layer, alpha, addColor);
 					}
 					if(tm.type_ == 14)
 					{	if(frame == 0 || frame == 3)
-							apdat_.InsertZSortObject(chip.landId_, 4, prior + 4, 303, frame, x, y, 0, static_flags, add_flag);
+							apdat_.InsertZSortObject(chip.landId_, 4, prior + 4, 303, frame, x, y, 0, alpha, addColor);
 					}
 					if(tm.id_ == 60){
 						foreach(var platform in map.platforms_){
 							if(platform.floor_ == chip.floor_
 							  && platform.RectLeftUpBase.Contains(chip.xi_, chip.yi_)){
-								apdat_.InsertZSortObject(chip.landId_, ApipIdManager.AP_MANAGER_IMAGE_PSEUDO_MODEL, prior + 1, 34, platform.platformNo_ + 1, x + 23, y - 12, 0, static_flags, add_flag);
+								apdat_.InsertZSortObject(chip.landId_, ApipIdManager.AP_MANAGER_IMAGE_PSEUDO_MODEL, prior + 1, 34, platform.platformNo_ + 1, x + 23, y - 12, 0, alpha, addColor);
 								break;
 							}
 						}
@@ -586,65 +586,65 @@ namespace form{
 		{	if(chip == null)
 				return;
 			var map = apdat_.map_;
-			var es = chip.GetParent();
-			var floor = es.floor_ + 1;
+			var parent = chip.GetParent();
+			var floor = parent.floor_ + 1;
 			if(floor >= map.GetFloorsMaxNum())
 				return;
 			if(IsVisible(floor))
 				return;
 			var model = apdat_.chipModels_[buildNo_];
 			var offset = Map.GetUpFloorStairOffset(model, buildDir_);
-			var oxi = es.xi_ + offset[0];
-			var oyi = es.yi_ + offset[1];
-			int ixi = 0;
-			int iyi = 0;
+			var upperXi = parent.xi_ + offset[0];
+			var upperYi = parent.yi_ + offset[1];
+			int maxXi = 0;
+			int maxYi = 0;
 			if(model.type_ == ChipModel.TYPE_STAIR)
 			{	if(model.Check (ChipModel.FLAG_ESCALATOR))
 				{	if(buildDir_ == 0)
-					{	ixi = (oxi + 2);
-						iyi = (oyi + 3);
+					{	maxXi = (upperXi + 2);
+						maxYi = (upperYi + 3);
 					}
 					else if(buildDir_ == 1)
-					{	ixi = (oxi + 2);
-						iyi = (oyi + 2);
+					{	maxXi = (upperXi + 2);
+						maxYi = (upperYi + 2);
 					}
 					else if(buildDir_ == 2)
-					{	ixi = (oxi + 2);
-						iyi = (oyi + 2);
+					{	maxXi = (upperXi + 2);
+						maxYi = (upperYi + 2);
 					}
 					else if(buildDir_ == 3)
-					{	ixi = (oxi + 3);
-						iyi = (oyi + 2);
+					{	maxXi = (upperXi + 3);
+						maxYi = (upperYi + 2);
 					}
 				}
 				else
 				{	if(buildDir_ == 0)
-					{	ixi = (oxi + 2);
-						iyi = (oyi + 3);
+					{	maxXi = (upperXi + 2);
+						maxYi = (upperYi + 3);
 					}
 					else if(buildDir_ == 1)
-					{	ixi = (oxi + 2);
-						iyi = (oyi + 2);
+					{	maxXi = (upperXi + 2);
+						maxYi = (upperYi + 2);
 					}
 					else if(buildDir_ == 2)
-					{	ixi = (oxi + 2);
-						iyi = (oyi + 2);
+					{	maxXi = (upperXi + 2);
+						maxYi = (upperYi + 2);
 					}
 					else if(buildDir_ == 3)
-					{	ixi = (oxi + 3);
-						iyi = (oyi + 2);
+					{	maxXi = (upperXi + 3);
+						maxYi = (upperYi + 2);
 					}
 				}
 			}
 			else if(model.type_ == ChipModel.TYPE_ELEVATOR)
-			{	ixi = (oxi + 2);
-				iyi = (oyi + 2);
+			{	maxXi = (upperXi + 2);
+				maxYi = (upperYi + 2);
 			}
-			for(int i = 0; i < iyi; ++i)
-			{	for(int j = 0; j < ixi; ++j)
-				{	var mcc = map.GetMapChipAt(floor, j, i);
-					if(IsInScreen (mcc))
-						viewMapChips.Add(mcc);
+			for(int i = 0; i < maxYi; ++i)
+			{	for(int j = 0; j < maxXi; ++j)
+				{	var upperChip = map.GetMapChipAt(floor, j, i);
+					if(IsInScreen (upperChip))
+						viewMapChips.Add(upperChip);
 				}
 			}
 		}
@@ -706,8 +706,8 @@ namespace form{
             if(!chip.GetModel().Check(16) || !chip.GetModel().Check(ChipModel.FLAG_MANSION)){
                 return;
             }
-			var cp = chip.GetModel().capacity_;
-            if(cp <= 0){
+			var capacity = chip.GetModel().capacity_;
+            if(capacity <= 0){
                 return;
             }
 			var count = chip.building_.CountVisitingHumans();
@@ -717,19 +717,19 @@ namespace form{
 			var offsetX = 4;
 			var offsetY = -50;
             var z = 0;
-            if(cp > 4){
+            if(capacity > 4){
                 offsetX = -13;
                 offsetY = -73;
                 z = 1;
             }
-			var array = chip.building_.GetVisitingHumanIndices ();
+			var visitorIds = chip.building_.GetVisitingHumanIndices ();
 			int n = -1;
         	for(int i = 0; i < count; ++i)
-        	{	var h0 = array.ElementAt (i);
+        	{	var visitorId = visitorIds.ElementAt (i);
 				Human human = null;
-				foreach(var h1 in apdat_.map_.allHumans_){
-					if(h1.id_ == h0){
-						human = h1;
+				foreach(var candidate in apdat_.map_.allHumans_){
+					if(candidate.id_ == visitorId){
+						human = candidate;
 						break;
 					}
 				}
