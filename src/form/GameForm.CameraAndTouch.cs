@@ -427,11 +427,11 @@ namespace form
 			human.SetPosition(center[0], center[1], dir);
 
 			// The human targets a random ticket machine in the same land as the spawn chip.
-			Vector<game.Building> BuildingsSamePrei = ext.util.IntExtensions.Where(map.ticketMachines_, (game.Building b) =>
+			Vector<game.Building> ticketMachinesInLand = ext.util.IntExtensions.Where(map.ticketMachines_, (game.Building b) =>
 			{
 				return b.mapchip_.landId_ == chip.landId_;
 			} );
-			game.Building building = ext.util.IntExtensions.Random(BuildingsSamePrei);
+			game.Building building = ext.util.IntExtensions.Random(ticketMachinesInLand);
 			// With no ticket machine in that land, the human walks to another spawn point in the
 			// same land but a different column and is then removed, and bit 256 is set. If there
 			// is no such point, it is removed at once.
@@ -456,13 +456,13 @@ namespace form
 			}
 			// The human already exists, so every failure from here queues AddCommandRemove rather
 			// than leaving it idle.
-			game.MapChip chip2 = building.mapchip_;
-			if (chip2 == null)
+			game.MapChip targetChip = building.mapchip_;
+			if (targetChip == null)
 			{
 				human.AddCommandRemove();
 				return;
 			}
-			human.SetTarget(map, chip2.floor_, chip2.xi_, chip2.yi_, 0);
+			human.SetTarget(map, targetChip.floor_, targetChip.xi_, targetChip.yi_, 0);
 			Vector<game.Platform> connectedPlatforms = map.GetConnectedPlatforms(chip);
 			// The platform is chosen at random among the platforms connected to the spawn chip
 			// whose Route is not -1.
@@ -692,21 +692,21 @@ namespace form
 			}
 			game.Map map = apdat_.maps_[0];
 			int floorNum = map.floor_.Length;
-			int groudFloorIndex = map.GetGroundFloorIndex();
+			int groundFloorIndex = map.GetGroundFloorIndex();
 			// Underground floors (indices below the ground index) are shown exclusively. Example
 			// with ground index 2 and floors 2 and 3 visible: tapping 0 leaves only 0 visible, and
 			// then tapping 3 hides 0 and shows 3. With no underground floor visible, tapping a
 			// floor at or above the ground index just toggles it.
-			int undergroundVisibleNum = Lib.Count(visibleFloor_, true, 0, groudFloorIndex);
+			int undergroundVisibleNum = Lib.Count(visibleFloor_, true, 0, groundFloorIndex);
 			bool isUndergroundVisible = undergroundVisibleNum > 0;
 
 			if (isUndergroundVisible)
 			{
-				if (floor >= groudFloorIndex) // 地上を表示しようとしたら、地下の表示をオフしておく
+				if (floor >= groundFloorIndex) // 地上を表示しようとしたら、地下の表示をオフしておく
 				{
 					for (int i = 0; i < floorNum; i++)
 					{
-						if (i < groudFloorIndex)
+						if (i < groundFloorIndex)
 						{
 							SetVisible(i, false, auto);
 						}
@@ -724,7 +724,7 @@ namespace form
 			}
 			else
 			{
-				if (floor >= groudFloorIndex)
+				if (floor >= groundFloorIndex)
 				{
 					SetVisible(floor, !beforeVisible, auto);
 				}
@@ -1255,8 +1255,8 @@ namespace form
 			{
 				int i = (int)human.x_ - w / 2;
 				int j = (int)human.y_ - human.GetHeight() - h;
-				bool flag = i < x && x < i + w && j < y && y < j + h;
-				if (flag && human.Visible())
+				bool hit = i < x && x < i + w && j < y && y < j + h;
+				if (hit && human.Visible())
 				{
 					int dx = (int)(human.x_ - x);
 					int dy = (int)(human.y_ - 15f - y);
