@@ -112,8 +112,8 @@ public partial class GameForm : MyFormBase
 	}
 
 	private bool[] IsBuildElevatorPossible(int floor, int[] area){
-		bool[] array;
-		array = new bool[2]{
+		bool[] possible;
+		possible = new bool[2]{
 			true,
 			true
 		};
@@ -124,7 +124,7 @@ public partial class GameForm : MyFormBase
 		int height;
 		map = this.apdat_.maps_[0];
 		if(floor + 1 >= map.GetFloorsMaxNum()){
-			array[1] = false;
+			possible[1] = false;
 		}
 		xi = area[0];
 		yi = area[1];
@@ -133,32 +133,32 @@ public partial class GameForm : MyFormBase
 		if(!this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 			return !this.IsOverlapStairFront(c);
 		})){
-			array[0] = false;
+			possible[0] = false;
 		}
 		if(!this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 			return !this.IsOverlapStairFront(c);
 		})){
-			array[1] = false;
+			possible[1] = false;
 		}
 		if(this.CheckMapChipsAny(floor, xi, yi, width, height, delegate(MapChip c){
 			return c.GetModelType(false) == ChipModel.TYPE_VILLAGE && c.GetFrame(false) != 0;
 		})){
-			array[0] = false;
+			possible[0] = false;
 		}
 		if(this.CheckMapChipsAny(floor + 1, xi, yi, width, height, delegate(MapChip c){
 			return c.GetModelType(false) == ChipModel.TYPE_VILLAGE && c.GetFrame(false) != 0;
 		})){
-			array[1] = false;
+			possible[1] = false;
 		}
 		if(!this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 			return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 		})){
-			array[0] = false;
+			possible[0] = false;
 		}
 		if(!this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 			return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 		})){
-			array[1] = false;
+			possible[1] = false;
 		}
 		if(this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 			return c.GetModelType() == ChipModel.TYPE_ELEVATOR;
@@ -166,60 +166,60 @@ public partial class GameForm : MyFormBase
 			if(this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 				return c.GetModelType() == ChipModel.TYPE_ELEVATOR;
 			})){
-				array[0] = false;
-				array[1] = false;
+				possible[0] = false;
+				possible[1] = false;
 			}
 		
 		}
 		if(floor + 1 < map.floor_.Length){
-			MapChip[][] mapchips;
-			MapChip[][] mapchips2;
-			mapchips = map.floor_[floor].mapchips_;
-			mapchips2 = map.floor_[floor + 1].mapchips_;
-			MapChip mapChip;
-			MapChip mapChip2;
-			mapChip = mapchips[yi][xi];
-			mapChip2 = mapchips2[yi][xi];
-			Building building;
-			Building building2;
-			building = mapChip.building_;
-			building2 = mapChip2.building_;
+			MapChip[][] lowerChips;
+			MapChip[][] upperChips;
+			lowerChips = map.floor_[floor].mapchips_;
+			upperChips = map.floor_[floor + 1].mapchips_;
+			MapChip lowerChip;
+			MapChip upperChip;
+			lowerChip = lowerChips[yi][xi];
+			upperChip = upperChips[yi][xi];
+			Building lowerBuilding;
+			Building upperBuilding;
+			lowerBuilding = lowerChip.building_;
+			upperBuilding = upperChip.building_;
 			ChipModel lowerModel;
 			ChipModel upperModel;
-			lowerModel = building != null?building.model_:null;
-			upperModel = building2 != null?building2.model_:null;
+			lowerModel = lowerBuilding != null?lowerBuilding.model_:null;
+			upperModel = upperBuilding != null?upperBuilding.model_:null;
 			if(lowerModel != null && lowerModel.type_ == ChipModel.TYPE_ELEVATOR){
-				if(mapChip.GetFrame() == this.buildDir_){
+				if(lowerChip.GetFrame() == this.buildDir_){
 					MapChip parent;
-					parent = mapChip.GetParent();
-					if(building != null && building.mapchip_ == parent){
+					parent = lowerChip.GetParent();
+					if(lowerBuilding != null && lowerBuilding.mapchip_ == parent){
 						if(this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 							return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 						})){
-							array[0] = true;
+							possible[0] = true;
 						}
 					}
 				}else
 				{
-					array[0] = false;
+					possible[0] = false;
 				}
 			}
 			if(upperModel != null && upperModel.type_ == ChipModel.TYPE_ELEVATOR){
-				if(mapChip2.GetFrame() == this.buildDir_){
-					if(building2 != null && building2.mapchip_ == mapChip2){
+				if(upperChip.GetFrame() == this.buildDir_){
+					if(upperBuilding != null && upperBuilding.mapchip_ == upperChip){
 						if(this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 							return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 						})){
-							array[1] = true;
+							possible[1] = true;
 						}
 					}
 				}else
 				{
-					array[1] = false;
+					possible[1] = false;
 				}
 			}
 		}
-		return array;
+		return possible;
 	}
 
 	private bool IsBuildPossible(int modelId, int floor, int[] area){
@@ -363,15 +363,15 @@ public partial class GameForm : MyFormBase
 	}
 
 	private bool CheckMapChips(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate){
-		Floor[] array;
-		array = this.apdat_.map_.floor_;
-		if(floor < 0 || floor >= array.Length){
+		Floor[] floors;
+		floors = this.apdat_.map_.floor_;
+		if(floor < 0 || floor >= floors.Length){
 			return false;
 		}
 		MapChip[][] mapchips;
 		int i;
 		int j;
-		mapchips = array[floor].mapchips_;
+		mapchips = floors[floor].mapchips_;
 		i = 0;
 		while(i < height){
 			j = 0;
@@ -387,15 +387,15 @@ public partial class GameForm : MyFormBase
 	}
 
 	private bool CheckMapChipsAny(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate){
-		Floor[] array;
-		array = this.apdat_.map_.floor_;
-		if(floor < 0 || floor >= array.Length){
+		Floor[] floors;
+		floors = this.apdat_.map_.floor_;
+		if(floor < 0 || floor >= floors.Length){
 			return false;
 		}
 		MapChip[][] mapchips;
 		int i;
 		int j;
-		mapchips = array[floor].mapchips_;
+		mapchips = floors[floor].mapchips_;
 		i = 0;
 		while(i < height){
 			j = 0;
@@ -426,7 +426,7 @@ public partial class GameForm : MyFormBase
 		MapChip mapChip;
 		mapChip = this.GetBuildRoadLast();
 		if(mapChip != null){
-			int[][] array;
+			int[][] locations;
 			ChipModel model;
 			int sizeWidth;
 			int sizeHeight;
@@ -434,7 +434,7 @@ public partial class GameForm : MyFormBase
 			model = this.apdat_.chipModels_[this.buildNo_];
 			sizeWidth = model.sizeWidth_;
 			sizeHeight = model.sizeHeight_;
-			array = new int[sizeWidth * sizeHeight][];
+			locations = new int[sizeWidth * sizeHeight][];
 			i = 0;
 			while(i < sizeHeight){
 				int j;
@@ -442,15 +442,15 @@ public partial class GameForm : MyFormBase
 				j = 0;
 				while(j < sizeWidth){
 					index = j + i * sizeWidth;
-					array[index] = new int[3];
-					array[index][0] = mapChip.xi_ - j;
-					array[index][1] = mapChip.yi_ - i;
-					array[index][2] = mapChip.floor_;
+					locations[index] = new int[3];
+					locations[index][0] = mapChip.xi_ - j;
+					locations[index][1] = mapChip.yi_ - i;
+					locations[index][2] = mapChip.floor_;
 					j += 1;
 				}
 				i += 1;
 			}
-			return array;
+			return locations;
 		}
 		return null;
 	}
@@ -504,7 +504,7 @@ public partial class GameForm : MyFormBase
 		int spriteWidth;
 		int spriteHeight;
 		int[] barPos;
-		bool flag;
+		bool touchable;
 		int x;
 		int y;
 		if(!this.apdat_.IsTopForm(this)){
@@ -523,7 +523,7 @@ public partial class GameForm : MyFormBase
 		spritePos = seb.GetSprite(0, 0);
 		spriteWidth = spritePos[4];
 		spriteHeight = spritePos[5];
-		flag = this.view_.CheckFirstTouch(19) == false;
+		touchable = this.view_.CheckFirstTouch(19) == false;
 		x = 0;
 		y = 177;
 		if(this.hideMiniMenu_){
@@ -532,7 +532,7 @@ public partial class GameForm : MyFormBase
 			this.apdat_.DrawSebScale(g, x, y + 12, seb, 4, spriteWidth / 2, spriteHeight / 2);
 			
 		}
-		if(flag){
+		if(touchable){
 			GameView.AddTouch(g, 5, x, y + 12, 8, 28, 1572864 | (this.hideMiniMenu_?1:0), TouchOption.Create(8).Margin(0, 25, 10, 10));
 		}
 		if(this.hideMiniMenu_ && this.miniMenuFrame_ >= 5){
@@ -559,7 +559,7 @@ public partial class GameForm : MyFormBase
 				if(tutorialManager.IsTutoring() && i == this.apdat_.GetMainMenu(tutorialManager.GetTargetMenu())){
 					this.apdat_.resCom_.DrawSeb(g, (float)(menuX + 18 + this.loopCounter_ / 10 % 2), (float)(menuY + 6), 139);
 				}
-				if(flag && !this.hideMiniMenu_){
+				if(touchable && !this.hideMiniMenu_){
 					GameView.AddTouch(g, 5, menuX, menuY - 10, 25, 48, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
 				}
 				i += 1;
@@ -585,18 +585,18 @@ public partial class GameForm : MyFormBase
 
 	public void StartMonthlyReport(int month){
 		BalanceRecordManager balanceRecordManager;
-		int[] array;
+		int[] profits;
 		int i;
 		int season;
 		int j;
 		balanceRecordManager = BalanceRecordManager.GetInstance();
-		array = new int[month + 1];
+		profits = new int[month + 1];
 		i = 0;
-		while(i < array.Length){
-			array[i] = balanceRecordManager.GetProfit(i);
+		while(i < profits.Length){
+			profits[i] = balanceRecordManager.GetProfit(i);
 			i += 1;
 		}
-		this.barGraph_.ChangeValues(array);
+		this.barGraph_.ChangeValues(profits);
 		this.barGraph_.SetHighlightValueIndex(month);
 		this.barGraph_.ResetFrame();
 		this.monthlyReportFrame_ = 0;
