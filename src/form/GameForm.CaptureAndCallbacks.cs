@@ -1,7 +1,6 @@
 /*
- * The GameForm members its other parts use but none declares: the callback delegates, the checks
- * for a tappable facility and a present, the photo mode (enter, take, finish) and the frame-rate
- * boost, plus two constants under the names some callers use.
+ * GameForm's callback delegates, the checks for a tappable facility and a present, the photo mode
+ * (enter, take, finish) and the frame-rate boost.
  */
 using kairo.common.cfg;
 using kairo.unity.ui;
@@ -16,12 +15,6 @@ namespace form
 
 		/** 描画コールバック */
 		public delegate void DrawMethod(Graphics g);
-
-		/** STATE_MAIN (街の画面) の別名 */
-		public const int STATE_TOWN = STATE_MAIN;
-
-		/** 夜の色の元になる時間帯色 (マップ) */
-		public const int TZ_NIGHTBASE = TIME_ZONE_COLOR_MAP;
 
 		/** true の間は静的レイヤーも毎回描き直す (カメラ移動中) */
 		public bool shouldDraw_;

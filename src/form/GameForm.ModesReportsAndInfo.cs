@@ -510,7 +510,7 @@ public partial class GameForm : MyFormBase
 		if(!this.apdat_.IsTopForm(this)){
 			return;
 		}
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return;
 		}
 		seb = this.apdat_.resCom_.seb[13];
@@ -572,7 +572,7 @@ public partial class GameForm : MyFormBase
 		if(!this.apdat_.IsTopForm(this)){
 			return;
 		}
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return;
 		}
 		this.apdat_.DrawMailIcon(g, false);
@@ -627,7 +627,7 @@ public partial class GameForm : MyFormBase
 		int previousMonth;
 		int season;
 		int previousSeason;
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return false;
 		}
 		if(this.monthlyReportStep_ == 0){
@@ -675,7 +675,7 @@ public partial class GameForm : MyFormBase
 	}
 
 	private void DrawMonthlyReport(Graphics g){
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return;
 		}
 		int x;

@@ -200,7 +200,7 @@ public class TrainManager {
 				int bgcolor = -1;
 				int place = car.GetPlaceInTrainSet();
 				if (apdat_.GetPriority() == AppData.LOADLIMIT_NORMAL) {
-					bgcolor = Lib.AddColor(apdat_.frmGame_.timeZoneColors_[GameForm.TZ_NIGHTBASE], 50, 50, 30);
+					bgcolor = Lib.AddColor(apdat_.frmGame_.timeZoneColors_[GameForm.TIME_ZONE_COLOR_MAP], 50, 50, 30);
 					
 					if (map.IsUnderground(train.floor_)) {
 						isLight = true;
