@@ -482,16 +482,16 @@ public partial class GameForm : MyFormBase
 	private void UpdateMiniMenu(){
 		this.apdat_.resCom_.seb[65].Frame();
 		this.miniMenuFrame_ += 1;
-		if(this.miniMenuFrame_ > 5){
-			this.miniMenuFrame_ = 5;
+		if(this.miniMenuFrame_ > MINI_MENU_FRAME_LENGTH){
+			this.miniMenuFrame_ = MINI_MENU_FRAME_LENGTH;
 		}
 		if(this.hideMiniMenu_){
-			this.miniMenuOffsetX_ = Graph.Easing(0, -50, 5, this.miniMenuFrame_, 80);
-			if(this.miniMenuFrame_ >= 5){
+			this.miniMenuOffsetX_ = Graph.Easing(0, -MINI_MENU_W, MINI_MENU_FRAME_LENGTH, this.miniMenuFrame_, 80);
+			if(this.miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH){
 				this.miniMenuList_ = null;
 			}
 		}else{
-			this.miniMenuOffsetX_ = Graph.Easing(-50, 0, 5, this.miniMenuFrame_, 80);
+			this.miniMenuOffsetX_ = Graph.Easing(-MINI_MENU_W, 0, MINI_MENU_FRAME_LENGTH, this.miniMenuFrame_, 80);
 		}
 		
 	}
@@ -535,7 +535,7 @@ public partial class GameForm : MyFormBase
 		if(touchable){
 			GameView.AddTouch(g, 5, x, y + 12, 8, 28, 1572864 | (this.hideMiniMenu_?1:0), TouchOption.Create(8).Margin(0, 25, 10, 10));
 		}
-		if(this.hideMiniMenu_ && this.miniMenuFrame_ >= 5){
+		if(this.hideMiniMenu_ && this.miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH){
 			g.SetOrigin(originX, originY);
 		}else{
 			int i;
