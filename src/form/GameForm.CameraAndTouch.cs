@@ -557,12 +557,12 @@ namespace form
 					// 外壁から(プラットホーム番号・径路番号)を押した時
 					if (type == 5)
 					{
-						// The payload packs two numbers in base 1000: a value of 2003 gives q = 2
-						// and p = 3 for GetPlatform.
-						int m = value & 0xFFFF;
-						int p = m % 1000;
-						int q = m / 1000;
-						game.Platform platform = apdat_.maps_[0].GetPlatform(p, q);
+						// The payload packs two numbers in base 1000: a value of 2003 gives floor = 2
+						// and areaId = 3 for GetPlatform.
+						int payload = value & 0xFFFF;
+						int areaId = payload % 1000;
+						int floor = payload / 1000;
+						game.Platform platform = apdat_.maps_[0].GetPlatform(areaId, floor);
 						if (platform != null)
 						{
 							delayForms_.Add(SubForm.CreateRouteSelect(platform));
@@ -577,12 +577,12 @@ namespace form
 					{
 						// The present is picked up only when args holds exactly three entries
 						// (floor, x, y) and a chip exists at that cell.
-						int[] m = c.option.args;
-						if (m != null && m.Length == 3)
+						int[] args = c.option.args;
+						if (args != null && args.Length == 3)
 						{
-							int floor = m[0];
-							int x = m[1];
-							int y = m[2];
+							int floor = args[0];
+							int x = args[1];
+							int y = args[2];
 							game.Map map = apdat_.maps_[0];
 							game.MapChip chip = map.GetMapChipAt(floor, x, y);
 							if (chip != null)
@@ -600,8 +600,8 @@ namespace form
 				main.Shortcut.OnTouchEvent(e); // ショートカットキーの起動
 				if (type == 5)
 				{
-					int p = value & 65535;
-					if (p == 29)
+					int payload = value & 65535;
+					if (payload == 29)
 					{
 						dialog_ = SubForm.MakeDialog("要结束工程吗?", "[c" + 10 + "]结束" , 0, "信息");
 						dialog_.dialogId_ = DLGID_EXPAND_SPEED_UP;
@@ -1108,11 +1108,11 @@ namespace form
 
 			case 12:
 				touchBuildDrag_ = false;
-				int[] p = GetScaleRange();
+				int[] range = GetScaleRange();
 				// pinchScaleValue_ runs from the minimum to the maximum plus 40. Values above 100
 				// lose 40, floored at 100, which holds zoom at 100 across a 40-point band: 130
 				// gives 100, 150 gives 110 and 90 stays 90.
-				pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, p[0], p[1] + 40);
+				pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, range[0], range[1] + 40);
 				int pinchScale = pinchScaleValue_;
 				if (pinchScale > 100)
 				{
