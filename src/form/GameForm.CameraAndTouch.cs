@@ -1112,11 +1112,11 @@ namespace form
 				// pinchScaleValue_ runs from the minimum to the maximum plus 40. Values above 100
 				// lose 40, floored at 100, which holds zoom at 100 across a 40-point band: 130
 				// gives 100, 150 gives 110 and 90 stays 90.
-				pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, range[0], range[1] + 40);
+				pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, range[0], range[1] + PINCH_SCALE_PADDING);
 				int pinchScale = pinchScaleValue_;
 				if (pinchScale > 100)
 				{
-					pinchScale = main.AppData.ClampMin(pinchScale - 40, 100);
+					pinchScale = main.AppData.ClampMin(pinchScale - PINCH_SCALE_PADDING, 100);
 				}
 				SetScale(pinchScale);
 				touchDragCamera_ = false;
