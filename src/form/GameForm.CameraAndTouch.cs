@@ -410,7 +410,7 @@ namespace form
 			{
 				dir = 1;
 			}
-			else if (chip.xi_ == map.GetWidthNum((int)chip.floor_) - 1)
+			else if (chip.xi_ == map.GetWidthNum(chip.floor_) - 1)
 			{
 				dir = 3;
 			}
@@ -449,7 +449,7 @@ namespace form
 					return;
 				}
 				//条件に合致する出現場所へ移動する
-				human.AddCommandMoveRoute(map.GetCellCenter((int)mapChip.xi_, (int)mapChip.yi_));
+				human.AddCommandMoveRoute(map.GetCellCenter(mapChip.xi_, mapChip.yi_));
 				human.AddCommandRemove();
 				human.BitOn(256);
 				return;

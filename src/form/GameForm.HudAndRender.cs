@@ -906,7 +906,7 @@ namespace form
 
 						//  周辺の建物.
 						java.util.Vector<Building> buildings = map.GetAroundBuildings(
-							(int)selChip.floor_, selChip.xi_, selChip.yi_,
+							selChip.floor_, selChip.xi_, selChip.yi_,
 							model.sizeWidth_, model.sizeHeight_, 2, false
 							, -1, null
 						);
@@ -997,7 +997,7 @@ namespace form
 						//  周囲に効果のある建物の範囲マーカー
 						if (model.IsAroundParamUp())
 						{
-							java.util.Vector<MapChip> chips = map.GetAroundMapChips((int)selChip.floor_, selChip.xi_, selChip.yi_, model.sizeWidth_, model.sizeHeight_, 1, -1);
+							java.util.Vector<MapChip> chips = map.GetAroundMapChips(selChip.floor_, selChip.xi_, selChip.yi_, model.sizeWidth_, model.sizeHeight_, 1, -1);
 							foreach (MapChip chip in chips)
 							{
 								Building building = chip.building_;
@@ -1029,18 +1029,18 @@ namespace form
 
 						if(model.type_ == 8)
 	                    {
-							flags = IsBuildElevatorPossible((int)selChip.floor_, size);
+							flags = IsBuildElevatorPossible(selChip.floor_, size);
 						}
 						else
 						{
 							//  建築可能かチェック
-							flags[0] = IsBuildPossible(buildNo_, (int)selChip.floor_, size);
+							flags[0] = IsBuildPossible(buildNo_, selChip.floor_, size);
 
 							//  階をまたぐ場合は上の階も建築可能かチェック
 							if (model.type_ == 6)
 							{
 								int[] size2 = GetBuildArea(selChip, model, true);
-								flags[1] = IsBuildPossible(buildNo_, (int)selChip.floor_ + 1, size2);
+								flags[1] = IsBuildPossible(buildNo_, selChip.floor_ + 1, size2);
 							}
 						}
 

@@ -505,7 +505,7 @@ namespace form {
         int frame = chip.GetFrame();
         int drawX = apdat_.GetIsometricX(xi, yi) + offX;
         int drawY = apdat_.GetIsometricY(xi, yi) + offY - elevator.GetHeight();
-        apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 3, model.seb_, frame, drawX, drawY, 1);
+        apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 3, model.seb_, frame, drawX, drawY, 1);
       }
     }
 

@@ -443,7 +443,7 @@ namespace form
             }
             else
             {
-                if (!this.IsBuildPossible(model.id_, (int)sel.floor_, area))
+                if (!this.IsBuildPossible(model.id_, sel.floor_, area))
                 {
                     PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "无法建在那里", false, string.Empty, new object[0]);
                     return false;
@@ -451,7 +451,7 @@ namespace form
                 if (model.type_ == 6)
                 {
 					area = this.GetBuildArea(sel, model, true);
-					if (!this.IsBuildPossible(model.id_, (int)sel.floor_ + 1, area))
+					if (!this.IsBuildPossible(model.id_, sel.floor_ + 1, area))
                     {
                         PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "无法建在那里", false, string.Empty, new object[0]);
                         return false;
@@ -484,7 +484,7 @@ namespace form
 				{
 					int xi = sel.xi_ - k;
 					int yi = sel.yi_ - j;
-                    MapChip mapChip = map.floor_[(int)sel.floor_].mapchips_[yi][xi];
+                    MapChip mapChip = map.floor_[sel.floor_].mapchips_[yi][xi];
                     // Chips flagged 4 that are being built over keep their current model and frame
                     // on the under-stack. Models flagged 16384 skip this step, and a model id
                     // already on the stack is not pushed twice.
@@ -546,7 +546,7 @@ namespace form
 					}
 				}
                 map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + upperOffsetX, sel.yi_ + upperOffsetY, false, frame + 1, this.state_ == 7, true);
-                map.Build(model.id_, (int)sel.floor_, (int)sel.xi_, (int)sel.yi_, false, frame, this.state_ == 7, true);
+                map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, false, frame, this.state_ == 7, true);
 			}
 			else if (model.type_ == 8)
 			{
@@ -555,7 +555,7 @@ namespace form
 				// shaft instead of starting a new one.
 				int elevatorXi = sel.xi_;
 				int elevatorYi = sel.yi_;
-				MapChip chipHere = map.floor_[(int)sel.floor_].mapchips_[elevatorYi][elevatorXi];
+				MapChip chipHere = map.floor_[sel.floor_].mapchips_[elevatorYi][elevatorXi];
 				if (chipHere.GetModelType() == 8)
 				{
 					elevatorXi = chipHere.GetParent().xi_;
@@ -574,7 +574,7 @@ namespace form
 				// The elevator spans sel.floor_ and the floor above. Each floor is built only if
 				// it is not already type 8, and the stair registration uses the building on the
 				// lower floor.
-				for (int elevatorFloor = (int)sel.floor_; elevatorFloor < sel.floor_ + 2; elevatorFloor++)
+				for (int elevatorFloor = sel.floor_; elevatorFloor < sel.floor_ + 2; elevatorFloor++)
 				{
 					MapChip mapChipAt = map.GetMapChipAt(elevatorFloor, elevatorXi, elevatorYi);
 					if (mapChipAt.GetModelType() != 8)
@@ -598,7 +598,7 @@ namespace form
 			}
 			else
 			{
-                map.Build(model.id_, (int)sel.floor_, (int)sel.xi_, (int)sel.yi_, skip, frame, this.state_ == 7, true);
+                map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, skip, frame, this.state_ == 7, true);
 			}
 			// The build effect is drawn at sel for 40 frames.
 			this.buildEffectX_ = sel.xi_;
@@ -651,8 +651,8 @@ namespace form
 				return false;
 			}
 			Map map = parent.map_;
-            this.buildEffectX_ = (int)parent.xi_;
-            this.buildEffectY_ = (int)parent.yi_;
+            this.buildEffectX_ = parent.xi_;
+            this.buildEffectY_ = parent.yi_;
 			this.buildEffectWait_ = 40;
 			// In state 7 the removal is passed to the map with that isReplace set. In that state,
 			// ordinary facilities also do not return to build stock.
@@ -685,7 +685,7 @@ namespace form
 			// comes from the map's GetExpandCost.
 			SubForm subForm = SubForm.MakeDialog(1, 
 				MyFormBase.LT("<0> <1>延长推广工作\n费用 <2>万",
-				this.apdat_.MakeFloorStr(chip.map_, (int)chip.floor_, "B", "F") + "\t" + "站点" + "\t" + MyFormBase.Comma(chip.map_.GetExpandCost())), 
+				this.apdat_.MakeFloorStr(chip.map_, chip.floor_, "B", "F") + "\t" + "站点" + "\t" + MyFormBase.Comma(chip.map_.GetExpandCost())), 
 				"決定", 0, "确认", null);
 			subForm.dialogId_ = GameForm.DLGID_EXPAND_PLATFORM;
 			subForm.platform_ = platform;
@@ -699,7 +699,7 @@ namespace form
 			// id is DLGID_EXPAND_FLOOR_AREA.
 			SubForm subForm = SubForm.MakeDialog(1, 
 				MyFormBase.LT("<0> <1>延长推广工作\n费用 <2>万",
-				this.apdat_.MakeFloorStr(chip.map_, (int)chip.floor_, "B", "F") + "\t" + "候车厅" + "\t" + MyFormBase.Comma(chip.map_.GetExpandCost())), 
+				this.apdat_.MakeFloorStr(chip.map_, chip.floor_, "B", "F") + "\t" + "候车厅" + "\t" + MyFormBase.Comma(chip.map_.GetExpandCost())), 
 				"決定", 0, "确认", null);
 			subForm.dialogId_ = GameForm.DLGID_EXPAND_FLOOR_AREA;
 			subForm.expandableArea_ = floorArea;
@@ -847,7 +847,7 @@ namespace form
                     }
                     dx = (int)this.touchCameraDecimal_.GetX();
                     dy = (int)this.touchCameraDecimal_.GetZ();
-                    this.touchCameraDecimal_.Add((float)(-(float)dx), 0f, (float)(-(float)dy));
+                    this.touchCameraDecimal_.Add(-dx, 0f, -dy);
                     // In the cursor states momentum moves the cursor; in other states it pans the
                     // camera.
                     if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
