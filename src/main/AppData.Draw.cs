@@ -41,7 +41,7 @@ public partial class AppData {
 	}
 	
 	/// <summary> ひし形が軸にそろう向きに回した座標 </summary>
-	public int[] TransormTopView(int x, int y)
+	public int[] TransformTopView(int x, int y)
 	{
 		return new int[] { x + 2 * y, 2 * y - x };
 	}
