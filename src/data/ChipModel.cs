@@ -523,14 +523,14 @@ namespace data
 			return this.buildStock_;
 		}
 
-		public bool IsInifinity()
+		public bool IsInfinity()
 		{
 			return this.firstStock_ == -1;
 		}
 
 		public int AddBuildStock(int num)
 		{
-			if (this.IsInifinity())
+			if (this.IsInfinity())
 			{
 				return this.buildStock_;
 			}
@@ -540,7 +540,7 @@ namespace data
 
 		public int SubBuildStock(int num)
 		{
-			if (this.IsInifinity())
+			if (this.IsInfinity())
 			{
 				return this.buildStock_;
 			}

@@ -1113,7 +1113,7 @@ namespace form
 						DrawBuildingButtons(g, selChip,(flags[0] && flags[1]), offsetX, offsetY);
 
 						//  在庫数
-						if (state_ == 1 && !model.IsInifinity())
+						if (state_ == 1 && !model.IsInfinity())
 						{
 							int remainStock = model.GetBuildStock();
 

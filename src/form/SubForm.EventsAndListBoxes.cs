@@ -483,7 +483,7 @@ namespace form
 			{
 				apdat_.resCom_.DrawSeb(g, x + 1, y + 2, 65);
 			}
-			if (!chipModel.IsInifinity())
+			if (!chipModel.IsInfinity())
 			{
 				apdat_.DrawNumImage(g, "×" + chipModel.GetBuildStock(), 78, x + 100, y + 3, 4, isMinus: false, 100);
 				if (chipModel.IsStockLimit())
@@ -518,7 +518,7 @@ namespace form
 			int priceWidth = 19 + apdat_.GetNumImageWidth(priceText, priceSeb, 100);
 			apdat_.resCom_.DrawSeb(g, x + 51 - priceWidth / 2, y + 45, 34);
 			apdat_.DrawNumImage(g, priceText, priceSeb, x + 51 + priceWidth / 2, y + 47, 4, isMinus: false, 100);
-			if (!apdat_.CheckMoney(price) || (!chipModel.IsInifinity() && chipModel.GetBuildStock() <= 0))
+			if (!apdat_.CheckMoney(price) || (!chipModel.IsInfinity() && chipModel.GetBuildStock() <= 0))
 			{
 				Lib.FillAlpha(g, Lib.BLACK, x, y, BUILD_BUTTON_WIDTH, BUILD_BUTTON_HEIGHT, 64);
 			}

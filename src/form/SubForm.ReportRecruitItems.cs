@@ -787,7 +787,7 @@ namespace form
                                 Vector<data.ChipModel> chipModels = new Vector<data.ChipModel>();
                                 foreach(data.ChipModel chipModel in apdat_.chipModels_)
                                 {
-                                    if(chipModel != null && chipModel.state_ != 0 && !chipModel.IsInifinity() && !chipModel.IsStockLimit())
+                                    if(chipModel != null && chipModel.state_ != 0 && !chipModel.IsInfinity() && !chipModel.IsStockLimit())
                                     {
                                         chipModels.Add(chipModel);
                                     }
