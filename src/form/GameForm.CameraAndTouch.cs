@@ -151,8 +151,8 @@ namespace form
 			{
 				return false;
 			}
-			int mid = neighborChip.GetModelType();
-			if (mid == 6 || mid == 15)
+			int modelType = neighborChip.GetModelType();
+			if (modelType == 6 || modelType == 15)
 			{
 				return false;
 			}
@@ -281,17 +281,17 @@ namespace form
 			trackingFocus_ = true;
 		}
 
-		public void StartCatch2(game.MapChip mc)
+		public void StartCatchChip(game.MapChip chip)
 		{
 			// Unlike StartCatch, this keeps the current state and turns build tracking on; a null
 			// chip does nothing.
-			if (mc == null)
+			if (chip == null)
 			{
 				return;
 			}
 			focus_ = null;
 			catchHuman_ = null;
-			catchMapChip_ = mc;
+			catchMapChip_ = chip;
 			catchFrame_ = 0;
 			catchStartCursorX_ = apdat_.save_.ints[1];
 			catchStartCursorY_ = apdat_.save_.ints[2];
@@ -1020,7 +1020,7 @@ namespace form
 						{
 							apdat_.save_.ints[1] = camX_ + GetGameWidth() / 2;
 							apdat_.save_.ints[2] = camY_ + GetGameHeight() / 2;
-							StartCatch2(chip);
+							StartCatchChip(chip);
 						}
 					}
 					else if (state_ == 5)

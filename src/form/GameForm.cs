@@ -641,9 +641,9 @@ namespace form
                                     y--;
                                 }
 
-                                ext.util.Rect tmp = new ext.util.Rect(platformRect.x - platformRect.width + 1, platformRect.y - platformRect.height + 1, platformRect.width, platformRect.height);
+                                ext.util.Rect hiddenRect = new ext.util.Rect(platformRect.x - platformRect.width + 1, platformRect.y - platformRect.height + 1, platformRect.width, platformRect.height);
 
-                                map.ViewFlagOff(platformArea_.floor_, tmp, 1);
+                                map.ViewFlagOff(platformArea_.floor_, hiddenRect, 1);
 
                                 game.ConstructArea area = map.AddPlatform(platformArea_.id_, platformArea_.floor_, x, y, w, h, platformDir_);
 
@@ -654,8 +654,8 @@ namespace form
                                 if (platformAddFloor_)
                                 {
                                     game.MailManager.RemoveMailCategoryOf(0);
-                                    int[] centerMapId = map.GetAreaCenter(area.floor_, area.rect_.ToDownRightAnchor());
-                                    apdat_.Push(SubForm.CreateCameraMove(centerMapId, delegate () {
+                                    int[] areaCenter = map.GetAreaCenter(area.floor_, area.rect_.ToDownRightAnchor());
+                                    apdat_.Push(SubForm.CreateCameraMove(areaCenter, delegate () {
                                         apdat_.ExecEvent(3, null, "");
                                         }));
                                 }
