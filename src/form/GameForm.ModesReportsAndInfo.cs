@@ -600,7 +600,7 @@ public partial class GameForm : MyFormBase
 		this.barGraph_.SetHighlightValueIndex(month);
 		this.barGraph_.ResetFrame();
 		this.monthlyReportFrame_ = 0;
-		this.monthlyReportStep_ = 0;
+		this.monthlyReportStep_ = MONTHLY_REPORT_STEP_BALANCE;
 		season = this.apdat_.save_.ints[9];
 		this.seasonTargets_.RemoveAllElements();
 		j = 0;
@@ -630,7 +630,7 @@ public partial class GameForm : MyFormBase
 		if(this.state_ != STATE_MAIN){
 			return false;
 		}
-		if(this.monthlyReportStep_ == 0){
+		if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE){
 			if(this.canvas_.CheckKeyPulse(1048576)){
 				if(this.monthlyReportFrame_ < 120){
 					this.monthlyReportFrame_ = 120;
@@ -653,13 +653,13 @@ public partial class GameForm : MyFormBase
 				previousSeason = this.apdat_.GetSeason(previousMonth + 1);
 				if(season != previousSeason){
 					this.monthlyReportFrame_ = 0;
-					this.monthlyReportStep_ = 1;
+					this.monthlyReportStep_ = MONTHLY_REPORT_STEP_SEASON;
 					return false;
 				}
 				this.drawMethods_.Remove(new GameForm.DrawMethod(this.DrawMonthlyReport));
 				return true;
 			}
-		}else if(this.monthlyReportStep_ == 1){
+		}else if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON){
 			this.apdat_.resCom_.seb[107].Frame();
 			if(this.canvas_.CheckKeyPulse(1048576)){
 				this.monthlyReportFrame_ = 160;
@@ -686,7 +686,7 @@ public partial class GameForm : MyFormBase
 		anchorPos = Lib.GetAnchorPos(190, 117);
 		g.PushOrigin(anchorPos[0], anchorPos[1], false);
 		this.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 16);
-		if(this.monthlyReportStep_ == 0){
+		if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE){
 			int lastMonth;
 			int sales;
 			int salary;
@@ -703,9 +703,9 @@ public partial class GameForm : MyFormBase
 			lastMonth = this.apdat_.save_.ints[10];
 			lastMonth = lastMonth == 0?12:lastMonth;
 			g.DrawString(LT("<0>月改变了模式,", (long)lastMonth), (float)(x + 95), (float)(y - 9), 2);
-			sales = this.monthlyReports_[0];
-			salary = this.monthlyReports_[1];
-			population = this.monthlyReports_[2];
+			sales = this.monthlyReports_[MONTHLY_REPORT_INCOME];
+			salary = this.monthlyReports_[MONTHLY_REPORT_EXPENSE];
+			population = this.monthlyReports_[MONTHLY_REPORT_MOVE_NUM];
 			frame = this.monthlyReportFrame_ - 10;
 			offsetY = Graph.Easing(-5, 0, 5, frame, 80);
 			alpha = Graph.Easing(0, 255, 5, frame, 80);
@@ -759,7 +759,7 @@ public partial class GameForm : MyFormBase
 			g.DrawString(str, (float)(x + 58), (float)(y + 104));
 			g.PopFont();
 			this.DrawStationProfitsBox(g, x, y + 117 + 1);
-		}else if(this.monthlyReportStep_ == 1){
+		}else if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON){
 			int boxX;
 			int boxY;
 			int season;

@@ -949,9 +949,9 @@ namespace form
 				// The month figures for the report are read before the monthly records are reset a
 				// few lines later. save_.ints[20] is added into ints[21] and ints[26] into
 				// ints[27], and both sources are cleared.
-				this.monthlyReports_[0] = (int)balance.ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly);
-				this.monthlyReports_[1] = (int)balance.GetExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Staff);
-				this.monthlyReports_[2] = this.apdat_.save_.ints[20];
+				this.monthlyReports_[MONTHLY_REPORT_INCOME] = (int)balance.ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly);
+				this.monthlyReports_[MONTHLY_REPORT_EXPENSE] = (int)balance.GetExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Staff);
+				this.monthlyReports_[MONTHLY_REPORT_MOVE_NUM] = this.apdat_.save_.ints[20];
 				this.apdat_.save_.ints[27] += this.apdat_.save_.ints[26];
 				this.apdat_.save_.ints[21] += this.apdat_.save_.ints[20];
 				this.apdat_.save_.ints[20] = 0;
