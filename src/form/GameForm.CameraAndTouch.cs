@@ -210,17 +210,17 @@ namespace form
 			// Cleanup depends on the state being left. Leaving 6 clears the expansion preview that
 			// the direction buttons wrote onto the platform area's floor. Leaving 8 drops item_.
 			// Leaving 5, 6 or 8 removes the infinity popups.
-			if (state_ == 6)
+			if (state_ == STATE_PLATFORM)
 			{
 				apdat_.map_.ClearOverwrite(platformArea_.floor_);
 				game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
-			else if (state_ == 8)
+			else if (state_ == STATE_CHIP_SELECT)
 			{
 				item_ = null;
 				game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
-			else if (state_ == 5)
+			else if (state_ == STATE_EXPAND)
 			{
 				game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
@@ -245,7 +245,7 @@ namespace form
 				int left = labels[1];
 				// In build mode, models flagged 8192 force the right label to index 0; this reads
 				// buildNo_, so it must already hold the new model.
-				if (state == 1)
+				if (state == STATE_BUILD)
 				{
 					data.ChipModel model = apdat_.chipModels_[buildNo_];
 					if (model.Check(8192))
@@ -277,7 +277,7 @@ namespace form
 			catchFrame_ = 0;
 			catchStartCursorX_ = apdat_.save_.ints[1];
 			catchStartCursorY_ = apdat_.save_.ints[2];
-			ChangeState(4);
+			ChangeState(STATE_CATCH);
 			trackingFocus_ = true;
 		}
 
@@ -340,11 +340,11 @@ namespace form
 				}
 				// Chips flagged 16384 can be picked only in states 1 and 7, while model type 1 and
 				// model id 58 are never picked in those states.
-				if (chip.Check(16384) && state_ != 1 && state_ != 7)
+				if (chip.Check(16384) && state_ != STATE_BUILD && state_ != STATE_REPLACE)
 				{
 					continue;
 				}
-				if ((chip.GetModelType() == 1 || chip.GetModelId() == 58) && (state_ == 1 || state_ == 7))
+				if ((chip.GetModelType() == 1 || chip.GetModelId() == 58) && (state_ == STATE_BUILD || state_ == STATE_REPLACE))
 				{
 					continue;
 				}
@@ -355,7 +355,7 @@ namespace form
 				{
 					if (chip.GetModelId(false) == apdat_.hideChip_ || chip.GetModelId(false) == apdat_.expandableChip_)
 					{
-						if (state_ == 5)
+						if (state_ == STATE_EXPAND)
 						{
 							if (!chip.CheckView(1))
 							{
@@ -613,7 +613,7 @@ namespace form
 			}
 			else if (c.id == 24)
 			{
-				if (type == 2 && state_ == 6)
+				if (type == 2 && state_ == STATE_PLATFORM)
 				{
 					game.Map map = apdat_.maps_[0];
 					// Direction buttons work only while choosing an expansion (state 6) and not on
@@ -811,7 +811,7 @@ namespace form
 				buildLock_ = true;
 				touchBuildDragFrame_ = 0;
 
-				if (state_ == 0)
+				if (state_ == STATE_MAIN)
 				{
 				// ﾌｫｰｶｽしている人物を選択解除したい
 				apdat_.save_.ints[1] = touchX;
@@ -848,7 +848,7 @@ namespace form
 					touchedChip_ = chip;
 				}
 				}
-				else if (state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+				else if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 				{
 					touchBuildDrag_ = false;
 					// In edit states, touching one of the cells from GetBuildRoadLastLocation,
@@ -917,7 +917,7 @@ namespace form
 					cursorHideWait_ = 0;
 					// In edit states a drag moves the cursor against the finger instead of moving
 					// the camera.
-					if (state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+					if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 					{
 						SetCursor(apdat_.save_.ints[1] - (int)dx, apdat_.save_.ints[2] - (int)dy);
 					}
@@ -934,7 +934,7 @@ namespace form
 					touchCursorRevision_ = true;
 					UpdateStaticRender();
 				}
-				if (state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+				if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 				{
 					cursorHideWait_ = CURSOR_HIDE_WAIT;
 				}
@@ -959,7 +959,7 @@ namespace form
 				// A tap counts only if no drag move was recorded since the touch began.
 				if (touchCameraPoint_.Size() == 0)
 				{
-					if (state_ == 0)
+					if (state_ == STATE_MAIN)
 					{
 						if (focus_ != null)
 						{
@@ -1000,7 +1000,7 @@ namespace form
 					{
 						canvas_.KeyClick(1048576);
 						game.MapChip chip = GetCursorChip(true);
-						if (state_ == 1 || state_ == 7)
+						if (state_ == STATE_BUILD || state_ == STATE_REPLACE)
 						{
 							if (chip != null)
 							{
@@ -1009,7 +1009,7 @@ namespace form
 							}
 						}
 					} 
-					else if (state_ == 3 || state_ == 8)
+					else if (state_ == STATE_DESTRUCT || state_ == STATE_CHIP_SELECT)
 					{
 						// 撤去モード
 						int x = camX_ + ((e.x * 100) / scale_);
@@ -1023,7 +1023,7 @@ namespace form
 							StartCatchChip(chip);
 						}
 					}
-					else if (state_ == 5)
+					else if (state_ == STATE_EXPAND)
 					{
 						int x = camX_ + ((e.x * 100) / scale_);
 						int y = camY_ + (((e.y - VIEW_Y) * 100) / scale_);
@@ -1041,7 +1041,7 @@ namespace form
 								// then a floor area. The rectangle's origin is moved to its last
 								// cell (x 4 and width 3 give x 6) before centring the camera, and
 								// the camera move is pushed before the dialog.
-								if (expandMode_ == 0 && id.IsAny(apdat_.hideChip_, 54))
+								if (expandMode_ == EXPAND_MODE_EXPAND && id.IsAny(apdat_.hideChip_, 54))
 								{
 									game.Platform platform = map.LookUpPlatformInExpandableRect(chip);
 									if (platform != null)
@@ -1071,7 +1071,7 @@ namespace form
 										}
 									}
 								}
-								else if (expandMode_ == 1 && id == apdat_.expandableChip_)
+								else if (expandMode_ == EXPAND_MODE_ADD_AREA && id == apdat_.expandableChip_)
 								{
 									// Mode 1 on an expandable chip centres on that expandable
 									// area's rectangle and opens the expand form.
@@ -1327,9 +1327,9 @@ namespace form
 		public bool BuildMode(int no)
 		{
 			data.ChipModel model = apdat_.chipModels_[no];
-			// buildNo_ is set before ChangeState(1) because the soft labels for state 1 read it.
+			// buildNo_ is set before ChangeState(STATE_BUILD) because the soft labels for state 1 read it.
 			buildNo_ = no;
-			ChangeState(1);
+			ChangeState(STATE_BUILD);
 			buildBlinkWait_ = 0;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -1355,7 +1355,7 @@ namespace form
 		//
 		public bool DestructMode()
 		{
-			ChangeState(3);
+			ChangeState(STATE_DESTRUCT);
 			focus_ = null;
 			trackingFocus_ = false;
 			catchHuman_ = null;
@@ -1366,7 +1366,7 @@ namespace form
 		//
 		public void ExpandMode(int mode)
 		{
-			ChangeState(5);
+			ChangeState(STATE_EXPAND);
 			// expandMode_ is read by taps in state 5: 0 opens expansion dialogs for hide or model
 			// 54 chips, and 1 opens the expand form for expandable chips.
 			expandMode_ = mode;

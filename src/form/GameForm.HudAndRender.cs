@@ -263,7 +263,7 @@ namespace form
 		//  表示中のフロアボタン
 		private void DrawVisibleFloorButtons(Graphics g)
 		{
-			if (state_ == 9)
+			if (state_ == STATE_CAPTURE)
 			{
 				return;
 			}
@@ -334,7 +334,7 @@ namespace form
 			);
 
 			//拡大ボタン押したら拡大処理
-			if (state_ == 5)
+			if (state_ == STATE_EXPAND)
 			{
 				//  フロアを広げるときの描画用
 
@@ -354,7 +354,7 @@ namespace form
 				int numY = 2 * visFloorStep / 100;
 
 				//  フロア追加分の数を表示する
-				if (expandMode_ == 0)
+				if (expandMode_ == EXPAND_MODE_EXPAND)
 				{
 					apdat_.DrawNumImage(
 						g,
@@ -363,7 +363,7 @@ namespace form
 				}
 
 				//  段数を表示する
-				else if (expandMode_ == 1)
+				else if (expandMode_ == EXPAND_MODE_ADD_AREA)
 				{
 					apdat_.DrawNumImage(
 						g,
@@ -399,7 +399,7 @@ namespace form
 		//  ホテル、フロアボタン
 		private void DrawBuildModeButtons(Graphics g)
 		{
-			if (state_ != 1 && state_ != 7)
+			if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 			{
 				return;
 			}
@@ -455,7 +455,7 @@ namespace form
 		//ポップアップ描画
 		private void DrawPopup(Graphics g)
         {
-			if(state_ == 9 || !apdat_.IsTopForm(this))
+			if(state_ == STATE_CAPTURE || !apdat_.IsTopForm(this))
             {
 				return;
             }
@@ -469,7 +469,7 @@ namespace form
 			}
 			
 			//ミッション中は上にずらす
-			if (state_ == 0 && MissionManager.GetInstance().IsChallenging())
+			if (state_ == STATE_MAIN && MissionManager.GetInstance().IsChallenging())
 			{
 				y -= 32;
 			}
@@ -480,7 +480,7 @@ namespace form
 		//ミッション進行状況描画
 		public void DrawMissionFrame(Graphics g)
         {
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -536,7 +536,7 @@ namespace form
 		//  チュートリアル枠
 		private void DrawTutorialFrame(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -558,7 +558,7 @@ namespace form
 		//  レベルアップ表示
 		private void DrawCustomerLevelUp(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -570,7 +570,7 @@ namespace form
 		//  料金変更表示
 		private void DrawFareUpPopup(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -582,7 +582,7 @@ namespace form
 		//フィーバーゲージ
 		public void DrawFeverGauge(Graphics g)
 		{
-			if (state_ == 9)
+			if (state_ == STATE_CAPTURE)
 			{
 				return;
 			}
@@ -608,7 +608,7 @@ namespace form
 		//フィーバー残量メータ
 		public void DrawFeverMeter(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -621,7 +621,7 @@ namespace form
 		//パーティクル
 		public void DrawParticles(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -633,7 +633,7 @@ namespace form
 		//デジカメボタン
 		public void DrawCaptureButton(Graphics g)
 		{
-			if (captured_ || state_ != 9 || !apdat_.IsTopForm(this)) // 未撮影時のみ
+			if (captured_ || state_ != STATE_CAPTURE || !apdat_.IsTopForm(this)) // 未撮影時のみ
 			{
 				return;
 			}
@@ -653,7 +653,7 @@ namespace form
 		//  VIPボタン
 		private void DrawVipButton(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -691,7 +691,7 @@ namespace form
 		//  手前カットボタン
 		private void DrawFrontCutButton(Graphics g)
 		{
-			if ((state_ != 1 && state_ != 7 && state_ != 3) || !apdat_.IsTopForm(this))
+			if ((state_ != STATE_BUILD && state_ != STATE_REPLACE && state_ != STATE_DESTRUCT) || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -823,11 +823,11 @@ namespace form
 
 				//  マップチップカーソル
 				MapChip selChip = GetCursorChip(
-					state_ == 1 || state_ == 3 || state_ == 7 || state_ == 8
+					state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT
 				);
 
 				bool cursorEnabled = (selChip != null);
-				if (cursorEnabled && state_ == 1)
+				if (cursorEnabled && state_ == STATE_BUILD)
 				{
 					buildBlinkWait_ = (buildBlinkWait_ + 1) % 20;
 					buildTouchFrame_ = (buildTouchFrame_ + 1) % 20;
@@ -876,7 +876,7 @@ namespace form
 				game.Map map = apdat_.maps_[0];
 
 				//  通常モード
-				if (state_ == 0)
+				if (state_ == STATE_MAIN)
 				{
 					if (selChip != null)
 					{
@@ -885,7 +885,7 @@ namespace form
 				}
 
 				//  建築モード/建て替えモード
-				else if (state_ == 1 || state_ == 7)
+				else if (state_ == STATE_BUILD || state_ == STATE_REPLACE)
 				{
 					if (selChip != null)
 					{
@@ -914,7 +914,7 @@ namespace form
 						//  周辺の建物から受けるアフィニティ
 						foreach (Building building in buildings)
 						{
-							if (state_ == 7 && building == replaceBuilding_)
+							if (state_ == STATE_REPLACE && building == replaceBuilding_)
 							{
 								continue;
 							}
@@ -947,7 +947,7 @@ namespace form
 						//設置時に自分が与えるアフィニティ
 						foreach (Building building in buildings)
 						{
-							if (state_ == 7 && building == replaceBuilding_)
+							if (state_ == STATE_REPLACE && building == replaceBuilding_)
 							{
 								continue;
 							}
@@ -1113,7 +1113,7 @@ namespace form
 						DrawBuildingButtons(g, selChip,(flags[0] && flags[1]), offsetX, offsetY);
 
 						//  在庫数
-						if (state_ == 1 && !model.IsInfinity())
+						if (state_ == STATE_BUILD && !model.IsInfinity())
 						{
 							int remainStock = model.GetBuildStock();
 
@@ -1193,7 +1193,7 @@ namespace form
 				DrawPresentPopup(g, offsetX, offsetY);
 
 				//  走行中の列車の乗客数を表示
-				if (state_ == 0 && apdat_.save_.ints[50] == 0)
+				if (state_ == STATE_MAIN && apdat_.save_.ints[50] == 0)
 				{
 					TrainManager.GetInstance().DrawRunningTrainsPassengerNum(g, offsetX, offsetY);
 				}

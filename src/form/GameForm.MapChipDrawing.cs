@@ -171,8 +171,8 @@ namespace form{
                     var enableLight = true;
                     var hiddenByCursor = false;
                     if(state_ == STATE_EXPAND && chip.CheckView(MapChip.DVIEW_CURSOR_2)){
-                        if((expandMode_ == 1 && model.id_ == apdat_.expandableChip_)
-                          || (expandMode_ == 0 && (model.id_ == apdat_.hideChip_ || model.id_ == 54 || model.id_ == 59))){
+                        if((expandMode_ == EXPAND_MODE_ADD_AREA && model.id_ == apdat_.expandableChip_)
+                          || (expandMode_ == EXPAND_MODE_EXPAND && (model.id_ == apdat_.hideChip_ || model.id_ == 54 || model.id_ == 59))){
                             var hideModel = apdat_.chipModels_[apdat_.hideChip_];
                             seb = hideModel.seb_;
                             frame = 0;
@@ -382,7 +382,7 @@ namespace form{
 					int seb = tm.seb_;
 					int frame = chip.GetFrame ();
 					var enableLight = true;
-					if (state_ == STATE_EXPAND && expandMode_ == 0 && chip.CheckView(MapChip.DVIEW_CURSOR_2)) {
+					if (state_ == STATE_EXPAND && expandMode_ == EXPAND_MODE_EXPAND && chip.CheckView(MapChip.DVIEW_CURSOR_2)) {
 						var hideModel = apdat_.chipModels_[apdat_.hideChip_];
 						seb = hideModel.seb_;
 						frame = 0;

@@ -108,16 +108,16 @@ namespace form {
     /// </summary>
     void DrawSelectFrame(Graphics g, game.MapChip selChip, bool drawsSelectFrame, int offX, int offY) {
       if (selChip == null) return;
-      if (state_ == 1 || state_ == 6 || state_ == 4 || state_ == 5 || state_ == 7 || state_ == 9) return;
+      if (state_ == STATE_BUILD || state_ == STATE_PLATFORM || state_ == STATE_CATCH || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CAPTURE) return;
       // Outside state 3, the frame shows only while cursorHideWait_ is positive, so it vanishes
       // together with the cursor.
-      if (!drawsSelectFrame || state_ != 3 && cursorHideWait_ <= 0) return;
+      if (!drawsSelectFrame || state_ != STATE_DESTRUCT && cursorHideWait_ <= 0) return;
       // States 3 and 8 frame any chip; every other state frames only selectable chips.
-      if (state_ != 3 && state_ != 8 && !IsSelectable(selChip)) return;
+      if (state_ != STATE_DESTRUCT && state_ != STATE_CHIP_SELECT && !IsSelectable(selChip)) return;
       data.ChipModel chipModel = selChip.GetModel(false);
       int height = selChip.drawY_ - chipModel.height_;
       int color = 1;
-      if (state_ == 3) color = 0;
+      if (state_ == STATE_DESTRUCT) color = 0;
       apdat_.InsertZSortObject(0, 9, selChip.GetParent().depth_ + 999, 0, color, selChip.drawX_ + offX, height + offY);
     }
 
@@ -128,9 +128,9 @@ namespace form {
     /// </summary>
     void DrawFingerCursor(Graphics g, game.MapChip selChip, int offX, int offY) {
       if (!apdat_.IsTopForm(this)) return;
-      if (state_ == 1 || state_ == 3 || state_ == 7 || state_ == 9) return;
+      if (state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CAPTURE) return;
 
-      if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != 6) {
+      if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != STATE_PLATFORM) {
         apdat_.resCom_.DrawSeb(g, selChip.drawX_ + 30 + offX, selChip.drawY_ + 15 + offY - selChip.GetModel(false).height_, 0);
       } else if (trackingFocus_ && catchHuman_ != null) {
         // The person's drawX_ and drawY_ already include the camera offset, stored by DrawHumans,
@@ -163,7 +163,7 @@ namespace form {
       data.ChipModel chipModel;
       // The model comes from the selected chip in state 0, or from buildNo_ while placing in
       // states 1 and 7; any other case draws no buttons.
-      if (state_ == 0 && IsSelectable(selChip)) { chipModel = selChip.GetModel(); } else if (state_ == 1 || state_ == 7) { chipModel = apdat_.chipModels_[buildNo_]; } else return;
+      if (state_ == STATE_MAIN && IsSelectable(selChip)) { chipModel = selChip.GetModel(); } else if (state_ == STATE_BUILD || state_ == STATE_REPLACE) { chipModel = apdat_.chipModels_[buildNo_]; } else return;
       // Positions are taken from the parent chip, not the chip under the cursor.
       selChip = selChip.GetParent();
       // All buttons share one row, raised 29 per cell of the larger side plus 20. A size of 3 puts
@@ -172,7 +172,7 @@ namespace form {
       int size = Math.Max(chipModel.sizeWidth_, chipModel.sizeHeight_);
       int x, y;
       // Only during placement (state 1) is an extra button drawn left of the build button.
-      if (state_ == 1) {
+      if (state_ == STATE_BUILD) {
         x = selChip.drawX_ + 30 - 20 - 20 - 3 + offX;
         y = selChip.drawY_ - size * 29 - 10 * 2 + offY;
         apdat_.resGame_.DrawSeb(g, x, y, 13, 2);
@@ -188,7 +188,7 @@ namespace form {
       }
 
       /* direction change of the building. */
-      if (state_ == 1 || state_ == 7) {
+      if (state_ == STATE_BUILD || state_ == STATE_REPLACE) {
         // Models with flag 8192 get no direction button.
         if (!chipModel.Check(8192)) {
           x = selChip.drawX_ + 30 + 3 + 8 * 2 + offX;
@@ -199,7 +199,7 @@ namespace form {
       }
 
       /* setting change button. */
-      if (state_ == 0 && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0) {
+      if (state_ == STATE_MAIN && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0) {
         // Requires state 0, a selectable chip that is not under construction, a model without flag
         // 8388608, and a visible cursor.
         x = selChip.drawX_ + 30 + 9 + offX;
@@ -209,7 +209,7 @@ namespace form {
       }
 
       /* move button. */
-      if (state_ == 0 && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0) {
+      if (state_ == STATE_MAIN && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0) {
         // The move button needs both flags 512 and 2048 on the model.
         x = selChip.drawX_ + 30 - 11 * 3 + offX;
         y = selChip.drawY_ - size * 29 - 10 * 2 + offY;
@@ -223,7 +223,7 @@ namespace form {
     /// platform's center. Hidden floors and captions lying outside the view are skipped.
     /// </summary>
     void DrawRouteSelectionMessage(Graphics g, int offX, int offY) {
-      if (state_ != 0) return;
+      if (state_ != STATE_MAIN) return;
 
       game.Map map = apdat_.maps_[0];
       foreach (game.Platform platform in map.platforms_) {
@@ -251,7 +251,7 @@ namespace form {
     void DrawExpandableAreas(Graphics g, int offX, int offY) {
       // Runs only in state 5 with expand mode 1. It shows each expandable area whose id_ is below
       // its floor's openedAreasNum_, with a marker, a floor label and a price.
-      if (state_ != 5 || expandMode_ != 1) return;
+      if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_ADD_AREA) return;
       game.Map map = apdat_.maps_[0];
       foreach (game.Area area in map.expandableAreas_) {
         if (!visibleFloor_[area.floor_]) continue;
@@ -283,7 +283,7 @@ namespace form {
     void DrawPlatformExpandableAreas(Graphics g, int offX, int offY) {
       // In expand mode 0, offers each of a platform's four expandable rects that has a positive
       // size and no construction already recorded for that platform and index.
-      if (state_ != 5 || expandMode_ != 0) return;
+      if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_EXPAND) return;
       game.Map map = apdat_.maps_[0];
       foreach (game.Platform platform in map.platforms_) {
         if (!visibleFloor_[platform.floor_]) continue;
@@ -315,7 +315,7 @@ namespace form {
 
     void DrawFloorExpandableAreas(Graphics g, int offX, int offY) {
       // Same flow as the platform version, but over map.floorAreas_ and using construct type 1.
-      if (state_ != 5 || expandMode_ != 0) return;
+      if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_EXPAND) return;
       game.Map map = apdat_.maps_[0];
 
       foreach (game.ExpandableArea expandableArea in map.floorAreas_) {
@@ -374,7 +374,7 @@ namespace form {
     void DrawPlatformDirSelection(Graphics g, int offX, int offY) {
       // In state 6, offers two chips of platformArea_ as choices. The chip at offset (1, 0) sets
       // direction 2, and the chip at (1, -(height-1)) sets direction 0.
-      if (state_ != 6) return;
+      if (state_ != STATE_PLATFORM) return;
 
       int[][] chipOffsetSrc = new int[][] { new int[] { 1, 0 }, new int[] { 1, -(platformArea_.rect_.height - 1) } };
       int[] platformDirs = new int[] { 2, 0 };
@@ -512,7 +512,7 @@ namespace form {
     void DrawHumans(game.Map map, int offX, int offY) {
       // With isFrontCut_ on, people are hidden in states 1, 7 and 3.
       if (isFrontCut_) {
-        if (state_ == 1 || state_ == 7 || state_ == 3) return;
+        if (state_ == STATE_BUILD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT) return;
       }
       foreach (game.Human human in map.allHumans_) {
         // The floor range is checked before visibleFloor_ is indexed, so people outside the map's
@@ -590,7 +590,7 @@ namespace form {
     void DrawTrains(int offX, int offY) {
       // Follows the same front-cut rule as DrawHumans; the train manager draws the trains itself.
       if (isFrontCut_) {
-        if (state_ == 1 || state_ == 7 || state_ == 3) return;
+        if (state_ == STATE_BUILD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT) return;
       }
       game.TrainManager.GetInstance().Draw(offX, offY);
     }

@@ -227,7 +227,7 @@ namespace form
 					if (removedHuman == this.catchHuman_)
 					{
 						this.catchHuman_ = null;
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					}
 					map.allHumans_.Remove(removedHuman);
 				}
@@ -313,7 +313,7 @@ namespace form
 					}
 					this.item_.SubStock(1);
 					this.apdat_.ExecEvent(25, null, string.Empty, -1);
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				else if (this.item_.type_ == 4)
 				{
@@ -323,7 +323,7 @@ namespace form
 					}
 					this.item_.SubStock(1);
 					this.apdat_.ExecEvent(27, null, string.Empty, -1);
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				else if (this.item_.type_ == 5)
 				{
@@ -333,7 +333,7 @@ namespace form
 					}
 					this.item_.SubStock(1);
 					this.apdat_.ExecEvent(29, null, string.Empty, -1);
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				else if (this.item_.type_ == 6)
 				{
@@ -351,7 +351,7 @@ namespace form
 					}
 					model.LevelUp();
 					this.item_.SubStock(1);
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				return true;
 			}
@@ -545,8 +545,8 @@ namespace form
 						upperOffsetY = 0;
 					}
 				}
-                map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + upperOffsetX, sel.yi_ + upperOffsetY, false, frame + 1, this.state_ == 7, true);
-                map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, false, frame, this.state_ == 7, true);
+                map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + upperOffsetX, sel.yi_ + upperOffsetY, false, frame + 1, this.state_ == STATE_REPLACE, true);
+                map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, false, frame, this.state_ == STATE_REPLACE, true);
 			}
 			else if (model.type_ == 8)
 			{
@@ -579,7 +579,7 @@ namespace form
 					MapChip mapChipAt = map.GetMapChipAt(elevatorFloor, elevatorXi, elevatorYi);
 					if (mapChipAt.GetModelType() != 8)
 					{
-						map.Build(model.id_, elevatorFloor, elevatorXi, elevatorYi, false, frame, this.state_ == 7, true);
+						map.Build(model.id_, elevatorFloor, elevatorXi, elevatorYi, false, frame, this.state_ == STATE_REPLACE, true);
 					}
 					if (elevatorFloor == sel.floor_)
 					{
@@ -598,7 +598,7 @@ namespace form
 			}
 			else
 			{
-                map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, skip, frame, this.state_ == 7, true);
+                map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, skip, frame, this.state_ == STATE_REPLACE, true);
 			}
 			// The build effect is drawn at sel for 40 frames.
 			this.buildEffectX_ = sel.xi_;
@@ -631,7 +631,7 @@ namespace form
 			building.Copy(sel.building_);
 			this.selectedMapChip_.UpdateAroundBonusParam();
 			this.selectedMapChip_ = null;
-			this.ChangeState(0);
+			this.ChangeState(STATE_MAIN);
 		}
 
 		/// <summary>
@@ -656,7 +656,7 @@ namespace form
 			this.buildEffectWait_ = 40;
 			// In state 7 the removal is passed to the map with that isReplace set. In that state,
 			// ordinary facilities also do not return to build stock.
-			bool isReplace = this.state_ == 7;
+			bool isReplace = this.state_ == STATE_REPLACE;
 			if (model.type_ == 6)
 			{
 				map.DestructStair(parent, isReplace);
@@ -754,7 +754,7 @@ namespace form
                 // In the cursor-driven states 1, 2, 3, 5, 7 and 8, dragging a build within 24
                 // pixels of a view edge acts like pressing that direction. The bottom edge is
                 // measured from VIEW_H - 22. Only this touch-edge case sets edgeScroll.
-                if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
+                if (this.state_ == STATE_BUILD || this.state_ == STATE_BUILD_ROAD || this.state_ == STATE_DESTRUCT || this.state_ == STATE_EXPAND || this.state_ == STATE_REPLACE || this.state_ == STATE_CHIP_SELECT)
                 {
                     if (this.view_.CheckFirstTouch(19))
                     {
@@ -850,7 +850,7 @@ namespace form
                     this.touchCameraDecimal_.Add(-dx, 0f, -dy);
                     // In the cursor states momentum moves the cursor; in other states it pans the
                     // camera.
-                    if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
+                    if (this.state_ == STATE_BUILD || this.state_ == STATE_BUILD_ROAD || this.state_ == STATE_DESTRUCT || this.state_ == STATE_EXPAND || this.state_ == STATE_REPLACE || this.state_ == STATE_CHIP_SELECT)
                     {
                         this.SetCursor(this.apdat_.save_.ints[1] + dx, this.apdat_.save_.ints[2] + dy);
                     }
@@ -864,7 +864,7 @@ namespace form
                     {
                         this.cursorHideWait_ = CURSOR_HIDE_WAIT;
                     }
-                    else if (this.state_ == 0 || this.state_ == 4)
+                    else if (this.state_ == STATE_MAIN || this.state_ == STATE_CATCH)
                     {
                         this.cursorHideWait_ = 0;
                     }
