@@ -631,7 +631,7 @@ public partial class GameForm : MyFormBase
 			return false;
 		}
 		if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE){
-			if(this.canvas_.CheckKeyPulse(1048576)){
+			if(this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT)){
 				if(this.monthlyReportFrame_ < 120){
 					this.monthlyReportFrame_ = 120;
 					this.barGraph_.Flush();
@@ -661,7 +661,7 @@ public partial class GameForm : MyFormBase
 			}
 		}else if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON){
 			this.apdat_.resCom_.seb[107].Frame();
-			if(this.canvas_.CheckKeyPulse(1048576)){
+			if(this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT)){
 				this.monthlyReportFrame_ = 160;
 			}
 			this.monthlyReportFrame_ += 1;

@@ -13,6 +13,7 @@ using kairo.common.cfg;
 using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.m3d4.util3d;
+using kairo.unity.ui;
 using kairo.unity.util;
 using main;
 using data;
@@ -123,7 +124,7 @@ namespace form
 					this.SetCursor((int)focus_.x_, (int)(focus_.y_ - focus_.GetHeight() - 10f));
                 }
             }
-            if (this.canvas_.CheckKeyPulse(1048576))
+            if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
             {
                 MapChip cursorChip = this.GetCursorChip(true);
                 if (cursorChip != null)
@@ -276,7 +277,7 @@ namespace form
 		private bool UpdateChipSelect()
 		{
 			this.MoveCursor();
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
 			{
 				MapChip cursorChip = this.GetCursorChip(true);
 				if (cursorChip == null)

@@ -815,7 +815,7 @@ namespace form
                     buildEffectWait_ = 0;
                 }
 
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     if (state_ == STATE_BUILD)
                     {
@@ -838,7 +838,7 @@ namespace form
                     buildEffectWait_ = 0;
                 }
 
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     Destruct(chip);
                 }
@@ -847,7 +847,7 @@ namespace form
             {
                 MoveCursor();
                 apdat_.resGame_.seb[5].Frame();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     game.MapChip mapChip = GetCursorChip(false);
                     if (mapChip == null) return true;
@@ -893,7 +893,7 @@ namespace form
                         CheckPlatformDir();
                     }
                 }
-                else if (canvas_.CheckKeyPulse(1048576))
+                else if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     game.Map map = apdat_.maps_[0];
                     dialog_ = SubForm.MakeDialog(LT("家具追加费用\n费用 <0>万", Comma(map.GetAddAreaCost() + (platformAddFloor_ ? map.GetAddFloorCost() : 0))), "決定", 0, "确认");
@@ -919,7 +919,7 @@ namespace form
                     return true;
                 }
                 MoveCursor();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     Capture();
                     return true;
