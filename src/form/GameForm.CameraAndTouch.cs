@@ -248,7 +248,7 @@ namespace form
 				if (state == STATE_BUILD)
 				{
 					data.ChipModel model = apdat_.chipModels_[buildNo_];
-					if (model.Check(8192))
+					if (model.Check(data.ChipModel.FLAG_ROTATE_NO))
 					{
 						right = 0;
 					}
@@ -340,7 +340,7 @@ namespace form
 				}
 				// Chips flagged 16384 can be picked only in states 1 and 7, while model type 1 and
 				// model id 58 are never picked in those states.
-				if (chip.Check(16384) && state_ != STATE_BUILD && state_ != STATE_REPLACE)
+				if (chip.Check(data.ChipModel.FLAG_ATRIUM) && state_ != STATE_BUILD && state_ != STATE_REPLACE)
 				{
 					continue;
 				}
@@ -1340,7 +1340,7 @@ namespace form
 			// The default build direction is 2; models flagged 8192 whose sprite has fewer than 4
 			// frames use 0.
 			buildDir_ = 2;
-			if (model.Check(8192))
+			if (model.Check(data.ChipModel.FLAG_ROTATE_NO))
 			{
 				kairo.unity.ui.Seb seb = apdat_.resChip_.seb[model.seb_];
 				if (seb.GetMaxFrame() < 4)

@@ -1002,7 +1002,7 @@ namespace form
 							{
 								Building building = chip.building_;
 								int frame;
-								if (building != null && building != replaceBuilding_ && building.model_.Check(16) && building.model_.Check(2048))
+								if (building != null && building != replaceBuilding_ && building.model_.Check(ChipModel.FLAG_VISIT) && building.model_.Check(ChipModel.FLAG_BUILD_ENABLE))
 								{
 									frame = 2;
 								}
@@ -1123,7 +1123,7 @@ namespace form
 						}
 
 						//  向きフレーム
-						if (!model.Check(8192))
+						if (!model.Check(ChipModel.FLAG_ROTATE_NO))
 						{
 							int drawX = selChip.drawX_ + 30;
 							int drawY = selChip.drawY_ + 15;

@@ -298,7 +298,7 @@ namespace form{
 								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, sebInd, 3, x, y, 0, 255, addColor);
 							}
 						}
-						if(model.Check (4))
+						if(model.Check (ChipModel.FLAG_GROUND))
 						{	if(model.Check(ChipModel.FLAG_WOODEN_DEVICE))
 							{	int sebInd = 25;
 								if(frame == 1)

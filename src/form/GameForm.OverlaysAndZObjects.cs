@@ -190,7 +190,7 @@ namespace form {
       /* direction change of the building. */
       if (state_ == STATE_BUILD || state_ == STATE_REPLACE) {
         // Models with flag 8192 get no direction button.
-        if (!chipModel.Check(8192)) {
+        if (!chipModel.Check(data.ChipModel.FLAG_ROTATE_NO)) {
           x = selChip.drawX_ + 30 + 3 + 8 * 2 + offX;
           y = selChip.drawY_ - size * 29 - 10 * 2 + offY;
           apdat_.resGame_.DrawSeb(g, x, y, 13, 3);
@@ -199,7 +199,7 @@ namespace form {
       }
 
       /* setting change button. */
-      if (state_ == STATE_MAIN && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0) {
+      if (state_ == STATE_MAIN && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(data.ChipModel.FLAG_REPLACE_NO) && cursorHideWait_ > 0) {
         // Requires state 0, a selectable chip that is not under construction, a model without flag
         // 8388608, and a visible cursor.
         x = selChip.drawX_ + 30 + 9 + offX;
@@ -209,7 +209,7 @@ namespace form {
       }
 
       /* move button. */
-      if (state_ == STATE_MAIN && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0) {
+      if (state_ == STATE_MAIN && IsSelectable(selChip) && chipModel.Check(data.ChipModel.FLAG_SELECT) && chipModel.Check(data.ChipModel.FLAG_BUILD_ENABLE) && cursorHideWait_ > 0) {
         // The move button needs both flags 512 and 2048 on the model.
         x = selChip.drawX_ + 30 - 11 * 3 + offX;
         y = selChip.drawY_ - size * 29 - 10 * 2 + offY;
@@ -543,7 +543,7 @@ namespace form {
         // At priority 0, a person on a chip with flag 65536 is tinted from timeZoneColors_[0]. A
         // color_ other than -1 overrides the tint.
         if (apdat_.GetPriority() == 0) {
-          if (humanChip != null && humanChip.Check(65536)) { bodyColor = Lib.AddColor(timeZoneColors_[0], 50, 50, 30); }
+          if (humanChip != null && humanChip.Check(data.ChipModel.FLAG_TIME_ZONE_COLOR)) { bodyColor = Lib.AddColor(timeZoneColors_[0], 50, 50, 30); }
         }
         if (human.color_ != -1) bodyColor = human.color_;
 

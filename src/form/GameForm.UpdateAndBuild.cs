@@ -60,7 +60,7 @@ namespace form
             {
                 // Chips flagged 8388608 cannot be moved. Otherwise the parent chip, which is the
                 // facility's anchor, enters replace mode.
-                if (this.selectedMapChip_ != null && !this.selectedMapChip_.Check(8388608))
+                if (this.selectedMapChip_ != null && !this.selectedMapChip_.Check(ChipModel.FLAG_REPLACE_NO))
                 {
                     this.ReplaceMode(this.selectedMapChip_.GetParent());
                     return true;
@@ -133,7 +133,7 @@ namespace form
                     // and 64 are excluded. The order of checks is: a wanted building with
                     // applicants opens trader selection; otherwise a pending present is picked up;
                     // otherwise info is shown, plus a no-stock bubble when stock is empty.
-                    if (cursorChip.Check(512) || cursorChip.GetModelType() == 9)
+                    if (cursorChip.Check(ChipModel.FLAG_SELECT) || cursorChip.GetModelType() == 9)
                     {
                         if (cursorChip.GetModelId() != 63 && cursorChip.GetModelId() != 64)
                         {
@@ -286,7 +286,7 @@ namespace form
 				}
 				// The target must be a chip flagged 512 that has a building whose model carries
 				// both flags 16 and 2048.
-				if (!cursorChip.Check(512))
+				if (!cursorChip.Check(ChipModel.FLAG_SELECT))
 				{
 					return true;
 				}
@@ -295,11 +295,11 @@ namespace form
 				{
 					return true;
 				}
-				if (!building.model_.Check(16))
+				if (!building.model_.Check(ChipModel.FLAG_VISIT))
 				{
 					return true;
 				}
-				if (!building.model_.Check(2048))
+				if (!building.model_.Check(ChipModel.FLAG_BUILD_ENABLE))
 				{
 					return true;
 				}
@@ -489,9 +489,9 @@ namespace form
                     // Chips flagged 4 that are being built over keep their current model and frame
                     // on the under-stack. Models flagged 16384 skip this step, and a model id
                     // already on the stack is not pushed twice.
-                    if (mapChip.Check(4))
+                    if (mapChip.Check(ChipModel.FLAG_GROUND))
 					{
-                        if (!model.Check(16384) && !mapChip.CheckEqualUnderStack(mapChip.GetModelId()))
+                        if (!model.Check(ChipModel.FLAG_ATRIUM) && !mapChip.CheckEqualUnderStack(mapChip.GetModelId()))
                         {
                             mapChip.InsertUnderStack(mapChip.GetModelId(), mapChip.GetFrame(), 0);
                         }
@@ -523,7 +523,7 @@ namespace form
 				}
 				int upperOffsetX = Map.DIRECT[this.buildDir_][0] * -2;
 				int upperOffsetY = Map.DIRECT[this.buildDir_][1] * -2;
-				if (upperModel.Check(262144))
+				if (upperModel.Check(ChipModel.FLAG_ESCALATOR))
 				{
 					if (this.buildDir_ == 0)
 					{
@@ -647,7 +647,7 @@ namespace form
 			}
 			MapChip parent = sel.GetParent();
 			ChipModel model = parent.GetModel();
-			if (model.Check(16777216))
+			if (model.Check(ChipModel.FLAG_DESTRUCT_NO))
 			{
 				return false;
 			}

@@ -531,7 +531,7 @@ namespace form
 
                         if (apdat_.sysSave_.ints[35] == 0 ||
                             mapChip.CheckChild() == false &&
-                            (mapChip.IsDynamicDraw() || mapChip.Check(65536) && checkTimeZone))
+                            (mapChip.IsDynamicDraw() || mapChip.Check(ChipModel.FLAG_TIME_ZONE_COLOR) && checkTimeZone))
                         {
                             dynamicMapChips_.Add(mapChip);
                         }
@@ -773,9 +773,9 @@ namespace form
                 if (apdat_.IsPushSoftLabel(17, 1073741824))
                 {
                     data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
-                    if (!chipModel.Check(8192))
+                    if (!chipModel.Check(ChipModel.FLAG_ROTATE_NO))
                     {
-                        if (chipModel.Check(4194304))
+                        if (chipModel.Check(ChipModel.FLAG_TWO_DIR))
                         {
                             if (buildDir_ == 1)
                             {
