@@ -147,12 +147,12 @@ namespace form
 			{
 				return true;
 			}
-			if (neighborChip.GetModelType(false) == 2)
+			if (neighborChip.GetModelType(false) == data.ChipModel.TYPE_PLATFORM)
 			{
 				return false;
 			}
 			int modelType = neighborChip.GetModelType();
-			if (modelType == 6 || modelType == 15)
+			if (modelType == data.ChipModel.TYPE_STAIR || modelType == data.ChipModel.TYPE_HELP_STAIR)
 			{
 				return false;
 			}
@@ -344,7 +344,7 @@ namespace form
 				{
 					continue;
 				}
-				if ((chip.GetModelType() == 1 || chip.GetModelId() == 58) && (state_ == STATE_BUILD || state_ == STATE_REPLACE))
+				if ((chip.GetModelType() == data.ChipModel.TYPE_RAIL || chip.GetModelId() == 58) && (state_ == STATE_BUILD || state_ == STATE_REPLACE))
 				{
 					continue;
 				}

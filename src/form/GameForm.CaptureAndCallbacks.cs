@@ -22,7 +22,7 @@ namespace form
 		/** タッチで選べる施設のチップか */
 		public bool IsSelectable(MapChip chip)
 		{
-			return chip != null && (chip.Check(data.ChipModel.FLAG_SELECT) || chip.GetModelType() == 9);
+			return chip != null && (chip.Check(data.ChipModel.FLAG_SELECT) || chip.GetModelType() == data.ChipModel.TYPE_CARPET);
 		}
 
 		/** 施設に置かれたプレゼント (アイテム) を受け取る */

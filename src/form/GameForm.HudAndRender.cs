@@ -893,11 +893,11 @@ namespace form
 						ChipModel model = apdat_.chipModels_[buildNo_];
 						int dir = main.AppData.ClampMin(buildDir_, 0);
 
-						if (model.type_ == 6)
+						if (model.type_ == ChipModel.TYPE_STAIR)
 						{
 							dir = buildDir_ * 2;
 						}
-						else if (model.type_ == 7)
+						else if (model.type_ == ChipModel.TYPE_FLOOR)
 						{
 							dir = map.GetFloorChipFrame(selChip.floor_);
 						}
@@ -1027,7 +1027,7 @@ namespace form
 						int[] size = GetBuildArea(selChip, model, false);
 						bool[] flags = new bool[] { false, true };
 
-						if(model.type_ == 8)
+						if(model.type_ == ChipModel.TYPE_ELEVATOR)
 	                    {
 							flags = IsBuildElevatorPossible(selChip.floor_, size);
 						}
@@ -1037,7 +1037,7 @@ namespace form
 							flags[0] = IsBuildPossible(buildNo_, selChip.floor_, size);
 
 							//  階をまたぐ場合は上の階も建築可能かチェック
-							if (model.type_ == 6)
+							if (model.type_ == ChipModel.TYPE_STAIR)
 							{
 								int[] size2 = GetBuildArea(selChip, model, true);
 								flags[1] = IsBuildPossible(buildNo_, selChip.floor_ + 1, size2);
@@ -1052,7 +1052,7 @@ namespace form
 						DrawSelectFramesInArea(g, size, selChip.floor_, frameNo, offsetX, offsetY - height);
 
 						//  上の階に伸びる建物
-						if ((drew && model.type_ == 6) || model.type_ == 8)
+						if ((drew && model.type_ == ChipModel.TYPE_STAIR) || model.type_ == ChipModel.TYPE_ELEVATOR)
 						{
 							int[] direction = game.Map.GetUpFloorStairOffset(model, buildDir_);
 
@@ -1063,7 +1063,7 @@ namespace form
 
 							if (buildBlinkWait_ < 10)
 							{
-								if (model.type_ == 6)
+								if (model.type_ == ChipModel.TYPE_STAIR)
 								{
 									//  階段の上の部分を描画する
 									apdat_.resChip_.DrawSeb(
@@ -1073,7 +1073,7 @@ namespace form
 										model.seb_, dir + 1
 									);
 								}
-								else if (model.type_ == 8)
+								else if (model.type_ == ChipModel.TYPE_ELEVATOR)
 								{
 									apdat_.resChip_.DrawSeb(
 										g,
@@ -1222,7 +1222,7 @@ namespace form
 				{
 					//  向き
 					int dir = building.frame_;
-					if (building.model_.type_ == 6)
+					if (building.model_.type_ == ChipModel.TYPE_STAIR)
 					{
 						dir /= 2;
 					}
@@ -1236,7 +1236,7 @@ namespace form
 
 			//  建物を表示する
 			ChipModel chipModel = buildModel;
-			if (buildModel.type_ == 8)
+			if (buildModel.type_ == ChipModel.TYPE_ELEVATOR)
             {
 				apdat_.resChip_.DrawSeb(g,
 					selChip.drawX_ + offX,

@@ -32,7 +32,7 @@ namespace form{
 					continue;
                 }
                 if(chip.floor_ != map.GetGroundFloorIndex()
-                  && (chip.GetModelType() == 1
+                  && (chip.GetModelType() == ChipModel.TYPE_RAIL
                   || chip.GetModelId() == 58)
                   && (state_ == STATE_BUILD || state_ == STATE_REPLACE)){
                     continue;
@@ -448,7 +448,7 @@ namespace form{
 					else
 					{	apdat_.InsertZSortObject(chip.landId_, 4, prior, seb, frame, x, y, layer, alpha, addColor);
 					}
-					if(tm.type_ == 14)
+					if(tm.type_ == ChipModel.TYPE_BACK_BUILDING)
 					{	if(frame == 0 || frame == 3)
 							apdat_.InsertZSortObject(chip.landId_, 4, prior + 4, 303, frame, x, y, 0, alpha, addColor);
 					}

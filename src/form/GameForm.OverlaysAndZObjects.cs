@@ -29,7 +29,7 @@ namespace form {
       int yi = chip.yi_;
       int width = model.sizeWidth_;
       int height = model.sizeHeight_;
-      if (model.type_ != 6) return new int[] { xi, yi, width, height };
+      if (model.type_ != data.ChipModel.TYPE_STAIR) return new int[] { xi, yi, width, height };
 
       // Growth toward +x or +y also moves the origin, because areas are read from the origin
       // toward smaller indices (see DrawSelectFramesInArea). Growth toward -x or -y only widens

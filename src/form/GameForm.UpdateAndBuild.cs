@@ -133,7 +133,7 @@ namespace form
                     // and 64 are excluded. The order of checks is: a wanted building with
                     // applicants opens trader selection; otherwise a pending present is picked up;
                     // otherwise info is shown, plus a no-stock bubble when stock is empty.
-                    if (cursorChip.Check(ChipModel.FLAG_SELECT) || cursorChip.GetModelType() == 9)
+                    if (cursorChip.Check(ChipModel.FLAG_SELECT) || cursorChip.GetModelType() == ChipModel.TYPE_CARPET)
                     {
                         if (cursorChip.GetModelId() != 63 && cursorChip.GetModelId() != 64)
                         {
@@ -433,7 +433,7 @@ namespace form
 		/// </summary>
 		private bool CheckBuild(MapChip sel, ChipModel model, int[] area)
 		{
-            if (model.type_ == 8)
+            if (model.type_ == ChipModel.TYPE_ELEVATOR)
             {
                 bool[] possible = this.IsBuildElevatorPossible(sel.floor_, area);
                 if (!possible[0] || !possible[1])
@@ -449,7 +449,7 @@ namespace form
                     PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "无法建在那里", false, string.Empty, new object[0]);
                     return false;
                 }
-                if (model.type_ == 6)
+                if (model.type_ == ChipModel.TYPE_STAIR)
                 {
 					area = this.GetBuildArea(sel, model, true);
 					if (!this.IsBuildPossible(model.id_, sel.floor_ + 1, area))
@@ -501,11 +501,11 @@ namespace form
 			int frame = this.buildDir_;
 			// Type 7 models take their frame from the floor's chip frame instead of from the build
 			// direction.
-			if (model.type_ == 7)
+			if (model.type_ == ChipModel.TYPE_FLOOR)
 			{
                 frame = map.GetFloorChipFrame(sel.floor_);
 			}
-			if (model.type_ == 6)
+			if (model.type_ == ChipModel.TYPE_STAIR)
 			{
 				// Type 6 models are placed as a pair: the part on this floor uses frame dir*2, and
 				// model id+1 goes on floor + 1 with frame dir*2+1. The upper part is normally
@@ -549,7 +549,7 @@ namespace form
                 map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + upperOffsetX, sel.yi_ + upperOffsetY, false, frame + 1, this.state_ == STATE_REPLACE, true);
                 map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, false, frame, this.state_ == STATE_REPLACE, true);
 			}
-			else if (model.type_ == 8)
+			else if (model.type_ == ChipModel.TYPE_ELEVATOR)
 			{
 				// If an elevator already occupies this cell on this floor or the floor above, its
 				// parent coordinates are reused. The new section then lines up with the existing
@@ -557,7 +557,7 @@ namespace form
 				int elevatorXi = sel.xi_;
 				int elevatorYi = sel.yi_;
 				MapChip chipHere = map.floor_[sel.floor_].mapchips_[elevatorYi][elevatorXi];
-				if (chipHere.GetModelType() == 8)
+				if (chipHere.GetModelType() == ChipModel.TYPE_ELEVATOR)
 				{
 					elevatorXi = chipHere.GetParent().xi_;
 					elevatorYi = chipHere.GetParent().yi_;
@@ -566,7 +566,7 @@ namespace form
 				{
 					int floor = sel.floor_ + 1;
 					MapChip chipAbove = map.floor_[floor].mapchips_[elevatorYi][elevatorXi];
-					if (chipAbove.GetModelType() == 8)
+					if (chipAbove.GetModelType() == ChipModel.TYPE_ELEVATOR)
 					{
 						elevatorXi = chipAbove.GetParent().xi_;
 						elevatorYi = chipAbove.GetParent().yi_;
@@ -578,7 +578,7 @@ namespace form
 				for (int elevatorFloor = sel.floor_; elevatorFloor < sel.floor_ + 2; elevatorFloor++)
 				{
 					MapChip mapChipAt = map.GetMapChipAt(elevatorFloor, elevatorXi, elevatorYi);
-					if (mapChipAt.GetModelType() != 8)
+					if (mapChipAt.GetModelType() != ChipModel.TYPE_ELEVATOR)
 					{
 						map.Build(model.id_, elevatorFloor, elevatorXi, elevatorYi, false, frame, this.state_ == STATE_REPLACE, true);
 					}
@@ -658,11 +658,11 @@ namespace form
 			// In state 7 the removal is passed to the map with that isReplace set. In that state,
 			// ordinary facilities also do not return to build stock.
 			bool isReplace = this.state_ == STATE_REPLACE;
-			if (model.type_ == 6)
+			if (model.type_ == ChipModel.TYPE_STAIR)
 			{
 				map.DestructStair(parent, isReplace);
 			}
-			else if (model.type_ == 8)
+			else if (model.type_ == ChipModel.TYPE_ELEVATOR)
 			{
 				map.DestructElevator(parent, isReplace);
 			}
