@@ -973,7 +973,7 @@ namespace form
 								int bh = 38;
 								if (KairoMath.CheckHitPointRect(x, y, (int)focus_.x_ - bw / 2, (int)(focus_.y_ - bh - focus_.GetHeight()), bw, bh))
 								{
-									canvas_.KeyClick(1048576);
+									canvas_.KeyClick(Canvas.KEY_SELECT);
 								}
 							}
 							else
@@ -992,13 +992,13 @@ namespace form
 						}
 						else
 						{
-							canvas_.KeyClick(1048576);
+							canvas_.KeyClick(Canvas.KEY_SELECT);
 						}
 					}
 
 					if (touchBuildDrag_)
 					{
-						canvas_.KeyClick(1048576);
+						canvas_.KeyClick(Canvas.KEY_SELECT);
 						game.MapChip chip = GetCursorChip(true);
 						if (state_ == STATE_BUILD || state_ == STATE_REPLACE)
 						{
@@ -1161,8 +1161,8 @@ namespace form
 		//
 		private void SetScale(int scale)
 		{
-			int[] p = GetScaleRange();
-			scale = main.AppData.Clamp(scale, p[0], p[1]);
+			int[] range = GetScaleRange();
+			scale = main.AppData.Clamp(scale, range[0], range[1]);
 			if (scale == scale_)
 			{
 				return;
@@ -1253,9 +1253,9 @@ namespace form
 			game.Map map = apdat_.maps_[0];
 			foreach (game.Human human in map.allHumans_)
 			{
-				int i = (int)human.x_ - w / 2;
-				int j = (int)human.y_ - human.GetHeight() - h;
-				bool hit = i < x && x < i + w && j < y && y < j + h;
+				int left = (int)human.x_ - w / 2;
+				int top = (int)human.y_ - human.GetHeight() - h;
+				bool hit = left < x && x < left + w && top < y && y < top + h;
 				if (hit && human.Visible())
 				{
 					int dx = (int)(human.x_ - x);
@@ -1276,9 +1276,9 @@ namespace form
 		private int[] GetCurCellLocation()
 		{
 			// Copies into its own buffer because GetCellLocation returns a shared one.
-			int[] p = GetCellLocation(apdat_.save_.ints[1], apdat_.save_.ints[2]);
-			getCurCellLocation_tmp[0] = p[0];
-			getCurCellLocation_tmp[1] = p[1];
+			int[] location = GetCellLocation(apdat_.save_.ints[1], apdat_.save_.ints[2]);
+			getCurCellLocation_tmp[0] = location[0];
+			getCurCellLocation_tmp[1] = location[1];
 			return getCurCellLocation_tmp;
 		}
 		//
@@ -1301,9 +1301,9 @@ namespace form
 				yi = cellPoint[1];
 				for (int c = 0; c < CHECK.Length; c++)
 				{
-					int z = xi + CHECK[c][0];
-					int zi = yi + CHECK[c][1];
-					if (!map.CheckLot(i, z, zi))
+					int checkXi = xi + CHECK[c][0];
+					int checkYi = yi + CHECK[c][1];
+					if (!map.CheckLot(i, checkXi, checkYi))
 					{
 						continue;
 					}
