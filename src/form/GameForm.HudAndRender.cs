@@ -51,8 +51,7 @@ namespace form
 			errLine_ = 0;
 
 			//  スケールを許容範囲に収める
-			int clampedScale = 0; 
-			clampedScale = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()) ; 
+			int clampedScale = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()) ; 
 			if( clampedScale != scale_ ){
 				SetScale(clampedScale);
 			}
