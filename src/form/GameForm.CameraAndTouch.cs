@@ -451,7 +451,7 @@ namespace form
 				//条件に合致する出現場所へ移動する
 				human.AddCommandMoveRoute(map.GetCellCenter(mapChip.xi_, mapChip.yi_));
 				human.AddCommandRemove();
-				human.BitOn(256);
+				human.BitOn(game.Human.BIT_PASS_THROUGH);
 				return;
 			}
 			// The human already exists, so every failure from here queues AddCommandRemove rather

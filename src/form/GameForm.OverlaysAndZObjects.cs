@@ -518,8 +518,8 @@ namespace form {
         // The floor range is checked before visibleFloor_ is indexed, so people outside the map's
         // floors are skipped instead of indexing out of range.
         if (human.floor_ < 0 || human.floor_ >= map.floor_.Length || !visibleFloor_[human.floor_]) continue;
-        if (human.Check(8)) continue;
-        if (human.Check(32768) && !human.Check(512)) continue;
+        if (human.Check(game.Human.BIT_HIDE)) continue;
+        if (human.Check(game.Human.BIT_DRAW_CUT) && !human.Check(game.Human.BIT_SPECIAL)) continue;
 
         int x = ((int)human.x_ + offX);
         int y = ((int)human.y_ + offY - human.GetHeight());
@@ -572,7 +572,7 @@ namespace form {
           }
         }
 
-        if (human.Check(512)) {
+        if (human.Check(game.Human.BIT_SPECIAL)) {
           data.Character character = human.GetCharacter();
           if (character.generation_ == 3) {
             apdat_.InsertZSortObject(0, 9, human.depth_ + 1, 67, 0, x, y - 37);
