@@ -220,7 +220,7 @@ namespace form
 			//  月
 			apdat_.DrawNumImage(g, apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, 50);
 
-			//  お金
+			//  季節とお金
 			apdat_.DrawSebScale(g,
 				VIEW_W - 1 - 15, 2,
 				apdat_.resCom_.seb[120], apdat_.save_.ints[9],
@@ -228,8 +228,8 @@ namespace form
 			);
 			long money = apdat_.GetMoney();
 			//  （通常状態の金額はアイコンのオフセットが 6 で、マイナスの場合は 121 になるので気を付けて）
-			int iconX = (money >= 0) ? 6 : 121;
-			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), iconX, VIEW_W - 1, 22, 4, true, 50);
+			int numId = (money >= 0) ? 6 : 121;
+			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), numId, VIEW_W - 1, 22, 4, true, 50);
 			apdat_.DrawSebScale(g,
 				VIEW_W - 2 - width - 11 - 1, 22,
 				apdat_.resCom_.seb[21], 0,
@@ -239,7 +239,7 @@ namespace form
 			//  手持ちポイント
 			apdat_.DrawNumImage(g, Comma(apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, 50);
 
-			//  ホテル評価
+			//  コイン
 			apdat_.DrawNumImage(g, Comma(apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, 50);
 
 			if (!isTop) g.PopOrigin();
