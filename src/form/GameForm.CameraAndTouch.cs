@@ -437,12 +437,12 @@ namespace form
 			// is no such point, it is removed at once.
 			if (building == null)
 			{
-				Vector<game.MapChip> spawnPositionCorrectionMapChipsSameDir = ext.util.IntExtensions.Where(map.humanAppearChips_, (game.MapChip c) =>
+				Vector<game.MapChip> otherSpawnChipsInLand = ext.util.IntExtensions.Where(map.humanAppearChips_, (game.MapChip c) =>
 				{
 					//同じエリアの出現場所/同じX座標は対象外だったらtrue
 					return c.landId_ == chip.landId_ && !(c.xi_ == chip.xi_);
 				} );
-				game.MapChip mapChip = ext.util.IntExtensions.Random(spawnPositionCorrectionMapChipsSameDir);
+				game.MapChip mapChip = ext.util.IntExtensions.Random(otherSpawnChipsInLand);
 				if (mapChip == null)
 				{
 					human.AddCommandRemove();
