@@ -73,7 +73,7 @@ namespace form
             }
         };
 
-        public const int PINCH_SACLE_PADDING = 40;
+        public const int PINCH_SCALE_PADDING = 40;
         private const int PinchScaleHideFrame = 40;
 
         public const int CURSOR_HIDE_WAIT = 40;
@@ -531,7 +531,7 @@ namespace form
 
                         if (apdat_.sysSave_.ints[35] == 0 ||
                             mapChip.CheckChild() == false &&
-                            (mapChip.IsDynamicDraw() || mapChip.Check(65536) && checkTimeZone))
+                            (mapChip.IsDynamicDraw() || mapChip.Check(ChipModel.FLAG_TIME_ZONE_COLOR) && checkTimeZone))
                         {
                             dynamicMapChips_.Add(mapChip);
                         }
@@ -641,9 +641,9 @@ namespace form
                                     y--;
                                 }
 
-                                ext.util.Rect tmp = new ext.util.Rect(platformRect.x - platformRect.width + 1, platformRect.y - platformRect.height + 1, platformRect.width, platformRect.height);
+                                ext.util.Rect hiddenRect = new ext.util.Rect(platformRect.x - platformRect.width + 1, platformRect.y - platformRect.height + 1, platformRect.width, platformRect.height);
 
-                                map.ViewFlagOff(platformArea_.floor_, tmp, 1);
+                                map.ViewFlagOff(platformArea_.floor_, hiddenRect, 1);
 
                                 game.ConstructArea area = map.AddPlatform(platformArea_.id_, platformArea_.floor_, x, y, w, h, platformDir_);
 
@@ -654,8 +654,8 @@ namespace form
                                 if (platformAddFloor_)
                                 {
                                     game.MailManager.RemoveMailCategoryOf(0);
-                                    int[] centerMapId = map.GetAreaCenter(area.floor_, area.rect_.ToDownRightAnchor());
-                                    apdat_.Push(SubForm.CreateCameraMove(centerMapId, delegate () {
+                                    int[] areaCenter = map.GetAreaCenter(area.floor_, area.rect_.ToDownRightAnchor());
+                                    apdat_.Push(SubForm.CreateCameraMove(areaCenter, delegate () {
                                         apdat_.ExecEvent(3, null, "");
                                         }));
                                 }
@@ -773,9 +773,9 @@ namespace form
                 if (apdat_.IsPushSoftLabel(17, 1073741824))
                 {
                     data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
-                    if (!chipModel.Check(8192))
+                    if (!chipModel.Check(ChipModel.FLAG_ROTATE_NO))
                     {
-                        if (chipModel.Check(4194304))
+                        if (chipModel.Check(ChipModel.FLAG_TWO_DIR))
                         {
                             if (buildDir_ == 1)
                             {
@@ -815,7 +815,7 @@ namespace form
                     buildEffectWait_ = 0;
                 }
 
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     if (state_ == STATE_BUILD)
                     {
@@ -838,7 +838,7 @@ namespace form
                     buildEffectWait_ = 0;
                 }
 
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     Destruct(chip);
                 }
@@ -847,7 +847,7 @@ namespace form
             {
                 MoveCursor();
                 apdat_.resGame_.seb[5].Frame();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     game.MapChip mapChip = GetCursorChip(false);
                     if (mapChip == null) return true;
@@ -893,7 +893,7 @@ namespace form
                         CheckPlatformDir();
                     }
                 }
-                else if (canvas_.CheckKeyPulse(1048576))
+                else if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     game.Map map = apdat_.maps_[0];
                     dialog_ = SubForm.MakeDialog(LT("家具追加费用\n费用 <0>万", Comma(map.GetAddAreaCost() + (platformAddFloor_ ? map.GetAddFloorCost() : 0))), "決定", 0, "确认");
@@ -919,7 +919,7 @@ namespace form
                     return true;
                 }
                 MoveCursor();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_SELECT))
                 {
                     Capture();
                     return true;

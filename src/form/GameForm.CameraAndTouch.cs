@@ -10,6 +10,7 @@
  */
 namespace form
 {
+	using System;
 	using java.lang;
 	using java.util;
 
@@ -126,13 +127,13 @@ namespace form
 			{
 				// Reward type 3 always shows 0 instead of the building's count.
 				int n = (type == 3) ? 0 : building.GetRewardNum();
-				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, KEYID_BUILDING_INFO_BUTTON, offX + 44, offY + 4, string.Empty + n, 4);
+				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, 26, offX + 44, offY + 4, string.Empty + n, 4);
 			}
 			// A second "+value" line, 10 pixels below the count, appears only when the reward
 			// value is positive.
 			if (building.GetRewardValue() > 0)
 			{
-				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, DLGID_GET_TIME_FAILED, offX + 44, offY + 14, "+" + building.GetRewardValue(), 4);
+				apdat_.InsertZSortNum(0, 3, chip.depth_ + 997, 99, offX + 44, offY + 14, "+" + building.GetRewardValue(), 4);
 			}
 		}
 		//==============================================================
@@ -146,12 +147,12 @@ namespace form
 			{
 				return true;
 			}
-			if (neighborChip.GetModelType(false) == 2)
+			if (neighborChip.GetModelType(false) == data.ChipModel.TYPE_PLATFORM)
 			{
 				return false;
 			}
-			int mid = neighborChip.GetModelType();
-			if (mid == 6 || mid == 15)
+			int modelType = neighborChip.GetModelType();
+			if (modelType == data.ChipModel.TYPE_STAIR || modelType == data.ChipModel.TYPE_HELP_STAIR)
 			{
 				return false;
 			}
@@ -209,17 +210,17 @@ namespace form
 			// Cleanup depends on the state being left. Leaving 6 clears the expansion preview that
 			// the direction buttons wrote onto the platform area's floor. Leaving 8 drops item_.
 			// Leaving 5, 6 or 8 removes the infinity popups.
-			if (state_ == 6)
+			if (state_ == STATE_PLATFORM)
 			{
 				apdat_.map_.ClearOverwrite(platformArea_.floor_);
 				game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
-			else if (state_ == 8)
+			else if (state_ == STATE_CHIP_SELECT)
 			{
 				item_ = null;
 				game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
-			else if (state_ == 5)
+			else if (state_ == STATE_EXPAND)
 			{
 				game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
@@ -244,10 +245,10 @@ namespace form
 				int left = labels[1];
 				// In build mode, models flagged 8192 force the right label to index 0; this reads
 				// buildNo_, so it must already hold the new model.
-				if (state == 1)
+				if (state == STATE_BUILD)
 				{
 					data.ChipModel model = apdat_.chipModels_[buildNo_];
-					if (model.Check(8192))
+					if (model.Check(data.ChipModel.FLAG_ROTATE_NO))
 					{
 						right = 0;
 					}
@@ -276,21 +277,21 @@ namespace form
 			catchFrame_ = 0;
 			catchStartCursorX_ = apdat_.save_.ints[1];
 			catchStartCursorY_ = apdat_.save_.ints[2];
-			ChangeState(4);
+			ChangeState(STATE_CATCH);
 			trackingFocus_ = true;
 		}
 
-		public void StartCatch2(game.MapChip mc)
+		public void StartCatchChip(game.MapChip chip)
 		{
 			// Unlike StartCatch, this keeps the current state and turns build tracking on; a null
 			// chip does nothing.
-			if (mc == null)
+			if (chip == null)
 			{
 				return;
 			}
 			focus_ = null;
 			catchHuman_ = null;
-			catchMapChip_ = mc;
+			catchMapChip_ = chip;
 			catchFrame_ = 0;
 			catchStartCursorX_ = apdat_.save_.ints[1];
 			catchStartCursorY_ = apdat_.save_.ints[2];
@@ -339,11 +340,11 @@ namespace form
 				}
 				// Chips flagged 16384 can be picked only in states 1 and 7, while model type 1 and
 				// model id 58 are never picked in those states.
-				if (chip.Check(16384) && state_ != 1 && state_ != 7)
+				if (chip.Check(data.ChipModel.FLAG_ATRIUM) && state_ != STATE_BUILD && state_ != STATE_REPLACE)
 				{
 					continue;
 				}
-				if ((chip.GetModelType() == 1 || chip.GetModelId() == 58) && (state_ == 1 || state_ == 7))
+				if ((chip.GetModelType() == data.ChipModel.TYPE_RAIL || chip.GetModelId() == 58) && (state_ == STATE_BUILD || state_ == STATE_REPLACE))
 				{
 					continue;
 				}
@@ -354,7 +355,7 @@ namespace form
 				{
 					if (chip.GetModelId(false) == apdat_.hideChip_ || chip.GetModelId(false) == apdat_.expandableChip_)
 					{
-						if (state_ == 5)
+						if (state_ == STATE_EXPAND)
 						{
 							if (!chip.CheckView(1))
 							{
@@ -409,7 +410,7 @@ namespace form
 			{
 				dir = 1;
 			}
-			else if (chip.xi_ == map.GetWidthNum((int)chip.floor_) - 1)
+			else if (chip.xi_ == map.GetWidthNum(chip.floor_) - 1)
 			{
 				dir = 3;
 			}
@@ -426,42 +427,42 @@ namespace form
 			human.SetPosition(center[0], center[1], dir);
 
 			// The human targets a random ticket machine in the same land as the spawn chip.
-			Vector<game.Building> BuildingsSamePrei = ext.util.IntExtensions.Where(map.ticketMachines_, (game.Building b) =>
+			Vector<game.Building> ticketMachinesInLand = ext.util.IntExtensions.Where(map.ticketMachines_, (game.Building b) =>
 			{
 				return b.mapchip_.landId_ == chip.landId_;
 			} );
-			game.Building building = ext.util.IntExtensions.Random(BuildingsSamePrei);
+			game.Building building = ext.util.IntExtensions.Random(ticketMachinesInLand);
 			// With no ticket machine in that land, the human walks to another spawn point in the
 			// same land but a different column and is then removed, and bit 256 is set. If there
 			// is no such point, it is removed at once.
 			if (building == null)
 			{
-				Vector<game.MapChip> spawnPositionCorrectionMapChipsSameDir = ext.util.IntExtensions.Where(map.humanAppearChips_, (game.MapChip c) =>
+				Vector<game.MapChip> otherSpawnChipsInLand = ext.util.IntExtensions.Where(map.humanAppearChips_, (game.MapChip c) =>
 				{
 					//同じエリアの出現場所/同じX座標は対象外だったらtrue
 					return c.landId_ == chip.landId_ && !(c.xi_ == chip.xi_);
 				} );
-				game.MapChip mapChip = ext.util.IntExtensions.Random(spawnPositionCorrectionMapChipsSameDir);
+				game.MapChip mapChip = ext.util.IntExtensions.Random(otherSpawnChipsInLand);
 				if (mapChip == null)
 				{
 					human.AddCommandRemove();
 					return;
 				}
 				//条件に合致する出現場所へ移動する
-				human.AddCommandMoveRoute(map.GetCellCenter((int)mapChip.xi_, (int)mapChip.yi_));
+				human.AddCommandMoveRoute(map.GetCellCenter(mapChip.xi_, mapChip.yi_));
 				human.AddCommandRemove();
-				human.BitOn(256);
+				human.BitOn(game.Human.BIT_PASS_THROUGH);
 				return;
 			}
 			// The human already exists, so every failure from here queues AddCommandRemove rather
 			// than leaving it idle.
-			game.MapChip chip2 = building.mapchip_;
-			if (chip2 == null)
+			game.MapChip targetChip = building.mapchip_;
+			if (targetChip == null)
 			{
 				human.AddCommandRemove();
 				return;
 			}
-			human.SetTarget(map, chip2.floor_, chip2.xi_, chip2.yi_, 0);
+			human.SetTarget(map, targetChip.floor_, targetChip.xi_, targetChip.yi_, 0);
 			Vector<game.Platform> connectedPlatforms = map.GetConnectedPlatforms(chip);
 			// The platform is chosen at random among the platforms connected to the spawn chip
 			// whose Route is not -1.
@@ -556,12 +557,12 @@ namespace form
 					// 外壁から(プラットホーム番号・径路番号)を押した時
 					if (type == 5)
 					{
-						// The payload packs two numbers in base 1000: a value of 2003 gives q = 2
-						// and p = 3 for GetPlatform.
-						int m = value & 0xFFFF;
-						int p = m % 1000;
-						int q = m / 1000;
-						game.Platform platform = apdat_.maps_[0].GetPlatform(p, q);
+						// The payload packs two numbers in base 1000: a value of 2003 gives floor = 2
+						// and areaId = 3 for GetPlatform.
+						int payload = value & 0xFFFF;
+						int areaId = payload % 1000;
+						int floor = payload / 1000;
+						game.Platform platform = apdat_.maps_[0].GetPlatform(areaId, floor);
 						if (platform != null)
 						{
 							delayForms_.Add(SubForm.CreateRouteSelect(platform));
@@ -576,12 +577,12 @@ namespace form
 					{
 						// The present is picked up only when args holds exactly three entries
 						// (floor, x, y) and a chip exists at that cell.
-						int[] m = c.option.args;
-						if (m != null && m.Length == 3)
+						int[] args = c.option.args;
+						if (args != null && args.Length == 3)
 						{
-							int floor = m[0];
-							int x = m[1];
-							int y = m[2];
+							int floor = args[0];
+							int x = args[1];
+							int y = args[2];
 							game.Map map = apdat_.maps_[0];
 							game.MapChip chip = map.GetMapChipAt(floor, x, y);
 							if (chip != null)
@@ -599,8 +600,8 @@ namespace form
 				main.Shortcut.OnTouchEvent(e); // ショートカットキーの起動
 				if (type == 5)
 				{
-					int p = value & 65535;
-					if (p == 29)
+					int payload = value & 65535;
+					if (payload == 29)
 					{
 						dialog_ = SubForm.MakeDialog("要结束工程吗?", "[c" + 10 + "]结束" , 0, "信息");
 						dialog_.dialogId_ = DLGID_EXPAND_SPEED_UP;
@@ -612,7 +613,7 @@ namespace form
 			}
 			else if (c.id == 24)
 			{
-				if (type == 2 && state_ == 6)
+				if (type == 2 && state_ == STATE_PLATFORM)
 				{
 					game.Map map = apdat_.maps_[0];
 					// Direction buttons work only while choosing an expansion (state 6) and not on
@@ -691,21 +692,21 @@ namespace form
 			}
 			game.Map map = apdat_.maps_[0];
 			int floorNum = map.floor_.Length;
-			int groudFloorIndex = map.GetGroundFloorIndex();
+			int groundFloorIndex = map.GetGroundFloorIndex();
 			// Underground floors (indices below the ground index) are shown exclusively. Example
 			// with ground index 2 and floors 2 and 3 visible: tapping 0 leaves only 0 visible, and
 			// then tapping 3 hides 0 and shows 3. With no underground floor visible, tapping a
 			// floor at or above the ground index just toggles it.
-			int undergroundVisibleNum = Lib.Count(visibleFloor_, true, 0, groudFloorIndex);
+			int undergroundVisibleNum = Lib.Count(visibleFloor_, true, 0, groundFloorIndex);
 			bool isUndergroundVisible = undergroundVisibleNum > 0;
 
 			if (isUndergroundVisible)
 			{
-				if (floor >= groudFloorIndex) // 地上を表示しようとしたら、地下の表示をオフしておく
+				if (floor >= groundFloorIndex) // 地上を表示しようとしたら、地下の表示をオフしておく
 				{
 					for (int i = 0; i < floorNum; i++)
 					{
-						if (i < groudFloorIndex)
+						if (i < groundFloorIndex)
 						{
 							SetVisible(i, false, auto);
 						}
@@ -723,7 +724,7 @@ namespace form
 			}
 			else
 			{
-				if (floor >= groudFloorIndex)
+				if (floor >= groundFloorIndex)
 				{
 					SetVisible(floor, !beforeVisible, auto);
 				}
@@ -802,7 +803,7 @@ namespace form
 				touchCameraSpeed_.Set(0f, 0f, 0f);
 				touchDragCamera_ = true;
 				touchBuildDrag_ = false;
-				cursorHideWait_ = 40;
+				cursorHideWait_ = CURSOR_HIDE_WAIT;
 				buildDownX_ = e.x;
 				buildDownY_ = e.y;
 
@@ -810,7 +811,7 @@ namespace form
 				buildLock_ = true;
 				touchBuildDragFrame_ = 0;
 
-				if (state_ == 0)
+				if (state_ == STATE_MAIN)
 				{
 				// ﾌｫｰｶｽしている人物を選択解除したい
 				apdat_.save_.ints[1] = touchX;
@@ -847,7 +848,7 @@ namespace form
 					touchedChip_ = chip;
 				}
 				}
-				else if (state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+				else if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 				{
 					touchBuildDrag_ = false;
 					// In edit states, touching one of the cells from GetBuildRoadLastLocation,
@@ -893,7 +894,7 @@ namespace form
 				}
 				// While locked, moves under 4 screen pixels on both axes are ignored; the first
 				// larger move unlocks for the rest of the touch.
-				if (buildLock_ && JMath.Abs(buildDownX_ - e.x) < 4 && JMath.Abs(buildDownY_ - e.y) < 4)
+				if (buildLock_ && Math.Abs(buildDownX_ - e.x) < 4 && Math.Abs(buildDownY_ - e.y) < 4)
 				{
 					break;
 				}
@@ -916,7 +917,7 @@ namespace form
 					cursorHideWait_ = 0;
 					// In edit states a drag moves the cursor against the finger instead of moving
 					// the camera.
-					if (state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+					if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 					{
 						SetCursor(apdat_.save_.ints[1] - (int)dx, apdat_.save_.ints[2] - (int)dy);
 					}
@@ -933,9 +934,9 @@ namespace form
 					touchCursorRevision_ = true;
 					UpdateStaticRender();
 				}
-				if (state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+				if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 				{
-					cursorHideWait_ = 40;
+					cursorHideWait_ = CURSOR_HIDE_WAIT;
 				}
 				cameraPoint = null;
 				// touchCameraPoint_ keeps the last five deltas with the newest at index 0; once
@@ -958,7 +959,7 @@ namespace form
 				// A tap counts only if no drag move was recorded since the touch began.
 				if (touchCameraPoint_.Size() == 0)
 				{
-					if (state_ == 0)
+					if (state_ == STATE_MAIN)
 					{
 						if (focus_ != null)
 						{
@@ -968,11 +969,11 @@ namespace form
 								// above the focused human's head, sends the key click.
 								int x = camX_ + ((e.x * 100) / scale_);
 								int y = camY_ + (((e.y - VIEW_Y) * 100) / scale_);
-								int bw = (int)KEYID_BUILDING_INFO_BUTTON;
+								int bw = 26;
 								int bh = 38;
 								if (KairoMath.CheckHitPointRect(x, y, (int)focus_.x_ - bw / 2, (int)(focus_.y_ - bh - focus_.GetHeight()), bw, bh))
 								{
-									canvas_.KeyClick(1048576);
+									canvas_.KeyClick(Canvas.KEY_SELECT);
 								}
 							}
 							else
@@ -991,15 +992,15 @@ namespace form
 						}
 						else
 						{
-							canvas_.KeyClick(1048576);
+							canvas_.KeyClick(Canvas.KEY_SELECT);
 						}
 					}
 
 					if (touchBuildDrag_)
 					{
-						canvas_.KeyClick(1048576);
+						canvas_.KeyClick(Canvas.KEY_SELECT);
 						game.MapChip chip = GetCursorChip(true);
-						if (state_ == 1 || state_ == 7)
+						if (state_ == STATE_BUILD || state_ == STATE_REPLACE)
 						{
 							if (chip != null)
 							{
@@ -1008,7 +1009,7 @@ namespace form
 							}
 						}
 					} 
-					else if (state_ == 3 || state_ == 8)
+					else if (state_ == STATE_DESTRUCT || state_ == STATE_CHIP_SELECT)
 					{
 						// 撤去モード
 						int x = camX_ + ((e.x * 100) / scale_);
@@ -1019,10 +1020,10 @@ namespace form
 						{
 							apdat_.save_.ints[1] = camX_ + GetGameWidth() / 2;
 							apdat_.save_.ints[2] = camY_ + GetGameHeight() / 2;
-							StartCatch2(chip);
+							StartCatchChip(chip);
 						}
 					}
-					else if (state_ == 5)
+					else if (state_ == STATE_EXPAND)
 					{
 						int x = camX_ + ((e.x * 100) / scale_);
 						int y = camY_ + (((e.y - VIEW_Y) * 100) / scale_);
@@ -1040,7 +1041,7 @@ namespace form
 								// then a floor area. The rectangle's origin is moved to its last
 								// cell (x 4 and width 3 give x 6) before centring the camera, and
 								// the camera move is pushed before the dialog.
-								if (expandMode_ == 0 && id.IsAny(apdat_.hideChip_, 54))
+								if (expandMode_ == EXPAND_MODE_EXPAND && id.IsAny(apdat_.hideChip_, 54))
 								{
 									game.Platform platform = map.LookUpPlatformInExpandableRect(chip);
 									if (platform != null)
@@ -1070,7 +1071,7 @@ namespace form
 										}
 									}
 								}
-								else if (expandMode_ == 1 && id == apdat_.expandableChip_)
+								else if (expandMode_ == EXPAND_MODE_ADD_AREA && id == apdat_.expandableChip_)
 								{
 									// Mode 1 on an expandable chip centres on that expandable
 									// area's rectangle and opens the expand form.
@@ -1107,15 +1108,15 @@ namespace form
 
 			case 12:
 				touchBuildDrag_ = false;
-				int[] p = GetScaleRange();
+				int[] range = GetScaleRange();
 				// pinchScaleValue_ runs from the minimum to the maximum plus 40. Values above 100
 				// lose 40, floored at 100, which holds zoom at 100 across a 40-point band: 130
 				// gives 100, 150 gives 110 and 90 stays 90.
-				pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, p[0], p[1] + 40);
+				pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, range[0], range[1] + PINCH_SCALE_PADDING);
 				int pinchScale = pinchScaleValue_;
 				if (pinchScale > 100)
 				{
-					pinchScale = main.AppData.ClampMin(pinchScale - 40, 100);
+					pinchScale = main.AppData.ClampMin(pinchScale - PINCH_SCALE_PADDING, 100);
 				}
 				SetScale(pinchScale);
 				touchDragCamera_ = false;
@@ -1160,8 +1161,8 @@ namespace form
 		//
 		private void SetScale(int scale)
 		{
-			int[] p = GetScaleRange();
-			scale = main.AppData.Clamp(scale, p[0], p[1]);
+			int[] range = GetScaleRange();
+			scale = main.AppData.Clamp(scale, range[0], range[1]);
 			if (scale == scale_)
 			{
 				return;
@@ -1252,10 +1253,10 @@ namespace form
 			game.Map map = apdat_.maps_[0];
 			foreach (game.Human human in map.allHumans_)
 			{
-				int i = (int)human.x_ - w / 2;
-				int j = (int)human.y_ - human.GetHeight() - h;
-				bool flag = i < x && x < i + w && j < y && y < j + h;
-				if (flag && human.Visible())
+				int left = (int)human.x_ - w / 2;
+				int top = (int)human.y_ - human.GetHeight() - h;
+				bool hit = left < x && x < left + w && top < y && y < top + h;
+				if (hit && human.Visible())
 				{
 					int dx = (int)(human.x_ - x);
 					int dy = (int)(human.y_ - 15f - y);
@@ -1275,9 +1276,9 @@ namespace form
 		private int[] GetCurCellLocation()
 		{
 			// Copies into its own buffer because GetCellLocation returns a shared one.
-			int[] p = GetCellLocation(apdat_.save_.ints[1], apdat_.save_.ints[2]);
-			getCurCellLocation_tmp[0] = p[0];
-			getCurCellLocation_tmp[1] = p[1];
+			int[] location = GetCellLocation(apdat_.save_.ints[1], apdat_.save_.ints[2]);
+			getCurCellLocation_tmp[0] = location[0];
+			getCurCellLocation_tmp[1] = location[1];
 			return getCurCellLocation_tmp;
 		}
 		//
@@ -1300,9 +1301,9 @@ namespace form
 				yi = cellPoint[1];
 				for (int c = 0; c < CHECK.Length; c++)
 				{
-					int z = xi + CHECK[c][0];
-					int zi = yi + CHECK[c][1];
-					if (!map.CheckLot(i, z, zi))
+					int checkXi = xi + CHECK[c][0];
+					int checkYi = yi + CHECK[c][1];
+					if (!map.CheckLot(i, checkXi, checkYi))
 					{
 						continue;
 					}
@@ -1326,9 +1327,9 @@ namespace form
 		public bool BuildMode(int no)
 		{
 			data.ChipModel model = apdat_.chipModels_[no];
-			// buildNo_ is set before ChangeState(1) because the soft labels for state 1 read it.
+			// buildNo_ is set before ChangeState(STATE_BUILD) because the soft labels for state 1 read it.
 			buildNo_ = no;
-			ChangeState(1);
+			ChangeState(STATE_BUILD);
 			buildBlinkWait_ = 0;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -1339,7 +1340,7 @@ namespace form
 			// The default build direction is 2; models flagged 8192 whose sprite has fewer than 4
 			// frames use 0.
 			buildDir_ = 2;
-			if (model.Check(8192))
+			if (model.Check(data.ChipModel.FLAG_ROTATE_NO))
 			{
 				kairo.unity.ui.Seb seb = apdat_.resChip_.seb[model.seb_];
 				if (seb.GetMaxFrame() < 4)
@@ -1354,7 +1355,7 @@ namespace form
 		//
 		public bool DestructMode()
 		{
-			ChangeState(3);
+			ChangeState(STATE_DESTRUCT);
 			focus_ = null;
 			trackingFocus_ = false;
 			catchHuman_ = null;
@@ -1365,7 +1366,7 @@ namespace form
 		//
 		public void ExpandMode(int mode)
 		{
-			ChangeState(5);
+			ChangeState(STATE_EXPAND);
 			// expandMode_ is read by taps in state 5: 0 opens expansion dialogs for hide or model
 			// 54 chips, and 1 opens the expand form for expandable chips.
 			expandMode_ = mode;

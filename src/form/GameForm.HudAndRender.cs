@@ -51,10 +51,9 @@ namespace form
 			errLine_ = 0;
 
 			//  スケールを許容範囲に収める
-			int smax = 0; 
-			smax = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()) ; 
-			if( smax != scale_ ){
-				SetScale(smax);
+			int clampedScale = main.AppData.Clamp(scale_, GetScaleMin(), GetScaleMax()) ; 
+			if( clampedScale != scale_ ){
+				SetScale(clampedScale);
 			}
 
 			try
@@ -71,12 +70,12 @@ namespace form
 			}
 
 			//  touchMan描画
-			foreach (object[] q in touchQueue_)
+			foreach (object[] touch in touchQueue_)
 			{
 				GameView.AddTouch(
-					(q[0] == null) ? g : (Graphics)q[0], (int)q[1],
-					(int)q[2], (int)q[3], (int)q[4], (int)q[5], (int)q[6],
-					(TouchOption)q[7]
+					(touch[0] == null) ? g : (Graphics)touch[0], (int)touch[1],
+					(int)touch[2], (int)touch[3], (int)touch[4], (int)touch[5], (int)touch[6],
+					(TouchOption)touch[7]
 				);
 			}
 			touchQueue_.Clear();
@@ -184,53 +183,53 @@ namespace form
 				g,
 				VIEW_W, 0,
 				apdat_.resCom_.seb[5], 0,
-				128, MINI_MENU_W
+				128, 50
 			);
 
 			//  時間
 			int sec = apdat_.save_.ints[13];
-			int min = sec / 60 / 60;
-			int hour = (sec / 60) % 60;
+			int hour = sec / 60 / 60;
+			int minute = (sec / 60) % 60;
 			Matrix m = new Matrix();
-			m.SetRotate(hour * 6, 1.5f, 9);
+			m.SetRotate(minute * 6, 1.5f, 9);
 			g.PushMatrix(m);
 			apdat_.DrawSebScale(g,
 				VIEW_W - 114, 10,
 				apdat_.resCom_.seb[57], 0,
-				MINI_MENU_W
+				50
 			);
 			g.PopMatrix();
-			m.SetRotate((min * 60 + hour) * 6 / 12, 1.5f, 9);
+			m.SetRotate((hour * 60 + minute) * 6 / 12, 1.5f, 9);
 			g.PushMatrix(m);
 			apdat_.DrawSebScale(g,
 				VIEW_W - 114, 10,
 				apdat_.resCom_.seb[57], 1,
-				MINI_MENU_W
+				50
 			);
 			g.PopMatrix();
 			apdat_.DrawNumImage(g,
-			min.ToString() + ":" +
-			(hour).ToString().PadLeft(2, '0'), 23, VIEW_W - 76, 1, 4, false, MINI_MENU_W);
+			hour.ToString() + ":" +
+			(minute).ToString().PadLeft(2, '0'), 23, VIEW_W - 76, 1, 4, false, 50);
 
 
 			// 客数
-			apdat_.DrawNumImage(g, LT("<0>人", apdat_.map_.TotalCustomers()), 143, VIEW_W - 74,  11,  4, false, MINI_MENU_W) ;  
+			apdat_.DrawNumImage(g, LT("<0>人", apdat_.map_.TotalCustomers()), 143, VIEW_W - 74,  11,  4, false, 50) ;  
 
 			//  西暦
-			apdat_.DrawNumImage(g, apdat_.GetYear() + 1, 22, VIEW_W - MINI_MENU_W, 4, 4, false, MINI_MENU_W);
+			apdat_.DrawNumImage(g, apdat_.GetYear() + 1, 22, VIEW_W - 50, 4, 4, false, 50);
 			//  月
-			apdat_.DrawNumImage(g, apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, MINI_MENU_W);
+			apdat_.DrawNumImage(g, apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, 50);
 
-			//  お金
+			//  季節とお金
 			apdat_.DrawSebScale(g,
 				VIEW_W - 1 - 15, 2,
 				apdat_.resCom_.seb[120], apdat_.save_.ints[9],
-				MINI_MENU_W
+				50
 			);
 			long money = apdat_.GetMoney();
 			//  （通常状態の金額はアイコンのオフセットが 6 で、マイナスの場合は 121 になるので気を付けて）
-			int iconX = (money >= 0) ? 6 : 121;
-			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), iconX, VIEW_W - 1, 22, 4, true, MINI_MENU_W);
+			int numId = (money >= 0) ? 6 : 121;
+			int width = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), numId, VIEW_W - 1, 22, 4, true, 50);
 			apdat_.DrawSebScale(g,
 				VIEW_W - 2 - width - 11 - 1, 22,
 				apdat_.resCom_.seb[21], 0,
@@ -238,10 +237,10 @@ namespace form
 			);
 
 			//  手持ちポイント
-			apdat_.DrawNumImage(g, Comma(apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, MINI_MENU_W);
+			apdat_.DrawNumImage(g, Comma(apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, 50);
 
-			//  ホテル評価
-			apdat_.DrawNumImage(g, Comma(apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, MINI_MENU_W);
+			//  コイン
+			apdat_.DrawNumImage(g, Comma(apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, 50);
 
 			if (!isTop) g.PopOrigin();
 		}
@@ -263,7 +262,7 @@ namespace form
 		//  表示中のフロアボタン
 		private void DrawVisibleFloorButtons(Graphics g)
 		{
-			if (state_ == 9)
+			if (state_ == STATE_CAPTURE)
 			{
 				return;
 			}
@@ -274,7 +273,7 @@ namespace form
 
 			int visFloorStep = GetFloorButtonScale();	//フロアボタンの拡大率
 
-			int floorButtonY = 93;
+			int floorButtonY = VISIBLE_FLOOR_BUTTON_Y;
 
 			int step = VISIBLE_FLOOR_BUTTON_STEP * visFloorStep / 100;
 
@@ -302,8 +301,8 @@ namespace form
 			//フロアを「取り消す」ボタン
 			GameView.AddButton(
 				g, 2,
-				VIEW_W - KEYID_BUILDING_MOVE_BUTTON, floorButtonY,
-				KEYID_BUILDING_MOVE_BUTTON, VISIBLE_FLOOR_BUTTON_STEP,
+				VIEW_W - 25, floorButtonY,
+				25, VISIBLE_FLOOR_BUTTON_STEP,
 				9, 12, 7, 0, -1, new int[] { 20, 0, 0, 10 }
 			);
 
@@ -334,11 +333,11 @@ namespace form
 			);
 
 			//拡大ボタン押したら拡大処理
-			if (state_ == 5)
+			if (state_ == STATE_EXPAND)
 			{
 				//  フロアを広げるときの描画用
 
-				int baseX = visibleFloor_[floor] ? KEYID_BUILDING_MOVE_BUTTON : 18;
+				int baseX = visibleFloor_[floor] ? 25 : 18;
 				baseX = baseX * visFloorStep / 100;
 				int fh = 28 * visFloorStep / 100;
 
@@ -354,7 +353,7 @@ namespace form
 				int numY = 2 * visFloorStep / 100;
 
 				//  フロア追加分の数を表示する
-				if (expandMode_ == 0)
+				if (expandMode_ == EXPAND_MODE_EXPAND)
 				{
 					apdat_.DrawNumImage(
 						g,
@@ -363,7 +362,7 @@ namespace form
 				}
 
 				//  段数を表示する
-				else if (expandMode_ == 1)
+				else if (expandMode_ == EXPAND_MODE_ADD_AREA)
 				{
 					apdat_.DrawNumImage(
 						g,
@@ -399,7 +398,7 @@ namespace form
 		//  ホテル、フロアボタン
 		private void DrawBuildModeButtons(Graphics g)
 		{
-			if (state_ != 1 && state_ != 7)
+			if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 			{
 				return;
 			}
@@ -422,9 +421,9 @@ namespace form
 			}
 
 			int drawX = (VIEW_W - width) / 2;
-			int drawY = VIEW_H - heightArr[0] - KEYID_BUILDING_MOVE_BUTTON;
+			int drawY = VIEW_H - heightArr[0] - 25;
 
-			int[][] hotelButtons = new int[][] { 
+			int[][] buildModeButtons = new int[][] { 
 				new int[] { 0, 21 }, 
 				new int[] { 1, 1 },
 				new int[] { 2, 20 }
@@ -435,16 +434,16 @@ namespace form
 			{
 				int w = widthArr[i];
 				int h = heightArr[i];
-				Shortcut.Type type = (Shortcut.Type)hotelButtons[i][0];
+				Shortcut.Type type = (Shortcut.Type)buildModeButtons[i][0];
 
 				//  先頭は空き
-				if (hotelButtons[i][0] == 0)
+				if (buildModeButtons[i][0] == 0)
 				{
 					drawX += w;
 				}
 				else
                 {
-					Shortcut.AddShortcut(g, type, drawX, drawY, hotelButtons[i][1], false, null);
+					Shortcut.AddShortcut(g, type, drawX, drawY, buildModeButtons[i][1], false, null);
 					drawX += w;
 				}
 			}
@@ -455,7 +454,7 @@ namespace form
 		//ポップアップ描画
 		private void DrawPopup(Graphics g)
         {
-			if(state_ == 9 || !apdat_.IsTopForm(this))
+			if(state_ == STATE_CAPTURE || !apdat_.IsTopForm(this))
             {
 				return;
             }
@@ -469,7 +468,7 @@ namespace form
 			}
 			
 			//ミッション中は上にずらす
-			if (state_ == 0 && MissionManager.GetInstance().IsChallenging())
+			if (state_ == STATE_MAIN && MissionManager.GetInstance().IsChallenging())
 			{
 				y -= 32;
 			}
@@ -480,13 +479,13 @@ namespace form
 		//ミッション進行状況描画
 		public void DrawMissionFrame(Graphics g)
         {
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
 
-			MissionManager mm = MissionManager.GetInstance();
-			if(!mm.IsChallenging())
+			MissionManager mission = MissionManager.GetInstance();
+			if(!mission.IsChallenging())
             {
 				return;
             }
@@ -506,7 +505,7 @@ namespace form
 
 			//  ミッションゲージ
 			g.PushFont(10);
-			mm.DrawProgressGauge(g, x + 15, y + 4);
+			mission.DrawProgressGauge(g, x + 15, y + 4);
 
 			int nextDayTimeWidth = apdat_.DrawNumImage(g,
 				apdat_.GetRealMonth() + "/" + apdat_.GetRealDay(),
@@ -525,7 +524,7 @@ namespace form
 			);
 
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(mm.MakeTodayMissionTermText(), x + 113, y + 18, 2);
+			g.DrawString(mission.MakeTodayMissionTermText(), x + 113, y + 18, 2);
 			g.PopFont();
 
 			//  ボタン
@@ -536,7 +535,7 @@ namespace form
 		//  チュートリアル枠
 		private void DrawTutorialFrame(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -558,7 +557,7 @@ namespace form
 		//  レベルアップ表示
 		private void DrawCustomerLevelUp(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -570,7 +569,7 @@ namespace form
 		//  料金変更表示
 		private void DrawFareUpPopup(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -582,14 +581,14 @@ namespace form
 		//フィーバーゲージ
 		public void DrawFeverGauge(Graphics g)
 		{
-			if (state_ == 9)
+			if (state_ == STATE_CAPTURE)
 			{
 				return;
 			}
 
 			//常時描画
 			int x = view_.GetGameWidth();
-			int y = MINI_MENU_W;
+			int y = 50;
 			apdat_.game_.DrawFeverGauge(g, x, y);
 		}
 
@@ -608,7 +607,7 @@ namespace form
 		//フィーバー残量メータ
 		public void DrawFeverMeter(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -621,7 +620,7 @@ namespace form
 		//パーティクル
 		public void DrawParticles(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -633,7 +632,7 @@ namespace form
 		//デジカメボタン
 		public void DrawCaptureButton(Graphics g)
 		{
-			if (captured_ || state_ != 9 || !apdat_.IsTopForm(this)) // 未撮影時のみ
+			if (captured_ || state_ != STATE_CAPTURE || !apdat_.IsTopForm(this)) // 未撮影時のみ
 			{
 				return;
 			}
@@ -641,19 +640,19 @@ namespace form
 			int x;
 			int y;
 
-			x = (view_.GetGameWidth() - DLGID_EXPAND_FLOOR_AREA) / 2;
+			x = (view_.GetGameWidth() - 94) / 2;
 			y = view_.GetGameHeight() - 24 - 2; // 下から２px上げて描画
 
 			// タッチ範囲に余白をつける
 			TouchOption tOpt = TouchOption.Create().Margin(10, 10, 10, 10);
-			SubForm.DrawButton(g, "撮影", x, y, DLGID_EXPAND_FLOOR_AREA, 5, 0x10014, tOpt);
+			SubForm.DrawButton(g, "撮影", x, y, 94, 5, 0x10014, tOpt);
 
 		}
 
 		//  VIPボタン
 		private void DrawVipButton(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -671,7 +670,7 @@ namespace form
 			int step = VISIBLE_FLOOR_BUTTON_STEP * visFloorStep / 100;
 
 			int x = VIEW_W;
-			int y = 93 + step * (floorNum + 1) + 5;
+			int y = VISIBLE_FLOOR_BUTTON_Y + step * (floorNum + 1) + 5;
 
 			apdat_.resGame_.DrawSebAnchor(
 				g,
@@ -683,7 +682,7 @@ namespace form
 			g.PopClip();
 
 			//  VIPを移動する
-			GameView.AddButton(g, 3, x - 40, y, 40, KEYID_BUILDING_INFO_BUTTON, 9,
+			GameView.AddButton(g, 3, x - 40, y, 40, 26, 9,
 				68, 0, 0, -1, new int[] { 10, 0, 0, 10 }
 			);
 		}
@@ -691,7 +690,7 @@ namespace form
 		//  手前カットボタン
 		private void DrawFrontCutButton(Graphics g)
 		{
-			if ((state_ != 1 && state_ != 7 && state_ != 3) || !apdat_.IsTopForm(this))
+			if ((state_ != STATE_BUILD && state_ != STATE_REPLACE && state_ != STATE_DESTRUCT) || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -728,7 +727,7 @@ namespace form
 				return;
 			}
 
-			if (!isPinch_ && pinchScaleFrame_ >= 40)
+			if (!isPinch_ && pinchScaleFrame_ >= PinchScaleHideFrame)
 			{
 				return;
 			}
@@ -823,11 +822,11 @@ namespace form
 
 				//  マップチップカーソル
 				MapChip selChip = GetCursorChip(
-					state_ == 1 || state_ == 3 || state_ == 7 || state_ == 8
+					state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT
 				);
 
 				bool cursorEnabled = (selChip != null);
-				if (cursorEnabled && state_ == 1)
+				if (cursorEnabled && state_ == STATE_BUILD)
 				{
 					buildBlinkWait_ = (buildBlinkWait_ + 1) % 20;
 					buildTouchFrame_ = (buildTouchFrame_ + 1) % 20;
@@ -865,8 +864,8 @@ namespace form
 				apdat_.DrawZSortObjects(g);
 
 				//ベースレイヤの深度を超えたレイヤに描画する
-				MeshManager mm = g.GetMeshManager();
-				mm.SetDepthLayer(apdat_.depthLayerMax_ + 1);
+				MeshManager meshManager = g.GetMeshManager();
+				meshManager.SetDepthLayer(apdat_.depthLayerMax_ + 1);
 
 				if (apdat_.GetPriority() == 0)
 				{
@@ -876,7 +875,7 @@ namespace form
 				game.Map map = apdat_.maps_[0];
 
 				//  通常モード
-				if (state_ == 0)
+				if (state_ == STATE_MAIN)
 				{
 					if (selChip != null)
 					{
@@ -885,7 +884,7 @@ namespace form
 				}
 
 				//  建築モード/建て替えモード
-				else if (state_ == 1 || state_ == 7)
+				else if (state_ == STATE_BUILD || state_ == STATE_REPLACE)
 				{
 					if (selChip != null)
 					{
@@ -893,11 +892,11 @@ namespace form
 						ChipModel model = apdat_.chipModels_[buildNo_];
 						int dir = main.AppData.ClampMin(buildDir_, 0);
 
-						if (model.type_ == 6)
+						if (model.type_ == ChipModel.TYPE_STAIR)
 						{
 							dir = buildDir_ * 2;
 						}
-						else if (model.type_ == 7)
+						else if (model.type_ == ChipModel.TYPE_FLOOR)
 						{
 							dir = map.GetFloorChipFrame(selChip.floor_);
 						}
@@ -906,7 +905,7 @@ namespace form
 
 						//  周辺の建物.
 						java.util.Vector<Building> buildings = map.GetAroundBuildings(
-							(int)selChip.floor_, selChip.xi_, selChip.yi_,
+							selChip.floor_, selChip.xi_, selChip.yi_,
 							model.sizeWidth_, model.sizeHeight_, 2, false
 							, -1, null
 						);
@@ -914,7 +913,7 @@ namespace form
 						//  周辺の建物から受けるアフィニティ
 						foreach (Building building in buildings)
 						{
-							if (state_ == 7 && building == replaceBuilding_)
+							if (state_ == STATE_REPLACE && building == replaceBuilding_)
 							{
 								continue;
 							}
@@ -947,7 +946,7 @@ namespace form
 						//設置時に自分が与えるアフィニティ
 						foreach (Building building in buildings)
 						{
-							if (state_ == 7 && building == replaceBuilding_)
+							if (state_ == STATE_REPLACE && building == replaceBuilding_)
 							{
 								continue;
 							}
@@ -997,12 +996,12 @@ namespace form
 						//  周囲に効果のある建物の範囲マーカー
 						if (model.IsAroundParamUp())
 						{
-							java.util.Vector<MapChip> chips = map.GetAroundMapChips((int)selChip.floor_, selChip.xi_, selChip.yi_, model.sizeWidth_, model.sizeHeight_, 1, -1);
+							java.util.Vector<MapChip> chips = map.GetAroundMapChips(selChip.floor_, selChip.xi_, selChip.yi_, model.sizeWidth_, model.sizeHeight_, 1, -1);
 							foreach (MapChip chip in chips)
 							{
 								Building building = chip.building_;
 								int frame;
-								if (building != null && building != replaceBuilding_ && building.model_.Check(16) && building.model_.Check(2048))
+								if (building != null && building != replaceBuilding_ && building.model_.Check(ChipModel.FLAG_VISIT) && building.model_.Check(ChipModel.FLAG_BUILD_ENABLE))
 								{
 									frame = 2;
 								}
@@ -1027,20 +1026,20 @@ namespace form
 						int[] size = GetBuildArea(selChip, model, false);
 						bool[] flags = new bool[] { false, true };
 
-						if(model.type_ == 8)
+						if(model.type_ == ChipModel.TYPE_ELEVATOR)
 	                    {
-							flags = IsBuildElevatorPossible((int)selChip.floor_, size);
+							flags = IsBuildElevatorPossible(selChip.floor_, size);
 						}
 						else
 						{
 							//  建築可能かチェック
-							flags[0] = IsBuildPossible(buildNo_, (int)selChip.floor_, size);
+							flags[0] = IsBuildPossible(buildNo_, selChip.floor_, size);
 
 							//  階をまたぐ場合は上の階も建築可能かチェック
-							if (model.type_ == 6)
+							if (model.type_ == ChipModel.TYPE_STAIR)
 							{
 								int[] size2 = GetBuildArea(selChip, model, true);
-								flags[1] = IsBuildPossible(buildNo_, (int)selChip.floor_ + 1, size2);
+								flags[1] = IsBuildPossible(buildNo_, selChip.floor_ + 1, size2);
 							}
 						}
 
@@ -1052,7 +1051,7 @@ namespace form
 						DrawSelectFramesInArea(g, size, selChip.floor_, frameNo, offsetX, offsetY - height);
 
 						//  上の階に伸びる建物
-						if ((drew && model.type_ == 6) || model.type_ == 8)
+						if ((drew && model.type_ == ChipModel.TYPE_STAIR) || model.type_ == ChipModel.TYPE_ELEVATOR)
 						{
 							int[] direction = game.Map.GetUpFloorStairOffset(model, buildDir_);
 
@@ -1063,7 +1062,7 @@ namespace form
 
 							if (buildBlinkWait_ < 10)
 							{
-								if (model.type_ == 6)
+								if (model.type_ == ChipModel.TYPE_STAIR)
 								{
 									//  階段の上の部分を描画する
 									apdat_.resChip_.DrawSeb(
@@ -1073,7 +1072,7 @@ namespace form
 										model.seb_, dir + 1
 									);
 								}
-								else if (model.type_ == 8)
+								else if (model.type_ == ChipModel.TYPE_ELEVATOR)
 								{
 									apdat_.resChip_.DrawSeb(
 										g,
@@ -1113,7 +1112,7 @@ namespace form
 						DrawBuildingButtons(g, selChip,(flags[0] && flags[1]), offsetX, offsetY);
 
 						//  在庫数
-						if (state_ == 1 && !model.IsInfinity())
+						if (state_ == STATE_BUILD && !model.IsInfinity())
 						{
 							int remainStock = model.GetBuildStock();
 
@@ -1123,7 +1122,7 @@ namespace form
 						}
 
 						//  向きフレーム
-						if (!model.Check(8192))
+						if (!model.Check(ChipModel.FLAG_ROTATE_NO))
 						{
 							int drawX = selChip.drawX_ + 30;
 							int drawY = selChip.drawY_ + 15;
@@ -1193,7 +1192,7 @@ namespace form
 				DrawPresentPopup(g, offsetX, offsetY);
 
 				//  走行中の列車の乗客数を表示
-				if (state_ == 0 && apdat_.save_.ints[50] == 0)
+				if (state_ == STATE_MAIN && apdat_.save_.ints[50] == 0)
 				{
 					TrainManager.GetInstance().DrawRunningTrainsPassengerNum(g, offsetX, offsetY);
 				}
@@ -1222,7 +1221,7 @@ namespace form
 				{
 					//  向き
 					int dir = building.frame_;
-					if (building.model_.type_ == 6)
+					if (building.model_.type_ == ChipModel.TYPE_STAIR)
 					{
 						dir /= 2;
 					}
@@ -1236,7 +1235,7 @@ namespace form
 
 			//  建物を表示する
 			ChipModel chipModel = buildModel;
-			if (buildModel.type_ == 8)
+			if (buildModel.type_ == ChipModel.TYPE_ELEVATOR)
             {
 				apdat_.resChip_.DrawSeb(g,
 					selChip.drawX_ + offX,

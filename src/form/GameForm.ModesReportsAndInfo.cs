@@ -112,8 +112,8 @@ public partial class GameForm : MyFormBase
 	}
 
 	private bool[] IsBuildElevatorPossible(int floor, int[] area){
-		bool[] array;
-		array = new bool[2]{
+		bool[] possible;
+		possible = new bool[2]{
 			true,
 			true
 		};
@@ -124,7 +124,7 @@ public partial class GameForm : MyFormBase
 		int height;
 		map = this.apdat_.maps_[0];
 		if(floor + 1 >= map.GetFloorsMaxNum()){
-			array[1] = false;
+			possible[1] = false;
 		}
 		xi = area[0];
 		yi = area[1];
@@ -133,32 +133,32 @@ public partial class GameForm : MyFormBase
 		if(!this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 			return !this.IsOverlapStairFront(c);
 		})){
-			array[0] = false;
+			possible[0] = false;
 		}
 		if(!this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 			return !this.IsOverlapStairFront(c);
 		})){
-			array[1] = false;
+			possible[1] = false;
 		}
 		if(this.CheckMapChipsAny(floor, xi, yi, width, height, delegate(MapChip c){
 			return c.GetModelType(false) == ChipModel.TYPE_VILLAGE && c.GetFrame(false) != 0;
 		})){
-			array[0] = false;
+			possible[0] = false;
 		}
 		if(this.CheckMapChipsAny(floor + 1, xi, yi, width, height, delegate(MapChip c){
 			return c.GetModelType(false) == ChipModel.TYPE_VILLAGE && c.GetFrame(false) != 0;
 		})){
-			array[1] = false;
+			possible[1] = false;
 		}
 		if(!this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 			return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 		})){
-			array[0] = false;
+			possible[0] = false;
 		}
 		if(!this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 			return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 		})){
-			array[1] = false;
+			possible[1] = false;
 		}
 		if(this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 			return c.GetModelType() == ChipModel.TYPE_ELEVATOR;
@@ -166,60 +166,60 @@ public partial class GameForm : MyFormBase
 			if(this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 				return c.GetModelType() == ChipModel.TYPE_ELEVATOR;
 			})){
-				array[0] = false;
-				array[1] = false;
+				possible[0] = false;
+				possible[1] = false;
 			}
 		
 		}
 		if(floor + 1 < map.floor_.Length){
-			MapChip[][] mapchips;
-			MapChip[][] mapchips2;
-			mapchips = map.floor_[floor].mapchips_;
-			mapchips2 = map.floor_[floor + 1].mapchips_;
-			MapChip mapChip;
-			MapChip mapChip2;
-			mapChip = mapchips[yi][xi];
-			mapChip2 = mapchips2[yi][xi];
-			Building building;
-			Building building2;
-			building = mapChip.building_;
-			building2 = mapChip2.building_;
+			MapChip[][] lowerChips;
+			MapChip[][] upperChips;
+			lowerChips = map.floor_[floor].mapchips_;
+			upperChips = map.floor_[floor + 1].mapchips_;
+			MapChip lowerChip;
+			MapChip upperChip;
+			lowerChip = lowerChips[yi][xi];
+			upperChip = upperChips[yi][xi];
+			Building lowerBuilding;
+			Building upperBuilding;
+			lowerBuilding = lowerChip.building_;
+			upperBuilding = upperChip.building_;
 			ChipModel lowerModel;
 			ChipModel upperModel;
-			lowerModel = building != null?building.model_:null;
-			upperModel = building2 != null?building2.model_:null;
+			lowerModel = lowerBuilding != null?lowerBuilding.model_:null;
+			upperModel = upperBuilding != null?upperBuilding.model_:null;
 			if(lowerModel != null && lowerModel.type_ == ChipModel.TYPE_ELEVATOR){
-				if(mapChip.GetFrame() == this.buildDir_){
+				if(lowerChip.GetFrame() == this.buildDir_){
 					MapChip parent;
-					parent = mapChip.GetParent();
-					if(building != null && building.mapchip_ == parent){
+					parent = lowerChip.GetParent();
+					if(lowerBuilding != null && lowerBuilding.mapchip_ == parent){
 						if(this.CheckMapChips(floor + 1, xi, yi, width, height, delegate(MapChip c){
 							return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 						})){
-							array[0] = true;
+							possible[0] = true;
 						}
 					}
 				}else
 				{
-					array[0] = false;
+					possible[0] = false;
 				}
 			}
 			if(upperModel != null && upperModel.type_ == ChipModel.TYPE_ELEVATOR){
-				if(mapChip2.GetFrame() == this.buildDir_){
-					if(building2 != null && building2.mapchip_ == mapChip2){
+				if(upperChip.GetFrame() == this.buildDir_){
+					if(upperBuilding != null && upperBuilding.mapchip_ == upperChip){
 						if(this.CheckMapChips(floor, xi, yi, width, height, delegate(MapChip c){
 							return c.Check(MapChip.CHIP_UNSETTLE_AREA);
 						})){
-							array[1] = true;
+							possible[1] = true;
 						}
 					}
 				}else
 				{
-					array[1] = false;
+					possible[1] = false;
 				}
 			}
 		}
-		return array;
+		return possible;
 	}
 
 	private bool IsBuildPossible(int modelId, int floor, int[] area){
@@ -363,15 +363,15 @@ public partial class GameForm : MyFormBase
 	}
 
 	private bool CheckMapChips(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate){
-		Floor[] array;
-		array = this.apdat_.map_.floor_;
-		if(floor < 0 || floor >= array.Length){
+		Floor[] floors;
+		floors = this.apdat_.map_.floor_;
+		if(floor < 0 || floor >= floors.Length){
 			return false;
 		}
 		MapChip[][] mapchips;
 		int i;
 		int j;
-		mapchips = array[floor].mapchips_;
+		mapchips = floors[floor].mapchips_;
 		i = 0;
 		while(i < height){
 			j = 0;
@@ -387,15 +387,15 @@ public partial class GameForm : MyFormBase
 	}
 
 	private bool CheckMapChipsAny(int floor, int xi, int yi, int width, int height, Func<MapChip, bool> predicate){
-		Floor[] array;
-		array = this.apdat_.map_.floor_;
-		if(floor < 0 || floor >= array.Length){
+		Floor[] floors;
+		floors = this.apdat_.map_.floor_;
+		if(floor < 0 || floor >= floors.Length){
 			return false;
 		}
 		MapChip[][] mapchips;
 		int i;
 		int j;
-		mapchips = array[floor].mapchips_;
+		mapchips = floors[floor].mapchips_;
 		i = 0;
 		while(i < height){
 			j = 0;
@@ -426,7 +426,7 @@ public partial class GameForm : MyFormBase
 		MapChip mapChip;
 		mapChip = this.GetBuildRoadLast();
 		if(mapChip != null){
-			int[][] array;
+			int[][] locations;
 			ChipModel model;
 			int sizeWidth;
 			int sizeHeight;
@@ -434,7 +434,7 @@ public partial class GameForm : MyFormBase
 			model = this.apdat_.chipModels_[this.buildNo_];
 			sizeWidth = model.sizeWidth_;
 			sizeHeight = model.sizeHeight_;
-			array = new int[sizeWidth * sizeHeight][];
+			locations = new int[sizeWidth * sizeHeight][];
 			i = 0;
 			while(i < sizeHeight){
 				int j;
@@ -442,15 +442,15 @@ public partial class GameForm : MyFormBase
 				j = 0;
 				while(j < sizeWidth){
 					index = j + i * sizeWidth;
-					array[index] = new int[3];
-					array[index][0] = mapChip.xi_ - j;
-					array[index][1] = mapChip.yi_ - i;
-					array[index][2] = mapChip.floor_;
+					locations[index] = new int[3];
+					locations[index][0] = mapChip.xi_ - j;
+					locations[index][1] = mapChip.yi_ - i;
+					locations[index][2] = mapChip.floor_;
 					j += 1;
 				}
 				i += 1;
 			}
-			return array;
+			return locations;
 		}
 		return null;
 	}
@@ -482,16 +482,16 @@ public partial class GameForm : MyFormBase
 	private void UpdateMiniMenu(){
 		this.apdat_.resCom_.seb[65].Frame();
 		this.miniMenuFrame_ += 1;
-		if(this.miniMenuFrame_ > 5){
-			this.miniMenuFrame_ = 5;
+		if(this.miniMenuFrame_ > MINI_MENU_FRAME_LENGTH){
+			this.miniMenuFrame_ = MINI_MENU_FRAME_LENGTH;
 		}
 		if(this.hideMiniMenu_){
-			this.miniMenuOffsetX_ = Graph.Easing(0, -50, 5, this.miniMenuFrame_, 80);
-			if(this.miniMenuFrame_ >= 5){
+			this.miniMenuOffsetX_ = Graph.Easing(0, -MINI_MENU_W, MINI_MENU_FRAME_LENGTH, this.miniMenuFrame_, 80);
+			if(this.miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH){
 				this.miniMenuList_ = null;
 			}
 		}else{
-			this.miniMenuOffsetX_ = Graph.Easing(-50, 0, 5, this.miniMenuFrame_, 80);
+			this.miniMenuOffsetX_ = Graph.Easing(-MINI_MENU_W, 0, MINI_MENU_FRAME_LENGTH, this.miniMenuFrame_, 80);
 		}
 		
 	}
@@ -504,26 +504,26 @@ public partial class GameForm : MyFormBase
 		int spriteWidth;
 		int spriteHeight;
 		int[] barPos;
-		bool flag;
+		bool touchable;
 		int x;
 		int y;
 		if(!this.apdat_.IsTopForm(this)){
 			return;
 		}
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return;
 		}
 		seb = this.apdat_.resCom_.seb[13];
 		originX = g.GetOriginX();
 		originY = g.GetOriginY();
 		barPos = AppData.SetOffsetPos(g, 0, 204, 12, this.view_.GetGameHeight(), Lib.ANCHOR_HEIGHT_CENTER);
-		if(barPos[1] < MINI_MENU_W){
-			g.SetOrigin(barPos[0], MINI_MENU_W);
+		if(barPos[1] < 50){
+			g.SetOrigin(barPos[0], 50);
 		}
 		spritePos = seb.GetSprite(0, 0);
 		spriteWidth = spritePos[4];
 		spriteHeight = spritePos[5];
-		flag = this.view_.CheckFirstTouch(19) == false;
+		touchable = this.view_.CheckFirstTouch(19) == false;
 		x = 0;
 		y = 177;
 		if(this.hideMiniMenu_){
@@ -532,10 +532,10 @@ public partial class GameForm : MyFormBase
 			this.apdat_.DrawSebScale(g, x, y + 12, seb, 4, spriteWidth / 2, spriteHeight / 2);
 			
 		}
-		if(flag){
-			GameView.AddTouch(g, 5, x, y + 12, 8, 28, 1572864 | (this.hideMiniMenu_?1:0), TouchOption.Create(8).Margin(0, KEYID_BUILDING_MOVE_BUTTON, 10, 10));
+		if(touchable){
+			GameView.AddTouch(g, 5, x, y + 12, 8, 28, 1572864 | (this.hideMiniMenu_?1:0), TouchOption.Create(8).Margin(0, 25, 10, 10));
 		}
-		if(this.hideMiniMenu_ && this.miniMenuFrame_ >= 5){
+		if(this.hideMiniMenu_ && this.miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH){
 			g.SetOrigin(originX, originY);
 		}else{
 			int i;
@@ -559,8 +559,8 @@ public partial class GameForm : MyFormBase
 				if(tutorialManager.IsTutoring() && i == this.apdat_.GetMainMenu(tutorialManager.GetTargetMenu())){
 					this.apdat_.resCom_.DrawSeb(g, (float)(menuX + 18 + this.loopCounter_ / 10 % 2), (float)(menuY + 6), 139);
 				}
-				if(flag && !this.hideMiniMenu_){
-					GameView.AddTouch(g, 5, menuX, menuY - 10, KEYID_BUILDING_MOVE_BUTTON, 48, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
+				if(touchable && !this.hideMiniMenu_){
+					GameView.AddTouch(g, 5, menuX, menuY - 10, 25, 48, 1638400 | i, TouchOption.Create(8).Margin(0, 10, 0, 0));
 				}
 				i += 1;
 			}
@@ -572,7 +572,7 @@ public partial class GameForm : MyFormBase
 		if(!this.apdat_.IsTopForm(this)){
 			return;
 		}
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return;
 		}
 		this.apdat_.DrawMailIcon(g, false);
@@ -585,22 +585,22 @@ public partial class GameForm : MyFormBase
 
 	public void StartMonthlyReport(int month){
 		BalanceRecordManager balanceRecordManager;
-		int[] array;
+		int[] profits;
 		int i;
 		int season;
 		int j;
 		balanceRecordManager = BalanceRecordManager.GetInstance();
-		array = new int[month + 1];
+		profits = new int[month + 1];
 		i = 0;
-		while(i < array.Length){
-			array[i] = balanceRecordManager.GetProfit(i);
+		while(i < profits.Length){
+			profits[i] = balanceRecordManager.GetProfit(i);
 			i += 1;
 		}
-		this.barGraph_.ChangeValues(array);
+		this.barGraph_.ChangeValues(profits);
 		this.barGraph_.SetHighlightValueIndex(month);
 		this.barGraph_.ResetFrame();
 		this.monthlyReportFrame_ = 0;
-		this.monthlyReportStep_ = 0;
+		this.monthlyReportStep_ = MONTHLY_REPORT_STEP_BALANCE;
 		season = this.apdat_.save_.ints[9];
 		this.seasonTargets_.RemoveAllElements();
 		j = 0;
@@ -627,11 +627,11 @@ public partial class GameForm : MyFormBase
 		int previousMonth;
 		int season;
 		int previousSeason;
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return false;
 		}
-		if(this.monthlyReportStep_ == 0){
-			if(this.canvas_.CheckKeyPulse(1048576)){
+		if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE){
+			if(this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT)){
 				if(this.monthlyReportFrame_ < 120){
 					this.monthlyReportFrame_ = 120;
 					this.barGraph_.Flush();
@@ -641,7 +641,7 @@ public partial class GameForm : MyFormBase
 					this.barGraph_.Flush();
 				}
 			}
-			if(this.monthlyReportFrame_ > MINI_MENU_W){
+			if(this.monthlyReportFrame_ > 50){
 				this.barGraph_.Update();
 			}
 			this.monthlyReportFrame_ += 1;
@@ -653,15 +653,15 @@ public partial class GameForm : MyFormBase
 				previousSeason = this.apdat_.GetSeason(previousMonth + 1);
 				if(season != previousSeason){
 					this.monthlyReportFrame_ = 0;
-					this.monthlyReportStep_ = 1;
+					this.monthlyReportStep_ = MONTHLY_REPORT_STEP_SEASON;
 					return false;
 				}
 				this.drawMethods_.Remove(new GameForm.DrawMethod(this.DrawMonthlyReport));
 				return true;
 			}
-		}else if(this.monthlyReportStep_ == 1){
+		}else if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON){
 			this.apdat_.resCom_.seb[107].Frame();
-			if(this.canvas_.CheckKeyPulse(1048576)){
+			if(this.canvas_.CheckKeyPulse(Canvas.KEY_SELECT)){
 				this.monthlyReportFrame_ = 160;
 			}
 			this.monthlyReportFrame_ += 1;
@@ -675,7 +675,7 @@ public partial class GameForm : MyFormBase
 	}
 
 	private void DrawMonthlyReport(Graphics g){
-		if(this.state_ != STATE_TOWN){
+		if(this.state_ != STATE_MAIN){
 			return;
 		}
 		int x;
@@ -686,7 +686,7 @@ public partial class GameForm : MyFormBase
 		anchorPos = Lib.GetAnchorPos(190, 117);
 		g.PushOrigin(anchorPos[0], anchorPos[1], false);
 		this.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 16);
-		if(this.monthlyReportStep_ == 0){
+		if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE){
 			int lastMonth;
 			int sales;
 			int salary;
@@ -702,10 +702,10 @@ public partial class GameForm : MyFormBase
 			g.SetColor(AppData.ColorWhite);
 			lastMonth = this.apdat_.save_.ints[10];
 			lastMonth = lastMonth == 0?12:lastMonth;
-			g.DrawString(LT("<0>月改变了模式,", (long)lastMonth), (float)(x + DLGID_EXPAND_PLATFORM), (float)(y - 9), 2);
-			sales = this.monthlyReports_[0];
-			salary = this.monthlyReports_[1];
-			population = this.monthlyReports_[2];
+			g.DrawString(LT("<0>月改变了模式,", (long)lastMonth), (float)(x + 95), (float)(y - 9), 2);
+			sales = this.monthlyReports_[MONTHLY_REPORT_INCOME];
+			salary = this.monthlyReports_[MONTHLY_REPORT_EXPENSE];
+			population = this.monthlyReports_[MONTHLY_REPORT_MOVE_NUM];
 			frame = this.monthlyReportFrame_ - 10;
 			offsetY = Graph.Easing(-5, 0, 5, frame, 80);
 			alpha = Graph.Easing(0, 255, 5, frame, 80);
@@ -722,9 +722,9 @@ public partial class GameForm : MyFormBase
 			value = Graph.Easing(0, salary, 10, frame - 5, 80);
 			g.SetRenderMode(1, alpha);
 			g.SetColor(AppData.ColorBlue);
-			g.DrawString("研究员工资", (float)(x + 11), (float)(y + KEYID_BUILDING_MOVE_BUTTON + offsetY));
+			g.DrawString("研究员工资", (float)(x + 11), (float)(y + 25 + offsetY));
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(LT("<0>万", Comma(value)), (float)(x + 181), (float)(y + KEYID_BUILDING_MOVE_BUTTON + offsetY), 4);
+			g.DrawString(LT("<0>万", Comma(value)), (float)(x + 181), (float)(y + 25 + offsetY), 4);
 			g.SetRenderMode();
 			frame = this.monthlyReportFrame_ - 30;
 			offsetY = Graph.Easing(-5, 0, 5, frame, 80);
@@ -733,9 +733,9 @@ public partial class GameForm : MyFormBase
 			g.SetRenderMode(1, alpha);
 			g.SetColor(AppData.ColorBlue);
 			g.DrawString("城镇人口", (float)(x + 11), (float)(y + 41));
-			this.apdat_.DrawHorizontalMeter(g, this.apdat_.resGame_, MINI_MENU_W, x + 74, y + 43 + offsetY, this.apdat_.GetPopulationRate());
-			numWidth = this.apdat_.DrawNumImage(g, LT("<0>人", Comma(this.apdat_.save_.ints[18])), KEYID_BUILDING_INFO_BUTTON, x + 76, y + 41, 1, false, 100);
-			this.apdat_.DrawNumImage(g, "+" + value, DLGID_GET_TIME_FAILED, x + 76 + numWidth + 3, y + 44, 1, false, 100);
+			this.apdat_.DrawHorizontalMeter(g, this.apdat_.resGame_, 50, x + 74, y + 43 + offsetY, this.apdat_.GetPopulationRate());
+			numWidth = this.apdat_.DrawNumImage(g, LT("<0>人", Comma(this.apdat_.save_.ints[18])), 26, x + 76, y + 41, 1, false, 100);
+			this.apdat_.DrawNumImage(g, "+" + value, 99, x + 76 + numWidth + 3, y + 44, 1, false, 100);
 			g.SetRenderMode();
 			this.DrawBalanceGraph(g, x + 3, y + 55);
 			profit = sales - salary >= 0;
@@ -744,10 +744,10 @@ public partial class GameForm : MyFormBase
 				if(profit){
 					charaId = 43;
 				}else{
-					charaId = DLGID_MISSION_SUSPEND;
+					charaId = 91;
 				}
 			}
-			g.PushClip((float)(x + 39), (float)(y + DLGID_STOCK_DOWN), 17f, 17f);
+			g.PushClip((float)(x + 39), (float)(y + 98), 17f, 17f);
 			this.apdat_.DrawChara(g, x + 47, y + 123, charaId, 0, 28, 100);
 			g.PopClip();
 			g.PushFont(10);
@@ -759,7 +759,7 @@ public partial class GameForm : MyFormBase
 			g.DrawString(str, (float)(x + 58), (float)(y + 104));
 			g.PopFont();
 			this.DrawStationProfitsBox(g, x, y + 117 + 1);
-		}else if(this.monthlyReportStep_ == 1){
+		}else if(this.monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON){
 			int boxX;
 			int boxY;
 			int season;
@@ -768,7 +768,7 @@ public partial class GameForm : MyFormBase
 			int saleY;
 			int costType;
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString("季节", (float)(x + DLGID_EXPAND_PLATFORM), (float)(y - 9), 2);
+			g.DrawString("季节", (float)(x + 95), (float)(y - 9), 2);
 			boxX = x + 4;
 			boxY = y + 7;
 			Lib.FillBox(g, boxX, boxY, 182, 107, new int[]{
@@ -823,7 +823,7 @@ public partial class GameForm : MyFormBase
 		Lib.FillBox(g, x, y, 191, 45, new int[]{
 			Color(152, 168, 239, 255),
 			main.AppData.ColorWhite,
-			Color(48, DLGID_SITE_BANNER, 199, 255)
+			Color(48, 97, 199, 255)
 		});
 		g.PushFont(10);
 		g.SetColor(AppData.ColorWhite);
@@ -835,9 +835,9 @@ public partial class GameForm : MyFormBase
 		GameView.AddTouch(g, GameView.ID_BUTTON, x + 160, y + 3, 28, 18, 1);
 		g.PopFont();
 		text = LT("<0>万", Comma(profits));
-		width = 16 + this.apdat_.GetNumImageWidth(text, KEYID_BUILDING_INFO_BUTTON, 100);
-		this.apdat_.DrawNumImage(g, text, KEYID_BUILDING_INFO_BUTTON, x + DLGID_EXPAND_PLATFORM + width / 2, y + KEYID_BUILDING_INFO_BUTTON, 2, false, 100);
-		this.apdat_.resCom_.DrawSeb(g, (float)(x + DLGID_EXPAND_PLATFORM - width / 2), (float)(y + KEYID_BUILDING_MOVE_BUTTON), 34);
+		width = 16 + this.apdat_.GetNumImageWidth(text, 26, 100);
+		this.apdat_.DrawNumImage(g, text, 26, x + 95 + width / 2, y + 26, 2, false, 100);
+		this.apdat_.resCom_.DrawSeb(g, (float)(x + 95 - width / 2), (float)(y + 25), 34);
 	}
 
 	private void ShowBuildingInfo(MapChip chip){
@@ -893,17 +893,17 @@ public partial class GameForm : MyFormBase
 		int i;
 		x = 0;
 		y = this.view_.GetGameHeight() + this.GetBuildingInfoOffsetY();
-		Lib.FillBox(g, x, y, GameForm.BUILDING_INFO_FRAME_LENGTH, 29, new int[]{
+		Lib.FillBox(g, x, y, 240, 29, new int[]{
 			Color(103, 119, 134, 192),
 			Color(200, 200, 200, 192)
 		});
 		if(!this.selectedMapChip_.Check(MapChip.CHIP_UNDER_CONSTRUCTION)){
 			this.apdat_.resGame_.DrawSeb(g, (float)(x + 3), (float)(y + 2), 18, 0);
-			GameView.AddTouch(g, 5, x + 3, y + 2, 29, VISIBLE_FLOOR_BUTTON_STEP, 65564, TouchOption.Create().Margin(120, 30, 10, 10));
+			GameView.AddTouch(g, 5, x + 3, y + 2, 29, 14, 65564, TouchOption.Create().Margin(120, 30, 10, 10));
 		}
 		if(this.selectedMapChip_.Check(MapChip.CHIP_TOWN_FACILITIES)){
 			this.apdat_.resGame_.DrawSeb(g, (float)(x + 206), (float)(y + 2), 18, 1);
-			GameView.AddTouch(g, 5, x + 206, y + 2, 29, VISIBLE_FLOOR_BUTTON_STEP, 65562, TouchOption.Create().Margin(131, 120, 10, 10));
+			GameView.AddTouch(g, 5, x + 206, y + 2, 29, 14, 65562, TouchOption.Create().Margin(131, 120, 10, 10));
 		}
 		g.SetColor(AppData.ColorBlack);
 		g.PushFont(10);

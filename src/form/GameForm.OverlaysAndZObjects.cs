@@ -29,7 +29,7 @@ namespace form {
       int yi = chip.yi_;
       int width = model.sizeWidth_;
       int height = model.sizeHeight_;
-      if (model.type_ != 6) return new int[] { xi, yi, width, height };
+      if (model.type_ != data.ChipModel.TYPE_STAIR) return new int[] { xi, yi, width, height };
 
       // Growth toward +x or +y also moves the origin, because areas are read from the origin
       // toward smaller indices (see DrawSelectFramesInArea). Growth toward -x or -y only widens
@@ -108,16 +108,16 @@ namespace form {
     /// </summary>
     void DrawSelectFrame(Graphics g, game.MapChip selChip, bool drawsSelectFrame, int offX, int offY) {
       if (selChip == null) return;
-      if (state_ == 1 || state_ == 6 || state_ == 4 || state_ == 5 || state_ == 7 || state_ == 9) return;
+      if (state_ == STATE_BUILD || state_ == STATE_PLATFORM || state_ == STATE_CATCH || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CAPTURE) return;
       // Outside state 3, the frame shows only while cursorHideWait_ is positive, so it vanishes
       // together with the cursor.
-      if (!drawsSelectFrame || state_ != 3 && cursorHideWait_ <= 0) return;
+      if (!drawsSelectFrame || state_ != STATE_DESTRUCT && cursorHideWait_ <= 0) return;
       // States 3 and 8 frame any chip; every other state frames only selectable chips.
-      if (state_ != 3 && state_ != 8 && !IsSelectable(selChip)) return;
+      if (state_ != STATE_DESTRUCT && state_ != STATE_CHIP_SELECT && !IsSelectable(selChip)) return;
       data.ChipModel chipModel = selChip.GetModel(false);
       int height = selChip.drawY_ - chipModel.height_;
       int color = 1;
-      if (state_ == 3) color = 0;
+      if (state_ == STATE_DESTRUCT) color = 0;
       apdat_.InsertZSortObject(0, 9, selChip.GetParent().depth_ + 999, 0, color, selChip.drawX_ + offX, height + offY);
     }
 
@@ -128,9 +128,9 @@ namespace form {
     /// </summary>
     void DrawFingerCursor(Graphics g, game.MapChip selChip, int offX, int offY) {
       if (!apdat_.IsTopForm(this)) return;
-      if (state_ == 1 || state_ == 3 || state_ == 7 || state_ == 9) return;
+      if (state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CAPTURE) return;
 
-      if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != 6) {
+      if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != STATE_PLATFORM) {
         apdat_.resCom_.DrawSeb(g, selChip.drawX_ + 30 + offX, selChip.drawY_ + 15 + offY - selChip.GetModel(false).height_, 0);
       } else if (trackingFocus_ && catchHuman_ != null) {
         // The person's drawX_ and drawY_ already include the camera offset, stored by DrawHumans,
@@ -163,7 +163,7 @@ namespace form {
       data.ChipModel chipModel;
       // The model comes from the selected chip in state 0, or from buildNo_ while placing in
       // states 1 and 7; any other case draws no buttons.
-      if (state_ == 0 && IsSelectable(selChip)) { chipModel = selChip.GetModel(); } else if (state_ == 1 || state_ == 7) { chipModel = apdat_.chipModels_[buildNo_]; } else return;
+      if (state_ == STATE_MAIN && IsSelectable(selChip)) { chipModel = selChip.GetModel(); } else if (state_ == STATE_BUILD || state_ == STATE_REPLACE) { chipModel = apdat_.chipModels_[buildNo_]; } else return;
       // Positions are taken from the parent chip, not the chip under the cursor.
       selChip = selChip.GetParent();
       // All buttons share one row, raised 29 per cell of the larger side plus 20. A size of 3 puts
@@ -172,7 +172,7 @@ namespace form {
       int size = Math.Max(chipModel.sizeWidth_, chipModel.sizeHeight_);
       int x, y;
       // Only during placement (state 1) is an extra button drawn left of the build button.
-      if (state_ == 1) {
+      if (state_ == STATE_BUILD) {
         x = selChip.drawX_ + 30 - 20 - 20 - 3 + offX;
         y = selChip.drawY_ - size * 29 - 10 * 2 + offY;
         apdat_.resGame_.DrawSeb(g, x, y, 13, 2);
@@ -188,9 +188,9 @@ namespace form {
       }
 
       /* direction change of the building. */
-      if (state_ == 1 || state_ == 7) {
+      if (state_ == STATE_BUILD || state_ == STATE_REPLACE) {
         // Models with flag 8192 get no direction button.
-        if (!chipModel.Check(8192)) {
+        if (!chipModel.Check(data.ChipModel.FLAG_ROTATE_NO)) {
           x = selChip.drawX_ + 30 + 3 + 8 * 2 + offX;
           y = selChip.drawY_ - size * 29 - 10 * 2 + offY;
           apdat_.resGame_.DrawSeb(g, x, y, 13, 3);
@@ -199,7 +199,7 @@ namespace form {
       }
 
       /* setting change button. */
-      if (state_ == 0 && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0) {
+      if (state_ == STATE_MAIN && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(data.ChipModel.FLAG_REPLACE_NO) && cursorHideWait_ > 0) {
         // Requires state 0, a selectable chip that is not under construction, a model without flag
         // 8388608, and a visible cursor.
         x = selChip.drawX_ + 30 + 9 + offX;
@@ -209,7 +209,7 @@ namespace form {
       }
 
       /* move button. */
-      if (state_ == 0 && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0) {
+      if (state_ == STATE_MAIN && IsSelectable(selChip) && chipModel.Check(data.ChipModel.FLAG_SELECT) && chipModel.Check(data.ChipModel.FLAG_BUILD_ENABLE) && cursorHideWait_ > 0) {
         // The move button needs both flags 512 and 2048 on the model.
         x = selChip.drawX_ + 30 - 11 * 3 + offX;
         y = selChip.drawY_ - size * 29 - 10 * 2 + offY;
@@ -223,7 +223,7 @@ namespace form {
     /// platform's center. Hidden floors and captions lying outside the view are skipped.
     /// </summary>
     void DrawRouteSelectionMessage(Graphics g, int offX, int offY) {
-      if (state_ != 0) return;
+      if (state_ != STATE_MAIN) return;
 
       game.Map map = apdat_.maps_[0];
       foreach (game.Platform platform in map.platforms_) {
@@ -251,7 +251,7 @@ namespace form {
     void DrawExpandableAreas(Graphics g, int offX, int offY) {
       // Runs only in state 5 with expand mode 1. It shows each expandable area whose id_ is below
       // its floor's openedAreasNum_, with a marker, a floor label and a price.
-      if (state_ != 5 || expandMode_ != 1) return;
+      if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_ADD_AREA) return;
       game.Map map = apdat_.maps_[0];
       foreach (game.Area area in map.expandableAreas_) {
         if (!visibleFloor_[area.floor_]) continue;
@@ -269,9 +269,9 @@ namespace form {
         apdat_.resGame_.DrawSebAnchor(g, x + 1, y - 24 + loopCounter_ / 10 % 2, 6, 1, 66);
         DrawFloorLabel(g, floor.floorNo_, x, y - 56 + loopCounter_ / 10 % 2);
         string cost = LT("<0>万", Comma(map.GetAddAreaCost()));
-        // The price uses number style KEYID_BUILDING_INFO_BUTTON when the money check passes and
+        // The price uses number style 26 when the money check passes and
         // 112 when it fails.
-        int n = apdat_.CheckMoney(map.GetAddAreaCost()) ? GameForm.KEYID_BUILDING_INFO_BUTTON : 112;
+        int n = apdat_.CheckMoney(map.GetAddAreaCost()) ? 26 : 112;
         // The price width plus 16 for the sprite drawn before it. The pair spans from x -
         // costWidth/2 to x + costWidth/2 around the spot's center.
         int costWidth = 16 + apdat_.GetNumImageWidth(cost, n, 100);
@@ -283,7 +283,7 @@ namespace form {
     void DrawPlatformExpandableAreas(Graphics g, int offX, int offY) {
       // In expand mode 0, offers each of a platform's four expandable rects that has a positive
       // size and no construction already recorded for that platform and index.
-      if (state_ != 5 || expandMode_ != 0) return;
+      if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_EXPAND) return;
       game.Map map = apdat_.maps_[0];
       foreach (game.Platform platform in map.platforms_) {
         if (!visibleFloor_[platform.floor_]) continue;
@@ -305,7 +305,7 @@ namespace form {
           apdat_.resGame_.DrawSebAnchor(g, x + 1, y - 24 + loopCounter_ / 10 % 2, 6, 0, 66);
           DrawFloorLabel(g, platform.floor_, x, y - 56 + loopCounter_ / 10 % 2);
           string cost = LT("<0>万", Comma(map.GetExpandCost()));
-          int numId = apdat_.CheckMoney(map.GetExpandCost()) ? GameForm.KEYID_BUILDING_INFO_BUTTON : 112;
+          int numId = apdat_.CheckMoney(map.GetExpandCost()) ? 26 : 112;
           int costWidth = 16 + apdat_.GetNumImageWidth(cost, numId, 100);
           apdat_.resCom_.DrawSeb(g, x - costWidth / 2, y + 3, 34);
           apdat_.DrawNumImage(g, cost, numId, x + costWidth / 2, y + 5, 4, false, 100);
@@ -315,7 +315,7 @@ namespace form {
 
     void DrawFloorExpandableAreas(Graphics g, int offX, int offY) {
       // Same flow as the platform version, but over map.floorAreas_ and using construct type 1.
-      if (state_ != 5 || expandMode_ != 0) return;
+      if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_EXPAND) return;
       game.Map map = apdat_.maps_[0];
 
       foreach (game.ExpandableArea expandableArea in map.floorAreas_) {
@@ -335,7 +335,7 @@ namespace form {
           apdat_.resGame_.DrawSebAnchor(g, x + 1, y - 24 + loopCounter_ / 10 % 2, 6, 0, 66);
           DrawFloorLabel(g, expandableArea.floor_, x, y - 56 + loopCounter_ / 10 % 2);
           string cost = LT("<0>万", Comma(map.GetExpandCost()));
-          int numId = (apdat_.CheckMoney(map.GetExpandCost()) ? GameForm.KEYID_BUILDING_INFO_BUTTON : 112);
+          int numId = (apdat_.CheckMoney(map.GetExpandCost()) ? 26 : 112);
           int costWidth = 16 + apdat_.GetNumImageWidth(cost, numId, 100);
           apdat_.resCom_.DrawSeb(g, x - costWidth / 2, y + 3, 34);
           apdat_.DrawNumImage(g, cost, numId, x + costWidth / 2, y + 5, 4, false, 100);
@@ -374,7 +374,7 @@ namespace form {
     void DrawPlatformDirSelection(Graphics g, int offX, int offY) {
       // In state 6, offers two chips of platformArea_ as choices. The chip at offset (1, 0) sets
       // direction 2, and the chip at (1, -(height-1)) sets direction 0.
-      if (state_ != 6) return;
+      if (state_ != STATE_PLATFORM) return;
 
       int[][] chipOffsetSrc = new int[][] { new int[] { 1, 0 }, new int[] { 1, -(platformArea_.rect_.height - 1) } };
       int[] platformDirs = new int[] { 2, 0 };
@@ -505,21 +505,21 @@ namespace form {
         int frame = chip.GetFrame();
         int drawX = apdat_.GetIsometricX(xi, yi) + offX;
         int drawY = apdat_.GetIsometricY(xi, yi) + offY - elevator.GetHeight();
-        apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 3, model.seb_, frame, drawX, drawY, 1);
+        apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 3, model.seb_, frame, drawX, drawY, 1);
       }
     }
 
     void DrawHumans(game.Map map, int offX, int offY) {
       // With isFrontCut_ on, people are hidden in states 1, 7 and 3.
       if (isFrontCut_) {
-        if (state_ == 1 || state_ == 7 || state_ == 3) return;
+        if (state_ == STATE_BUILD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT) return;
       }
       foreach (game.Human human in map.allHumans_) {
         // The floor range is checked before visibleFloor_ is indexed, so people outside the map's
         // floors are skipped instead of indexing out of range.
         if (human.floor_ < 0 || human.floor_ >= map.floor_.Length || !visibleFloor_[human.floor_]) continue;
-        if (human.Check(8)) continue;
-        if (human.Check(32768) && !human.Check(512)) continue;
+        if (human.Check(game.Human.BIT_HIDE)) continue;
+        if (human.Check(game.Human.BIT_DRAW_CUT) && !human.Check(game.Human.BIT_SPECIAL)) continue;
 
         int x = ((int)human.x_ + offX);
         int y = ((int)human.y_ + offY - human.GetHeight());
@@ -530,8 +530,8 @@ namespace form {
         int seb = human.seb_;
         int frame = human.frame_;
         if (human.overwriteSeb_ != -1) seb = human.overwriteSeb_;
-        kairo.unity.ui.Seb hseb = apdat_.resBody_.seb[seb];
-        int[] brect = apdat_.GetBRectSeb(hseb, x, y, frame);
+        kairo.unity.ui.Seb humanSeb = apdat_.resBody_.seb[seb];
+        int[] brect = apdat_.GetBRectSeb(humanSeb, x, y, frame);
         // Skips people whose sprite bounds miss the view; only these people get UpdatePaintInfo.
         if (!KairoMath.CheckHitRect(brect[0], brect[1], brect[2], brect[3], VIEW_X, VIEW_Y, VIEW_W, VIEW_H)) continue;
 
@@ -543,13 +543,13 @@ namespace form {
         // At priority 0, a person on a chip with flag 65536 is tinted from timeZoneColors_[0]. A
         // color_ other than -1 overrides the tint.
         if (apdat_.GetPriority() == 0) {
-          if (humanChip != null && humanChip.Check(65536)) { bodyColor = Lib.AddColor(timeZoneColors_[0], 50, 50, 30); }
+          if (humanChip != null && humanChip.Check(data.ChipModel.FLAG_TIME_ZONE_COLOR)) { bodyColor = Lib.AddColor(timeZoneColors_[0], 50, 50, 30); }
         }
         if (human.color_ != -1) bodyColor = human.color_;
 
         // Each sprite layer is queued at depth_ + i + 1, so layers keep their order above the
         // person's own depth. Alpha is passed offset by 1000.
-        for (int i = 0, layersNum = hseb.GetLayersNum(); i < layersNum; ++i) {
+        for (int i = 0, layersNum = humanSeb.GetLayersNum(); i < layersNum; ++i) {
           apdat_.InsertZSortObject(human.characterIndex_, 5, human.depth_ + i + 1, seb, frame, x, y, i, alpha + 1000, bodyColor);
         }
 
@@ -568,13 +568,13 @@ namespace form {
             }
           } else {
             apdat_.InsertZSortGauge(0, 3, human.depth_ + 10, 50, x - 6, y - 13 * 3, human.GetSatisfactionRate(), false);
-            apdat_.InsertZSortNum(0, 3, human.depth_ + 12, GameForm.DLGID_GET_TIME_FAILED, x - 6, y - 14 * 3, ("" + human.GetSatisfactionRate()), 2);
+            apdat_.InsertZSortNum(0, 3, human.depth_ + 12, 99, x - 6, y - 14 * 3, ("" + human.GetSatisfactionRate()), 2);
           }
         }
 
-        if (human.Check(512)) {
-          data.Character charac = human.GetCharacter();
-          if (charac.generation_ == 3) {
+        if (human.Check(game.Human.BIT_SPECIAL)) {
+          data.Character character = human.GetCharacter();
+          if (character.generation_ == 3) {
             apdat_.InsertZSortObject(0, 9, human.depth_ + 1, 67, 0, x, y - 37);
           }
         }
@@ -582,7 +582,7 @@ namespace form {
         /* cost of a debugging character. */
         if (kairo.common.cfg.Config.DEBUG && apdat_.showHpCost_) {
           /* drawn in front so that it is not hidden. */
-          apdat_.InsertZSortNum(0, 3, human.depth_ + 999, GameForm.DLGID_GET_TIME_FAILED, x, y, ("" + human.hpCost_), 2);
+          apdat_.InsertZSortNum(0, 3, human.depth_ + 999, 99, x, y, ("" + human.hpCost_), 2);
         }
       }
     }
@@ -590,7 +590,7 @@ namespace form {
     void DrawTrains(int offX, int offY) {
       // Follows the same front-cut rule as DrawHumans; the train manager draws the trains itself.
       if (isFrontCut_) {
-        if (state_ == 1 || state_ == 7 || state_ == 3) return;
+        if (state_ == STATE_BUILD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT) return;
       }
       game.TrainManager.GetInstance().Draw(offX, offY);
     }
@@ -640,8 +640,8 @@ namespace form {
     /// </summary>
     public void MakeZObjects(Graphics g, game.Map map) {
       /* back up the view size temporarily. */
-      int bak_view_w = VIEW_W;
-      int bak_view_h = VIEW_H;
+      int savedViewW = VIEW_W;
+      int savedViewH = VIEW_H;
 
       try {
         VIEW_W = GetGameWidth();
@@ -671,16 +671,16 @@ namespace form {
           if (building != null && building.GetRewardValue() <= 0 && building.GetRewardFrame() >= 15 && building.GetRewardType() != 0) {
             data.ChipModel selChipModel = selChip.GetModel();
             int fdBaseX = offX + selChip.drawX_;
-            // Raised by KEYID_BUILDING_MOVE_BUTTON plus 16 per cell of sizeHeight_ beyond the
+            // Raised by 25 plus 16 per cell of sizeHeight_ beyond the
             // first, so sizeHeight_ 3 adds 32.
-            int fdBaseY = offY + selChip.drawY_ - GameForm.KEYID_BUILDING_MOVE_BUTTON - (selChipModel.sizeHeight_ - 1) * 16;
+            int fdBaseY = offY + selChip.drawY_ - 25 - (selChipModel.sizeHeight_ - 1) * 16;
             DrawRewardGauge(selChip, fdBaseX, fdBaseY);
           }
         }
       } finally {
         /* restore the view size. */
-        VIEW_W = bak_view_w;
-        VIEW_H = bak_view_h;
+        VIEW_W = savedViewW;
+        VIEW_H = savedViewH;
       }
     }
   }
