@@ -1018,7 +1018,7 @@ namespace form
 						this.apdat_.ExecEvent(92, null, string.Empty, -1);
 					}
 					base.Push(SubForm.CreateMapSelect(true, false));
-					// The route map keeps its yearly total in sys-game ints[6] before the yearly
+					// The current map keeps its yearly total in sys-game ints[6] before the yearly
 					// records are cleared.
 					this.apdat_.GetSysGame(this.apdat_.map_.GetMapData().id_).ints[6] = (int)balance.ComputeTotal(BalanceRecordPeriod.Yearly);
 					balance.ResetIncome(BalanceRecordPeriod.Yearly);
@@ -1035,7 +1035,7 @@ namespace form
 					this.apdat_.save_.ints[10] = 0;
 				}
 			}
-			// The monthly report starts once per call, for the month that was route on entry,
+			// The monthly report starts once per call, for the month that was current on entry,
 			// even if several rollovers happened.
 			if (this.apdat_.save_.ints[10] != startMonth)
 			{
